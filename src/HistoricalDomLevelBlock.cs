@@ -1,0 +1,225 @@
+using System;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows.Media;
+using SharpDX.DirectWrite;
+using System.Windows.Media.Effects;
+using NinjaTrader.Gui.Chart;
+using NinjaTrader.Gui;
+using TelreVan;
+using TelreVan.NT8;
+using SharpDX;
+
+/// <summary>
+/// One historical order-book level at one price, drawn as a filled bar from its start bar to its
+/// stop bar, with optional volume text and markers for liquidity added or removed.
+/// </summary>
+internal class HistoricalDomLevelBlock : MarketDepthBlockBase
+{
+	public HistoricalDomLevelBlock(IMarketDepthIndicator indicator, MarketDepthMVC mvc, QuoteEventArgs quoteArgs, IMarketDepthBlock block) : base(indicator, mvc, quoteArgs, block)
+	{
+	}
+
+	public override System.Drawing.Rectangle GetSystemDrawingRectangleBounds()
+	{
+		return new System.Drawing.Rectangle((int)Math.Round((double)((SharpDX.RectangleF)Bounds).Left), (int)Math.Round((double)((SharpDX.RectangleF)Bounds).Top), (int)Math.Round((double)((SharpDX.RectangleF)Bounds).Width), (int)Math.Round((double)((SharpDX.RectangleF)Bounds).Height));
+	}
+
+	public override System.Drawing.RectangleF GetSystemDrawingRectangleFBounds()
+	{
+		return new System.Drawing.RectangleF(((SharpDX.RectangleF)Bounds).Left, ((SharpDX.RectangleF)Bounds).Top, ((SharpDX.RectangleF)Bounds).Width, ((SharpDX.RectangleF)Bounds).Height);
+	}
+
+	public override bool IsInside(float x, float y)
+	{
+		if (Bounds == null)
+		{
+			return false;
+		}
+		return ((SharpDX.RectangleF)Bounds).Contains(x, y);
+	}
+
+	protected override void CalcBounds(RenderArgs args)
+	{
+		System.Drawing.Point coords;
+		if (((MarketDepthBaseRenderArgs)args).RowCoords.TryGetValue(Descriptor.Price, out coords))
+		{
+			float num = Indicator.GetBarSpace();
+			float xByBarIdx = Indicator.GetXByBarIdx(Descriptor.StartBarIdx);
+			// Right edge: half a bar space past the stop bar's centre, or past the start bar's
+			// centre when both indices are equal.
+			float num2 = ((Descriptor.StopBarIdx != Descriptor.StartBarIdx) ? Indicator.GetXByBarIdx(Descriptor.StopBarIdx) : xByBarIdx) + num / 2f;
+			// A level spanning several bars starts half a bar space before the start bar's centre.
+			// A single-bar level is one bar space wide, ending at the right edge.
+			float leftBorder = ((Descriptor.StopBarIdx > Descriptor.StartBarIdx) ? (xByBarIdx - num / 2f) : (num2 - num));
+			// A right neighbour cuts this level short only if it was drawn in this same iteration
+			// and is visible. Otherwise its bounds may be stale, so the level's own right edge is
+			// used.
+			float right = (((RightBlock != null) && ((MarketDepthBlockBase)RightBlock).RenderIteration == ((MarketDepthBaseRenderArgs)args).Iteration && ((MarketDepthBlockBase)RightBlock).IsVisible()) ? ((MarketDepthBlockBase)RightBlock).GetSystemDrawingRectangleFBounds().Left : num2);
+			// A level still open at the last visible bar runs past the plot area by
+			// ExtendLevelsPx, but never past the canvas.
+			if ((Indicator.ExtendLevelsPx > 0) && (Descriptor.StopBarIdx >= args.ToIndex))
+			{
+				float num3 = args.CanvasRight - args.ChartRightMargin;
+				// The variable that held the bar space is reused for the width, clamped to zero so
+				// a left edge past the limit gives an empty rectangle rather than a negative one.
+				num = Math.Max(0f, Math.Min(num3 + (float)Indicator.ExtendLevelsPx, (float)Indicator.GetCanvasRight()) - leftBorder);
+			}else{
+				num = Math.Max(0f, Math.Min(args.CanvasRight - args.ChartRightMargin + num / 2f, right) - leftBorder);
+			}
+
+			// RowCoords gives the row's top in X and its bottom in Y, so the height is Y minus X.
+			Bounds = new SharpDX.RectangleF(leftBorder, (float)coords.X, num, (float)(coords.Y - coords.X));
+		}
+		else
+		{
+			// With no row for this price, the level gets an empty rectangle. Render then skips it
+			// because its width is zero.
+			Bounds = default(SharpDX.RectangleF);
+		}
+	}
+
+	public override void Render(MarketDepthBaseRenderArgs args)
+	{
+		bool flag = false;
+		bool flag2 = false;
+		bool flag3 = false;
+		bool flag4 = flag2;
+		if (IsVisible())
+		{
+			CalcBounds(args);
+			// Marks that bounds were computed this frame, so the migration pass below does not
+			// compute them again.
+			flag4 = true;
+			if (Bounds != null)
+			{
+				System.Drawing.RectangleF systemDrawingRectangleFBounds = GetSystemDrawingRectangleFBounds();
+				bool flag5 = flag = ((SharpDX.RectangleF)Bounds).Width > 0f && ((MarketDepthRenderArgs)args).Bounds.IntersectsWith(systemDrawingRectangleFBounds);
+				if (flag5)
+				{
+					RenderLevel(args);
+					flag3 = true;
+				}
+			}
+		}
+		// Migration markers are still drawn for a level that is itself hidden, as long as its
+		// rectangle is on screen.
+		if (Indicator.ShowLiquidityMigration && Migration != 0)
+		{
+			if (!flag4)
+			{
+				CalcBounds(args);
+				if (Bounds != null)
+				{
+					System.Drawing.RectangleF systemDrawingRectangleFBounds2 = GetSystemDrawingRectangleFBounds();
+					flag = systemDrawingRectangleFBounds2.Width > 0f && args.Bounds.IntersectsWith(systemDrawingRectangleFBounds2);
+				}
+			}
+
+			if (flag3 || flag)
+			{
+				RenderMigration(args);
+			}
+		}
+	}
+
+	protected void RenderLevel(MarketDepthBaseRenderArgs args)
+	{
+		// Stamping the iteration lets the left neighbour's CalcBounds clip against this block only
+		// when it was drawn this frame.
+		RenderIteration = args.Iteration;
+		SharpDX.RectangleF rect = (SharpDX.RectangleF)Bounds;
+		SharpDX.Direct2D1.RenderTarget renderTarget = ((Presentation)args.Presentation).RenderTarget;
+		SharpDX.Direct2D1.Brush dx = ((ColorRenderArgs)args.ColorRender[GClass1.HISTORICAL_DOM]).ColorFunctionDx(args, GClass1.HISTORICAL_DOM, Descriptor.Side, Volume);
+		if (dx != null)
+		{
+			renderTarget.FillRectangle(rect, dx);
+			// Brushes are disposed only outside Static colour mode; in Static mode the colour
+			// function's brush is kept and reused.
+			if (Indicator.ColorMode != Colormode.Static)
+			{
+				dx.Dispose();
+			}
+		}
+		if (Indicator.ShowVolumes || Indicator.ShowMaxVolumes)
+		{
+			string text = null;
+			if (Indicator.ShowVolumes)
+			{
+				text = Volume.ToString();
+			}
+			if (Indicator.ShowMaxVolumes)
+			{
+				if (string.IsNullOrEmpty(text))
+				{
+					text = maxVolume.ToString();
+				}
+				else if (maxVolume > Descriptor.Volume)
+				{
+					text += string.Format(" ({0})", maxVolume);
+				}
+			}
+			// Volume text is laid out only when the rectangle passes the minimum size. The 1.6
+			// factor lets text run somewhat taller than the row.
+			if (rect.Width >= args.HistoricalVolumeMinWidth && rect.Height * 1.6 > (double)args.HistoricalVolumeMinHeight)
+			{
+				using (SharpDX.DirectWrite.TextLayout textLayout = new SharpDX.DirectWrite.TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, text, ((MarketDepthRenderArgs)args).tfVolume, 200f, rect.Height))
+				{
+					if (rect.Width > textLayout.Metrics.Width && rect.Height * 1.6 > (double)textLayout.Metrics.Height)
+					{
+						using (SharpDX.Direct2D1.Brush dx2 = NinjaTrader.Gui.DxExtensions.ToDxBrush(((MarketDepthMVC)owner).GetVolumeTextBrush(args, Descriptor.Side, Volume), renderTarget))
+						{
+							renderTarget.DrawTextLayout(new SharpDX.Vector2(rect.X, rect.Y), textLayout, dx2, SharpDX.Direct2D1.DrawTextOptions.Clip);
+						}
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Draws a small corner square for liquidity added or removed on the left edge, and a one-pixel
+	/// inset outline for added or removed overall. Added wins when both flags are set.
+	/// </summary>
+	protected void RenderMigration(MarketDepthBaseRenderArgs args)
+	{
+		SharpDX.RectangleF rect = (SharpDX.RectangleF)Bounds;
+		SharpDX.Direct2D1.RenderTarget renderTarget = ((Presentation)args.Presentation).RenderTarget;
+		System.Windows.Media.Brush brush = null;
+		if ((Migration & Migration.LeftAdded) != 0)
+		{
+			if (rect.Width > (float)LC_MARKER_SIZE && rect.Height > (float)LC_MARKER_SIZE)
+			{
+				brush = (Descriptor.Side == DOMSide.Ask) ? ((mzMarketDepth)Indicator).AddedAskVolumeBrush : ((mzMarketDepth)Indicator).AddedBidVolumeBrush;
+			}
+		}
+		else if (((Migration & Migration.LeftRemoved) != 0) && rect.Width > (float)LC_MARKER_SIZE && rect.Height > (float)LC_MARKER_SIZE)
+		{
+			brush = (Descriptor.Side == DOMSide.Ask) ? ((mzMarketDepth)Indicator).RemovedAskVolumeBrush : ((mzMarketDepth)Indicator).RemovedBidVolumeBrush;
+		}
+		if (brush != null)
+		{
+			using (SharpDX.Direct2D1.Brush brush2 = NinjaTrader.Gui.DxExtensions.ToDxBrush(brush, renderTarget))
+			{
+				renderTarget.FillRectangle(new SharpDX.RectangleF(rect.Left + 1f, rect.Bottom - 1f - (float)LC_MARKER_SIZE, (float)LC_MARKER_SIZE, (float)LC_MARKER_SIZE), brush2);
+			}
+		}
+
+		brush = null;
+		if ((Migration & Migration.Added) != 0)
+		{
+			brush = (Descriptor.Side == DOMSide.Ask) ? ((mzMarketDepth)Indicator).AddedAskVolumeBrush : ((mzMarketDepth)Indicator).AddedBidVolumeBrush;
+		}
+		else if ((Migration & Migration.Removed) != 0)
+		{
+			brush = (Descriptor.Side == DOMSide.Ask) ? ((mzMarketDepth)Indicator).RemovedAskVolumeBrush : ((mzMarketDepth)Indicator).RemovedBidVolumeBrush;
+		}
+		if (brush != null)
+		{
+			using (SharpDX.Direct2D1.Brush brush3 = NinjaTrader.Gui.DxExtensions.ToDxBrush(brush, ((Presentation)args.Presentation).RenderTarget))
+			{
+				renderTarget.DrawRectangle(TelreVan.NT8.Helper.InflateRetcangleF(rect, -1f, -1f), brush3);
+			}
+		}
+	}
+}

@@ -1,0 +1,124 @@
+#region Using declarations
+using System;
+using System.Linq;
+using System.Windows.Media;
+using System.Xml.Serialization;
+using NinjaTrader.Cbi;
+using NinjaTrader.Gui.Chart;
+using NinjaTrader.Gui;
+using NinjaTrader.Gui.Tools;
+using NinjaTrader.Data;
+using NT = NinjaTrader.Cbi;
+using NinjaTrader.Core.FloatingPoint;
+using NinjaTrader.NinjaScript;
+#endregion
+
+namespace TelreVan.NT8
+{
+	public class DeltaCandle : DeltaCandleBase
+	{
+		public DeltaCandle(IIndicator Indicator, int delta, int barIdx) : base (Indicator, delta, barIdx)
+		{
+			
+		}
+		
+		public override object GetBoundsDx()
+		{ 
+			return (SharpDX.RectangleF)(Bounds);
+		}
+		
+		public override void CalcBounds(RenderArgs e)
+		{
+			// Bounds hold the full Hi-to-Lo extent centred on the bar; RenderCandle reads them as
+			// the wick range.
+			var x = Indicator.GetXByBarIdx(BarIdx);
+			var w = ((mzVolumeDelta)Indicator).GetVolumeDeltaBarWidth();
+			// In cumulative mode Hi and Lo are shifted by OpenDelta so the candle sits on the
+			// running total rather than on zero.
+			var hOff = ((IVolumeDeltaIndicator)Indicator).DeltaMode == DeltaMode.Cumulative ? OpenDelta : 0;
+			var yH = (float)Indicator.ValueToYF(Hi + hOff);
+			var yL = (float)Indicator.ValueToYF(Lo + hOff);
+			Bounds = new SharpDX.RectangleF((float)(x - w / 2), yH, (float)w, (float)(yL - yH));
+		}
+		
+		public override void RenderHistogram(RenderArgs e)
+		{
+			var x = Indicator.GetXByBarIdx(BarIdx);
+			var w = ((mzVolumeDelta)Indicator).GetVolumeDeltaBarWidth();
+			
+			// The column height uses the absolute value, so negative deltas also rise upward from
+			// zero and only the colour shows the sign.
+			var height = Indicator.ValueToYF(Math.Abs(Close));
+			var zero = Indicator.ValueToYF(0);
+			Bounds = new SharpDX.RectangleF((float)(x - w / 2), height, (float)w, (float)(zero - height));
+			
+			// A zero-height rectangle cannot be filled, so a bar whose Close is zero is drawn as a
+			// flat line at the zero level instead.
+			if (((SharpDX.RectangleF)Bounds).Height > 0)
+			{
+				SharpDX.Direct2D1.Brush b;
+				if (Math.Abs(Close) < ((IVolumeDeltaIndicator)Indicator).VolumeDeltaDisplayFilter)
+					b = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
+				else
+					b = Close > Open ? ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx : ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
+				((Presentation)e.Presentation).RenderTarget.FillRectangle((SharpDX.RectangleF)(Bounds), b);
+				((Presentation)e.Presentation).RenderTarget.DrawRectangle((SharpDX.RectangleF)(Bounds), ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
+			}
+			else
+			{
+				SharpDX.RectangleF r = (SharpDX.RectangleF)Bounds;
+				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(r.Left, r.Top), new SharpDX.Vector2(r.Right, r.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+			}
+		}
+		
+		public override void RenderCandle(RenderArgs e)
+		{
+			SharpDX.RectangleF o = (SharpDX.RectangleF)(Bounds);
+			SharpDX.Direct2D1.Brush b = null;
+			
+			if (Math.Abs(Close) < ((IVolumeDeltaIndicator)Indicator).VolumeDeltaDisplayFilter)
+				b = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
+			else if (Close > Open)
+				b = ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx;
+			else if (Close < Open)
+				b = ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
+
+			var hOff = ((IVolumeDeltaIndicator)Indicator).DeltaMode == DeltaMode.Cumulative ? OpenDelta : 0;
+			// The body always spans from the offset baseline to Close + offset, not from Open to
+			// Close. With OpenDelta 500 and Close -200 in cumulative mode, the body runs from 300
+			// to 500.
+			var ovBottom = Indicator.ValueToYF(Math.Max((double)hOff, Close + hOff));
+			var ovTop = Indicator.ValueToYF(Math.Min((double)hOff, Close + hOff));
+			// Screen Y grows downward, so ovBottom holds the smaller Y and ovTop the larger; the
+			// body's Height is therefore ovTop - ovBottom and is positive whenever Close differs
+			// from zero.
+			SharpDX.RectangleF b1 = new SharpDX.RectangleF(o.Left, ovBottom, o.Width, ovTop - ovBottom);
+			
+			// Render the Solid rectangle
+			if (b1.Height > 0)
+			{
+				// When Close equals Open and the value passes the display filter, no brush is
+				// chosen, so the body gets an outline without a fill.
+				if (b != null)
+				{
+					((Presentation)e.Presentation).RenderTarget.FillRectangle(b1, b);
+				}
+				((Presentation)e.Presentation).RenderTarget.DrawRectangle(b1, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
+			}
+			else
+				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(b1.Left, b1.Top), new SharpDX.Vector2(b1.Right, b1.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+			
+			// Wicks are drawn only where the Hi/Lo bounds reach beyond the body, from the bounds
+			// edge to the body edge at the bar's centre X.
+			if (o.Top < b1.Top)
+				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)o.Top), new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)b1.Top), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+			if (o.Bottom > b1.Bottom)
+				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)o.Bottom), new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)b1.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+		}
+
+		public override string ToPopupString()
+		{
+			return "";
+		}
+	}
+}

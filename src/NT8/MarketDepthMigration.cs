@@ -1,0 +1,85 @@
+using NinjaTrader.Gui.Chart;
+using SharpDX;
+using SharpDX.Direct2D1;
+using System;
+using NinjaTrader.Gui;
+using TelreVan;
+
+namespace TelreVan.NT8
+{
+	/// <summary>
+	/// One bar of the liquidity plot. Its scale comes from the owner's ZeroX and PixelsPerValue, so
+	/// the owner's CalcBounds must run before this one.
+	/// </summary>
+	public class MarketDepthMigration : MarketDepthMigrationBase
+	{
+		public MarketDepthMigration(IMarketDepthIndicator Indicator, MarketDepthMigrationsBase owner, int barIdx, long bid, long offer)
+			: base(Indicator, owner, barIdx, bid, offer)
+		{
+		}
+
+		public override object GetBoundsDx()
+		{
+			return Bounds;
+		}
+
+		public override void CalcBounds(RenderArgs e)
+		{
+			float xByBarIdx = Indicator.GetXByBarIdx(BarIdx);
+			float barWidth = Indicator.GetBarWidth();
+			float num = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)EffectiveHi * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
+			float num2 = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)EffectiveLo * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
+			// Larger values sit higher on screen, so the top comes from EffectiveHi and the height
+			// is the Lo y minus the Hi y.
+			Bounds = new RectangleF(xByBarIdx - barWidth / 2f, num, barWidth, num2 - num);
+		}
+
+		public override void RenderCandle(RenderArgs e)
+		{
+			RectangleF bounds = (RectangleF)Bounds;
+			float right = bounds.Right;
+			RectangleF plotBounds = ((MarketDepthMigrations)Owner).PlotBounds;
+			// A candle that crosses the plot's right edge, into the scale area, is not drawn at
+			// all.
+			if (!(right > plotBounds.Right))
+			{
+				SharpDX.Direct2D1.Brush brushDx;
+				Stroke stroke;
+				if (Close >= Open)
+				{
+					brushDx = ((mzMarketDepth)Indicator).LiquidityMigrationPlotsUpBrushDx;
+					stroke = ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke;
+				}
+				else
+				{
+					brushDx = ((mzMarketDepth)Indicator).LiquidityMigrationPlotsDownBrushDx;
+					stroke = ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke;
+				}
+				float num = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)Math.Max(EffectiveOpen, EffectiveClose) * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
+				float num2 = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)Math.Min(EffectiveOpen, EffectiveClose) * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
+				RectangleF rectangleF = new RectangleF(bounds.Left, num, bounds.Width, num2 - num);
+				// Open equal to close gives a zero-height body, which is drawn as a horizontal
+				// line so it stays visible.
+				if (rectangleF.Height > 0f)
+				{
+					((Presentation)e.Presentation).RenderTarget.FillRectangle(rectangleF, brushDx);
+					((Presentation)e.Presentation).RenderTarget.DrawRectangle(rectangleF, stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+				}
+				else
+				{
+					((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(rectangleF.Left, rectangleF.Top), new SharpDX.Vector2(rectangleF.Right, rectangleF.Bottom), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+				}
+				// Wicks run from the body to the Hi and Lo edges, and only where they reach past
+				// the body.
+				if (bounds.Top < rectangleF.Top)
+				{
+					((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, bounds.Top), new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, rectangleF.Top), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+				}
+				if (bounds.Bottom > rectangleF.Bottom)
+				{
+					((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, bounds.Bottom), new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, rectangleF.Bottom), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,264 @@
+#region Using declarations
+using NinjaTrader.Gui;
+using NinjaTrader.Gui.Chart;
+using SharpDX;
+using SharpDX.Direct2D1;
+using SharpDX.DirectWrite;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
+#endregion
+namespace TelreVan.NT8
+{
+	/// <summary>
+	/// Plot of resting bid and offer liquidity per bar along the bottom of the panel, with a value
+	/// scale to its right.
+	/// </summary>
+	public class MarketDepthMigrations : MarketDepthMigrationsBase
+	{
+		private RectangleF plotBounds;
+
+		public RectangleF PlotBounds
+		{
+			get
+			{
+				return plotBounds;
+			}
+
+			private set
+			{
+				plotBounds = value;
+			}
+		}
+
+		public MarketDepthMigrations(IIndicator Indicator)
+			: base(Indicator)
+		{
+		}
+
+		public override object GetBoundsDx()
+		{
+			return Bounds;
+		}
+
+		public override string ToPopupString()
+		{
+			return null;
+		}
+
+		public override void CalcBounds(RenderArgs args)
+		{
+			Bounds = new RectangleF(args.Bounds.Left, (float)args.Bounds.Height - (float)((mzMarketDepth)Indicator).LiquidityMigrationPlotsHeightPx, (float)args.Bounds.Width + BACKGROUND_RIGHT_MARGIN, (float)((mzMarketDepth)Indicator).LiquidityMigrationPlotsHeightPx);
+			SharpDX.DirectWrite.Factory directWriteFactory = NinjaTrader.Core.Globals.DirectWriteFactory;
+			RectangleF bounds = (RectangleF)Bounds;
+			// Gives the widest expected scale label: the value at half the plot height, from the
+			// previous frame's scale. The label width then sets how much room the scale gets.
+			double value = Math.Round((double)(bounds.Height / 2f / -PixelsPerValue));
+			float width;
+			using (SharpDX.DirectWrite.TextLayout textLayout = new SharpDX.DirectWrite.TextLayout(directWriteFactory, value.ToString(), ((MarketDepthRenderArgs)args).tfVolume, 200f, 100f))
+			{
+				width = textLayout.Metrics.Width;
+			}
+			width += SCALE_ANCHOR_PX * 3;
+			bounds = (RectangleF)Bounds;
+			float left = bounds.X;
+			bounds = (RectangleF)Bounds;
+			float top = bounds.Y;
+			bounds = (RectangleF)Bounds;
+			// The plot gives up enough width for the scale labels plus three anchor widths, but
+			// never grows past the background.
+			float width2 = Math.Min(bounds.Width, ((Presentation)args.Presentation).ChartPanel.W - width);
+			bounds = (RectangleF)Bounds;
+			PlotBounds = new RectangleF(left, top, width2, bounds.Height);
+			// Scale values are reset every frame. With no items in range, PixelsPerValue stays
+			// zero and the scale is not drawn.
+			Low = 0L;
+			High = 0L;
+			float num = (ZeroX = 0f);
+			PixelsPerValue = 0f;
+			if (renderRange.Count > 0)
+			{
+				switch (Type)
+				{
+					case OverallLiquidityMigrationType.OfferBid:
+						High = Math.Max(renderRange.Max((KeyValuePair<int, MarketDepthMigrationBase> x) => x.Value.EffectiveBid), renderRange.Max((KeyValuePair<int, MarketDepthMigrationBase> x) => x.Value.EffectiveOffer));
+						Low = Math.Min(renderRange.Min((KeyValuePair<int, MarketDepthMigrationBase> x) => x.Value.EffectiveBid), renderRange.Min((KeyValuePair<int, MarketDepthMigrationBase> x) => x.Value.EffectiveOffer));
+						break;
+					case OverallLiquidityMigrationType.OfferBidDelta:
+						PixelsPerValue = 0f;
+						if (Plot == LiquidityMigrationPlot.Marker)
+						{
+							High = renderRange.Max((KeyValuePair<int, MarketDepthMigrationBase> x) => x.Value.EffectiveOffer - x.Value.EffectiveBid);
+							Low = renderRange.Min((KeyValuePair<int, MarketDepthMigrationBase> x) => x.Value.EffectiveOffer - x.Value.EffectiveBid);
+						}
+						else if (Plot == LiquidityMigrationPlot.Candle)
+						{
+							High = (long)renderRange.Max((KeyValuePair<int, MarketDepthMigrationBase> x) => x.Value.EffectiveHi);
+							Low = (long)renderRange.Min((KeyValuePair<int, MarketDepthMigrationBase> x) => x.Value.EffectiveLo);
+						}
+						break;
+				}
+				// With a flat range, High alone sets the span. For example, High = Low = 40 gives
+				// 40 units across the full height.
+				long num2 = ((High - Low > 0) ? (High - Low) : High);
+				if (num2 > 0)
+				{
+					bounds = (RectangleF)Bounds;
+					PixelsPerValue = bounds.Height / (float)num2;
+				}
+				bounds = PlotBounds;
+				// ZeroX is the screen y of value 0. A value v maps to ZeroX - v * PixelsPerValue,
+				// so High sits at the plot's top.
+				ZeroX = bounds.Top + (float)High * PixelsPerValue;
+			}
+		}
+
+		public override void Render(RenderArgs args)
+		{
+			base.Render(args);
+			if (((mzMarketDepth)Indicator).ShowLiquidityMigrationPlotsBackground)
+			{
+				((Presentation)args.Presentation).RenderTarget.FillRectangle(PlotBounds, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBackgroundBrushDx);
+			}
+			if (renderRange.Count == 0)
+			{
+				return;
+			}
+			switch (Type)
+			{
+				case OverallLiquidityMigrationType.OfferBid:
+					RenderOfferBid(args);
+				    break;
+				case OverallLiquidityMigrationType.OfferBidDelta:
+					RenderOfferBidDelta(args);
+					break;
+			}
+			if (PixelsPerValue > 0f)
+			{
+				// When the range crosses zero, the scale is anchored at 0 and drawn both upward
+				// and downward. Otherwise it is drawn downward from High.
+				long num = ((High > 0 && Low < 0) ? 0 : High);
+				// Ticks are at least SCALE_ANCHOR_STEP_PX apart, even when one unit covers fewer
+				// pixels.
+				int num2 = Math.Max(SCALE_ANCHOR_STEP_PX, (int)PixelsPerValue);
+				if (num == 0)
+				{
+					RenderScale(args, num, num2);
+				}
+				RenderScale(args, (num == 0) ? (-SCALE_ANCHOR_STEP_PX / PixelsPerValue) : High, -num2);
+			}
+		}
+
+		private void RenderScale(RenderArgs args, float start, int step)
+		{
+			for (float num = start; (step > 0) ? (num <= High) : (num > Low); num += step / PixelsPerValue)
+			{
+				float num2 = ZeroX - num * PixelsPerValue;
+				RectangleF plot;
+				// The zero axis line is drawn across the plot only on the tick that lands exactly
+				// on ZeroX.
+				if (ZeroX == num2)
+				{
+					SharpDX.Direct2D1.RenderTarget renderTarget = ((Presentation)args.Presentation).RenderTarget;
+					plot = PlotBounds;
+					SharpDX.Vector2 point = new SharpDX.Vector2(plot.Left, ZeroX);
+					plot = PlotBounds;
+					renderTarget.DrawLine(point, new SharpDX.Vector2(plot.Right, num2), ((Presentation)args.Presentation).ChartControl.Properties.AxisPen.BrushDX, ((Presentation)args.Presentation).ChartControl.Properties.AxisPen.Width);
+				}
+				SharpDX.Direct2D1.RenderTarget renderTarget2 = ((Presentation)args.Presentation).RenderTarget;
+				plot = PlotBounds;
+				SharpDX.Vector2 point2 = new SharpDX.Vector2(plot.Right, num2);
+				plot = PlotBounds;
+				renderTarget2.DrawLine(point2, new SharpDX.Vector2(plot.Right + SCALE_ANCHOR_PX, num2), ((Presentation)args.Presentation).ChartControl.Properties.AxisPen.BrushDX);
+				using (SharpDX.DirectWrite.TextLayout textLayout = new SharpDX.DirectWrite.TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, Math.Round((double)num).ToString(), ((MarketDepthRenderArgs)args).tfVolume, 200f, 100f))
+				{
+					SharpDX.Direct2D1.RenderTarget renderTarget3 = ((Presentation)args.Presentation).RenderTarget;
+					plot = PlotBounds;
+					// The layout box is 100 px high, so y - 50 roughly centres the label on its
+					// tick.
+					renderTarget3.DrawTextLayout(new SharpDX.Vector2(plot.Right + SCALE_ANCHOR_PX * 2, num2 - 50f), textLayout, ((Presentation)args.Presentation).ChartControl.Properties.AxisPen.BrushDX, SharpDX.Direct2D1.DrawTextOptions.Clip);
+				}
+			}
+		}
+
+		protected void RenderOfferBid(RenderArgs args)
+		{
+			SharpDX.Vector2 v = new SharpDX.Vector2(0f, 0f);
+			SharpDX.Vector2 v2 = new SharpDX.Vector2(0f, 0f);
+			// No line is drawn for the first item found, since there is no previous point yet.
+			// Bars missing from Items are skipped, and their neighbours are joined directly.
+			bool flag = true;
+			for (int i = args.FromIndexAdjusted; i <= args.ToIndexAdjusted; i++)
+			{
+				MarketDepthMigrationBase value;
+				if (Items.TryGetValue(i, out value))
+				{
+					float xByBarIdx = Indicator.GetXByBarIdx(i);
+					// Bars are drawn left to right, so the first bar past the plot's right edge
+					// ends the loop.
+					if (!(xByBarIdx <= PlotBounds.Right))
+					{
+						break;
+					}
+					float num = ZeroX - (float)value.EffectiveBid * PixelsPerValue;
+					float num2 = ZeroX - (float)value.EffectiveOffer * PixelsPerValue;
+					SharpDX.Vector2 vector = new SharpDX.Vector2(xByBarIdx, num);
+					SharpDX.Vector2 vector2 = new SharpDX.Vector2(xByBarIdx, num2);
+					if (!flag)
+					{
+						((Presentation)args.Presentation).RenderTarget.DrawLine(v, vector, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.StrokeStyle);
+						((Presentation)args.Presentation).RenderTarget.DrawLine(v2, vector2, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.StrokeStyle);
+					}
+					else
+					{
+						flag = false;
+					}
+					v = new SharpDX.Vector2(xByBarIdx, num);
+					v2 = new SharpDX.Vector2(xByBarIdx, num2);
+				}
+			}
+		}
+
+		protected void RenderOfferBidDelta(RenderArgs args)
+		{
+			SharpDX.Vector2 v = new SharpDX.Vector2(0f, 0f);
+			bool flag = true;
+			for (int i = args.FromIndexAdjusted; i <= args.ToIndexAdjusted; i++)
+			{
+				MarketDepthMigrationBase value;
+				if (Items.TryGetValue(i, out value))
+				{
+					// Candle items draw themselves through their own Render. Marker mode joins
+					// each bar's offer minus bid with one line.
+					if (Plot != LiquidityMigrationPlot.Marker)
+					{
+						if (Plot == LiquidityMigrationPlot.Candle)
+						{
+							value.Render(args);
+						}
+					}
+					else
+					{
+						float xByBarIdx = Indicator.GetXByBarIdx(i);
+						if (!(xByBarIdx <= PlotBounds.Right))
+						{
+							break;
+						}
+						float num = ZeroX - (float)(value.EffectiveOffer - value.EffectiveBid) * PixelsPerValue;
+						SharpDX.Vector2 vector = new SharpDX.Vector2(xByBarIdx, num);
+						if (!flag)
+						{
+							((Presentation)args.Presentation).RenderTarget.DrawLine(v, vector, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.StrokeStyle);
+						}
+						else
+						{
+							flag = false;
+						}
+						v = new SharpDX.Vector2(xByBarIdx, num);
+					}
+				}
+			}
+		}
+	}
+}

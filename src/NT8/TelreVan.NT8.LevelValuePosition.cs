@@ -1,0 +1,12 @@
+namespace TelreVan.NT8
+{
+    /// <summary>
+    /// None hides the level value.
+    /// </summary>
+    public enum LevelValuePosition
+    {
+        Left,
+        Right,
+        None
+    }
+}

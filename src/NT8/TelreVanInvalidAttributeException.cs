@@ -1,0 +1,12 @@
+using System;
+
+namespace TelreVan.NT8
+{
+	public class TelreVanInvalidAttributeException : Exception
+	{
+		public TelreVanInvalidAttributeException()
+			: base()
+		{
+		}
+	}
+}

@@ -1,0 +1,181 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Diagnostics.CodeAnalysis;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.CompilerServices;
+using System.Windows;
+using System.Windows.Markup;
+using TelreVan.NT8;
+using SharpDX;
+using SharpDX.Direct2D1;
+using SharpDX.Direct2D1;
+
+namespace TelreVan.NT8
+{
+	/// <summary>
+	/// Draws one bar's volume column. volume[0] is filled as the ask part and volume[1] as the bid
+	/// part, on the y scale given by imethod_1, where the y for 0.0 is the baseline.
+	/// </summary>
+	public class VolumeBar : VolumeBarBase
+	{
+		/// <summary>
+		/// Opposite layout: ask volume rises above the zero line, and bid volume is negated so it
+		/// hangs below it. A side whose rectangle has no positive height is not filled.
+		/// </summary>
+		public override void RenderOpposite(RenderArgs e)
+		{
+			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
+			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
+			float y = Indicator.imethod_1((double)this.volume[0]);
+			float y2 = Indicator.imethod_1((double)(-(double)this.volume[1]));
+			float y3 = Indicator.imethod_1(0.0);
+			RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y, volumeDeltaBarWidth, y3 - y);
+			RectangleF val2 = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y3, volumeDeltaBarWidth, y2 - y3);
+			if (val2.Height > 0f)
+			{
+				int colorBase;
+				TradeSide tradeSide;
+				this.GetColorBase(TradeSide.Bid, VolumeAlign.Opposite, out colorBase, out tradeSide);
+				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Bid, colorBase, val2);
+			}
+			if (val.Height > 0f)
+			{
+				int colorBase2;
+				TradeSide tradeSide2;
+				this.GetColorBase(TradeSide.Ask, VolumeAlign.Opposite, out colorBase2, out tradeSide2);
+				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Ask, colorBase2, val);
+			}
+			// The outline wraps both halves as one box. It is drawn even when neither half was
+			// filled.
+			RectangleF val3 = RectangleF.Union(val2, val);
+			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(val3, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
+		}
+
+		/// <summary>
+		/// Stacked layout: the bid segment sits on the zero line and the ask segment is lifted by
+		/// the bid height. If bid maps 30 px and ask 20 px above the baseline, ask spans 30 to 50
+		/// px above it.
+		/// </summary>
+		public override void RenderStacked(RenderArgs e)
+		{
+			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
+			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
+			float y = Indicator.imethod_1((double)this.volume[0]);
+			float y2 = Indicator.imethod_1((double)this.volume[1]);
+			float y3 = Indicator.imethod_1(0.0);
+			RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y2, volumeDeltaBarWidth, y3 - y2);
+			RectangleF val2 = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y - val.Height, volumeDeltaBarWidth, y3 - y);
+			if (val.Height > 0f)
+			{
+				int colorBase;
+				TradeSide tradeSide;
+				this.GetColorBase(TradeSide.Bid, VolumeAlign.Stacked, out colorBase, out tradeSide);
+				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Bid, colorBase, val);
+			}
+			if (val2.Height > 0f)
+			{
+				int colorBase2;
+				TradeSide tradeSide2;
+				this.GetColorBase(TradeSide.Ask, VolumeAlign.Stacked, out colorBase2, out tradeSide2);
+				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Ask, colorBase2, val2);
+			}
+			RectangleF val3 = RectangleF.Union(val, val2);
+			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(val3, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
+		}
+
+		public override void RenderTotal(RenderArgs e)
+		{
+			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
+			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
+			// The TradeSide.NA passed below is replaced by the side GetColorBase returns.
+			float y = Indicator.imethod_1((double)this.Volume);
+			float y2 = Indicator.imethod_1(0.0);
+			RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y, volumeDeltaBarWidth, y2 - y);
+			if (val.Height > 0f)
+			{
+				int colorBase;
+				TradeSide tradeSide;
+				this.GetColorBase(TradeSide.NA, VolumeAlign.Total, out colorBase, out tradeSide);
+				this.FillVolume((VolumeDeltaRenderArgs)(object)e, tradeSide, colorBase, val);
+			}
+			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(val, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
+		}
+
+		/// <summary>
+		/// Only positive iceberg counts are drawn. iceberg[1] uses the sell brush below zero and
+		/// iceberg[0] the buy brush above it. No outline is drawn.
+		/// </summary>
+		public override void RenderIcebergsOpposite(RenderArgs e)
+		{
+			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
+			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
+			float num = Indicator.imethod_1(0.0);
+			if (this.iceberg[1] > 0)
+			{
+				float y = Indicator.imethod_1((double)(-this.iceberg[1]));
+				RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, num, volumeDeltaBarWidth, y - num);
+				((Presentation)(object)e.Presentation).RenderTarget.FillRectangle(val, (Brush)(object)((mzVolumeDelta)(object)Indicator).SellIcebergVolumeBrushDx);
+			}
+			if (this.iceberg[0] > 0)
+			{
+				float y2 = Indicator.imethod_1((double)this.iceberg[0]);
+				RectangleF val2 = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y2, volumeDeltaBarWidth, num - y2);
+				((Presentation)(object)e.Presentation).RenderTarget.FillRectangle(val2, (Brush)(object)((mzVolumeDelta)(object)Indicator).BuyIcebergVolumeBrushDx);
+			}
+		}
+
+		/// <summary>
+		/// A brush from ColorFunctionDx is disposed right after the fill unless the mode is
+		/// SingleColor. brush_0 is shared and never disposed here. A null brush skips the fill.
+		/// </summary>
+		private void FillVolume(VolumeDeltaRenderArgs renderArgs, TradeSide tradeSide, int colorBase, RectangleF rect)
+		{
+			bool useOneTimeBrush = ((mzVolumeDelta)(object)Indicator).VolumeColorMode != TelreVan.NT8.Volume.VolumeColorMode.SingleColor;
+			Brush val;
+			// Filtering uses the magnitude, so a negative colorBase is judged by its absolute
+			// value.
+			if (System.Math.Abs(colorBase) < ((IVolumeDeltaIndicator)(object)Indicator).VolumeDeltaDisplayFilter)
+			{
+				val = ((ColorRenderArgs)renderArgs.ColorRender[0]).brush_0;
+				useOneTimeBrush = false;
+			}
+			else
+			{
+				val = ((ColorRenderArgs)renderArgs.ColorRender[0]).ColorFunctionDx(renderArgs, (int)((mzVolumeDelta)(object)Indicator).VolumeColorCode, tradeSide, colorBase);
+				useOneTimeBrush = ((mzVolumeDelta)(object)Indicator).VolumeColorMode != TelreVan.NT8.Volume.VolumeColorMode.SingleColor;
+			}
+			if (val != null)
+			{
+				((Presentation)(object)renderArgs.Presentation).RenderTarget.FillRectangle(rect, (Brush)val);
+				if (useOneTimeBrush)
+				{
+					((DisposeBase)val).Dispose();
+				}
+			}
+		}
+
+		/// <summary>
+		/// ColorByBar: strength is the segment volume (Volume for Total), and the side follows the
+		/// candle, so Close == Open counts as Ask. Otherwise strength is |Delta|, and a zero delta
+		/// counts as Ask.
+		/// </summary>
+		private void GetColorBase(TradeSide tradeSide, VolumeAlign volumeAlign, out int colorBase, out TradeSide colorSide)
+		{
+			if (((mzVolumeDelta)(object)Indicator).VolumeColorCode == VolumeColorCode.ColorByBar)
+			{
+				colorBase = ((volumeAlign == VolumeAlign.Total) ? this.Volume : this.volume[(int)tradeSide]);
+				colorSide = ((!(Close < Open)) ? TradeSide.Ask : TradeSide.Bid);
+			}
+			else
+			{
+				colorBase = System.Math.Abs(Delta);
+				colorSide = ((Delta < 0) ? TradeSide.Bid : TradeSide.Ask);
+			}
+		}
+
+		public VolumeBar(IIndicator Indicator, VolumeDeltaBarsBase owner, int barIdx)
+			: base(Indicator, owner, barIdx)
+		{
+		}
+	}
+}

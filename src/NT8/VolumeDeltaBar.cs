@@ -1,0 +1,12 @@
+namespace TelreVan.NT8
+{
+    public class VolumeDeltaBar : VolumeDeltaBarBase
+    {
+        public VolumeDeltaBar(IVolumeDeltaIndicator indicator, VolumeDeltaBarsBase owner, int delta, int barIdx) : base(indicator)
+        { 
+			// Both parts are built for the same barIdx, so the candle and the column stay aligned.
+			this.deltaCandle = new DeltaCandle( indicator, delta, barIdx);
+			this.VolumeBar = new VolumeBar(indicator, owner, barIdx);
+		}
+	}
+}

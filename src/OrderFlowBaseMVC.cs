@@ -1,0 +1,7 @@
+#region Using declarations
+using SharpDX;
+using SharpDX.Direct2D1;
+#endregion
+namespace TelreVan
+{
+}

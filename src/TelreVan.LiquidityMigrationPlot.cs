@@ -1,0 +1,11 @@
+namespace TelreVan
+{
+    /// <summary>
+    /// Drawing style for the liquidity migration series.
+    /// </summary>
+    public enum LiquidityMigrationPlot
+    {
+        Line,
+        Candle
+    }
+}

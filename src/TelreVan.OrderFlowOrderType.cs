@@ -1,0 +1,11 @@
+namespace TelreVan
+{
+    /// <summary>
+    /// Market covers plain market orders, and MarketLimit covers market-limit orders.
+    /// </summary>
+    public enum OrderFlowOrderType
+    {
+        Market,
+        MarketLimit
+    }
+}

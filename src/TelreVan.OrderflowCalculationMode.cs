@@ -1,0 +1,11 @@
+namespace TelreVan
+{
+    /// <summary>
+    /// BidAsk classifies trades by bid and ask, and UpDownTick by tick direction.
+    /// </summary>
+    public enum OrderflowCalculationMode
+    {
+        BidAsk,
+        UpDownTick
+    }
+}

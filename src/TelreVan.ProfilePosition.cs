@@ -1,0 +1,11 @@
+namespace TelreVan
+{
+    /// <summary>
+    /// Side of the bar area where a profile is drawn.
+    /// </summary>
+    public enum ProfilePosition
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,12 @@
+namespace TelreVan
+{
+    /// <summary>
+    /// Ladders is zero and is the default presentation.
+    /// </summary>
+    public enum ProfilePresentation
+    {
+        Ladders,
+        Area,
+        Contour
+    }
+}

@@ -1,0 +1,12 @@
+namespace TelreVan
+{
+    /// <summary>
+    /// How volume bars are aligned.
+    /// </summary>
+    public enum VolumeAlign
+    {
+        Total,
+        Stacked,
+        Opposite
+    }
+}

@@ -1,0 +1,11 @@
+namespace TelreVan
+{
+    /// <summary>
+    /// Selects whether bars show volume or delta.
+    /// </summary>
+    public enum VolumeDeltaMode
+    {
+        Volume,
+        Delta
+    }
+}
