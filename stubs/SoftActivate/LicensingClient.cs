@@ -1,0 +1,72 @@
+// Stand-in for the licensing SDK's LicensingClient (the SDK can't be had here): offline validation of a
+// stored activation and online activation of a key. Without the SDK nothing can be verified and no
+// licence server is contacted, so this stand-in refuses: IsLicenseValid() is false with a refusing
+// LicenseStatus, and BeginAcquireLicense() always ends in OnLicensingException, raised from another
+// thread once the subscriber's window is up, as a server's refusal would arrive.
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace SoftActivate.Licensing
+{
+    public class LicensingClient
+    {
+#pragma warning disable 0067 // activation never completes here
+        public event LicensingCompleteEventHandler OnLicensingComplete;
+#pragma warning restore 0067
+        public event LicensingExceptionEventHandler OnLicensingException;
+
+        private readonly string serviceUrl;
+        private readonly LicenseTemplate template;
+        private readonly string licenseKey;
+        private readonly int productId;
+
+        public TIME_VALIDATION_METHOD TimeValidationMethod { get; set; }
+        public LICENSE_STATUS LicenseStatus { get; private set; } = LICENSE_STATUS.Invalid;
+        public DateTime LicenseExpirationDate { get; private set; }
+        public string HardwareId { get; private set; }
+        public string ActivationKey { get; private set; }
+
+        // Offline: validates a stored activation.
+        public LicensingClient(LicenseTemplate template, string licenseKey, Stream asymKeyStore, string hardwareId, string activationKey)
+        {
+            this.template = template;
+            this.licenseKey = licenseKey;
+            HardwareId = hardwareId;
+            ActivationKey = activationKey;
+        }
+
+        // Online: activates licenseKey for productId on this computer.
+        public LicensingClient(string serviceUrl, LicenseTemplate template, string licenseKey, Stream asymKeyStore, int productId)
+        {
+            this.serviceUrl = serviceUrl;
+            this.template = template;
+            this.licenseKey = licenseKey;
+            this.productId = productId;
+            HardwareId = KeyHelper.GetCurrentHardwareId(false);
+        }
+
+        public bool IsLicenseValid()
+        {
+            LicenseStatus = LICENSE_STATUS.Invalid;
+            return false;
+        }
+
+        public void BeginAcquireLicense()
+        {
+            new Thread(Refuse) { IsBackground = true }.Start();
+        }
+
+        private void Refuse()
+        {
+            // The reply comes after the caller's waiting window is up (at most about 10 s of waiting).
+            Control window = OnLicensingException?.Target as Control;
+            for (int i = 0; i < 500 && window != null && !window.IsHandleCreated; i++)
+                Thread.Sleep(20);
+            Thread.Sleep(100);
+            LicenseStatus = LICENSE_STATUS.Invalid;
+            OnLicensingException?.Invoke(new Exception("The license key was refused by the licensing service."));
+        }
+    }
+}
