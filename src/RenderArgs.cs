@@ -21,7 +21,7 @@ namespace TelreVan
 		public System.Drawing.RectangleF Bounds;
 		public System.Drawing.RectangleF ChartPanelBounds;
 		public TelreVan.NT8.Presentation Presentation;
-		public object[] ColorRender;
+		public TelreVan.NT8.ColorRenderArgs[] ColorRender;
 		public Boolean ClearCoordCache;
         /// <summary>
         /// Each array has two slots; this file and the big-trades renderer use only slot 0.

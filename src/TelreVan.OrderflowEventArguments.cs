@@ -13,4 +13,9 @@ namespace TelreVan
         public TradeSide Side;
         public DateTime Time;
     }
+
+    /// <summary>
+    /// Raised by a footprint bar for a detected imbalance or absorption.
+    /// </summary>
+    public delegate void OrderflowEventHandler(object sender, OrderflowEventArguments e);
 }

@@ -23,6 +23,10 @@ namespace TelreVan
         public IMarketDataEvent MarketDataEvent;
     }
 
+    public enum ActualizeAction
+    {
+    }
+
     /// <summary>
     /// LevelTouch and LevelCross are separate alert triggers for a drawn level.
     /// </summary>
@@ -188,7 +192,7 @@ namespace TelreVan
     /// This contract carries the settings shared by the order-flow indicators. IBigTradesIndicator
     /// and IVolumeDeltaIndicator extend it.
     /// </summary>
-    public interface IOrderflowIndicator : IIndicator, ITickIndicator
+    public interface IOrderflowIndicator : IOrderFlowIndicator, IIndicator, ITickIndicator
     {
         OrderflowCalculationMode OrderflowCalculationMode { get; set; }
         OrderFlowOrderType OrderType { get; set; }
@@ -198,16 +202,10 @@ namespace TelreVan
         int FuzzyTimeFilter { get; set; }
     }
 
-    public interface IAggregatedTradeList
-    {
-        IAggregatedTrade this[int index] { get; }
-        int Count { get; }
-    }
-
     /// <summary>
     /// Some filter bounds here are get-only. Through this interface they can be read but not set.
     /// </summary>
-    public interface IBigTradesIndicator : IOrderflowIndicator, IIndicator, ITickIndicator
+    public interface IBigTradesIndicator : IBigTradeIndicator, IOrderflowIndicator, IIndicator, ITickIndicator
     {
         long TradeFilterMin { get; set; }
         long TradeFilterMax { get; set; }
@@ -240,84 +238,6 @@ namespace TelreVan
         string SellBigTradeAlert { get; set; }
         bool UseBigTradeEmail { get; set; }
         string BigTradeEmail { get; set; }
-    }
-
-    /// <summary>
-    /// This is the full settings and alert surface of a footprint indicator. Index
-    /// FootprintPresentation with care: its length is not fixed by this contract.
-    /// </summary>
-    public interface IFootprintIndicator : IIndicator, ITickIndicator
-    {
-        // Settings
-        FootprintPresentation[] FootprintPresentation { get; }
-        FootprintStyle LeftFootprintStyle { get; set; }
-        FootprintStyle RightFootprintStyle { get; set; }
-        int TicksPerLevel { get; set; }
-        int TradeVolumeFilter { get; set; }
-        int DisplayValueFilter { get; set; }
-        bool ShowBarPOC { get; set; }
-        int ShowBarPOCCount { get; set; }
-        bool ShowBarVA { get; set; }
-        float BarVAPercentage { get; set; }
-        bool ShowSessionPOC { get; set; }
-        bool ShowSessionVA { get; set; }
-        float SessionVAPercentage { get; set; }
-        float BarStatisticValuesDivider { get; set; }
-        float StatisticGridValuesDivider { get; set; }
-        bool ShowImbalance { get; set; }
-        /// <summary>
-        /// ShowOnlyImbalance is get-only, unlike ShowOnlyAbsorption below, so it cannot be set
-        /// through this interface.
-        /// </summary>
-        bool ShowOnlyImbalance { get; }
-        int ImbalancePercentage { get; set; }
-        int ImbalanceFilter { get; set; }
-        FootprintImbalanceMarker ImbalanceMarker { get; set; }
-        bool ImbalanceHighlightValues { get; set; }
-        bool ShowImbalanceSRZones { get; set; }
-        int ImbalanceSRZonesConsecutiveLevels { get; set; }
-        long ImbalanceSRZonesVolumeFilter { get; set; }
-        bool ImbalanceSRZonesBreakOnSession { get; set; }
-        bool ImbalanceSRZoneAlert { get; set; }
-        bool ShowUnfinishedAuction { get; set; }
-        bool ShowAbsorption { get; set; }
-        bool ShowOnlyAbsorption { get; set; }
-        int AbsorptionPercentage { get; set; }
-        int AbsorptionDepth { get; set; }
-        int AbsorptionFilter { get; set; }
-        bool ShowAbsorptionSRZones { get; set; }
-        int AbsorptionSRZonesConsecutiveLevels { get; set; }
-        long AbsorptionSRZonesVolumeFilter { get; set; }
-        bool AbsorptionSRZonesBreakOnSession { get; set; }
-        bool AbsorptionSRZoneAlert { get; set; }
-        SessionDailyProfileMode SessionDailyProfileMode { get; set; }
-        bool StatisticGridShow { get; set; }
-        bool[] StatisticGridShowArr { get; }
-        CellScale StatisticGridCellScale { get; set; }
-        bool AutoscaleValues { get; set; }
-        bool StatisticGridAutoscaleValues { get; set; }
-        int OuterMargin { get; set; }
-
-        // Alert
-        Notification[] Notifications { get; }
-        bool LeftClusterAlert { get; set; }
-        string LeftClusterAlertSound { get; set; }
-        bool RightClusterAlert { get; set; }
-        string RightClusterAlertSound { get; set; }
-
-        bool UseImbalanceAlert { get; set; }
-        string ImbalanceAlert { get; set; }
-        bool UseAbsorptionAlert { get; set; }
-        string AbsorptionAlert { get; set; }
-        bool UseNotificationEmail { get; set; }
-        string NotificationEmail { get; set; }
-
-        /// <summary>
-        /// These two notify methods take the price, volume and trade side of a detected event.
-        /// </summary>
-        void NotifyImbalance(double price, long volume, TradeSide side);
-        void NotifyAbsorption(double price, long volume, TradeSide side);
-        void OnNewBar(ExecutionEventArgs e);
     }
 
     public interface IAggregatedTrade : ITrade
@@ -697,7 +617,7 @@ namespace TelreVan
     {
         int Id { get; }
         Model Model { get; }
-        ViewItem ViewItem { get; set; }
+        IViewItem ViewItem { get; set; }
         bool HasView { get; set; }
         bool IsEmpty { get; }
         void OnDataEvent(IMarketDataEvent e);
