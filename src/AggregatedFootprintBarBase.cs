@@ -264,15 +264,15 @@ namespace TelreVan
             {
                 long vsum = (long)Math.Round(clusters.Sum(kv => kv.Value) / 100.0 * va);
 
-                ListPriceTotalbid = clusters.OrderByDescending(x => x.Value).ToList();
+                POCLevels = clusters.OrderByDescending(x => x.Value).ToList();
 
-                VAL = ListPriceTotalbid[0].Key;
-                POC = ListPriceTotalbid[0].Key;
+                VAL = POCLevels[0].Key;
+                POC = POCLevels[0].Key;
                 VAH = this.GetClusterHigh(VAL);
-                TotalBid = ListPriceTotalbid[0].Value;
+                POCVolume = POCLevels[0].Value;
 
                 var keys = clusters.Keys.ToList();
-                long vcur = TotalBid;
+                long vcur = POCVolume;
                 keys.Sort();
                 int ival;
                 int li = ival = keys.IndexOf(POC);

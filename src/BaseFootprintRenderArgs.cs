@@ -9,7 +9,7 @@ namespace TelreVan
 /// </summary>
 public class BaseFootprintRenderArgs : RenderArgs
     {
-        protected GInterface5 Indicator;
+        protected IFootprintIndicator Indicator;
         public Dictionary<int, IFootprintBar> ChartBars;
         public FootprintRenderFlags Flags = FootprintRenderFlags.All;
         public int SidesCount;
@@ -25,7 +25,7 @@ public class BaseFootprintRenderArgs : RenderArgs
         public bool[] First = new bool[2] { true, true };
         public bool BarStatisticFirst = true;
         public bool GridStatisticFirst = true;
-        public BaseFootprintRenderArgs(GInterface5 Indicator)
+        public BaseFootprintRenderArgs(IFootprintIndicator Indicator)
            
         {this.Indicator = Indicator;}
 

@@ -67,14 +67,14 @@ namespace TelreVan
 			// current setting.
 			if (this.modelRebuilded || View.HasViewAttribute(sender.GetType(), e.PropertyName))
 			{
-				TradesView.MaxViewsCount = (Indicator as IBigTradesProperties).ShowLastNTrades;
+				TradesView.MaxViewsCount = (Indicator as IBigTradesIndicator).ShowLastNTrades;
 				RefreshView();
 
 				// showTradesCnt counts every trade that passes the filters, not only those drawn,
 				// so it can exceed the limit and trigger the message.
-				if (showTradesCnt > (Indicator as IBigTradesProperties).ShowLastNTrades)
+				if (showTradesCnt > (Indicator as IBigTradesIndicator).ShowLastNTrades)
 				{
-					Indicator.ShowMessage(String.Format("Too many trades selected {0}. Only {1} rightmost trades on the screen will be shown.", showTradesCnt, (Indicator as IBigTradesProperties).ShowLastNTrades), MessageBoxImage.Information);
+					Indicator.ShowMessage(String.Format("Too many trades selected {0}. Only {1} rightmost trades on the screen will be shown.", showTradesCnt, (Indicator as IBigTradesIndicator).ShowLastNTrades), MessageBoxImage.Information);
 				}
 			}
 		}
@@ -85,7 +85,7 @@ namespace TelreVan
 		{
 			TradesView.Clear();
 
-            var trades = (Indicator as IOrderFlowProperties).ReconstructTape == true ? ReconstructedTrades : SingleTrades;
+            var trades = (Indicator as IOrderFlowIndicator).ReconstructTape == true ? ReconstructedTrades : SingleTrades;
 			if (trades != null)
 			{
                 showTradesCnt = 0;
@@ -94,7 +94,7 @@ namespace TelreVan
 				// are the ones kept.
 				for (int i = trades.Count - 1; i >= 0; i--)
                 {
-                    show = showTradesCnt < (Indicator as IBigTradesProperties).ShowLastNTrades;
+                    show = showTradesCnt < (Indicator as IBigTradesIndicator).ShowLastNTrades;
                     var trade = trades[i] as Trade;
 					if (ValidateFilters(trade as Trade, END_OF_RECONSTRUCTED_TRADE))
                     {
@@ -112,7 +112,7 @@ namespace TelreVan
 
 		protected override bool ValidateFilters(Trade trade, Boolean endOfReconstructedTrade)
 		{
-			var properties = Indicator as IBigTradesProperties;
+			var properties = Indicator as IBigTradesIndicator;
 
 			// With tape reconstruction on, only finished reconstructed trades can pass; partial
 			// ones are always rejected.
@@ -166,7 +166,7 @@ namespace TelreVan
         {
             // Each trade is added and notified once: at the end of a reconstructed trade, or at
             // once when reconstruction is off.
-            if (endOfReconstructedTrade == true || (Indicator as IBigTradesProperties).ReconstructTape == false)
+            if (endOfReconstructedTrade == true || (Indicator as IBigTradesIndicator).ReconstructTape == false)
 			{
 				CreateAddView(trade);
 				if (Indicator.IsRealtime == true)
@@ -177,8 +177,8 @@ namespace TelreVan
 		public override void Render(RenderArgs e)
 		{
 			e.MaxValue[0] = e.MaxColorValue[0] = TradesView.MaxVolume;
-			e.DisplayValueMin[0] = (Indicator as IBigTradesProperties).TradeFilterMin;
-			e.DisplayValueMax[0] = (Indicator as IBigTradesProperties).TradeFilterMax;
+			e.DisplayValueMin[0] = (Indicator as IBigTradesIndicator).TradeFilterMin;
+			e.DisplayValueMax[0] = (Indicator as IBigTradesIndicator).TradeFilterMax;
 			// One above the largest volume, so no drawn trade reaches the extreme value.
 			e.ExtremeValue[0] = TradesView.MaxVolume + 1;
 			// The visible range is kept for hit tests in VisualsAtPosition.

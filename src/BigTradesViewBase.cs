@@ -18,8 +18,8 @@ namespace TelreVan
 	/// </summary>
 	public class BigTradesViewBase : TradesViewBase
 	{
-		public GInterface4 Indicator { get; private set;}
-		public BigTradesViewBase(GInterface4 Indicator, int maxCount) : base(Indicator, maxCount)
+		public IBigTradesIndicator Indicator { get; private set;}
+		public BigTradesViewBase(IBigTradesIndicator Indicator, int maxCount) : base(Indicator, maxCount)
 		{
 			this.Indicator = Indicator;
 		}

@@ -118,10 +118,10 @@ namespace TelreVan
 			}
 		}
 		public double POC { get { return pocPrice; } protected set { pocPrice = value; } }
-		public List<KeyValuePair<double, long>> Prop_0 { get { return volumesDescending; } protected set { volumesDescending = value; } }
+		public List<KeyValuePair<double, long>> POCLevels { get { return volumesDescending; } protected set { volumesDescending = value; } }
 		public double VAH { get { return vahPrice; } protected set { vahPrice = value; } }
 		public double VAL { get { return valPrice; } protected set { valPrice = value; } }
-		public long Int64_0 { get { return pocVolume; } protected set { pocVolume = value; } }
+		public long POCVolume { get { return pocVolume; } protected set { pocVolume = value; } }
 		/// <summary>
 		/// Side rows index by the TradeSide value. Elsewhere index 0 is used as ask/buy and index 1
 		/// as bid/sell. The Max runs under Indicator.Sync because rows can change while ticks are
@@ -170,7 +170,7 @@ namespace TelreVan
 		public OrderflowEventHandler OnImbalance { get { return onImbalance; } set { onImbalance = value; } }
 		public OrderflowEventHandler OnAbsorption { get { return onAbsorption; } set { onAbsorption = value; } }
 		
-		public FootprintBarBase(GInterface5 Indicator, IVisual Owner, int barIdx, 
+		public FootprintBarBase(IFootprintIndicator Indicator, IVisual Owner, int barIdx, 
 								ISession session, bool IsFirstBarOfSession) : base(Indicator, Owner)
         {
         	BarIdx = barIdx;
@@ -181,7 +181,7 @@ namespace TelreVan
 			VAL = 0;
 			POC = 0;
 			
-			Prop_0 = new List<KeyValuePair<double, long>>();
+			POCLevels = new List<KeyValuePair<double, long>>();
 			
 			Rows = new SortedDictionary<Double, Int64>[2];
 			Rows[0] = new SortedDictionary<Double, Int64>();
@@ -215,28 +215,28 @@ namespace TelreVan
 		public virtual void RefreshModel(RefreshModelArgs args)
 		{
 			CalcMaxAbsDelta();
-			if(((GInterface5)Indicator).StatisticGridShow && ((GInterface5)Indicator).StatisticGridShowArr[FootprintBaseMVC.STATGRID_ABSOLUTEDELTAAVERAGE])
+			if(((IFootprintIndicator)Indicator).StatisticGridShow && ((IFootprintIndicator)Indicator).StatisticGridShowArr[FootprintBaseMVC.STATGRID_ABSOLUTEDELTAAVERAGE])
 			{
 				CalcAbsoluteDeltaTotal();
 			}
-			CalcVA(((GInterface5)Indicator).BarVAPercentage);
-			if(((GInterface5)Indicator).ShowImbalance || ((GInterface5)Indicator).ShowAbsorption
-				|| ((GInterface5)Indicator).ShowImbalanceSRZones || ((GInterface5)Indicator).ShowAbsorptionSRZones
-				|| ((GInterface5)Indicator).UseImbalanceAlert || ((GInterface5)Indicator).UseAbsorptionAlert)
+			CalcVA(((IFootprintIndicator)Indicator).BarVAPercentage);
+			if(((IFootprintIndicator)Indicator).ShowImbalance || ((IFootprintIndicator)Indicator).ShowAbsorption
+				|| ((IFootprintIndicator)Indicator).ShowImbalanceSRZones || ((IFootprintIndicator)Indicator).ShowAbsorptionSRZones
+				|| ((IFootprintIndicator)Indicator).UseImbalanceAlert || ((IFootprintIndicator)Indicator).UseAbsorptionAlert)
 			{
 				CalcImbalanceAbsorption(args);
 			}
-			if(((GInterface5)Indicator).ShowUnfinishedAuction)
+			if(((IFootprintIndicator)Indicator).ShowUnfinishedAuction)
 			{
 				CalcUnfinishedAuction();
 			}
-			if(((GInterface5)Indicator).ShowImbalanceSRZones)
+			if(((IFootprintIndicator)Indicator).ShowImbalanceSRZones)
 			{
-				((BarSRZonesBase)ImbalanceSRZones).RefreshModel(args, imbalance, ((GInterface5)Indicator).ImbalanceSRZonesConsecutiveLevels, ((GInterface5)Indicator).ImbalanceSRZonesVolumeFilter);
+				((BarSRZonesBase)ImbalanceSRZones).RefreshModel(args, imbalance, ((IFootprintIndicator)Indicator).ImbalanceSRZonesConsecutiveLevels, ((IFootprintIndicator)Indicator).ImbalanceSRZonesVolumeFilter);
 			}
-			if(((GInterface5)Indicator).ShowAbsorptionSRZones)
+			if(((IFootprintIndicator)Indicator).ShowAbsorptionSRZones)
 			{
-				((BarSRZonesBase)AbsorptionSRZones).RefreshModel(args, absorption, ((GInterface5)Indicator).AbsorptionSRZonesConsecutiveLevels, ((GInterface5)Indicator).AbsorptionSRZonesVolumeFilter);
+				((BarSRZonesBase)AbsorptionSRZones).RefreshModel(args, absorption, ((IFootprintIndicator)Indicator).AbsorptionSRZonesConsecutiveLevels, ((IFootprintIndicator)Indicator).AbsorptionSRZonesVolumeFilter);
 			}
 			((SessionBase)Session).RefreshModel(args);
 		}
@@ -247,7 +247,7 @@ namespace TelreVan
 			base.AddVolume(e);
 			// Trades under TradeVolumeFilter still reset COT at a new extreme, but they add 0 to
 			// it and are left out of every volume and count below.
-			long filteredVolume = ((e.TickVolume >= ((GInterface5)Indicator).TradeVolumeFilter) ? e.TickVolume : 0);
+			long filteredVolume = ((e.TickVolume >= ((IFootprintIndicator)Indicator).TradeVolumeFilter) ? e.TickVolume : 0);
 			// COTLow is reset whenever a trade prints at or below the bar low, so it sums signed
 			// volume since the low was last touched. Bid trades subtract and the rest add. COTHigh
 			// works the same way at the high.
@@ -267,7 +267,7 @@ namespace TelreVan
 			{
 				COTHigh += (e.Side == TradeSide.Bid ? -filteredVolume : filteredVolume);
 			}
-			if(e.TickVolume >= ((GInterface5)Indicator).TradeVolumeFilter)
+			if(e.TickVolume >= ((IFootprintIndicator)Indicator).TradeVolumeFilter)
 			{
 				if (e.Side == TradeSide.Bid) 
 				{
@@ -309,24 +309,24 @@ namespace TelreVan
 		
 		private void CheckNotifications(ExecutionEventArgs e)
 		{
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_TRADES].Check((double)TradesNumber);
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_VOLUME].Check((double)Volume);
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_BUYVOLUME].Check((double)BuyVolume);
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_SELLVOLUME].Check((double)SellVolume);
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_DELTA].Check((double)Delta);
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_DELTAPERCENT].Check(DeltaPercentage);
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_ABSOLUTEDELTAAVERAGE].Check((double)AbsoluteDeltaAverage);
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_DELTACUMULATIVE].Check((double)DeltaCumulative);
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_DELTACHANGE].Check((double)DeltaChange);
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_COTHIGH].Check((double)COTHigh);
-			((GInterface5)Indicator).Notifications[FootprintBaseMVC.STATGRID_COTLOW].Check((double)COTLow);
-			Notification notification = ((GInterface5)Indicator).Notifications[FootprintBaseMVC.LEFTCLUSTER_NOTIFICATION];
-			if(notification.IsActive && (((GInterface5)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].FootprintStyle != FootprintStyle.None))
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_TRADES].Check((double)TradesNumber);
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_VOLUME].Check((double)Volume);
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_BUYVOLUME].Check((double)BuyVolume);
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_SELLVOLUME].Check((double)SellVolume);
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_DELTA].Check((double)Delta);
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_DELTAPERCENT].Check(DeltaPercentage);
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_ABSOLUTEDELTAAVERAGE].Check((double)AbsoluteDeltaAverage);
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_DELTACUMULATIVE].Check((double)DeltaCumulative);
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_DELTACHANGE].Check((double)DeltaChange);
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_COTHIGH].Check((double)COTHigh);
+			((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.STATGRID_COTLOW].Check((double)COTLow);
+			Notification notification = ((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.LEFTCLUSTER_NOTIFICATION];
+			if(notification.IsActive && (((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].FootprintStyle != FootprintStyle.None))
 			{
 				CheckClusterNotification(FootprintBaseMVC.LEFT_FOOTPRINT, notification, this.GetClusterLow(e.Price));
 			}
-			notification = ((GInterface5)Indicator).Notifications[FootprintBaseMVC.RIGHTCLUSTER_NOTIFICATION];
-			if(notification.IsActive && (((GInterface5)Indicator).FootprintPresentation[FootprintBaseMVC.RIGHT_FOOTPRINT].FootprintStyle != FootprintStyle.None))
+			notification = ((IFootprintIndicator)Indicator).Notifications[FootprintBaseMVC.RIGHTCLUSTER_NOTIFICATION];
+			if(notification.IsActive && (((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.RIGHT_FOOTPRINT].FootprintStyle != FootprintStyle.None))
 			{
 				CheckClusterNotification(FootprintBaseMVC.RIGHT_FOOTPRINT, notification, this.GetClusterLow(e.Price));
 			}
@@ -350,25 +350,25 @@ namespace TelreVan
 		
 		private long GetClusterValue(double price, int footprint)
 		{
-			if((((GInterface5)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Volume) || (((GInterface5)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Full))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Volume) || (((IFootprintIndicator)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Full))
 			{
 				long volume;
 				__getRowsBidAsk().TryGetValue(price, out volume);
 				return volume;
 			}
-			if(((GInterface5)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Bid)
+			if(((IFootprintIndicator)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Bid)
 			{
 				long bidVolume;
 				__getRows()[1].TryGetValue(price, out bidVolume);
 				return bidVolume;
 			}
-			if(((GInterface5)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Ask)
+			if(((IFootprintIndicator)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Ask)
 			{
 				long askVolume;
 				__getRows()[0].TryGetValue(price, out askVolume);
 				return askVolume;
 			}
-			if(((GInterface5)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Delta)
+			if(((IFootprintIndicator)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Delta)
 			{
 				long askVolume;
 				__getRows()[0].TryGetValue(price, out askVolume);
@@ -376,7 +376,7 @@ namespace TelreVan
 				__getRows()[1].TryGetValue(price, out bidVolume);
 				return askVolume - bidVolume;
 			}
-			if(((GInterface5)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.TradesNumber)
+			if(((IFootprintIndicator)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.TradesNumber)
 			{
 				int trades;
 				__getTradesNumbers().TryGetValue(price, out trades);
@@ -497,8 +497,8 @@ namespace TelreVan
 					// 300, 400 against 100 qualifies (ratio 4) and 399 does not. Volumes below
 					// ImbalanceFilter never qualify.
 					if((bidVolume == 0 && askVolume > 0 ||
-					              bidVolume > 0 && ((float)askVolume / (float)bidVolume >= 1 + ((GInterface5)Indicator).ImbalancePercentage / 100f)) &&
-					   			  !(askVolume < ((GInterface5)Indicator).ImbalanceFilter))
+					              bidVolume > 0 && ((float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
+					   			  !(askVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter))
 					{
 						imbalance[(int)TradeSide.Bid][kv.Key] = askVolume;
 
@@ -511,13 +511,13 @@ namespace TelreVan
 						UpdateImbalanceNotification(
 							(
 							(bidVolume == 0 && askVolume > 0 ||
-					              bidVolume > 0 && ((float)askVolume / (float)bidVolume >= 1 + ((GInterface5)Indicator).ImbalancePercentage / 100f)) &&
-					   			  !(askVolume < ((GInterface5)Indicator).ImbalanceFilter)
+					              bidVolume > 0 && ((float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
+					   			  !(askVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter)
 							), kv.Key, askVolume, TradeSide.Bid);
 					}
 					if((askVolume == 0 && bidVolume > 0 || 
-					              askVolume > 0 && ((float)bidVolume / (float)askVolume >= 1 + ((GInterface5)Indicator).ImbalancePercentage / 100f)) &&
-					   			  !(bidVolume < ((GInterface5)Indicator).ImbalanceFilter))
+					              askVolume > 0 && ((float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
+					   			  !(bidVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter))
 					{
 						imbalance[(int)TradeSide.Ask][clusterLow1] = bidVolume;
 					}
@@ -526,8 +526,8 @@ namespace TelreVan
 						UpdateImbalanceNotification(
 							(
 						    (askVolume == 0 && bidVolume > 0 || 
-					              askVolume > 0 && ((float)bidVolume / (float)askVolume >= 1 + ((GInterface5)Indicator).ImbalancePercentage / 100f)) &&
-					   			  !(bidVolume < ((GInterface5)Indicator).ImbalanceFilter)
+					              askVolume > 0 && ((float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
+					   			  !(bidVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter)
 							), clusterLow1, bidVolume, TradeSide.Ask);
 					}
 				}
@@ -545,9 +545,9 @@ namespace TelreVan
 					// truncated by the int cast. With a tick of 0.25, a level 1.0 below Close has
 					// a depth of 4. A zero opposing volume gives float infinity or NaN in the
 					// ratio, and NaN never passes the test.
-					if((int)(( Close - kv.Key ) / GetClusterRange()) >= ( (GInterface5)Indicator ).AbsorptionDepth &&
-					   (float)askVolume / (float)bidVolume >= 1 + ((GInterface5)Indicator).AbsorptionPercentage / 100f &&
-					   !(askVolume < ((GInterface5)Indicator).AbsorptionFilter))
+					if((int)(( Close - kv.Key ) / GetClusterRange()) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth &&
+					   (float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f &&
+					   !(askVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter))
 					{
 						absorption[(int)TradeSide.Bid][kv.Key] = askVolume;
 					}
@@ -555,24 +555,24 @@ namespace TelreVan
 					{
 						UpdateAbsorptionNotification(
 							(
-					    	( (int)( ( Close - kv.Key ) / GetClusterRange() ) ) >= ( (GInterface5)Indicator ).AbsorptionDepth )
-					    		&& ( (float)askVolume / (float)bidVolume >= 1 + ((GInterface5)Indicator).AbsorptionPercentage / 100f )
-					    		&& !( askVolume < ((GInterface5)Indicator).AbsorptionFilter )
+					    	( (int)( ( Close - kv.Key ) / GetClusterRange() ) ) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth )
+					    		&& ( (float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f )
+					    		&& !( askVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter )
 						    , kv.Key, askVolume, TradeSide.Bid);
 					}
 					
-					if((int)((clusterLow1 - Close) / GetClusterRange()) >= ((GInterface5)Indicator).AbsorptionDepth &&
-					   (float)bidVolume / (float)askVolume >= 1 + ((GInterface5)Indicator).AbsorptionPercentage / 100f &&
-					   !(bidVolume < ((GInterface5)Indicator).AbsorptionFilter))
+					if((int)((clusterLow1 - Close) / GetClusterRange()) >= ((IFootprintIndicator)Indicator).AbsorptionDepth &&
+					   (float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f &&
+					   !(bidVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter))
 					{
 						absorption[(int)TradeSide.Ask][clusterLow1] = bidVolume;
 					}
 					if(args.Action.HasFlag(RefreshModelAction.Notify) && Indicator.IsRealtime)
 					{
 						UpdateAbsorptionNotification(
-						    ( ( (int)( ( clusterLow1 - Close ) / GetClusterRange() ) >= ( (GInterface5)Indicator ).AbsorptionDepth ) )
-					    	    && ( (float)bidVolume / (float)askVolume >= 1 + ((GInterface5)Indicator).AbsorptionPercentage / 100f )
-					      		&& !( bidVolume < ((GInterface5)Indicator).AbsorptionFilter )
+						    ( ( (int)( ( clusterLow1 - Close ) / GetClusterRange() ) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth ) )
+					    	    && ( (float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f )
+					      		&& !( bidVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter )
 							, clusterLow1, bidVolume, TradeSide.Ask);
 					}
 				}
@@ -589,7 +589,7 @@ namespace TelreVan
 			{
 				if(!imbalance_notifications[(int)side].ContainsKey(price))
 				{
-					((GInterface5)Indicator).NotifyImbalance(price, volume, side);
+					((IFootprintIndicator)Indicator).NotifyImbalance(price, volume, side);
 				}
 				imbalance_notifications[(int)side][price] = volume;
 				return;
@@ -603,7 +603,7 @@ namespace TelreVan
 			{
 				if(!absorption_notifications[(int)side].ContainsKey(price))
 				{
-					((GInterface5)Indicator).NotifyAbsorption(price, volume, side);
+					((IFootprintIndicator)Indicator).NotifyAbsorption(price, volume, side);
 				}
 				absorption_notifications[(int)side][price] = volume;
 				return;
@@ -628,13 +628,13 @@ namespace TelreVan
 				long targetVolume = (long)Math.Round((double)(volumes.Sum((KeyValuePair<double, long> kv) => { return kv.Value; } ) / (100L) * va));
 				// This is a stable sort by descending volume over price-ascending keys, so when
 				// levels tie the lowest price becomes the POC.
-				Prop_0 = volumes.OrderByDescending((KeyValuePair<double, long> x) => { return x.Value; } ).ToList<KeyValuePair<double, long>>();
-				POC = Prop_0[0].Key;
-				VAH = Prop_0[0].Key;
-				VAL = Prop_0[0].Key;
-				Int64_0 = Prop_0[0].Value;
+				POCLevels = volumes.OrderByDescending((KeyValuePair<double, long> x) => { return x.Value; } ).ToList<KeyValuePair<double, long>>();
+				POC = POCLevels[0].Key;
+				VAH = POCLevels[0].Key;
+				VAL = POCLevels[0].Key;
+				POCVolume = POCLevels[0].Value;
 				List<double> prices = volumes.Keys.ToList<double>();
-				long accumulatedVolume = Int64_0;
+				long accumulatedVolume = POCVolume;
 				prices.Sort();
 				int upperIndex = prices.IndexOf(POC);
 				int lowerIndex = upperIndex;
@@ -688,16 +688,16 @@ namespace TelreVan
 		/// </summary>
 		protected long __getMaxPOCVolume(int footprint)
 		{
-			if((((GInterface5)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
 			{
 				return ((FootprintBarsBase)Owner).MaxPOCVolume[footprint];
 			}
-			return Int64_0;
+			return POCVolume;
 		}
 		protected long __getMaxPOCVolume(int footprint, TradeSide side)
 		{
 			
-            if ((((GInterface5)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
+            if ((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
 			{
 				return ((FootprintBarsBase)Owner).MaxSideVolume[footprint][(int)side];
 			}
@@ -706,7 +706,7 @@ namespace TelreVan
 
 		protected long __getMaxAbsDelta(int footprint)
 		{
-			if((((GInterface5)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
 			{
 				return ((FootprintBarsBase)Owner).MaxAbsDelta[footprint];
 			}
@@ -715,7 +715,7 @@ namespace TelreVan
 		
 		protected long __getMaxTradesNumber(int footprint)
 		{
-			if((((GInterface5)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
 			{
 				return ((FootprintBarsBase)Owner).MaxTradesNumber[footprint];
 			}
@@ -731,7 +731,7 @@ namespace TelreVan
 		/// </summary>
 		protected string __getMaximalVisibleString(int footprint)
 		{
-			FootprintPresentation presentation = ((GInterface5)Indicator).FootprintPresentation[footprint];
+			FootprintPresentation presentation = ((IFootprintIndicator)Indicator).FootprintPresentation[footprint];
 			if (presentation.FootprintStyle == FootprintStyle.Full)
 			{
 				return string.Format("{0} {1} {2}", __rowValueToString(presentation, ((FootprintBarsBase)Owner).AutoscaledMaxSideVolume[footprint][1]), DELIMITER, __rowValueToString(presentation, ((FootprintBarsBase)Owner).AutoscaledMaxSideVolume[footprint][0]));
@@ -782,9 +782,9 @@ namespace TelreVan
 		/// </summary>
 		protected string __barStatisticValueToString(long value)
 		{
-			if (((GInterface5)Indicator).BarStatisticValuesDivider != 1f)
+			if (((IFootprintIndicator)Indicator).BarStatisticValuesDivider != 1f)
 			{
-				return decimal.Round((decimal)value / (decimal)((GInterface5)Indicator).BarStatisticValuesDivider, 0, MidpointRounding.AwayFromZero).ToString();
+				return decimal.Round((decimal)value / (decimal)((IFootprintIndicator)Indicator).BarStatisticValuesDivider, 0, MidpointRounding.AwayFromZero).ToString();
 			}
 			return value.ToString();
 		}
@@ -794,14 +794,14 @@ namespace TelreVan
 		/// </summary>
 		public override bool HasTail()
 		{
-			if(((GInterface5)Indicator).ShowImbalanceSRZones)
+			if(((IFootprintIndicator)Indicator).ShowImbalanceSRZones)
 			{
 				if(ImbalanceSRZones.HasZones())
 				{
 					return true;
 				}
 			}
-			if(((GInterface5)Indicator).ShowAbsorptionSRZones)
+			if(((IFootprintIndicator)Indicator).ShowAbsorptionSRZones)
 			{
 				if(AbsorptionSRZones.HasZones())
 				{

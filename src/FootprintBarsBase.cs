@@ -80,7 +80,7 @@ namespace TelreVan
         {
             bool flag = false;
             bool flag2;
-            if ((this.Indicator as GInterface5).SessionDailyProfileMode == SessionDailyProfileMode.FixedTimesOfDay)
+            if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.FixedTimesOfDay)
             {
                 if (this.Last != null)
                 {
@@ -102,7 +102,7 @@ namespace TelreVan
             }
             if (flag2)
             {
-                this.Sessions.Add(new SessionBase(this.Indicator as GInterface5, this, e.BarIdx));
+                this.Sessions.Add(new SessionBase(this.Indicator as IFootprintIndicator, this, e.BarIdx));
             }
             // A bar is only stored when a session exists to own it. Because the first bar always
             // opens one, this guard holds after the first AddBar.
@@ -118,7 +118,7 @@ namespace TelreVan
                     // first, so only new indices reach this point.
                     this.Bars.Add(e.BarIdx, this.Last);
                 }
-                (this.Indicator as GInterface5).OnNewBar(e);
+                (this.Indicator as IFootprintIndicator).OnNewBar(e);
                 flag = true;
             }
             return flag;
@@ -189,7 +189,7 @@ namespace TelreVan
 
         public override void PrepareRenderArgs(RenderArgs e)
         {
-            if ((this.Indicator as GInterface5).ShowImbalanceSRZones || (this.Indicator as GInterface5).ShowAbsorptionSRZones)
+            if ((this.Indicator as IFootprintIndicator).ShowImbalanceSRZones || (this.Indicator as IFootprintIndicator).ShowAbsorptionSRZones)
             {
                 // The lookback equals int.MaxValue, so for any FromIndex of zero or more the
                 // subtraction cannot overflow and the result is clamped to 0. Rendering and
@@ -252,7 +252,7 @@ namespace TelreVan
             else
             {
                 DateTime time;
-                if ((this.Indicator as GInterface5).SessionDailyProfileMode == SessionDailyProfileMode.FixedTimesOfDay)
+                if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.FixedTimesOfDay)
                 {
                     // On a tick within an existing bar, the session never changes. Only the first
                     // tick of a new bar can start a day.
@@ -286,7 +286,7 @@ namespace TelreVan
                     // The session is created from the current Last bar and the bar is added to it
                     // before its own model refresh. This ensures the bar's statistics see their
                     // session.
-                    SessionBase sessionBase = new SessionBase(this.Indicator as GInterface5, this.Owner, this.Last.BarIdx);
+                    SessionBase sessionBase = new SessionBase(this.Indicator as IFootprintIndicator, this.Owner, this.Last.BarIdx);
                     this.Sessions.Add(sessionBase);
                     sessionBase.AddBar((FootprintBarBase) this.Last);
                 }
@@ -376,7 +376,7 @@ namespace TelreVan
                     IFootprintBar bar2 = pair.Value;
                     bool flag;
                     SessionBase item;
-                    if ((this.Indicator as GInterface5).SessionDailyProfileMode == SessionDailyProfileMode.FixedTimesOfDay)
+                    if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.FixedTimesOfDay)
                     {
                         // This is the same day-change rule as in RefreshModel, but it has no year
                         // check. The first bar (bar == null) always opens a session.
@@ -388,7 +388,7 @@ namespace TelreVan
                     }
                     if (flag)
                     {
-                        item = new SessionBase(this.Indicator as GInterface5, this.Owner, bar2.BarIdx);
+                        item = new SessionBase(this.Indicator as IFootprintIndicator, this.Owner, bar2.BarIdx);
                         this.Sessions.Add(item);
                     }
                     else
@@ -409,13 +409,13 @@ namespace TelreVan
         private void CalculateRenderStatistics(BaseFootprintRenderArgs e)
         {
             this.CalculateFootprintMaximums(e);
-            if ((this.Indicator as GInterface5).StatisticGridShow)
+            if ((this.Indicator as IFootprintIndicator).StatisticGridShow)
             {
-                if ((this.Indicator as GInterface5).StatisticGridCellScale == CellScale.Chart)
+                if ((this.Indicator as IFootprintIndicator).StatisticGridCellScale == CellScale.Chart)
                 {
                     this.CalculateStatisticGridMaximums(e.ChartBars);
                 }
-                else if ((this.Indicator as GInterface5).StatisticGridCellScale == CellScale.All)
+                else if ((this.Indicator as IFootprintIndicator).StatisticGridCellScale == CellScale.All)
                 {
                     this.CalculateStatisticGridMaximums(this.Bars);
                 }
@@ -427,20 +427,20 @@ namespace TelreVan
             // Each presentation index is a footprint column, such as left and right. A "Chart"
             // scale uses visible bars. An "All" scale uses every bar, and only when the column is
             // shown.
-            for (int i = 0; i < (this.Indicator as GInterface5).FootprintPresentation.Length; i++)
+            for (int i = 0; i < (this.Indicator as IFootprintIndicator).FootprintPresentation.Length; i++)
             {
-                if ((this.Indicator as GInterface5).FootprintPresentation[i].ClusterScale == ClusterScale.Chart)
+                if ((this.Indicator as IFootprintIndicator).FootprintPresentation[i].ClusterScale == ClusterScale.Chart)
                 {
                     this.CalculateClusterMaximums(e, i, e.ChartBars);
                 }
-                else if (((this.Indicator as GInterface5).FootprintPresentation[i].FootprintStyle != FootprintStyle.None) && ((this.Indicator as GInterface5).FootprintPresentation[i].ClusterScale == ClusterScale.All))
+                else if (((this.Indicator as IFootprintIndicator).FootprintPresentation[i].FootprintStyle != FootprintStyle.None) && ((this.Indicator as IFootprintIndicator).FootprintPresentation[i].ClusterScale == ClusterScale.All))
                 {
                     this.CalculateClusterMaximums(e, i, this.Bars);
                 }
             }
             // Both columns share one minimum display value, taken from the indicator's filter.
-            e.DisplayValueMin[FootprintBaseMVC.LEFT_FOOTPRINT] = e.DisplayValueMin[FootprintBaseMVC.RIGHT_FOOTPRINT] = (this.Indicator as GInterface5).DisplayValueFilter;
-            if ((this.Indicator as GInterface5).AutoscaleValues && e.Flags.HasFlag(FootprintRenderFlags.BarStatistic))
+            e.DisplayValueMin[FootprintBaseMVC.LEFT_FOOTPRINT] = e.DisplayValueMin[FootprintBaseMVC.RIGHT_FOOTPRINT] = (this.Indicator as IFootprintIndicator).DisplayValueFilter;
+            if ((this.Indicator as IFootprintIndicator).AutoscaleValues && e.Flags.HasFlag(FootprintRenderFlags.BarStatistic))
             {
                 this.CalculateAutoscaledMaximums(e.ChartBars);
             }
@@ -462,9 +462,9 @@ namespace TelreVan
                         return x.Volume;
                     }).Last<IFootprintBar>().Volume;
                     this.MaxPOCVolume[presentationIdx] = list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
-                        return x.Int64_0;
-                    }).Last<IFootprintBar>().Int64_0;
-                    if ((this.Indicator as GInterface5).FootprintPresentation[presentationIdx].FootprintStyle != FootprintStyle.None)
+                        return x.POCVolume;
+                    }).Last<IFootprintBar>().POCVolume;
+                    if ((this.Indicator as IFootprintIndicator).FootprintPresentation[presentationIdx].FootprintStyle != FootprintStyle.None)
                     {
                         // Index 1 holds the bid side and index 0 holds the ask side. The same
                         // layout is used in the autoscaled and statistic arrays.
@@ -507,8 +507,8 @@ namespace TelreVan
                 // Autoscaling uses the visible bars only and gives both columns the same value, so
                 // left and right scale alike.
                 this.AutoscaledMaxPOCVolume[FootprintBaseMVC.LEFT_FOOTPRINT] = this.AutoscaledMaxPOCVolume[FootprintBaseMVC.RIGHT_FOOTPRINT] = list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
-                    return x.Int64_0;
-                }).Last<IFootprintBar>().Int64_0;
+                    return x.POCVolume;
+                }).Last<IFootprintBar>().POCVolume;
                 this.AutoscaledMaxSideVolume[FootprintBaseMVC.LEFT_FOOTPRINT][1] = this.AutoscaledMaxSideVolume[FootprintBaseMVC.RIGHT_FOOTPRINT][1] = list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
                     return x.GetPOCVolume(TradeSide.Bid);
                 }).Last<IFootprintBar>().GetPOCVolume(TradeSide.Bid);

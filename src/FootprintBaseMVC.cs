@@ -100,7 +100,7 @@ public abstract class FootprintBaseMVC : LevelsBaseMVC
                     (FootprintBars.Last as FootprintBarBase).AddVolume(e);
                     // Trades below the volume filter still count toward bar volume but do not
                     // trigger a statistics refresh.
-                    if (e.TickVolume >= ((GInterface5)Indicator).TradeVolumeFilter)
+                    if (e.TickVolume >= ((IFootprintIndicator)Indicator).TradeVolumeFilter)
                     {
                         RefreshModelArgs args = new RefreshModelArgs
                         {

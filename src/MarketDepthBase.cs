@@ -618,6 +618,11 @@ namespace TelreVan
 		}
 	}
 
+	/// <summary>
+	/// Called when a trade adds a TPO letter to a period.
+	/// </summary>
+	public delegate void OnTPOLetter(IMarketDataEvent e, TPOPeriod period);
+
 	public class TPOPeriods : IEnumerable<TPOPeriod>
 	{
 		private readonly IIndicator indicator;

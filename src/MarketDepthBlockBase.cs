@@ -17,7 +17,7 @@ namespace TelreVan
         protected static long PriorId = 0;
 
         protected IMarketDepthIndicator Indicator;
-        protected MarketDepthBase owner;
+        protected MarketDepthBaseMVC owner;
 
         protected double maxVolume;
         protected double openVolume;
@@ -47,7 +47,7 @@ namespace TelreVan
             }
         }
 
-        public MarketDepthBlockBase(IMarketDepthIndicator Indicator, MarketDepthBase owner, QuoteEventArgs e, IMarketDepthBlock leftBlock)
+        public MarketDepthBlockBase(IMarketDepthIndicator Indicator, MarketDepthBaseMVC owner, QuoteEventArgs e, IMarketDepthBlock leftBlock)
         {
             // A static counter that every instance shares, so ids rise in creation order across
             // all owners.
@@ -153,7 +153,7 @@ namespace TelreVan
         /// </summary>
         public bool IsVisible()
         {
-            return Volume >= owner.RenderArgs.DisplayValueMin[MarketDepthBase.HISTORICAL_DOM];
+            return Volume >= owner.RenderArgs.DisplayValueMin[MarketDepthBaseMVC.HISTORICAL_DOM];
         }
 
         public abstract Rectangle GetSystemDrawingRectangleBounds();

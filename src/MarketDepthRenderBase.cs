@@ -1,4 +1,3 @@
-using TelreVanLib;
 using NinjaTrader.Gui.NinjaScript;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ namespace TelreVan {
     /// Keeps one row list per side, indexed by the numeric value of TradeSide, with row 0 as the
     /// best price; rows arrive by position from depth events, not sorted here.
     /// </summary>
-    public abstract class OrderBookBase : GInterface1
+    public abstract class OrderBookBase : IRealtimeOrderBook
     {
         #region Members
 

@@ -27,7 +27,7 @@ namespace TelreVan
 			{
 				// Last item of the ascending sort holds the largest value; throws on an empty
 				// list.
-				return ((Profile2)maxLadderVolumeSorter.Last<IModelItem2>()).Int64_0;
+				return ((Profile2)maxLadderVolumeSorter.Last<IModelItem2>()).POCVolume;
 			}
 		}
 		public long MaxLadderAbsDelta
@@ -76,7 +76,7 @@ namespace TelreVan
 		public override void OnModelItemsUpdate()
 		{
 			// Both lists are re-sorted on every item update so the Max properties stay current.
-			maxLadderVolumeSorter.Sort((IModelItem2 x, IModelItem2 y) => ((Profile2)x).Int64_0.CompareTo(((Profile2)y).Int64_0));
+			maxLadderVolumeSorter.Sort((IModelItem2 x, IModelItem2 y) => ((Profile2)x).POCVolume.CompareTo(((Profile2)y).POCVolume));
 			maxAbsDeltaSorter.Sort((IModelItem2 x, IModelItem2 y) => ((Profile2)x).MaxAbsDelta.CompareTo(((Profile2)y).MaxAbsDelta));
 		}
 		public override void Reset(bool resetItems)
@@ -116,7 +116,7 @@ namespace TelreVan
 				if (((IVolumeProfileIndicator)Indicator).ProfileMode == ProfileMode.LadderVolume || ((IVolumeProfileIndicator)Indicator).ProfileMode == ProfileMode.BuySell || ((IVolumeProfileIndicator)Indicator).ProfileMode == ProfileMode.VolumeDelta)
 				{
 					List<IViewItem> list = (from x in Views
-					where ((Profile2)x.ModelItem).Int64_0 == MaxLadderVolume
+					where ((Profile2)x.ModelItem).POCVolume == MaxLadderVolume
 					select x).ToList<IViewItem>();
 					if (list.Count > 0)
 					{

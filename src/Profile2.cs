@@ -65,7 +65,7 @@ namespace TelreVan
             get;
         }
 
-        public ViewItem ViewItem { get; set; }
+        public IViewItem ViewItem { get; set; }
 
         public bool HasView
         {
@@ -279,7 +279,7 @@ namespace TelreVan
             }
         }
 
-        public long Int64_0
+        public long POCVolume
         {
             get
             {
@@ -543,7 +543,7 @@ namespace TelreVan
             mean.Clear();
             BuyPOCVolume = 0L;
             SellPOCVolume = 0L;
-            Int64_0 = 0L;
+            POCVolume = 0L;
             VWAP = 0d;
             VAL = 0d;
             VAH = 0d;
@@ -575,7 +575,7 @@ namespace TelreVan
 
         public void CalcPOCVolume()
         {
-            Int64_0 = ((EffectiveLadder().Count <= 0) ? 0 : EffectiveLadder().Max((KeyValuePair<double, long> x) => x.Value));
+            POCVolume = ((EffectiveLadder().Count <= 0) ? 0 : EffectiveLadder().Max((KeyValuePair<double, long> x) => x.Value));
             SellPOCVolume = ((EffectiveLadderBidAsk()[1].Count <= 0) ? 0 : EffectiveLadderBidAsk()[1].Max((KeyValuePair<double, long> x) => x.Value));
             BuyPOCVolume = ((EffectiveLadderBidAsk()[0].Count <= 0) ? 0 : EffectiveLadderBidAsk()[0].Max((KeyValuePair<double, long> x) => x.Value));
         }
@@ -657,9 +657,9 @@ namespace TelreVan
             // levels are aggregated, though, the trade price is looked up in a banded ladder and
             // may not be a key there.
             long b = EffectiveLadder()[e.Price];
-            if (b > Int64_0)
+            if (b > POCVolume)
             {
-                Int64_0 = b;
+                POCVolume = b;
                 // In the NA branch only the sell side is refreshed, and the indexer expects a sell
                 // entry at this price.
                 if (e.Side == TradeSide.NA)
@@ -1243,14 +1243,14 @@ namespace TelreVan
             {
                 // Example: a volume of 10000 at 70 percent gives a target of 7000.
                 long vaVolume = (long)Math.Round((double)(Volume * ((IVolumeProfileIndicator)Indicator).VAPercentage / 100f));
-                // Int64_0 has to be current, by calling CalcPOCVolume first, or First finds no
+                // POCVolume has to be current, by calling CalcPOCVolume first, or First finds no
                 // level with that volume and throws.
-                VAL = (POC = ladder.Where((KeyValuePair<double, long> kv) => kv.Value == Int64_0).First().Key);
+                VAL = (POC = ladder.Where((KeyValuePair<double, long> kv) => kv.Value == POCVolume).First().Key);
                 VAH = ((((ChartProfilesModel)Model).TicksPerLevel <= 1) ? VAL : GetClusterHigh(VAL));
                 List<double> list = ladder.Keys.ToList();
                 int lower = list.IndexOf(POC);
                 int upper = lower;
-                long sum = Int64_0;
+                long sum = POCVolume;
                 while (sum < vaVolume)
                 {
                     long upperVolume = (upper >= ladder.Count - 1) ? 0 : ladder[list[upper + 1]];

@@ -40,7 +40,7 @@ namespace TelreVan {
             protected set { _dict_deltas_ = value; }
         }
 
-        public SessionBase(GInterface5 Indicator, IVisual Owner, int barIdx) : 
+        public SessionBase(IFootprintIndicator Indicator, IVisual Owner, int barIdx) : 
             base(Indicator, Owner,barIdx,null, false)
         {
             _cs_component_pocs = new SortedDictionary<int, double>();
@@ -58,7 +58,7 @@ namespace TelreVan {
         {
             // Value area is recalculated over the whole session, then stored on the newest bar
             // only; earlier bars keep their values.
-            CalcVA(((GInterface5) Indicator).SessionVAPercentage);
+            CalcVA(((IFootprintIndicator) Indicator).SessionVAPercentage);
             
             // Max throws on an empty map, so this needs at least one AddVolume or AddBar call
             // first.

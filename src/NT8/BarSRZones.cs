@@ -36,9 +36,9 @@ namespace TelreVan.NT8
 		public BarSRZones( IFootprintIndicator indicator, FootprintBarBase bar, SRZoneType type ) : base( indicator, bar, type )
 		{}
 
-		public override SRZoneBase CreateSRZone( IFootprintIndicator indicator, FootprintBarBase bar, TradeSide side )
+		public override SRZoneBase CreateSRZone( IIndicator indicator, FootprintBarBase bar, TradeSide side )
 		{
-			return new SRZone( indicator, bar, side );
+			return new SRZone( (IFootprintIndicator) indicator, bar, side );
 		}
 
 		protected override void RenderZones( RenderArgs args, TradeSide side )

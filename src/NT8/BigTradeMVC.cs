@@ -34,7 +34,7 @@ namespace TelreVan.NT8
             return ((LevelsIndicator)Indicator).CreateLevel(
                 owner,
                 Indicator.RoundToTickSize(
-                    ((IChartIndicator)Indicator).__ChartScale.GetValueByY(y)
+                    ((IChartHost)Indicator).__ChartScale.GetValueByY(y)
                 ),
                 false
             );
@@ -63,7 +63,7 @@ namespace TelreVan.NT8
 
         public override s.Point GetPosition(object e)
         {
-            return Helper.GetPosition(e, (IChartIndicator)Indicator);
+            return Helper.GetPosition(e, (IChartHost)Indicator);
         }
 
         public Brush BuyShapeBrush { get => buyShapeBrush; set => buyShapeBrush = value; }

@@ -32,7 +32,7 @@ namespace TelreVan.NT8
                     using (SharpDX.Direct2D1.Brush brush = new SolidColorBrush(((Presentation)e.Presentation).RenderTarget, new Color4(new Color3(0.5f, 0.5f, 0.5f), 0.8f)))
                     {
                         ((Presentation)e.Presentation).RenderTarget.DrawTextLayout(
-                            new Vector2((Indicator as IChartIndicator).__ChartPanel.X + 40, 60),
+                            new Vector2((Indicator as IChartHost).__ChartPanel.X + 40, 60),
                             tl, brush
                         );
                     }

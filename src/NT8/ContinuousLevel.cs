@@ -141,6 +141,11 @@ namespace TelreVan.NT8
             return Bounds;
         }
 
+        public override string ToPopupString()
+        {
+            return "";
+        }
+
         public override void CalcBounds(RenderArgs e)
         {
             float y = Indicator.GetYByValue(Value);
@@ -202,16 +207,16 @@ namespace TelreVan.NT8
 
         public override void OpenUI(s.Point location)
         {
-            if ((Indicator as IChartIndicator).__ChartControl != null)
+            if ((Indicator as IChartHost).__ChartControl != null)
             {
-                NT.Chart chart = System.Windows.Window.GetWindow(((Indicator as IChartIndicator).__ChartControl).Parent) as NT.Chart;
+                NT.Chart chart = System.Windows.Window.GetWindow(((Indicator as IChartHost).__ChartControl).Parent) as NT.Chart;
 
                 // Any older window is hidden and a new one is built for each opening.
                 if (SettingsWindow != null)
                     SettingsWindow.Hide();
 
                 SettingsWindow = new LevelSettingsWindow(this, chart);
-                SettingsWindow.Invoker = (Indicator as IChartIndicator).__ChartControl;
+                SettingsWindow.Invoker = (Indicator as IChartHost).__ChartControl;
                 SettingsWindow.Location = new System.Windows.Point(location.X, location.Y);
                 SettingsWindow.Show();
             }

@@ -17,7 +17,7 @@ namespace TelreVan.NT8
     /// View and controller for the live order book overlay. It owns the book, the migrations, both
     /// imbalance lines and the DirectWrite text formats.
     /// </summary>
-    public class MarketDepthMVC : MarketDepthMVCBase
+    public class MarketDepthMVC : MarketDepthBaseMVC
     {
         private static readonly string HistoricalVolumeTest = "1";
 

@@ -23,7 +23,7 @@ namespace TelreVan.NT8
 
             // The owner is found from the chart control's parent window; if that window is not a
             // Chart, Owner is null and CenterOwner has nothing to center on.
-            Chart chart = Window.GetWindow(((IGraphLink)indicator).__ChartControl.Parent) as Chart;
+            Chart chart = Window.GetWindow(((IChartHost)indicator).__ChartControl.Parent) as Chart;
             Owner 					= chart;
             WindowStartupLocation	= WindowStartupLocation.CenterOwner;
 

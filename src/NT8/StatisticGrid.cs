@@ -71,6 +71,11 @@ namespace TelreVan.NT8
             return Bounds;
         }
 
+        public override string ToPopupString()
+        {
+            return "";
+        }
+
         public override void Render(RenderArgs e)
         {
             base.Render(e);

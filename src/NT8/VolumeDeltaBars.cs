@@ -19,5 +19,15 @@ namespace TelreVan.NT8
         { 
             return new VolumeDeltaBar( Indicator as IVolumeDeltaIndicator, owner, delta, barIdx);
         }
+
+        public override object GetBoundsDx()
+        {
+            return Bounds;
+        }
+
+        public override string ToPopupString()
+        {
+            return "";
+        }
 	}
 }

@@ -11,7 +11,7 @@ using Vector2 = SharpDX.Vector2;
 
 namespace TelreVan.NT8
 {	
-    public sealed class VolumeDeltaMVC : VolumeDeltaMVCBase
+    public sealed class VolumeDeltaMVC : VolumeDeltaBaseMVC
     {
         public VolumeDeltaMVC(IVolumeDeltaIndicator Indicator) : base(Indicator)
         {
@@ -58,7 +58,7 @@ namespace TelreVan.NT8
 
         public override System.Drawing.Point GetPosition(object e)
         {
-            return Helper.GetPosition(e, (IChartIndicator)Indicator);
+            return Helper.GetPosition(e, (IChartHost)Indicator);
         }
         override public void CreateSettingsForm()
         {

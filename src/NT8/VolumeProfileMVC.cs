@@ -17,7 +17,7 @@ using System.Windows.Interop;
 
 namespace TelreVan.NT8
 {
-	public class VolumeProfileMVC : VolumeProfileMVCBase
+	public class VolumeProfileMVC : VolumeProfileBaseMVC
 	{
 		private Brush _sellLadderBrush;
 
@@ -141,7 +141,7 @@ namespace TelreVan.NT8
 
           public override System.Drawing.Point GetPosition(object e)
         {
-            return Helper.GetPosition(e, (IChartIndicator)Indicator);
+            return Helper.GetPosition(e, (IChartHost)Indicator);
         }
 
         protected override DateTime CalcLevelStopTime(LevelBase level, int x)
@@ -162,7 +162,7 @@ namespace TelreVan.NT8
         /// </summary>
         public override LevelBase CreateLevel(IVisual owner, int y)
         {
-            return ((LevelsIndicator)(object)Indicator).CreateLevel(owner, Indicator.RoundToTickSize(((IChartIndicator)Indicator).__ChartScale.GetValueByY((float)y)), continuous: false);
+            return ((LevelsIndicator)(object)Indicator).CreateLevel(owner, Indicator.RoundToTickSize(((IChartHost)Indicator).__ChartScale.GetValueByY((float)y)), continuous: false);
         }
 
         /// <summary>

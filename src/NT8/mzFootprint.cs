@@ -121,6 +121,8 @@ namespace TelreVan.NT8
         private int absorptionSRZonesConsecutiveLevels;
         private long absorptionSRZonesVolumeFilter;
         private bool absorptionSRZonesBreakOnSession;
+        private SRZoneEnding imbalanceSRZoneEnding;
+        private SRZoneEnding absoprtionSRZoneEnding;
         private int absorptionSRZoneOpacity;
         private bool absorptionSRZoneAlert;
         private string absoprtionSupportZoneSound;
@@ -3032,6 +3034,34 @@ namespace TelreVan.NT8
                     return;
                 absorptionSRZonesVolumeFilter = value;
                 OnPropertyChanged("AbsorptionSRZonesVolumeFilter");
+            }
+        }
+
+        [Display(Name = "S/R zone ending", Description = "", Order = 22, GroupName = "Imbalance")]
+        [ModelAttribute]
+        public SRZoneEnding ImbalanceSRZoneEnding
+        {
+            get { return imbalanceSRZoneEnding; }
+            set
+            {
+                if (imbalanceSRZoneEnding == value)
+                    return;
+                imbalanceSRZoneEnding = value;
+                OnPropertyChanged("ImbalanceSRZoneEnding");
+            }
+        }
+
+        [Display(Name = "S/R zone ending", Description = "", Order = 22, GroupName = "Absorption")]
+        [ModelAttribute]
+        public SRZoneEnding AbsoprtionSRZoneEnding
+        {
+            get { return absoprtionSRZoneEnding; }
+            set
+            {
+                if (absoprtionSRZoneEnding == value)
+                    return;
+                absoprtionSRZoneEnding = value;
+                OnPropertyChanged("AbsoprtionSRZoneEnding");
             }
         }
 

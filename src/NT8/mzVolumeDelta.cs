@@ -1,4 +1,3 @@
-using TelreVan.Design;
 using NinjaTrader.Core;
 using NinjaTrader.Data;
 using NinjaTrader.Gui;

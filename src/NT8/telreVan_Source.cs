@@ -220,7 +220,7 @@ namespace TelreVan.NT8
 
     public override System.Drawing.Point GetPosition(object e)
     {
-      return Helper.GetPosition(e, (IChartIndicator) this.Indicator);
+      return Helper.GetPosition(e, (IChartHost) this.Indicator);
     }
 
     public System.Windows.Media.Brush BidBrush { get; set; }
