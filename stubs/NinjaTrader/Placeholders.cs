@@ -1,5 +1,5 @@
 // Stand-in for the charting platform, which can't be had here: namespaces the project imports but takes nothing from.
-// A namespace exists for the compiler only when it holds a type; each gets one small type with a name no caller uses.
+// A namespace exists for the compiler only when it holds a type; each gets an internal placeholder (or, for Code, the one type Print uses).
 
 namespace NinjaTrader.Code
 {
@@ -16,29 +16,29 @@ namespace NinjaTrader.Code
 namespace NinjaTrader.Gui.NinjaScript
 {
 	/// <summary>Placeholder: nothing of this namespace is used.</summary>
-	public static class GuiNinjaScriptNamespace { }
+	internal static class NamespacePlaceholder { }
 }
 
 namespace NinjaTrader.Gui.SuperDom
 {
 	/// <summary>Placeholder: nothing of this namespace is used.</summary>
-	public static class SuperDomNamespace { }
+	internal static class NamespacePlaceholder { }
 }
 
 namespace NinjaTrader.Input
 {
 	/// <summary>Placeholder: nothing of this namespace is used.</summary>
-	public static class InputNamespace { }
+	internal static class NamespacePlaceholder { }
 }
 
 namespace NinjaTrader.NinjaScript.DrawingTools
 {
 	/// <summary>Placeholder: nothing of this namespace is used.</summary>
-	public static class DrawingToolsNamespace { }
+	internal static class NamespacePlaceholder { }
 }
 
 namespace NinjaTrader.NinjaScript.StrategyBase
 {
 	/// <summary>Placeholder: nothing of this namespace is used.</summary>
-	public static class StrategyBaseNamespace { }
+	internal static class NamespacePlaceholder { }
 }
