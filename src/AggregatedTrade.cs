@@ -58,7 +58,7 @@ namespace TelreVan
             {
                 if ( !string.IsNullOrEmpty( res ) )
                     res += "\n";
-                res += ( trade.Side == TradeSide.Passive ? "+" : "-" ) + trade.Volume + ": " + trade.TicksToString( 20 , orderTicks );
+                res += ( trade.Side == TradeSide.NA ? "+" : "-" ) + trade.Volume + ": " + trade.TicksToString( 20 , orderTicks );
             }
             return res;
         }

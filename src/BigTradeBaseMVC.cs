@@ -130,7 +130,7 @@ namespace TelreVan
                 Int64 orderTypeVolume, orderTypeMin, orderTypeMax;
                 // The third volume filter uses DOM pressure or market/limit volume depending on
                 // the order type.
-                if (properties.OrderType == Type.DOM)
+                if (properties.OrderType == OrderFlowOrderType.Market)
                 {
                     orderTypeVolume = trade.DomPressureVolume;
                     orderTypeMin = properties.DomPressureFilterMin;

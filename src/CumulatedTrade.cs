@@ -211,7 +211,7 @@ namespace TelreVan
             if (this.storeTrades)
             {
                 if (((IOrderFlowIndicator)Indicator).OrderflowApplyMode == OrderflowApplyMode.OnTheFly
-                    || (((IOrderFlowIndicator)Indicator).OrderflowApplyMode == OrderflowApplyMode.OnStartUp && !((IOrderFlowIndicator)Indicator).ReconstructTape))
+                    || (((IOrderFlowIndicator)Indicator).OrderflowApplyMode == OrderflowApplyMode.ChartReload && !((IOrderFlowIndicator)Indicator).ReconstructTape))
                 {
                     this.modelRebuilded = this.SingleTrades == null;
                     if (this.SingleTrades == null)
@@ -226,7 +226,7 @@ namespace TelreVan
                 }
 
                 if (((IOrderFlowIndicator)Indicator).OrderflowApplyMode == OrderflowApplyMode.OnTheFly
-                    || (((IOrderFlowIndicator)Indicator).OrderflowApplyMode == OrderflowApplyMode.OnStartUp && ((IOrderFlowIndicator)Indicator).ReconstructTape))
+                    || (((IOrderFlowIndicator)Indicator).OrderflowApplyMode == OrderflowApplyMode.ChartReload && ((IOrderFlowIndicator)Indicator).ReconstructTape))
                 {
                     // Overwrites the flag set for SingleTrades above, so only this second check
                     // decides the final value in the on-the-fly branch.
@@ -321,7 +321,7 @@ namespace TelreVan
 
             if (Indicator.IsRealtime && this.ReconstructedTrade != null)
             {
-                if (((IOrderFlowIndicator)Indicator).OrderType == OrderFlowOrderType.Classic)
+                if (((IOrderFlowIndicator)Indicator).OrderType == OrderFlowOrderType.Market)
                 {
                     // A same-side quote at the trade's last price means the level refilled after
                     // being hit, which is read as an iceberg.

@@ -136,7 +136,7 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 			renderTarget.FillRectangle(rect, dx);
 			// Brushes are disposed only outside Static colour mode; in Static mode the colour
 			// function's brush is kept and reused.
-			if (Indicator.ColorMode != Colormode.Static)
+			if (Indicator.ColorMode != ColorMode.Solid)
 			{
 				dx.Dispose();
 			}
@@ -190,12 +190,12 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 		{
 			if (rect.Width > (float)LC_MARKER_SIZE && rect.Height > (float)LC_MARKER_SIZE)
 			{
-				brush = (Descriptor.Side == DOMSide.Ask) ? ((mzMarketDepth)Indicator).AddedAskVolumeBrush : ((mzMarketDepth)Indicator).AddedBidVolumeBrush;
+				brush = (Descriptor.Side == TradeSide.Ask) ? ((mzMarketDepth)Indicator).AddedAskVolumeBrush : ((mzMarketDepth)Indicator).AddedBidVolumeBrush;
 			}
 		}
 		else if (((Migration & Migration.LeftRemoved) != 0) && rect.Width > (float)LC_MARKER_SIZE && rect.Height > (float)LC_MARKER_SIZE)
 		{
-			brush = (Descriptor.Side == DOMSide.Ask) ? ((mzMarketDepth)Indicator).RemovedAskVolumeBrush : ((mzMarketDepth)Indicator).RemovedBidVolumeBrush;
+			brush = (Descriptor.Side == TradeSide.Ask) ? ((mzMarketDepth)Indicator).RemovedAskVolumeBrush : ((mzMarketDepth)Indicator).RemovedBidVolumeBrush;
 		}
 		if (brush != null)
 		{
@@ -208,11 +208,11 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 		brush = null;
 		if ((Migration & Migration.Added) != 0)
 		{
-			brush = (Descriptor.Side == DOMSide.Ask) ? ((mzMarketDepth)Indicator).AddedAskVolumeBrush : ((mzMarketDepth)Indicator).AddedBidVolumeBrush;
+			brush = (Descriptor.Side == TradeSide.Ask) ? ((mzMarketDepth)Indicator).AddedAskVolumeBrush : ((mzMarketDepth)Indicator).AddedBidVolumeBrush;
 		}
 		else if ((Migration & Migration.Removed) != 0)
 		{
-			brush = (Descriptor.Side == DOMSide.Ask) ? ((mzMarketDepth)Indicator).RemovedAskVolumeBrush : ((mzMarketDepth)Indicator).RemovedBidVolumeBrush;
+			brush = (Descriptor.Side == TradeSide.Ask) ? ((mzMarketDepth)Indicator).RemovedAskVolumeBrush : ((mzMarketDepth)Indicator).RemovedBidVolumeBrush;
 		}
 		if (brush != null)
 		{

@@ -489,13 +489,13 @@ namespace TelreVan
 				}
 				else if (showItems[i] == FootprintBaseMVC.STATGRID_BUYVOLUME)
 				{
-					String txt = __valueToString(((FootprintBarsBase)Owner).StatMaxSideVolume[(int)TradeSide.Buy]);
+					String txt = __valueToString(((FootprintBarsBase)Owner).StatMaxSideVolume[(int)TradeSide.Ask]);
 					if (txt.Length > result.Length)
 						result = txt;
 				}
 				else if (showItems[i] == FootprintBaseMVC.STATGRID_SELLVOLUME)
 				{
-					String txt = __valueToString(((FootprintBarsBase)Owner).StatMaxSideVolume[(int)TradeSide.Sell]);
+					String txt = __valueToString(((FootprintBarsBase)Owner).StatMaxSideVolume[(int)TradeSide.Bid]);
 					if (txt.Length > result.Length)
 						result = txt;
 				}

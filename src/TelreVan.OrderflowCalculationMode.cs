@@ -1,11 +1,11 @@
 namespace TelreVan
 {
     /// <summary>
-    /// BidAsk classifies trades by bid and ask, and UpDownTick by tick direction.
+    /// BidAskSide classifies trades by bid and ask, and UpDownTick by tick direction.
     /// </summary>
     public enum OrderflowCalculationMode
     {
-        BidAsk,
+        BidAskSide,
         UpDownTick
     }
 }

@@ -5,7 +5,7 @@ namespace TelreVan
     /// </summary>
     public enum SpreadTradesProcessing
     {
-        Split,
+        HalfVolume,
         LastKnownSide,
         Ignore
     }

@@ -85,7 +85,7 @@ namespace TelreVan.NT8
 			if ( brush != null )
 			{
 				rt.DrawLine( new Vector2( x, (float)y ), new Vector2( x + LINE_LENGTH, (float)y ), brush, lineWidth, stroke.StrokeStyle );
-				if ( Owner.Indicator.ColorMode != ColorRenderMode.DefaultColor )
+				if ( Owner.Indicator.ColorMode != ColorMode.Solid )
 				{
 					brush.Dispose();
 					brush = null;
@@ -197,9 +197,9 @@ namespace TelreVan.NT8
 					{
 
 						// Check filter
-						long val = ( Owner.Indicator.OrderType == OrderType.OrderFlow ) ? DomPressureVolume : MarketLimitVolume;
+						long val = ( Owner.Indicator.OrderType == OrderFlowOrderType.Market ) ? DomPressureVolume : MarketLimitVolume;
 						long min, max;
-						if ( Owner.Indicator.OrderType == OrderType.OrderFlow )
+						if ( Owner.Indicator.OrderType == OrderFlowOrderType.Market )
 						{
 							min = Owner.Indicator.DomPressureFilterMin;
 							max = Owner.Indicator.DomPressureFilterMax;
@@ -245,7 +245,7 @@ namespace TelreVan.NT8
 
 							// Order flow mode points the triangle out of the opposite edge from
 							// market/limit mode and uses the opposite side's color.
-							if ( Owner.Indicator.OrderType == OrderType.OrderFlow )
+							if ( Owner.Indicator.OrderType == OrderFlowOrderType.Market )
 							{
 								if ( Side == TradeSide.Bid )
 								{
@@ -287,7 +287,7 @@ namespace TelreVan.NT8
 
 							// Same ownership rule as the shape brush: only non-default color modes
 							// create a brush per call.
-							if ( Owner.Indicator.ColorMode != ColorRenderMode.DefaultColor )
+							if ( Owner.Indicator.ColorMode != ColorMode.Solid )
 							{
 								brushTriangle.Dispose();
 								brushTriangle = null;
@@ -295,7 +295,7 @@ namespace TelreVan.NT8
 						}
 					}
 
-					if ( Owner.Indicator.ColorMode != ColorRenderMode.DefaultColor )
+					if ( Owner.Indicator.ColorMode != ColorMode.Solid )
 					{
 						brushShape.Dispose();
 						brushShape = null;
@@ -319,7 +319,7 @@ namespace TelreVan.NT8
 		/// </summary>
 		string getVolumeText()
 		{
-			return ( Owner.Indicator.OrderType != OrderType.OrderFlow ) ? Volume + "/" + ( ( Owner.Indicator.OrderType == OrderType.OrderFlow ) ? DomPressureVolume : MarketLimitVolume ) : Volume.ToString();
+			return ( Owner.Indicator.OrderType != OrderFlowOrderType.Market ) ? Volume + "/" + ( ( Owner.Indicator.OrderType == OrderFlowOrderType.Market ) ? DomPressureVolume : MarketLimitVolume ) : Volume.ToString();
 		}
 
 

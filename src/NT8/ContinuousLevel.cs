@@ -108,7 +108,7 @@ namespace TelreVan.NT8
                 
             // After a value change the direction can differ, so the stroke is picked again: the
             // resistance stroke for resistance levels and the normal level stroke otherwise.
-            Stroke stroke = Direction == LevelDirection.Resistance ? ((LevelsIndicator)Indicator).ResistanceLevelStroke : ((LevelsIndicator)Indicator).LevelStroke;
+            Stroke stroke = Direction == LevelDirection.Up ? ((LevelsIndicator)Indicator).ResistanceLevelStroke : ((LevelsIndicator)Indicator).LevelStroke;
             Stroke = new Stroke(stroke.Brush, 0, stroke.Width, stroke.Opacity);
             Stroke.Brush.Freeze();
             RenderTargetChanged();
@@ -133,7 +133,7 @@ namespace TelreVan.NT8
             StopTime = stop.Time;
             // A stop at DateTime.MaxValue means the level runs to the right side; any other stop
             // gives a custom end.
-            Duration = (stop.Time == System.DateTime.MaxValue) ? LevelDuration.RightSize : LevelDuration.Custom;
+            Duration = (stop.Time == System.DateTime.MaxValue) ? LevelDuration.Infinite : LevelDuration.Custom;
         }
 
         public override object GetBoundsDx()
@@ -148,7 +148,7 @@ namespace TelreVan.NT8
 
         public override void CalcBounds(RenderArgs e)
         {
-            float y = Indicator.GetYByValue(Value);
+            float y = Indicator.GetYByPrice(Value);
 
             float left, right, height;
 
@@ -178,7 +178,7 @@ namespace TelreVan.NT8
         public override bool CheckAlert(double value, System.DateTime time)
         {
             // A level with a custom end stops alerting once the checked time is past its stop.
-            if (!UseAlert || (Duration != LevelDuration.RightSize && StopTime < time))
+            if (!UseAlert || (Duration != LevelDuration.Infinite && StopTime < time))
                 return false;
             bool alert = base.CheckAlert(value, time);
             // After a hit canFire is cleared so the same level does not fire again straight away.

@@ -5,6 +5,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Xml.Serialization;
 using NinjaTrader.Cbi;
+using NinjaTrader.Core.FloatingPoint;
 using NinjaTrader.Data;
 using NinjaTrader.Gui;
 using NinjaTrader.Gui.Chart;
@@ -47,7 +48,6 @@ namespace TelreVan.NT8
 		private TimeSpan startTime, stopTime = new TimeSpan(23, 59, 59);
 		private bool optimizeRenderPerformance;
 		private int maximalRenderMs = 100;
-		private ChartScale chartScale;
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
@@ -118,7 +118,6 @@ namespace TelreVan.NT8
 
 		protected override void OnRender(ChartControl chartControl, ChartScale chartScale)
 		{
-			this.chartScale = chartScale;
 			try
 			{
 				Render(chartControl, chartScale);
@@ -354,14 +353,14 @@ namespace TelreVan.NT8
 		[Browsable(false), XmlIgnore] public bool IsOnBarClose { get { return Calculate == Calculate.OnBarClose; } }
 		[Browsable(false), XmlIgnore] public bool IsHistoricalBidAsk { get { return false; } }
 		[Browsable(false), XmlIgnore] public bool HasInstrument { get { return Instrument != null; } }
-		[Browsable(false), XmlIgnore] public bool Is1TickChart { get { return BarsPeriod != null && BarsPeriod.BarsPeriodType == BarsPeriodType.Tick && BarsPeriod.Value == 1; } }
-		[Browsable(false), XmlIgnore] public bool IsMinuteChart { get { return BarsPeriod != null && BarsPeriod.BarsPeriodType == BarsPeriodType.Minute; } }
+		[Browsable(false), XmlIgnore] public bool Is1TickChart { get { return Bars != null && Bars.BarsPeriod.BarsPeriodType == BarsPeriodType.Tick && Bars.BarsPeriod.Value == 1; } }
+		[Browsable(false), XmlIgnore] public bool IsMinuteChart { get { return Bars != null && Bars.BarsPeriod.BarsPeriodType == BarsPeriodType.Minute; } }
 		[Browsable(false), XmlIgnore] public bool HasPresentationControl { get { return ChartControl != null; } }
 		[Browsable(false), XmlIgnore] public bool ShowHint { get { return State == State.Realtime || State == State.Historical; } }
 
 		public bool CheckModelIncrementalRefresh(bool refreshEventOccured)
 		{
-			return refreshEventOccured || ModelIncrementRefresh == ModelIncrementRefresh.Always;
+			return refreshEventOccured || ModelIncrementRefresh != ModelIncrementRefresh.None;
 		}
 
 		public int ChartUID()
@@ -407,8 +406,7 @@ namespace TelreVan.NT8
 		[Browsable(false), XmlIgnore] public double __MinValue { get { return MinValue; } set { MinValue = value; } }
 		[Browsable(false), XmlIgnore] public double __MaxValue { get { return MaxValue; } set { MaxValue = value; } }
 		[Browsable(false), XmlIgnore] public ChartControl __ChartControl { get { return ChartControl; } }
-		[Browsable(false), XmlIgnore] public ChartScale __ChartScale { get { return chartScale; } }
-		[Browsable(false), XmlIgnore] public ChartScale ChartScale { get { return chartScale; } }
+		[Browsable(false), XmlIgnore] public ChartScale __ChartScale { get { return ChartScale; } }
 		[Browsable(false), XmlIgnore] public ScaleJustification __ScaleJustification { get { return ScaleJustification; } }
 		[Browsable(false), XmlIgnore] public ChartPanel __ChartPanel { get { return GetChartPanel(); } }
 		[Browsable(false), XmlIgnore] public BrushSeries __BarBrushes { get { return BarBrushes; } }
@@ -424,17 +422,12 @@ namespace TelreVan.NT8
 		{
 			Print(str);
 		}
-
-		public int __FloorToFrameworkDeviceAxisX(DateTime time)
-		{
-			return GetXByTime(time);
-		}
 		#endregion
 
 		#region Chart geometry
 		public ChartPanel GetChartPanel()
 		{
-			return ChartPanel;
+			return ChartScale != null ? ChartScale.ChartPanel : null;
 		}
 
 		public ChartControl GetChartControl()
@@ -449,7 +442,7 @@ namespace TelreVan.NT8
 
 		public int Compare(double price1, double price2)
 		{
-			return Instrument != null ? Instrument.MasterInstrument.Compare(price1, price2) : price1.CompareTo(price2);
+			return RoundToTickSize(price1).ApproxCompare(RoundToTickSize(price2));
 		}
 
 		public float GetBarWidth() { return ChartControl != null ? (float) ChartControl.BarWidth : 0; }
@@ -462,13 +455,13 @@ namespace TelreVan.NT8
 
 		public int GetCanvasRight() { return ChartControl != null ? (int) ChartControl.CanvasRight : 0; }
 
-		public int GetChartLeft() { return ChartPanel != null ? ChartPanel.X : 0; }
+		public int GetChartLeft() { ChartPanel p = GetChartPanel(); return p != null ? p.X : 0; }
 
-		public int GetChartRight() { return ChartPanel != null ? ChartPanel.X + ChartPanel.W : 0; }
+		public int GetChartRight() { ChartPanel p = GetChartPanel(); return p != null ? p.X + p.W : 0; }
 
 		public System.Drawing.RectangleF GetChartBounds()
 		{
-			ChartPanel p = ChartPanel;
+			ChartPanel p = GetChartPanel();
 			return p != null ? new System.Drawing.RectangleF(p.X, p.Y, p.W, p.H) : System.Drawing.RectangleF.Empty;
 		}
 
@@ -498,11 +491,11 @@ namespace TelreVan.NT8
 
 		public double GetBarLow(int idx) { return Bars.GetLow(idx); }
 
-		public double GetValueByY(int y) { return chartScale != null ? chartScale.GetValueByY(y) : 0; }
+		public double GetValueByY(int y) { return ChartScale != null ? ChartScale.GetValueByY(y) : 0; }
 
-		public float GetYByPrice(double price) { return chartScale != null ? chartScale.GetYByValue(price) : 0; }
+		public float GetYByPrice(double price) { return ChartScale != null ? ChartScale.GetYByValue(price) : 0; }
 
-		public float GetTickHeight() { return chartScale != null ? (float) Math.Abs(chartScale.GetYByValue(0) - chartScale.GetYByValue(TickSize)) : 0; }
+		public float GetTickHeight() { return ChartScale != null ? (float) Math.Abs(ChartScale.GetYByValue(0) - ChartScale.GetYByValue(TickSize)) : 0; }
 
 		public float GetVerticalScale() { return chartScale != null ? (float) chartScale.MaxMinusMin : 0; }
 
@@ -550,14 +543,14 @@ namespace TelreVan.NT8
 			ChartControl.MouseMove += indicatorMVC.OnMouseMove;
 			ChartControl.PreviewMouseLeftButtonDown += indicatorMVC.OnMouseDown;
 			ChartControl.PreviewMouseLeftButtonUp += indicatorMVC.OnMouseUp;
-			ChartControl.MouseDoubleClick += indicatorMVC.OnMouseDoubleClick;
+			ChartControl.PreviewMouseLeftButtonDown += OnChartMouseDown;
 			ChartControl.PreviewKeyDown += indicatorMVC.OnKeyDown;
 			ChartControl.PreviewKeyUp += indicatorMVC.OnKeyUp;
-			if (ToolbarButtons != null)
+			if (ToolbarButtons != null && ChartControl.OwnerChart != null)
 				foreach (ToolbarButtonDescriptor button in ToolbarButtons)
 				{
 					button.CreateButton(System.Windows.Media.Brushes.Black);
-					ChartControl.ToolbarItems.Add(button.Button);
+					ChartControl.OwnerChart.MainMenu.Add(button.Button);
 				}
 		}
 
@@ -567,12 +560,17 @@ namespace TelreVan.NT8
 			ChartControl.MouseMove -= indicatorMVC.OnMouseMove;
 			ChartControl.PreviewMouseLeftButtonDown -= indicatorMVC.OnMouseDown;
 			ChartControl.PreviewMouseLeftButtonUp -= indicatorMVC.OnMouseUp;
-			ChartControl.MouseDoubleClick -= indicatorMVC.OnMouseDoubleClick;
+			ChartControl.PreviewMouseLeftButtonDown -= OnChartMouseDown;
 			ChartControl.PreviewKeyDown -= indicatorMVC.OnKeyDown;
 			ChartControl.PreviewKeyUp -= indicatorMVC.OnKeyUp;
-			if (ToolbarButtons != null)
+			if (ToolbarButtons != null && ChartControl.OwnerChart != null)
 				foreach (ToolbarButtonDescriptor button in ToolbarButtons)
-					if (button.Button != null) ChartControl.ToolbarItems.Remove(button.Button);
+					if (button.Button != null) ChartControl.OwnerChart.MainMenu.Remove(button.Button);
+		}
+
+		private void OnChartMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+		{
+			if (e.ClickCount == 2) indicatorMVC?.OnMouseDoubleClick(sender, e);
 		}
 
 		public void ForceRefreshChart() { ChartControl?.InvalidateVisual(); }
@@ -588,13 +586,13 @@ namespace TelreVan.NT8
 			NTMessageBox.Show(text, ProductName, icon);
 		}
 
-		public void LogInformation(string message) { Log(message, LogLevel.Information); }
+		public void LogInformation(string message) { Print(message); }
 
-		public void LogWarning(string message) { Log(message, LogLevel.Warning); }
+		public void LogWarning(string message) { Print("Warning: " + message); }
 
-		public void LogAlert(string message) { Log(message, LogLevel.Alert); }
+		public void LogAlert(string message) { Print("Alert: " + message); }
 
-		public void LogError(string str) { Log(str, LogLevel.Error); }
+		public void LogError(string str) { Print("Error: " + str); }
 
 		public void LogException(Exception e) { LogError(IndicatorName() + ": " + e); }
 

@@ -20,7 +20,7 @@ namespace TelreVan.NT8
             // returned unchanged.
             if (bt != null && res != null)
             {
-                if (bt.OrderType == OrderFlowOrderType.LimitOrder)
+                if (bt.OrderType == OrderFlowOrderType.Market)
                 {
                     // Removing a name that is not in the list passes null to Remove, which leaves
                     // the collection as it was.

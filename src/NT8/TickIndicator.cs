@@ -430,7 +430,7 @@ namespace TelreVan.NT8
 					if (((this is mzMarketDepth || this is mzFootprint || this is mzVolumeProfile) && value)) {
 						// hardcoded ReconstructTape == TRUE
 					}
-					else if (this is mzBigTrade && OrderflowApplyMode == OrderflowApplyMode.Historical) {
+					else if (this is mzBigTrade && OrderflowApplyMode == OrderflowApplyMode.ChartReload) {
 						reconstructTape = value;
 						OnPropertyChanged("ReconstructTape");
 						NTMessageBox.Show((!value ? MSG_MEMORY : "") + " " + MSG_RELOAD_SCRIPT, ProductName);

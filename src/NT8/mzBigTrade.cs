@@ -1079,7 +1079,7 @@ namespace TelreVan.NT8 {
         public override void Notify(Trade trade) {
             string message = "";
             if (UsageMode == IndicatorUsageMode.Realtime && UseBigTradeAlert) {
-                string sound = trade.Side == OrderFlowSeriesSide.Buy ? BuyBigTradeAlert : SellBigTradeAlert;
+                string sound = trade.Side == TradeSide.Ask ? BuyBigTradeAlert : SellBigTradeAlert;
                 message = GetBigTradeMessage(trade);
                 // The alert id includes the trade id, so each trade raises its own alert. The
                 // sound path is the install folder's sounds directory plus the chosen file name.

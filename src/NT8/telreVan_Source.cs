@@ -230,7 +230,7 @@ namespace TelreVan.NT8
     {
       // The level starts at the device x of its StartTime. The stop point is at least one bar
       // space to the right of that start.
-      int num1 = Indicator.__FloorToFrameworkDeviceAxisX((level as ContinuousLevel).StartTime);
+      int num1 = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
       // Example: the start is at x=200 and the bar space is 8. A click at x=230 gives a stop at
       // 230, while a click at x=203 gives a stop at 208.
       int num2 = Math.Max(x - num1, (int) this.Indicator.GetBarSpace());

@@ -19,6 +19,8 @@ namespace NinjaTrader.Gui.Chart
 	/// <summary>The chart window.</summary>
 	public class Chart : Window
 	{
+		/// <summary>The chart window's toolbar items; indicators add their buttons here.</summary>
+		public System.Collections.ObjectModel.ObservableCollection<object> MainMenu { get; } = new System.Collections.ObjectModel.ObservableCollection<object>();
 	}
 
 	/// <summary>Look of the chart control: right margin behind the last bar, distance between bars, colours, axis pen.</summary>
@@ -61,6 +63,9 @@ namespace NinjaTrader.Gui.Chart
 		}
 
 		public ChartControlProperties Properties { get; private set; }
+
+		/// <summary>The chart window that holds this control (null when it stands alone).</summary>
+		public Chart OwnerChart { get; set; }
 
 		/// <summary>Width of one bar's body in pixels.</summary>
 		public double BarWidth { get; set; }
