@@ -22,7 +22,9 @@ namespace TelreVan
         protected SortedDictionary<double, long> AggregatedRowsBidAsk;
         public SortedDictionary<double, int> AggregatedTradesNumbers { get; protected set; }
 
-        public AggregatedFootprintBarBase(IIndicator Indicator, IVisual Owner, int barIdx, ISession session, bool IsFirstBarOfSession)
+        private new IFootprintIndicator Indicator { get { return (IFootprintIndicator)base.Indicator; } }
+
+        public AggregatedFootprintBarBase(IFootprintIndicator Indicator, IVisual Owner, int barIdx, ISession session, bool IsFirstBarOfSession)
             : base(Indicator, Owner, barIdx, session, IsFirstBarOfSession)
         {
             AggregatedRows = new SortedDictionary<double, long>[2];
@@ -276,8 +278,8 @@ namespace TelreVan
                 keys.Sort();
                 int ival;
                 int li = ival = keys.IndexOf(POC);
-                // If both neighbours are zero or missing the loop does not move, so it only ends
-                // once vcur reaches vsum.
+                // Levels without volume are stepped over; the loop ends when no level is left on
+                // either side.
                 while (vcur < vsum)
                 {
                     long ivol = 0;
@@ -299,17 +301,21 @@ namespace TelreVan
                         ivol = 0;
                     }
                     // On a tie the lower cluster is taken.
-                    if (uvol > ivol && uvol > 0)
+                    if (uvol > ivol || (ival == 0 && li < keys.Count - 1))
                     {
                         li++;
                         VAH = GetClusterHigh(keys[li]);
                         vcur += uvol;
                     }
-                    else if (ivol > 0)
+                    else if (ival > 0)
                     {
                         ival--;
                         VAL = keys[ival];
                         vcur += ivol;
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             }

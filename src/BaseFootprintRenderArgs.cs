@@ -9,7 +9,7 @@ namespace TelreVan
 /// </summary>
 public class BaseFootprintRenderArgs : RenderArgs
     {
-        protected IFootprintIndicator Indicator;
+        protected internal IFootprintIndicator Indicator;
         public Dictionary<int, IFootprintBar> ChartBars;
         public FootprintRenderFlags Flags = FootprintRenderFlags.All;
         public int SidesCount;

@@ -297,7 +297,7 @@ namespace TelreVan
 				((SessionBase)Session).AddVolume(e, BarIdx);
 				// Alerts are checked only on real-time ticks in calculation mode, so historical
 				// loading never fires them.
-				if(Indicator.IsRealtime && (Indicator.UsageMode == IndicatorUsageMode.Calculation))
+				if(Indicator.IsRealtime && (Indicator.UsageMode == IndicatorMode.Chart))
 				{
 					CheckNotifications(e);	
 				}
@@ -350,7 +350,7 @@ namespace TelreVan
 		
 		private long GetClusterValue(double price, int footprint)
 		{
-			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Volume) || (((IFootprintIndicator)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Full))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Volume) || (((IFootprintIndicator)Indicator).FootprintPresentation[footprint].FootprintStyle == FootprintStyle.BidAsk))
 			{
 				long volume;
 				__getRowsBidAsk().TryGetValue(price, out volume);
@@ -638,10 +638,8 @@ namespace TelreVan
 				prices.Sort();
 				int upperIndex = prices.IndexOf(POC);
 				int lowerIndex = upperIndex;
-				// The loop ends only when the target is reached. The last branch is skipped when
-				// both neighbours are 0 or the lower one is negative, and in that case nothing
-				// grows, so the loop never ends. That is why zero-volume levels at the edges need
-				// care.
+				// The loop ends when the target is reached or no level is left on either side.
+				// Levels without volume are stepped over.
 				while (accumulatedVolume < targetVolume)
 				{
 					long upperVolume = 0;
@@ -662,17 +660,21 @@ namespace TelreVan
 					{
 						lowerVolume = 0;
 					}
-					if (upperVolume > lowerVolume && upperVolume > 0)
+					if (upperVolume > lowerVolume || (lowerIndex == 0 && upperIndex < prices.Count - 1))
 					{
 						upperIndex++;
 						VAH = prices[upperIndex];
 						accumulatedVolume = accumulatedVolume + upperVolume;
 					}
-					else if (lowerVolume > 0)
+					else if (lowerIndex > 0)
 					{
 						lowerIndex--;
 						VAL = prices[lowerIndex];
 						accumulatedVolume = accumulatedVolume + lowerVolume;
+					}
+					else
+					{
+						break;
 					}
 				}
 			}
@@ -683,12 +685,12 @@ namespace TelreVan
 		protected virtual SortedDictionary<double, int> __getTradesNumbers() { return TradesNumbers; }
 		
 		/// <summary>
-		/// With AllBars scaling the maximum is shared across all bars through Owner. Otherwise it
+		/// With All scaling the maximum is shared across all bars through Owner. Otherwise it
 		/// is this bar's own value.
 		/// </summary>
 		protected long __getMaxPOCVolume(int footprint)
 		{
-			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.All))
 			{
 				return ((FootprintBarsBase)Owner).MaxPOCVolume[footprint];
 			}
@@ -697,7 +699,7 @@ namespace TelreVan
 		protected long __getMaxPOCVolume(int footprint, TradeSide side)
 		{
 			
-            if ((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
+            if ((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.All))
 			{
 				return ((FootprintBarsBase)Owner).MaxSideVolume[footprint][(int)side];
 			}
@@ -706,7 +708,7 @@ namespace TelreVan
 
 		protected long __getMaxAbsDelta(int footprint)
 		{
-			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.All))
 			{
 				return ((FootprintBarsBase)Owner).MaxAbsDelta[footprint];
 			}
@@ -715,7 +717,7 @@ namespace TelreVan
 		
 		protected long __getMaxTradesNumber(int footprint)
 		{
-			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.AllBars))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.All))
 			{
 				return ((FootprintBarsBase)Owner).MaxTradesNumber[footprint];
 			}
@@ -732,7 +734,7 @@ namespace TelreVan
 		protected string __getMaximalVisibleString(int footprint)
 		{
 			FootprintPresentation presentation = ((IFootprintIndicator)Indicator).FootprintPresentation[footprint];
-			if (presentation.FootprintStyle == FootprintStyle.Full)
+			if (presentation.FootprintStyle == FootprintStyle.BidAsk)
 			{
 				return string.Format("{0} {1} {2}", __rowValueToString(presentation, ((FootprintBarsBase)Owner).AutoscaledMaxSideVolume[footprint][1]), DELIMITER, __rowValueToString(presentation, ((FootprintBarsBase)Owner).AutoscaledMaxSideVolume[footprint][0]));
 			}
@@ -765,7 +767,7 @@ namespace TelreVan
 		/// </summary>
 		protected string __rowValueToString(FootprintPresentation presentation, long value)
 		{
-			if ((presentation.FootprintStyle == FootprintStyle.Delta) && ((presentation.ColorMode == ColorMode.BuySellSides) || (presentation.ColorMode == ColorMode.Saturation)) && (presentation.ClusterColorSource == ClusterDataSource.Delta))
+			if ((presentation.FootprintStyle == FootprintStyle.Delta) && ((presentation.ColorMode == ColorMode.Solid) || (presentation.ColorMode == ColorMode.Saturation)) && (presentation.ClusterColorSource == ClusterDataSource.Delta))
 			{
 				value = Math.Abs(value);
 			}

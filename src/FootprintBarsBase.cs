@@ -80,7 +80,7 @@ namespace TelreVan
         {
             bool flag = false;
             bool flag2;
-            if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.FixedTimesOfDay)
+            if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.Daily)
             {
                 if (this.Last != null)
                 {
@@ -148,7 +148,7 @@ namespace TelreVan
         public void CheckSRZonesEnding(IFootprintBar bar, SRZoneType type)
         {
             // Any type other than Absorption uses the imbalance cache.
-            SRZonesCache class2 = (type == SRZoneType.Absorption) ? this.absorptionZones : this.imbalanceZones;
+            SRZonesCache class2 = (type == SRZoneType.AskIsResistance) ? this.absorptionZones : this.imbalanceZones;
             // Bid and ask zones are ended separately. Each side has its own dictionary in the
             // cache.
             this.EndSRZones(TradeSide.Bid, class2, type, bar);
@@ -252,7 +252,7 @@ namespace TelreVan
             else
             {
                 DateTime time;
-                if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.FixedTimesOfDay)
+                if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.Daily)
                 {
                     // On a tick within an existing bar, the session never changes. Only the first
                     // tick of a new bar can start a day.
@@ -296,7 +296,7 @@ namespace TelreVan
 
         public void SetSRZonesCache(List<ISRZone> zones, TradeSide side, int barIdx, SRZoneType type)
         {
-            if (type == SRZoneType.Absorption)
+            if (type == SRZoneType.AskIsResistance)
             {
                 // This replaces any zone list already cached for this bar and side. (int)side
                 // selects the per-side dictionary.
@@ -376,7 +376,7 @@ namespace TelreVan
                     IFootprintBar bar2 = pair.Value;
                     bool flag;
                     SessionBase item;
-                    if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.FixedTimesOfDay)
+                    if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.Daily)
                     {
                         // This is the same day-change rule as in RefreshModel, but it has no year
                         // check. The first bar (bar == null) always opens a session.

@@ -80,7 +80,7 @@ namespace TelreVan
 
             if (Indicator.IsRealtime)
             {
-                if ((Type == SRZoneType.AskIsResistance && Indicator.AbsorptionSRZoneAlert) || (Type == SRZoneType.BidIsResistance && Indicator.ImbalanceSRZoneAlert))
+                if ((Type == SRZoneType.AskIsResistance && ((IFootprintIndicator)Indicator).AbsorptionSRZoneAlert) || (Type == SRZoneType.AskIsSupport && ((IFootprintIndicator)Indicator).ImbalanceSRZoneAlert))
                 {
                     // In realtime, only zones that overlap none of the previous zones raise an
                     // alert, so a zone that persists across refreshes alerts once.
@@ -206,7 +206,7 @@ namespace TelreVan
         public bool CheckOnBarEnding(SRZoneType type, IFootprintBar __bar)
         {
             bool res = false;
-            if (type == SRZoneType.BidIsResistance)
+            if (type == SRZoneType.AskIsSupport)
             {
                 res = Side == TradeSide.Bid ? (Indicator.Compare(__bar.Hi, Hi) > 0) : (Indicator.Compare(__bar.Lo, Lo) < 0);
             }

@@ -3,15 +3,17 @@ using System;
 namespace TelreVan
 {
     /// <summary>
-    /// Bit flags. Value 2 is unused, so for example Notify | BuildModel is 5.
+    /// Bit flags, so for example Notify | BuildModel is 5.
     /// </summary>
     [Flags]
     public enum RefreshModelAction
     {
         None = 0,
         Notify = 1,
+        UpdateStatistics = 2,
         BuildModel = 4,
         ModelDataSeriesSync = 8,
-        ForceRefresh = 16
+        ForceRefresh = 16,
+        UpdateZones = 32
     }
 }

@@ -141,7 +141,7 @@ namespace TelreVan
 
     /// <summary>
     /// Combine members with bitwise OR and test them with &amp; or HasFlag. The values are single
-    /// bits, except that 4 is assigned to no member.
+    /// bits.
     /// </summary>
     [Flags]
     public enum FootprintRenderFlags
@@ -149,6 +149,7 @@ namespace TelreVan
         None = 0,
         Ladder = 1,
         BarPOC = 2,
+        Text = 4,
         BarVA = 8,
         Border = 16,
         Imbalance = 32,
@@ -157,10 +158,10 @@ namespace TelreVan
         BarStatistic = 256,
         SRZones = 512,
         /// <summary>
-        /// All is the sum of every member, 1 + 2 + 8 + 16 + 32 + 64 + 128 + 256 + 512 = 1019. A new
-        /// flag must be added here as well, or All will not include it.
+        /// All is the sum of every member, 1 + 2 + 4 + 8 + 16 + 32 + 64 + 128 + 256 + 512 = 1023. A
+        /// new flag must be added here as well, or All will not include it.
         /// </summary>
-        All = 2 + 8 + 16 + 32 + 64 + 128 + 256 + 512 + 1,
+        All = 2 + 4 + 8 + 16 + 32 + 64 + 128 + 256 + 512 + 1,
     }
 
     public enum FootprintStyle
@@ -250,6 +251,7 @@ namespace TelreVan
         SRZoneType Type { get; }
         List<ISRZone>[] Zones { get; }
         bool HasZones();
+        void Render(RenderArgs args);
     }
 
     public interface IController

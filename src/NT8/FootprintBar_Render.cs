@@ -232,7 +232,7 @@ namespace TelreVan.NT8
                 {
                     if (Indicator.ShowBarDelta ||
                         Indicator.ShowBarMinMaxDelta ||
-                        Indicator.ShowBarCumulativeOrderDelta ||
+                        Indicator.ShowBarCOT ||
                         Indicator.ShowBarDeltaPercent ||
                         Indicator.ShowBarVolume ||
                         Indicator.ShowBarAbsoluteDeltaAverage)
@@ -314,7 +314,7 @@ namespace TelreVan.NT8
                                     #endregion
 
                                     #region Render bar RangeOrderDelta
-                                    if (Indicator.ShowBarCumulativeOrderDelta)
+                                    if (Indicator.ShowBarCOT)
                                     {
                                         float yRangeStat;
                                         using (TextLayout tlLow = new TextLayout(Globals.DirectWriteFactory, barStatisticValueToString(COTLow), args.BarStatisticsTextFormat[BaseFootprintRenderArgs.TWO_COLUMNS_STATISTICS], STAT_H_PLACEHOLDER, STAT_V_PLACEHOLDER))
@@ -408,7 +408,7 @@ namespace TelreVan.NT8
 
                 #region Render bar POC
                 // A bar with no range (RangeTicks of zero) draws no POC.
-                if (Indicator.ShowBarPOCAlways && RangeTicks > 0 && args.Flags.HasFlag(FootprintRenderFlags.BarPOC))
+                if (Indicator.ShowBarPOC && RangeTicks > 0 && args.Flags.HasFlag(FootprintRenderFlags.BarPOC))
                 {
                     // Marks no more than ShowBarPOCCount levels. The first uses the main POC
                     // stroke and the rest use the multiple-POC stroke.
@@ -575,7 +575,7 @@ namespace TelreVan.NT8
             getRows()[(int)TradeSide.Bid].TryGetValue(kvp.Key, out volBid);
 
             getTradesNumbers().TryGetValue(kvp.Key, out number);
-            if (Indicator.FootprintPresentation[footprint].FootprintStyle == FootprintStyle.Type)
+            if (Indicator.FootprintPresentation[footprint].FootprintStyle == FootprintStyle.BidAsk)
             {
                 if (volAsk + volBid >= Indicator.DisplayValueFilter)
                     RenderBidAskTypeRow(footprint, kvp.Key, volBid, volAsk, number, yHi, yLo, args);
@@ -618,11 +618,11 @@ namespace TelreVan.NT8
             RectangleF rect = (RectangleF)SideBounds[footprint];
             FootprintPresentation presentation = Indicator.FootprintPresentation[footprint];
 
-            if (presentation.ClusterStyle == ClusterStyle.Volume || presentation.ClusterStyle == ClusterStyle.Histogram)
+            if (presentation.ClusterStyle == ClusterStyle.Brick || presentation.ClusterStyle == ClusterStyle.Histogram)
             {
                 // The width is at least one pixel, so a zero scale value still leaves a visible
                 // sliver. A MaxValue of zero would make the division produce infinity or NaN.
-                float width = Math.Max(1, presentation.ClusterStyle == ClusterStyle.Volume ? rect.Width : (float)Owner.GetClusterScaleValue(presentation, volBid, volAsk, number) / args.MaxValue[footprint] * rect.Width);
+                float width = Math.Max(1, presentation.ClusterStyle == ClusterStyle.Brick ? rect.Width : (float)Owner.GetClusterScaleValue(presentation, volBid, volAsk, number) / args.MaxValue[footprint] * rect.Width);
 
                 RectangleF backRect = new RectangleF(footprint == FootprintBaseMVC.LEFT_FOOTPRINT ? ((RectangleF)SideBounds[footprint]).Right - width : rect.Left, yHi, width, yLo - yHi);
 
@@ -795,9 +795,9 @@ namespace TelreVan.NT8
             RectangleF rect = (RectangleF)SideBounds[footprint];
             FootprintPresentation presentation = Indicator.FootprintPresentation[footprint];
 
-            if (presentation.ClusterStyle == ClusterStyle.Volume || presentation.ClusterStyle == ClusterStyle.Histogram)
+            if (presentation.ClusterStyle == ClusterStyle.Brick || presentation.ClusterStyle == ClusterStyle.Histogram)
             {
-                float width = presentation.ClusterStyle == ClusterStyle.Volume ? rect.Width : (float)Owner.GetClusterScaleValue(Indicator.FootprintPresentation[footprint], volBid, volAsk, number) / args.MaxValue[footprint] * rect.Width;
+                float width = presentation.ClusterStyle == ClusterStyle.Brick ? rect.Width : (float)Owner.GetClusterScaleValue(Indicator.FootprintPresentation[footprint], volBid, volAsk, number) / args.MaxValue[footprint] * rect.Width;
 
                 RectangleF backRect = new RectangleF(footprint == FootprintBaseMVC.LEFT_FOOTPRINT ? ((RectangleF)SideBounds[footprint]).Right - width : rect.Left, yHi, width, yLo - yHi);
                 if ((int)backRect.Height > 0 && (int)backRect.Width > 0)

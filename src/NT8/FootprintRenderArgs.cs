@@ -175,7 +175,7 @@ namespace TelreVan.NT8
 					sound = ((mzFootprint)Indicator).AbsoprtionSupportZoneSound;
 				}
 			}
-			else if ( type == SRZoneType.Imbalance )
+			else if ( type == SRZoneType.AskIsSupport )
 			{
 				if ( Side == TradeSide.Ask )
 				{

@@ -200,9 +200,9 @@ namespace TelreVan.NT8
 			return new SharpDX.RectangleF(r.X - x, r.Y - y, r.Width + 2 * x, r.Height + 2 * y);
 		}
 
-		public static System.Drawing.RectangleF JoinRectangleF(System.Drawing.RectangleF a, System.Drawing.RectangleF b)
+		public static SharpDX.RectangleF JoinRectangleF(SharpDX.RectangleF a, SharpDX.RectangleF b)
 		{
-			return System.Drawing.RectangleF.Union(a, b);
+			return SharpDX.RectangleF.Union(a, b);
 		}
 
 		public static SharpDX.DirectWrite.TextAlignment NinjaCellTextAlignmentToSharpDXTextAlignment(CellTextAlignment alignment)

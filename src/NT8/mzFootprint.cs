@@ -640,7 +640,7 @@ namespace TelreVan.NT8
             string message = "";
             // The sound alert fires only in Regular usage mode. The e-mail branch below does not
             // check the mode.
-            if (UsageMode == IndicatorsUsageMode.Regular)
+            if (UsageMode == IndicatorMode.Chart)
             {
                 if (UseImbalanceAlert)
                 {
@@ -667,7 +667,7 @@ namespace TelreVan.NT8
         public void NotifyAbsorption(double price, long volume, TradeSide side)
         {
             string message = "";
-            if (UsageMode == IndicatorsUsageMode.Regular)
+            if (UsageMode == IndicatorMode.Chart)
             {
                 if (UseAbsorptionAlert)
                 {
