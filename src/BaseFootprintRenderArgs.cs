@@ -9,7 +9,7 @@ namespace TelreVan
 /// </summary>
 public class BaseFootprintRenderArgs : RenderArgs
     {
-        protected IFootprintIndicator Indicator;
+        public IFootprintIndicator Indicator;
         public Dictionary<int, IFootprintBar> ChartBars;
         public FootprintRenderFlags Flags = FootprintRenderFlags.All;
         public int SidesCount;

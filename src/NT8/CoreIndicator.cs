@@ -497,7 +497,7 @@ namespace TelreVan.NT8
 
 		public float GetTickHeight() { return ChartScale != null ? (float) Math.Abs(ChartScale.GetYByValue(0) - ChartScale.GetYByValue(TickSize)) : 0; }
 
-		public float GetVerticalScale() { return chartScale != null ? (float) chartScale.MaxMinusMin : 0; }
+		public float GetVerticalScale() { return ChartScale != null ? (float) ChartScale.MaxMinusMin : 0; }
 
 		/// <summary>
 		/// y0/y1 are the ys of the two prices; the result is the distance between them.

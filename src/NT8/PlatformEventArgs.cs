@@ -32,7 +32,7 @@ namespace TelreVan.NT8
 			Side = e.MarketDataType == MarketDataType.Ask ? TradeSide.Ask : TradeSide.Bid;
 			MarketMaker = e.MarketMaker;
 			Position = e.Position;
-			Operation = e.Operation == Operation.Add ? OrderBookOperation.Insert : e.Operation == Operation.Update ? OrderBookOperation.Update : OrderBookOperation.Remove;
+			Operation = e.Operation == NinjaTrader.Cbi.Operation.Add ? OrderBookOperation.Insert : e.Operation == NinjaTrader.Cbi.Operation.Update ? OrderBookOperation.Update : OrderBookOperation.Remove;
 			Price = e.Price;
 			Time = e.Time;
 			Volume = e.Volume;
@@ -52,16 +52,7 @@ namespace TelreVan.NT8
 		public override MarketDepthResult OnMarketDepth(object e)
 		{
 			MarketDepthEventArgs args = e as MarketDepthEventArgs;
-			if (args == null)
-				return new MarketDepthResult();
-			if (args.IsReset)
-			{
-				Rows[(int) TradeSide.Ask].Clear();
-				Rows[(int) TradeSide.Bid].Clear();
-				MaxVolume = 0;
-				return new MarketDepthResult { Result = true, Price = args.Price };
-			}
-			return OnMarketDepth(new PlatformOrderBookEventArgs(args, null));
+			return args != null ? OnMarketDepth(new PlatformOrderBookEventArgs(args, this)) : new MarketDepthResult();
 		}
 	}
 }

@@ -435,7 +435,7 @@ namespace TelreVan.NT8
           LevelDirection direction = zeroBased ? ((value > 0.0) ? LevelDirection.Up : LevelDirection.Down) : ((value >= GetCurrentChartValue(value)) ? LevelDirection.Up : LevelDirection.Down);
           // Up levels take ResistanceLevelStroke and Down levels take LevelStroke. The new level
           // also takes the current LevelAlertEvent.
-          level = (LevelBase) new ContinuousLevel((IIndicator) this, owner, value, direction == LevelDirection.Up ? this.ResistanceLevelStroke : this.LevelStroke)
+          level = (LevelBase) new ContinuousLevel((ILevelsIndicator) this, owner, value, direction == LevelDirection.Up ? this.ResistanceLevelStroke : this.LevelStroke)
           {
             Event     = LevelAlertEvent,
             Direction = direction
