@@ -26,6 +26,16 @@ namespace TelreVan
 		public static readonly int MAX_VIEWITEMS_COUNT = 3000;
 		protected static readonly int MAX_TRADES_COUNT = 30000;
 
+		/// <summary>
+		/// Keeps the trades for RefreshView and holds their markers in a view limited to
+		/// ShowLastNTrades.
+		/// </summary>
+		public BigTradeBaseMVC(IIndicator Indicator)
+			: base(Indicator, STORE_TRADES)
+		{
+			TradesView = new BigTradesViewBase(Indicator as IBigTradesIndicator, (Indicator as IBigTradesIndicator).ShowLastNTrades);
+		}
+
 		public override void OnQuote(QuoteEventArgs e)
 		{
 			if (Indicator.CheckLicense(4) == false)

@@ -162,7 +162,7 @@ namespace TelreVan
 				// Markers whose bar starts right of the chart area are skipped, so the
 				// right-margin check below can never return for them.
 				if (this.x <= this.Owner.Indicator.GetChartRight()) {
-					this.y = (int)this.Owner.Indicator.imethod_1(price);
+					this.y = (int)this.Owner.Indicator.GetYByPrice(price);
 					if (this.Owner.Indicator.MarkerType == TradeMarkerType.Line) {
 						if (!this.Owner.Indicator.DrawOnRightMargin && this.x > this.Owner.Indicator.GetChartRight()) {
 							return;
@@ -192,7 +192,7 @@ namespace TelreVan
 				float left = this.Owner.Indicator.GetXByBarIdx(base.StartBarIdx) - barSpace / 2f;
 				float right = this.Owner.Indicator.GetXByBarIdx(base.StopBarIdx) + barSpace / 2f;
 				this.x = (int)this.Owner.Indicator.GetXByBarIdx(base.StopBarIdx);
-				this.y = (int)this.Owner.Indicator.imethod_1(base.POC);
+				this.y = (int)this.Owner.Indicator.GetYByPrice(base.POC);
 				float top;
 				float bottom;
 				this.Owner.Indicator.GetYsByPricePerTick(base.Hi, out top, out bottom);

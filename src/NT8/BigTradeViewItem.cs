@@ -93,7 +93,7 @@ namespace TelreVan.NT8
 			}
 
 			// Volume text goes only beside or above the line when volumes sit outside the shape;
-			// Center leaves the line without a label.
+			// Inside leaves the line without a label.
 			if ( position != VolumesPosition.OutsideLeft && position != VolumesPosition.OutsideRight )
 				return;
 
@@ -109,7 +109,7 @@ namespace TelreVan.NT8
 
 						// Right-aligned text ends at the line tip but never starts left of the bar
 						// body.
-						float volumeX = ( Owner.Indicator.VolumesPosition == VolumesPosition.OutsideLeft || Owner.Indicator.VolumesPosition == VolumesPosition.Center ) ? this.x + Owner.Indicator.GetBarWidth() : Math.Max( this.x + LINE_LENGTH - vTextLayout.Metrics.Width, this.x + Owner.Indicator.GetBarWidth() );
+						float volumeX = ( Owner.Indicator.VolumesPosition == VolumesPosition.OutsideLeft || Owner.Indicator.VolumesPosition == VolumesPosition.Inside ) ? this.x + Owner.Indicator.GetBarWidth() : Math.Max( this.x + LINE_LENGTH - vTextLayout.Metrics.Width, this.x + Owner.Indicator.GetBarWidth() );
 						// Volume bounds
 						VolumeBounds = new RectangleF( volumeX, (float)y - lineWidth / 2.0f - vTextLayout.Metrics.Height - 6f, vTextLayout.Metrics.Width, vTextLayout.Metrics.Height );
 
@@ -122,7 +122,7 @@ namespace TelreVan.NT8
 						using ( TextLayout iTextLayout = new TextLayout( NinjaTrader.Core.Globals.DirectWriteFactory, IcebergVolume.ToString(), tf, 500, 500 ) )
 						{
 
-							float icebergX = ( Owner.Indicator.VolumesPosition == VolumesPosition.OutsideLeft || Owner.Indicator.VolumesPosition == VolumesPosition.Center ) ? this.x + Owner.Indicator.GetBarWidth() : Math.Max( this.x + LINE_LENGTH - iTextLayout.Metrics.Width, this.x + Owner.Indicator.GetBarWidth() );
+							float icebergX = ( Owner.Indicator.VolumesPosition == VolumesPosition.OutsideLeft || Owner.Indicator.VolumesPosition == VolumesPosition.Inside ) ? this.x + Owner.Indicator.GetBarWidth() : Math.Max( this.x + LINE_LENGTH - iTextLayout.Metrics.Width, this.x + Owner.Indicator.GetBarWidth() );
 							// Volume bounds
 							IcebergVolumeBounds = new RectangleF( icebergX, (float)y + lineWidth / 2.0f + 6f, iTextLayout.Metrics.Width, iTextLayout.Metrics.Height + 2f );
 
@@ -303,8 +303,8 @@ namespace TelreVan.NT8
 				}
 
 				// With the POC line shown, outside labels are drawn by DrawLine, so the shape only
-				// labels itself for Center.
-				if ( position == VolumesPosition.Center || !showTradePOC )
+				// labels itself for Inside.
+				if ( position == VolumesPosition.Inside || !showTradePOC )
 					DrawVolumeForShape( args, position );
 			}
 
@@ -328,12 +328,12 @@ namespace TelreVan.NT8
             TextFormat tf = null;
 			RenderTarget rt = ( (Presentation)args.Presentation ).RenderTarget;
 
-            // A fixed-size format is needed unless Center with autoscale, which builds its own
+            // A fixed-size format is needed unless Inside with autoscale, which builds its own
             // format below.
-            if ( position != VolumesPosition.Center || !((mzBigTrade)Owner.Indicator).AutoscaleVolumeText )
+            if ( position != VolumesPosition.Inside || !((mzBigTrade)Owner.Indicator).AutoscaleVolumeText )
 				tf = ((mzBigTrade)Owner.Indicator).VolumeTextSimpleFont.ToDirectWriteTextFormat();
 
-			if ( position == VolumesPosition.Center )
+			if ( position == VolumesPosition.Inside )
 			{
 				if ( ((mzBigTrade)Owner.Indicator).AutoscaleVolumeText )
 				{

@@ -24,7 +24,8 @@ namespace TelreVan.NT8 {
     [CategoryOrder("Filters", 10)]
     [CategoryOrder("Presentation", 15)]
     [CategoryOrder("Other", 20)]
-    public class mzBigTrade : LevelsIndicator {
+    [TypeConverter(typeof(BigTradeTypeConverter))]
+    public class mzBigTrade : LevelsIndicator, IBigTradesIndicator {
 
         /////////////////////////////////
         // Filters properties
@@ -956,7 +957,7 @@ namespace TelreVan.NT8 {
             base.Render(chartControl, chartScale);
             // Nothing of this indicator is drawn unless the license check passes; the base
             // rendering above still runs.
-            if (CheckLicense(LICENSE_MODES.NT8_INDICATOR)) {
+            if (CheckLicense(4)) {
                 Brush bidBrush;
                 Brush askBrush;
 
@@ -1078,7 +1079,7 @@ namespace TelreVan.NT8 {
         /// </summary>
         public override void Notify(Trade trade) {
             string message = "";
-            if (UsageMode == IndicatorUsageMode.Realtime && UseBigTradeAlert) {
+            if (UsageMode == IndicatorMode.Chart && UseBigTradeAlert) {
                 string sound = trade.Side == TradeSide.Ask ? BuyBigTradeAlert : SellBigTradeAlert;
                 message = GetBigTradeMessage(trade);
                 // The alert id includes the trade id, so each trade raises its own alert. The
