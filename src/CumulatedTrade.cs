@@ -25,6 +25,8 @@ namespace TelreVan
             : base(trade)
         {
             this.CumulatedSide = trade.Side;
+            this.CumulatedVolume = trade.Volume;
+            this.CumulatedIcebergVolume = trade.IcebergVolume;
         }
 
         public override void Add(Trade trade)
