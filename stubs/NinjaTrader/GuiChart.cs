@@ -64,8 +64,20 @@ namespace NinjaTrader.Gui.Chart
 
 		public ChartControlProperties Properties { get; private set; }
 
-		/// <summary>The chart window that holds this control (null when it stands alone).</summary>
-		public Chart OwnerChart { get; set; }
+		private Chart ownerChart;
+
+		/// <summary>The chart window that holds this control (null when it stands alone). Setting it puts the control in the
+		/// window, so Window.GetWindow(Parent) finds the chart as on the platform.</summary>
+		public Chart OwnerChart
+		{
+			get { return ownerChart; }
+			set
+			{
+				ownerChart = value;
+				if (value != null && value.Content != this)
+					value.Content = this;
+			}
+		}
 
 		/// <summary>Width of one bar's body in pixels.</summary>
 		public double BarWidth { get; set; }
