@@ -925,7 +925,7 @@ namespace TelreVan.NT8 {
         [Display(Name = "'Reconstruct tape' apply", GroupName = "Orderflow", Order = 4, Description = "How to apply 'Reconstruct tape' option")]
         [Browsable(true)]
         public override OrderflowApplyMode OrderflowApplyMode {
-            get { return orderflowApplyMode; }
+            get { return base.OrderflowApplyMode; }
         }
 
 
