@@ -312,7 +312,7 @@ namespace TelreVan
                     this.RenderOpposite(e);
                     this.RenderIcebergsOpposite(e);
                 }
-                else if (((IVolumeDeltaIndicator)this.Indicator).VolumeMode == VolumeMode.Total)
+                else if (((IVolumeDeltaIndicator)this.Indicator).VolumeMode == VolumeMode.Volume)
                 {
                     this.RenderOpposite(e);
                 }

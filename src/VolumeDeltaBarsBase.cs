@@ -106,10 +106,10 @@ namespace TelreVan {
 
         public int ChartDelta {
             get {
-                if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode != DeltaMode.Bars) {
+                if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode != DeltaMode.Histogram) {
                     return this.Delta;
                 }
-                // Bars mode shows delta as a height, so the sign is dropped.
+                // Histogram mode shows delta as a height, so the sign is dropped.
                 return Math.Abs(this.Delta);
             }
         }
@@ -199,10 +199,10 @@ namespace TelreVan {
             if (((IVolumeDeltaIndicator)this.Indicator).VolumeDeltaMode != VolumeDeltaMode.Volume) {
                 return;
             }
-            if (((IVolumeDeltaIndicator)this.Indicator).VolumeColorCode == VolumeColorCode.Volume) {
-                // Centered volume scales color by total bar volume; other alignments draw bid and
+            if (((IVolumeDeltaIndicator)this.Indicator).VolumeColorCode == VolumeColorCode.UpDown) {
+                // Total alignment scales color by total bar volume; other alignments draw bid and
                 // ask apart, so they scale by the larger single side.
-                e.MaxColorValue[(int)((IVolumeDeltaIndicator)this.Indicator).VolumeColorCode] = ((IVolumeDeltaIndicator)this.Indicator).VolumeAlign == VolumeAlign.Center ? this.MaxVolume : this.MaxBidAskVolume;
+                e.MaxColorValue[(int)((IVolumeDeltaIndicator)this.Indicator).VolumeColorCode] = ((IVolumeDeltaIndicator)this.Indicator).VolumeAlign == VolumeAlign.Total ? this.MaxVolume : this.MaxBidAskVolume;
             }
             else if (((IVolumeDeltaIndicator)this.Indicator).VolumeColorCode == VolumeColorCode.Delta) {
                 e.MaxColorValue[(int)((IVolumeDeltaIndicator)this.Indicator).VolumeColorCode] = this.MaxAbsDelta;
@@ -214,14 +214,14 @@ namespace TelreVan {
 
         private void CalculateMaxValues(RenderArgs args) {
             Dictionary<int, IVolumeDeltaBar> dictionary = null;
-            // All scans every bar; in Delta mode every bar is scanned too, and only Visible in
+            // All scans every bar; in Delta mode every bar is scanned too, and only Chart (visible bars) in
             // Volume mode limits the scan to the adjusted visible range. Any other case leaves the
             // dictionary null and all maxima 0.
             if (((IVolumeDeltaIndicator)this.Indicator).BarMaxValue != BarMaxValue.All) {
                 if (((IVolumeDeltaIndicator)this.Indicator).VolumeDeltaMode == VolumeDeltaMode.Delta) {
                     dictionary = this.Bars;
                 }
-                else if (((IVolumeDeltaIndicator)this.Indicator).BarMaxValue == BarMaxValue.Visible) {
+                else if (((IVolumeDeltaIndicator)this.Indicator).BarMaxValue == BarMaxValue.Chart) {
                     dictionary = Enumerable.ToDictionary<KeyValuePair<int,IVolumeDeltaBar>,int,IVolumeDeltaBar>(Enumerable.Where<KeyValuePair<int, IVolumeDeltaBar>>(this.Bars, (Func<KeyValuePair<int, IVolumeDeltaBar>, bool>)(x => {
                         if (x.Key >= args.FromIndexAdjusted)
                             return x.Key <= args.ToIndexAdjusted;
@@ -263,9 +263,9 @@ namespace TelreVan {
                 IVolumeDeltaBar volumeDeltaBar;
                 if (this.Bars.TryGetValue(index, out volumeDeltaBar)) {
                     if (((IVolumeDeltaIndicator)this.Indicator).VolumeDeltaMode == VolumeDeltaMode.Volume) {
-                        // Center and Stacked both go to the else branch, which draws from zero up
+                        // Total and Stacked both go to the else branch, which draws from zero up
                         // to total volume.
-                        if (((IVolumeDeltaIndicator)this.Indicator).VolumeAlign != VolumeAlign.Center && ((IVolumeDeltaIndicator)this.Indicator).VolumeAlign != VolumeAlign.Stacked) {
+                        if (((IVolumeDeltaIndicator)this.Indicator).VolumeAlign != VolumeAlign.Total && ((IVolumeDeltaIndicator)this.Indicator).VolumeAlign != VolumeAlign.Stacked) {
                             if (((IVolumeDeltaIndicator)this.Indicator).VolumeAlign == VolumeAlign.Opposite) {
                                 if (((IVolumeDeltaIndicator)this.Indicator).VolumeMode == VolumeMode.Both || ((IVolumeDeltaIndicator)this.Indicator).VolumeMode == VolumeMode.Volume) {
                                     num1 = Math.Max(num1, (double)volumeDeltaBar.VolumeBySide(TradeSide.Ask));
@@ -289,9 +289,9 @@ namespace TelreVan {
                         }
                     }
                     else if (((IVolumeDeltaIndicator)this.Indicator).VolumeDeltaMode == VolumeDeltaMode.Delta) {
-                        if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode == DeltaMode.Bars) {
+                        if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode == DeltaMode.Histogram) {
                             double y = num1;
-                            // Bars mode draws delta as a size, so the top is the larger magnitude
+                            // Histogram mode draws delta as a size, so the top is the larger magnitude
                             // of DeltaHi and DeltaLo, e.g. Hi 120 and Lo -300 give 300.
                             int num3 = Math.Abs(volumeDeltaBar.DeltaHi);
                             int num4 = Math.Abs(volumeDeltaBar.DeltaLo);

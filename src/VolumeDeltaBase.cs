@@ -8,6 +8,11 @@ namespace TelreVan
 	{
         public VolumeDeltaBarsBase VolumeDeltaBars { get; protected set; }
 
+		public VolumeDeltaBase(IIndicator Indicator)
+			: base(Indicator, false)
+		{
+		}
+
 		public override void PropertyChangedEventHandler(object sender, PropertyChangedEventArgs e)
 		{
 			if (Model.HasModelAttribute(sender.GetType(), e.PropertyName))

@@ -26,6 +26,14 @@ namespace TelreVan
     public static readonly byte MaxVolumeAlpha = byte.MaxValue;
 
     /// <summary>
+    /// Trades are not stored: the bars keep their own sums and are never rebuilt from a trade list.
+    /// </summary>
+    /// <param name="Indicator">The volume delta indicator.</param>
+    public VolumeDeltaBaseMVC(IIndicator Indicator)
+      : base(Indicator, false)
+    { }
+
+    /// <summary>
     /// The volume delta model.
     /// </summary>
     public VolumeDeltaBarsBase VolumeDeltaBars { get; protected set; }
@@ -224,9 +232,10 @@ namespace TelreVan
           {
             switch (((IVolumeDeltaIndicator)Indicator).VolumeAlign)
             {
+              case VolumeAlign.Total:
               case VolumeAlign.Stacked:
-                // Stacked bars show bid and ask together, so the alert compares against the total
-                // volume.
+                // Total and stacked bars show bid and ask together, so the alert compares against
+                // the total volume.
                 return level.CheckAlert(VolumeDeltaBars.TotalVolume, e.Time);
 
               case VolumeAlign.Opposite:

@@ -36,8 +36,8 @@ namespace TelreVan.NT8
 			// In cumulative mode Hi and Lo are shifted by OpenDelta so the candle sits on the
 			// running total rather than on zero.
 			var hOff = ((IVolumeDeltaIndicator)Indicator).DeltaMode == DeltaMode.Cumulative ? OpenDelta : 0;
-			var yH = (float)Indicator.ValueToYF(Hi + hOff);
-			var yL = (float)Indicator.ValueToYF(Lo + hOff);
+			var yH = (float)Indicator.GetYByPrice(Hi + hOff);
+			var yL = (float)Indicator.GetYByPrice(Lo + hOff);
 			Bounds = new SharpDX.RectangleF((float)(x - w / 2), yH, (float)w, (float)(yL - yH));
 		}
 		
@@ -48,8 +48,8 @@ namespace TelreVan.NT8
 			
 			// The column height uses the absolute value, so negative deltas also rise upward from
 			// zero and only the colour shows the sign.
-			var height = Indicator.ValueToYF(Math.Abs(Close));
-			var zero = Indicator.ValueToYF(0);
+			var height = Indicator.GetYByPrice(Math.Abs(Close));
+			var zero = Indicator.GetYByPrice(0);
 			Bounds = new SharpDX.RectangleF((float)(x - w / 2), height, (float)w, (float)(zero - height));
 			
 			// A zero-height rectangle cannot be filled, so a bar whose Close is zero is drawn as a
@@ -87,8 +87,8 @@ namespace TelreVan.NT8
 			// The body always spans from the offset baseline to Close + offset, not from Open to
 			// Close. With OpenDelta 500 and Close -200 in cumulative mode, the body runs from 300
 			// to 500.
-			var ovBottom = Indicator.ValueToYF(Math.Max((double)hOff, Close + hOff));
-			var ovTop = Indicator.ValueToYF(Math.Min((double)hOff, Close + hOff));
+			var ovBottom = Indicator.GetYByPrice(Math.Max((double)hOff, Close + hOff));
+			var ovTop = Indicator.GetYByPrice(Math.Min((double)hOff, Close + hOff));
 			// Screen Y grows downward, so ovBottom holds the smaller Y and ovTop the larger; the
 			// body's Height is therefore ovTop - ovBottom and is positive whenever Close differs
 			// from zero.

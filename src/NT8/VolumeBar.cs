@@ -14,7 +14,7 @@ namespace TelreVan.NT8
 {
 	/// <summary>
 	/// Draws one bar's volume column. volume[0] is filled as the ask part and volume[1] as the bid
-	/// part, on the y scale given by imethod_1, where the y for 0.0 is the baseline.
+	/// part, on the y scale given by GetYByPrice, where the y for 0.0 is the baseline.
 	/// </summary>
 	public class VolumeBar : VolumeBarBase
 	{
@@ -26,9 +26,9 @@ namespace TelreVan.NT8
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
 			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
-			float y = Indicator.imethod_1((double)this.volume[0]);
-			float y2 = Indicator.imethod_1((double)(-(double)this.volume[1]));
-			float y3 = Indicator.imethod_1(0.0);
+			float y = Indicator.GetYByPrice((double)this.volume[0]);
+			float y2 = Indicator.GetYByPrice((double)(-(double)this.volume[1]));
+			float y3 = Indicator.GetYByPrice(0.0);
 			RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y, volumeDeltaBarWidth, y3 - y);
 			RectangleF val2 = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y3, volumeDeltaBarWidth, y2 - y3);
 			if (val2.Height > 0f)
@@ -60,9 +60,9 @@ namespace TelreVan.NT8
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
 			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
-			float y = Indicator.imethod_1((double)this.volume[0]);
-			float y2 = Indicator.imethod_1((double)this.volume[1]);
-			float y3 = Indicator.imethod_1(0.0);
+			float y = Indicator.GetYByPrice((double)this.volume[0]);
+			float y2 = Indicator.GetYByPrice((double)this.volume[1]);
+			float y3 = Indicator.GetYByPrice(0.0);
 			RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y2, volumeDeltaBarWidth, y3 - y2);
 			RectangleF val2 = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y - val.Height, volumeDeltaBarWidth, y3 - y);
 			if (val.Height > 0f)
@@ -88,8 +88,8 @@ namespace TelreVan.NT8
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
 			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
 			// The TradeSide.NA passed below is replaced by the side GetColorBase returns.
-			float y = Indicator.imethod_1((double)this.Volume);
-			float y2 = Indicator.imethod_1(0.0);
+			float y = Indicator.GetYByPrice((double)this.Volume);
+			float y2 = Indicator.GetYByPrice(0.0);
 			RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y, volumeDeltaBarWidth, y2 - y);
 			if (val.Height > 0f)
 			{
@@ -109,16 +109,16 @@ namespace TelreVan.NT8
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
 			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
-			float num = Indicator.imethod_1(0.0);
+			float num = Indicator.GetYByPrice(0.0);
 			if (this.iceberg[1] > 0)
 			{
-				float y = Indicator.imethod_1((double)(-this.iceberg[1]));
+				float y = Indicator.GetYByPrice((double)(-this.iceberg[1]));
 				RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, num, volumeDeltaBarWidth, y - num);
 				((Presentation)(object)e.Presentation).RenderTarget.FillRectangle(val, (Brush)(object)((mzVolumeDelta)(object)Indicator).SellIcebergVolumeBrushDx);
 			}
 			if (this.iceberg[0] > 0)
 			{
-				float y2 = Indicator.imethod_1((double)this.iceberg[0]);
+				float y2 = Indicator.GetYByPrice((double)this.iceberg[0]);
 				RectangleF val2 = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y2, volumeDeltaBarWidth, num - y2);
 				((Presentation)(object)e.Presentation).RenderTarget.FillRectangle(val2, (Brush)(object)((mzVolumeDelta)(object)Indicator).BuyIcebergVolumeBrushDx);
 			}
@@ -155,13 +155,13 @@ namespace TelreVan.NT8
 		}
 
 		/// <summary>
-		/// ColorByBar: strength is the segment volume (Volume for Total), and the side follows the
+		/// UpDown: strength is the segment volume (Volume for Total), and the side follows the
 		/// candle, so Close == Open counts as Ask. Otherwise strength is |Delta|, and a zero delta
 		/// counts as Ask.
 		/// </summary>
 		private void GetColorBase(TradeSide tradeSide, VolumeAlign volumeAlign, out int colorBase, out TradeSide colorSide)
 		{
-			if (((mzVolumeDelta)(object)Indicator).VolumeColorCode == VolumeColorCode.ColorByBar)
+			if (((mzVolumeDelta)(object)Indicator).VolumeColorCode == VolumeColorCode.UpDown)
 			{
 				colorBase = ((volumeAlign == VolumeAlign.Total) ? this.Volume : this.volume[(int)tradeSide]);
 				colorSide = ((!(Close < Open)) ? TradeSide.Ask : TradeSide.Bid);

@@ -25,7 +25,7 @@ namespace TelreVan.NT8
         /// </summary>
         public override void RenderZeroLine(RenderArgs e) { 
 			Presentation presentation = (Presentation)(object)((VolumeDeltaRenderArgs)(object)e).Presentation;
-			float y = Indicator.imethod_1(0.0);
+			float y = Indicator.GetYByPrice(0.0);
 			presentation.RenderTarget.DrawLine(new Vector2(e.Bounds.Left, y), new Vector2((float)presentation.ChartControl.CanvasRight, y), (SharpDX.Direct2D1.Brush)(object)presentation.ChartControl.Properties.AxisPen.BrushDX);
 		}
 
@@ -47,7 +47,7 @@ namespace TelreVan.NT8
         /// </summary>
         protected override DateTime CalcLevelStopTime(LevelBase level, int x)
         {
-            int x2 = Indicator.imethod_0((level as ContinuousLevel).StartTime);
+            int x2 = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
             int num = Math.Max(x - x2, (int)Indicator.GetBarSpace());
             if (x2 + num > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
             {

@@ -250,9 +250,9 @@ namespace TelreVan.NT8
         /// </summary>
         public override void Notify(Trade trade)
         {
-            if (UsageMode == IndicatorUsageMode.Chart)
+            if (UsageMode == IndicatorMode.Chart)
             {
-                VolumeDeltaBars vdb = ((VolumeDeltaMVC)IndicatorMVC).VolumeDeltaBars;
+                VolumeDeltaBarsBase vdb = ((VolumeDeltaMVC)IndicatorMVC).VolumeDeltaBars;
 
                 int barIdx = vdb.CurrentBarIdx;
                 // Set when the volume alert fires, so a single trade never raises both the volume
@@ -422,7 +422,7 @@ namespace TelreVan.NT8
         {
             switch(VolumeDeltaBarWidthMode)
             {
-                case VolumeDeltaBarWidthMode.AutoFitter: return GetBarWidth();
+                case VolumeDeltaBarWidthMode.Auto: return GetBarWidth();
                 case VolumeDeltaBarWidthMode.Custom: return VolumeDeltaBarWidth;
                 default: return 0;
             }
