@@ -130,11 +130,11 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 		RenderIteration = args.Iteration;
 		SharpDX.RectangleF rect = (SharpDX.RectangleF)Bounds;
 		SharpDX.Direct2D1.RenderTarget renderTarget = ((Presentation)args.Presentation).RenderTarget;
-		SharpDX.Direct2D1.Brush dx = ((ColorRenderArgs)args.ColorRender[GClass1.HISTORICAL_DOM]).ColorFunctionDx(args, GClass1.HISTORICAL_DOM, Descriptor.Side, Volume);
+		SharpDX.Direct2D1.Brush dx = ((ColorRenderArgs)args.ColorRender[MarketDepthBaseMVC.HISTORICAL_DOM]).ColorFunctionDx(args, MarketDepthBaseMVC.HISTORICAL_DOM, Descriptor.Side, Volume);
 		if (dx != null)
 		{
 			renderTarget.FillRectangle(rect, dx);
-			// Brushes are disposed only outside Static colour mode; in Static mode the colour
+			// Brushes are disposed only outside Solid colour mode; in Solid mode the colour
 			// function's brush is kept and reused.
 			if (Indicator.ColorMode != ColorMode.Solid)
 			{

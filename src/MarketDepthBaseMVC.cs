@@ -43,6 +43,14 @@ namespace TelreVan
 
 		private long iterationsCount;
 
+		public MarketDepthBaseMVC(IIndicator Indicator)
+			: base(Indicator)
+		{
+			this.Blocks = new Dictionary<int, MarketDepthBlocks>();
+			this.chartGrid = new SortedDictionary<double, double>();
+			this.rowsCoords = new Dictionary<double, System.Drawing.Point>();
+		}
+
 		// Body must be implemented in the child class.
 		protected abstract void RenderCumulative(RenderArgs args, TradeSide side, List<OrderBookPosition> __rows, long maxTotalVol);
 
@@ -264,11 +272,11 @@ namespace TelreVan
 
 			switch (_indicator.MarketDepthFilteringMode)
 			{
-				case MarketDepthFilteringMode.Relative:
+				case MarketDepthFilteringMode.Percentage:
 					{
 						if (_indicator.DisplayVolumePercentage > 0)
 						{
-							// Relative mode: the display threshold is the top
+							// Percentage mode: the display threshold is the top
 							// DisplayVolumePercentage of the range from 0 to MaxVolume. With
 							// MaxVolume 2000 and 30 percent, blocks need at least 1400. The
 							// product is computed in long arithmetic and truncated before
@@ -298,7 +306,7 @@ namespace TelreVan
 
 			switch (_indicator.MarketDepthFilteringMode)
 			{
-				case MarketDepthFilteringMode.Relative:
+				case MarketDepthFilteringMode.Percentage:
 					{
 						if (_indicator.ExtremeVolumePercentage <= 0)
 						{
@@ -1003,7 +1011,7 @@ namespace TelreVan
 
 			// This is read before OrderBook.OnMarketDepth, because that call may change
 			// FirstEvent.
-			_isFirstEvent = this.OrderBook.FirstEvent[(int)e.Side] != 0;
+			_isFirstEvent = this.OrderBook.FirstEvent[(int)e.Side];
 
 			_res = (MarketDepthResult)this.OrderBook.OnMarketDepth(e);
 
@@ -1206,7 +1214,7 @@ namespace TelreVan
 							// && binds tighter than ||, so a visible block is always reported. A
 							// migration block is reported only when ShowLiquidityMigration is on.
 							if (((IMarketDepthIndicator)this.Indicator).ShowLiquidityMigration &&
-								_kvp.Value.Migration != MigrationType.None || _kvp.Value.IsVisible())
+								_kvp.Value.Migration != Migration.None || _kvp.Value.IsVisible())
 							{
 								visuals.Add((ISimpleVisual)_kvp.Value);
 							}

@@ -114,7 +114,8 @@ namespace TelreVan
                 LeftBlock.Descriptor.StopBarIdx = Descriptor.StopBarIdx;
                 LeftBlock.Descriptor.StopTime = Descriptor.StopTime;
                 owner.RemoveBlock(this);
-                owner.Blocks[LeftBlock.Descriptor.StopBarIdx][LeftBlock.Descriptor.Price] = LeftBlock;
+                // RemoveBlock drops a bar left empty, so AddBlock brings the slot back if needed.
+                owner.AddBlock(LeftBlock, LeftBlock.Descriptor.StopBarIdx);
             }
             else
             {

@@ -688,7 +688,7 @@ namespace TelreVan
                     foreach (var pair in blocks)
                     {
                         if (((MarketDepthBlockBase)pair.Value).IsInside(pos.X, pos.Y))
-                            if ((Indicator as IMarketDepthIndicator).ShowLiquidityMigration && pair.Value.Migration != MarketDepthMigration.None || pair.Value.IsVisible())
+                            if ((Indicator as IMarketDepthIndicator).ShowLiquidityMigration && pair.Value.Migration != Migration.None || pair.Value.IsVisible())
                                 visuals.Add((ISimpleVisual)pair.Value);
                     }
                 }

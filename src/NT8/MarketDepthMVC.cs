@@ -96,7 +96,7 @@ namespace TelreVan.NT8
 
         public override MarketDepthBlockBase CreateAddBlock(QuoteEventArgs e, IMarketDepthBlock leftBlock)
         {
-            return new MarketDepthBlock(Indicator as IMarketDepthIndicator, this, e, leftBlock);
+            return new HistoricalDomLevelBlock(Indicator as IMarketDepthIndicator, this, e, leftBlock);
         }
 
         public override void OnMarketDepth(object e)
@@ -288,9 +288,9 @@ namespace TelreVan.NT8
                         brush = args.ColorRender[REALTIME_DOM].ColorFunctionDx(args, REALTIME_DOM, side, row.Volume);
                         args.Presentation.RenderTarget.FillRectangle(rect, brush);
 
-                        // Only in PerBar mode does the colour function return a shared brush; in
+                        // Only in Solid mode does the colour function return a shared brush; in
                         // every other mode the brush is created per call and must be disposed.
-                        if (((IMarketDepthIndicator) Indicator).LevelIIColorMode != LevelIIColorMode.PerBar)
+                        if (((IMarketDepthIndicator) Indicator).LevelIIColorMode != ColorMode.Solid)
                             brush?.Dispose();
                     }
 
@@ -310,7 +310,7 @@ namespace TelreVan.NT8
                         if ((((IMarketDepthIndicator) Indicator).LevelIIWidth > testLayout.Metrics.Width) &&
                             ((height * 1.4) > testLayout.Metrics.Height))
                         {
-                            var br = GetVolumeTextBrush(args, side, row.Volume).ToDxBrush(args.Presentation.RenderTarget);
+                            var br = GetVolumeTextBrush((MarketDepthBaseRenderArgs) args, side, row.Volume).ToDxBrush(args.Presentation.RenderTarget);
                             args.Presentation.RenderTarget.DrawTextLayout(
                                 new SharpDX.Vector2((float) (rightMargin - testLayout.Metrics.Width - 4),
                                     point.X), testLayout,

@@ -87,7 +87,7 @@ namespace TelreVan.NT8
 						break;
 					case OverallLiquidityMigrationType.OfferBidDelta:
 						PixelsPerValue = 0f;
-						if (Plot == LiquidityMigrationPlot.Marker)
+						if (Plot == LiquidityMigrationPlot.Line)
 						{
 							High = renderRange.Max((KeyValuePair<int, MarketDepthMigrationBase> x) => x.Value.EffectiveOffer - x.Value.EffectiveBid);
 							Low = renderRange.Min((KeyValuePair<int, MarketDepthMigrationBase> x) => x.Value.EffectiveOffer - x.Value.EffectiveBid);
@@ -229,9 +229,9 @@ namespace TelreVan.NT8
 				MarketDepthMigrationBase value;
 				if (Items.TryGetValue(i, out value))
 				{
-					// Candle items draw themselves through their own Render. Marker mode joins
+					// Candle items draw themselves through their own Render. Line mode joins
 					// each bar's offer minus bid with one line.
-					if (Plot != LiquidityMigrationPlot.Marker)
+					if (Plot != LiquidityMigrationPlot.Line)
 					{
 						if (Plot == LiquidityMigrationPlot.Candle)
 						{

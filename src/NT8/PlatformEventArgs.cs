@@ -32,7 +32,7 @@ namespace TelreVan.NT8
 			Side = e.MarketDataType == MarketDataType.Ask ? TradeSide.Ask : TradeSide.Bid;
 			MarketMaker = e.MarketMaker;
 			Position = e.Position;
-			Operation = e.Operation == Operation.Add ? OrderBookOperation.Insert : e.Operation == Operation.Update ? OrderBookOperation.Update : OrderBookOperation.Remove;
+			Operation = e.Operation == NinjaTrader.Cbi.Operation.Add ? OrderBookOperation.Insert : e.Operation == NinjaTrader.Cbi.Operation.Update ? OrderBookOperation.Update : OrderBookOperation.Remove;
 			Price = e.Price;
 			Time = e.Time;
 			Volume = e.Volume;
@@ -56,12 +56,28 @@ namespace TelreVan.NT8
 				return new MarketDepthResult();
 			if (args.IsReset)
 			{
-				Rows[(int) TradeSide.Ask].Clear();
-				Rows[(int) TradeSide.Bid].Clear();
-				MaxVolume = 0;
+				// The rows are taken off through the book's own Remove rule, which also brings
+				// MaxVolume back to 0 once both sides are empty.
+				foreach (TradeSide side in new[] { TradeSide.Ask, TradeSide.Bid })
+					while (Rows[(int) side].Count > 0)
+						OnMarketDepth(new RemoveFirstRow(side, args.Time));
 				return new MarketDepthResult { Result = true, Price = args.Price };
 			}
-			return OnMarketDepth(new PlatformOrderBookEventArgs(args, null));
+			return OnMarketDepth(new PlatformOrderBookEventArgs(args, this));
+		}
+
+		/// <summary>
+		/// Takes the best row off a side, as a platform Remove at position 0 would.
+		/// </summary>
+		private class RemoveFirstRow : OrderBookEventArgs
+		{
+			public RemoveFirstRow(TradeSide side, DateTime time)
+			{
+				Side = side;
+				Operation = OrderBookOperation.Remove;
+				Position = 0;
+				Time = time;
+			}
 		}
 	}
 }

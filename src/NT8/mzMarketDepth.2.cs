@@ -11,6 +11,7 @@ using NinjaTrader.Gui;
 using NinjaTrader.Gui.Chart;
 using SharpDX.Direct2D1;
 using NinjaTrader.Core;
+using NinjaTrader.NinjaScript;
 
 #endregion
 namespace TelreVan.NT8 {
@@ -130,7 +131,7 @@ namespace TelreVan.NT8 {
 
 		protected override void OnMarketDepth(MarketDepthEventArgs e)
 		{
-			OnMarketDepthX(e);
+			OnMarketDepthExceptionWrapper(e);
 		}
 
 		public override void Render(ChartControl chartControl, ChartScale chartScale) {
@@ -395,7 +396,7 @@ namespace TelreVan.NT8 {
 		public override void Notify(QuoteEventArgs e) {
 			// An alert needs all of the following: indicator usage mode, the alert switch on, and
 			// a sound file name that is not empty.
-			if (UsageMode == MarketDepthUsageMode.Indicator && UseAboveExpectedAlert &&
+			if (UsageMode == IndicatorMode.Chart && UseAboveExpectedAlert &&
 				!String.IsNullOrEmpty(AboveExpectedAlert)) {
 
 				// A quote must reach both the extreme threshold and the display threshold. So the
