@@ -378,9 +378,9 @@ namespace TelreVan
                     SessionBase item;
                     if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.Daily)
                     {
-                        // This is the same day-change rule as in RefreshModel, but it has no year
-                        // check. The first bar (bar == null) always opens a session.
-                        flag = (bar == null) || (this.Indicator.GetBarTime(bar.BarIdx).DayOfYear < this.Indicator.GetBarTime(bar2.BarIdx).DayOfYear);
+                        // This is the same day-change rule as in AddBar, with its year check. The
+                        // first bar (bar == null) always opens a session.
+                        flag = (bar == null) || (this.Indicator.GetBarTime(bar.BarIdx).DayOfYear < this.Indicator.GetBarTime(bar2.BarIdx).DayOfYear) || (this.Indicator.GetBarTime(bar.BarIdx).Year < this.Indicator.GetBarTime(bar2.BarIdx).Year);
                     }
                     else
                     {
