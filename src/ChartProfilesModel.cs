@@ -374,7 +374,7 @@ namespace TelreVan
         {
             ReadSettings();
             // Data is processed only when both a creation mode and a visible profile type are set.
-            this.State = this.Creation != ProfileCreation.None && (this.Indicator as IVolumeProfileIndicator).ShowProfileType != ProfileType.None ? ModelState.ProcessingData : ModelState.NotProcessingData;
+            this.State = this.Creation != ProfileCreation.None && (this.Indicator as IVolumeProfileIndicator).ShowProfileType != ProfileType.None ? ModelState.ProcessingData : ModelState.CollectingData;
 
             // With no creation mode the existing profiles are kept, so a level-size change must
             // re-aggregate them in place.
@@ -601,7 +601,7 @@ namespace TelreVan
         {
             base.OnDataEvent(e);
             if (this.State == ModelState.ProcessingData
-               || (this.State == ModelState.NotProcessingData && this.Indicator.ModelIncrementRefresh == ModelIncrementRefresh.HistoricalRealtime))
+               || (this.State == ModelState.CollectingData && this.Indicator.ModelIncrementRefresh == ModelIncrementRefresh.HistoricalRealtime))
             {
                 if (this.firstDataEvent == true)
                 {
@@ -625,7 +625,7 @@ namespace TelreVan
             {
                 if (e.FirstTickOfBar && this.Data.Count() > 1)
                 {
-                    MarketDataItem dataItem = this.Data.ElementAt(this.Data.Count() - 2) as MarketDataItem;
+                    ProfileBase dataItem = this.Data.ElementAt(this.Data.Count() - 2) as ProfileBase;
                     if (dataItem.BeginBarIdx > lastProcessedBarIdx)
                     {
                         foreach (Profile2 profile in base.ProcessDataItem(dataItem))
@@ -701,7 +701,7 @@ namespace TelreVan
 
                 for (int i = LastN; i > 0; --i)
                     if (this.Count() >= i)
-                        Joined.AddModelItem(this.ElementAt(Count() - i));
+                        Joined.AddModelItem(this.ElementAt(this.Count() - i));
                 AddDataEventSubscriber(Joined);
             }
         }

@@ -24,6 +24,8 @@ namespace TelreVan
 		public bool IsFirstBarOfSession { get { return _isFirstBarOfSession; } protected set { _isFirstBarOfSession = value; } }
 		public IDataItem Prior { get { return _prior; } protected set { _prior = value; } }
 		public virtual long Volume { get { return _volume; } protected set { _volume = value; } }
+		public int BeginBarIdx { get; protected set; }
+		public DateTime Begin { get; protected set; }
 
 		public DataItem(IIndicator indicator, IDataItem prior)
 		{

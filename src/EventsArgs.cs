@@ -48,6 +48,10 @@ namespace TelreVan
 		public bool FirstBarOfSession { get; set; }
 		public bool FirstOneMinuteBar { get; set; }
 		public bool OneMinuteBarOnClose { get; set; }
+		/// <summary>
+		/// Set while the indicator is not working (outside its working time).
+		/// </summary>
+		public bool Idle { get; set; }
 	}
 
 	public abstract class OrderBookEventArgs

@@ -113,7 +113,7 @@ namespace TelreVan
 			{
 				VolumeProfileBaseRenderArgs volumeProfileBaseRenderArgs = (VolumeProfileBaseRenderArgs)args;
 				volumeProfileBaseRenderArgs.IsPixelsPerContractGlobal = true;
-				if (((IVolumeProfileIndicator)Indicator).ProfileMode == ProfileMode.LadderVolume || ((IVolumeProfileIndicator)Indicator).ProfileMode == ProfileMode.BuySell || ((IVolumeProfileIndicator)Indicator).ProfileMode == ProfileMode.VolumeDelta)
+				if (((IVolumeProfileIndicator)Indicator).ProfileMode == ProfileMode.Volume || ((IVolumeProfileIndicator)Indicator).ProfileMode == ProfileMode.BuySell || ((IVolumeProfileIndicator)Indicator).ProfileMode == ProfileMode.VolumeDelta)
 				{
 					List<IViewItem> list = (from x in Views
 					where ((Profile2)x.ModelItem).POCVolume == MaxLadderVolume
@@ -139,9 +139,9 @@ namespace TelreVan
 					}
 				}
 			}
-			// Only the last ShowLastProfilesCount profiles are drawn unless creation is from the
-			// data window or composite, or the count is -1.
-			int num = (((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.FromDataWindow || ((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.Composite || ((IVolumeProfileIndicator)Indicator).ShowLastProfilesCount == -1) ? 0 : (Views.Count - Math.Min(((IVolumeProfileIndicator)Indicator).ShowLastProfilesCount, Views.Count));
+			// Only the last ShowLastProfilesCount profiles are drawn unless creation is
+			// custom or composite, or the count is -1.
+			int num = (((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.Custom || ((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.Composite || ((IVolumeProfileIndicator)Indicator).ShowLastProfilesCount == -1) ? 0 : (Views.Count - Math.Min(((IVolumeProfileIndicator)Indicator).ShowLastProfilesCount, Views.Count));
 			if (args.RenderViewsCount > -1)
 			{
 				// A non-negative RenderViewsCount can narrow the drawn set further, never widen

@@ -46,7 +46,7 @@ namespace TelreVan
 
         private long maxAbsDelta;
 
-        private List<TPOPeriod> list_0;
+        private List<TPOPeriod> tpoSplits;
 
         private int endBarIdx;
 
@@ -97,19 +97,19 @@ namespace TelreVan
             private set;
         }
 
-        public List<TPOPeriod> List_0
+        public List<TPOPeriod> TPOSplits
         {
             get
             {
-                return list_0;
+                return tpoSplits;
             }
             private set
             {
-                list_0 = value;
+                tpoSplits = value;
             }
         }
 
-        public SortedDictionary<double, List<TPOPeriod>> SortedDictionary_0
+        public SortedDictionary<double, List<TPOPeriod>> TPOLadder
         {
             get;
             private set;
@@ -494,8 +494,8 @@ namespace TelreVan
             // Ids come from a static counter shared by all profiles and are not thread-safe.
             Id = ++lastId;
             TPOPeriods_0 = new TPOPeriods(Indicator);
-            List_0 = new List<TPOPeriod>();
-            SortedDictionary_0 = new SortedDictionary<double, List<TPOPeriod>>();
+            TPOSplits = new List<TPOPeriod>();
+            TPOLadder = new SortedDictionary<double, List<TPOPeriod>>();
             onTPOLetter_0 = new OnTPOLetter(OnTPOLetterAdded);
             Deltas = new SortedDictionary<double, long>();
             VWAPs = new SortedDictionary<int, double>();
@@ -551,8 +551,8 @@ namespace TelreVan
             IBHigh = double.MinValue;
             IBLow = double.MaxValue;
             TPOPeriods_0.Clear();
-            List_0.Clear();
-            SortedDictionary_0.Clear();
+            TPOSplits.Clear();
+            TPOLadder.Clear();
             TPOLettersCount = 0;
             TPO_VAL = 0d;
             TPO_VAH = 0d;
@@ -676,9 +676,9 @@ namespace TelreVan
             }
             EndBarIdx = e.BarIdx;
             mean[e.BarIdx] = e.Price;
-            // Trades within the first Int32_0 minutes after Begin define the opening range.
+            // Trades within the first TPOInitialBalancePeriod minutes after Begin define the opening range.
             // Minutes are rounded, so a trade at 29.6 minutes counts as 30.
-            if (Math.Round(e.Time.Subtract(Begin).TotalMinutes) < (double)((IVolumeProfileIndicator)Indicator).Int32_0)
+            if (Math.Round(e.Time.Subtract(Begin).TotalMinutes) < (double)((IVolumeProfileIndicator)Indicator).TPOInitialBalancePeriod)
             {
                 IBLow = Math.Min(IBLow, e.Price);
                 IBHigh = Math.Max(IBHigh, e.Price);
@@ -699,7 +699,7 @@ namespace TelreVan
             // Derived values are recomputed only while data is being processed, or once
             // initialized in historical-plus-realtime refresh mode, and only when a view item
             // exists.
-            if ((Model.State == ModelState.ProcessingData || (Model.State == ModelState.Initialized && Indicator.ModelIncrementRefresh == ModelIncrementRefresh.HistoricalRealtime)) && ViewItem != null)
+            if ((Model.State == ModelState.ProcessingData || (Model.State == ModelState.CollectingData && Indicator.ModelIncrementRefresh == ModelIncrementRefresh.HistoricalRealtime)) && ViewItem != null)
             {
                 CalculatePerDataEventAttributes(e);
                 // A new low re-anchors the bands, so the TPO bands are rebuilt as well.
@@ -757,13 +757,13 @@ namespace TelreVan
 
         private void CalculateTPOAttributes()
         {
-            // TPO data is rebuilt only for the All and OverAll profile types.
+            // TPO data is rebuilt only for the TPO and All profile types.
             switch (((ChartProfilesModel)Model).GetShowProfileType())
             {
                 default:
                     return;
                 case ProfileType.All:
-                case ProfileType.OverAll:
+                case ProfileType.TPO:
                     break;
             }
             if (IsTPOSplit())
@@ -883,7 +883,7 @@ namespace TelreVan
                 {
                     // TPO events are taken to be in time order; the first one past the
                     // opening-range window ends the scan.
-                    if (Math.Round(item4.Key.Subtract(Begin).TotalMinutes) >= (double)((IVolumeProfileIndicator)Indicator).Int32_0)
+                    if (Math.Round(item4.Key.Subtract(Begin).TotalMinutes) >= (double)((IVolumeProfileIndicator)Indicator).TPOInitialBalancePeriod)
                     {
                         break;
                     }
@@ -1136,11 +1136,11 @@ namespace TelreVan
             // Letters are counted only on the first rebuild, while the count is still zero; later
             // rebuilds keep the count from the earlier pass and from OnTPOLetterAdded.
             bool flag = TPOLettersCount == 0;
-            List_0.Clear();
+            TPOSplits.Clear();
             foreach (TPOPeriod item in TPOPeriods_0)
             {
                 TPOPeriod item2 = new TPOPeriod(item.Index, item.Open);
-                List_0.Add(item2);
+                TPOSplits.Add(item2);
                 foreach (KeyValuePair<double, DateTime> block in item.Blocks)
                 {
                     // Every tick of a period falling in one band collapses to a single block,
@@ -1161,23 +1161,23 @@ namespace TelreVan
         protected void RebuildTPOLadder()
         {
             bool flag = TPOLettersCount == 0;
-            SortedDictionary_0.Clear();
+            TPOLadder.Clear();
             foreach (TPOPeriod period in TPOPeriods_0)
             {
                 foreach (KeyValuePair<double, DateTime> block in period.Blocks)
                 {
                     double key = (((ChartProfilesModel)Model).TicksPerLevel != 1) ? GetClusterLow(block.Key) : block.Key;
-                    if (!SortedDictionary_0.ContainsKey(key))
+                    if (!TPOLadder.ContainsKey(key))
                     {
-                        SortedDictionary_0[key] = new List<TPOPeriod>();
+                        TPOLadder[key] = new List<TPOPeriod>();
                     }
                     // When levels are aggregated, one period counts at most once per band, so a
                     // letter spanning several ticks of a band is not counted several times.
-                    if (((ChartProfilesModel)Model).TicksPerLevel != 1 && SortedDictionary_0[key].Exists((TPOPeriod x) => x.Letter == period.Letter))
+                    if (((ChartProfilesModel)Model).TicksPerLevel != 1 && TPOLadder[key].Exists((TPOPeriod x) => x.Letter == period.Letter))
                     {
                         continue;
                     }
-                    SortedDictionary_0[key].Add(period);
+                    TPOLadder[key].Add(period);
                     if (flag)
                     {
                         TPOLettersCount++;
@@ -1193,22 +1193,22 @@ namespace TelreVan
         /// </summary>
         protected void CalcTPO_VA()
         {
-            if (SortedDictionary_0.Count > 0)
+            if (TPOLadder.Count > 0)
             {
                 // Example: 40 letters at 70 percent gives a target of 28 letters.
                 int vaLettersCount = (int)Math.Round((double)(TPOLettersCount * ((IVolumeProfileIndicator)Indicator).TPO_VAPercentage / 100f));
-                int lettersCount = SortedDictionary_0.Max((KeyValuePair<double, List<TPOPeriod>> x) => x.Value.Count);
+                int lettersCount = TPOLadder.Max((KeyValuePair<double, List<TPOPeriod>> x) => x.Value.Count);
                 // When several levels tie for the most letters, the lowest-priced one is taken as
                 // the POC, because the dictionary is sorted ascending.
-                TPO_VAL = (TPO_POC = SortedDictionary_0.First((KeyValuePair<double, List<TPOPeriod>> y) => y.Value.Count == lettersCount).Key);
+                TPO_VAL = (TPO_POC = TPOLadder.First((KeyValuePair<double, List<TPOPeriod>> y) => y.Value.Count == lettersCount).Key);
                 TPO_VAH = ((((ChartProfilesModel)Model).TicksPerLevel <= 1) ? TPO_VAL : GetClusterHigh(TPO_VAL));
-                List<double> list = SortedDictionary_0.Keys.ToList();
+                List<double> list = TPOLadder.Keys.ToList();
                 int index = list.IndexOf(TPO_POC);
                 int num = index;
                 while (lettersCount < vaLettersCount)
                 {
-                    int num2 = (num >= SortedDictionary_0.Count - 1) ? 0 : SortedDictionary_0[list[num + 1]].Count;
-                    int num3 = (index <= 0) ? 0 : SortedDictionary_0[list[index - 1]].Count;
+                    int num2 = (num >= TPOLadder.Count - 1) ? 0 : TPOLadder[list[num + 1]].Count;
+                    int num3 = (index <= 0) ? 0 : TPOLadder[list[index - 1]].Count;
                     // A tie goes to the lower side. The upper index and the lower index move
                     // independently.
                     if (num2 > num3 && num2 > 0)

@@ -15,8 +15,6 @@ namespace TelreVan
 		private readonly SortedDictionary<double, long> _Ladder;
 		private readonly SortedDictionary<double, long>[] _LadderBidAsk;
 
-		public int BeginBarIdx { get; protected set; }
-		public DateTime Begin { get; protected set; }
 		public DateTime End { get; protected set; }
 
 		public double High { get; private set; }

@@ -265,6 +265,8 @@ namespace TelreVan
         bool IsFirstBarOfSession { get; }
         IDataItem Prior { get; }
         long Volume { get; }
+        DateTime Begin { get; }
+        int BeginBarIdx { get; }
 
         void OnDataEvent(IMarketDataEvent e);
         void Clear();

@@ -32,6 +32,14 @@ namespace TelreVan
             protected set { stackedProfileViewModels = value; }
         }
 
+        public VolumeProfileBaseMVC(IIndicator Indicator) : base(Indicator)
+        {
+            lastTime = DateTime.MinValue;
+            // The subclass fills every slot, since Dispose, PropertyChangedEventHandler and
+            // OnExecution index all STACKED_COUNT entries.
+            StackedProfileViewModels = new ViewModel[STACKED_COUNT];
+        }
+
         public override void Dispose()
         {
             chartProfilesViewModel.Dispose();
@@ -108,6 +116,12 @@ namespace TelreVan
         }
 
         public override void ForceAddToModel() { }
+
+        /// <summary>
+        /// The profile models are built by their view models in PrepareViewModel and fed by
+        /// OnExecution, so there is nothing more to refresh here.
+        /// </summary>
+        public override void RefreshModel(RefreshModelArgs args) { }
 
         /// <summary>
         /// Stacked bounds are recomputed on every render, so changes to the margins or visibility
@@ -241,7 +255,7 @@ namespace TelreVan
         {
             try
             {
-                if (e.LeftButton == MouseButtonState.Pressed && ((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.By_Mouse)
+                if (e.LeftButton == MouseButtonState.Pressed && ((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.Custom)
                 {
                     Point eventPoint = GetPosition(e);
 
@@ -341,7 +355,7 @@ namespace TelreVan
                         List<IViewItem> intersects = new List<IViewItem>();
                         foreach (IViewItem item in ChartProfilesViewModel.View)
                         {
-                            if (item.Bounds.Contains(eventPoint))
+                            if (((RectangleF)item.Bounds).Contains(eventPoint))
                             {
                                 intersects.Add(item);
                             }

@@ -194,7 +194,7 @@ namespace TelreVan
 			base.VisualsAtPosition(pos, visuals);
 			foreach (IViewItem current in ChartProfilesViewModel.View)
 			{
-				if (current.IsInside((float)pos.X, (float)pos.Y))
+				if (current.IsInside(pos.X, pos.Y))
 				{
 					visuals.Add((IVisual)current);
 				}
@@ -233,8 +233,8 @@ namespace TelreVan
 		{
 			try
 			{
-				// Mouse editing only works when profiles are created from the data window.
-				if (e.LeftButton == MouseButtonState.Pressed && ((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.FromDataWindow)
+				// Mouse editing only works when profiles are created as Custom.
+				if (e.LeftButton == MouseButtonState.Pressed && ((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.Custom)
 				{
 					Point pos = GetPosition(e);
 					if (ControlState == ControlState.Resizing)
@@ -298,7 +298,7 @@ namespace TelreVan
 							}
 							if (profileViewItemBase.ShowVAHVALButtonBounds.Contains(pos))
 							{
-								((IVolumeProfileIndicator)Indicator).LevelMode_0 = (profileViewItemBase.VAHMode = (profileViewItemBase.VALMode = (LevelMode)NextEnumValue<LevelMode>(profileViewItemBase.VAHMode)));
+								((IVolumeProfileIndicator)Indicator).VAHVALMode = (profileViewItemBase.VAHMode = (profileViewItemBase.VALMode = (LevelMode)NextEnumValue<LevelMode>(profileViewItemBase.VAHMode)));
 								return;
 							}
 							if (profileViewItemBase.DeleteButtonBounds.Contains(pos))
@@ -314,7 +314,7 @@ namespace TelreVan
 						List<IViewItem> list = new List<IViewItem>();
 						foreach (IViewItem current in ChartProfilesViewModel.View)
 						{
-							if (current.Bounds.Contains(pos))
+							if (((RectangleF)current.Bounds).Contains(pos))
 							{
 								list.Add(current);
 							}

@@ -46,7 +46,7 @@ namespace TelreVan.NT8
         protected override void CreateGraphics()
         {
             // The button font is fixed at Arial 9 and never follows the indicator's font settings.
-            ButtonsFont = new SimpleFont { Family = new FontFamily("Arial"), Size = 9 };
+            ButtonsFont = new SimpleFont { Family = new System.Windows.Media.FontFamily("Arial"), Size = 9 };
 
             tfControlButton = ButtonsFont.ToDirectWriteTextFormat();
             tfControlButton.TextAlignment = TextAlignment.Leading;

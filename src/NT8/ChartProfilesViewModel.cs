@@ -32,7 +32,7 @@ namespace TelreVan.NT8
             {
                 // Chart-attribute changes only recalculate when Creation stays Original before and
                 // after the change. Any other combination rebuilds the profiles completely.
-                if (((ChartProfilesModel)Model).Creation == ProfileCreation.Original && previousCreation == ProfileCreation.Original)
+                if (((ChartProfilesModel)Model).Creation == ProfileCreation.Custom && previousCreation == ProfileCreation.Custom)
                 {
                     Model.CalculateOptimizedAndOverallAttributes();
                 }

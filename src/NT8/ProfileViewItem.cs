@@ -167,8 +167,8 @@ namespace TelreVan.NT8
                         }
                         else if (prev > 0 && Math.Round((currentPrice - prev) / Indicator.__TickSize)>((IVolumeProfileIndicator)Indicator).TicksPerLevel)
                         {
-                            geometrySink.AddLine(new Vector2(initialLinePosition,Indicator.GetYByValue(prev + Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
-                            geometrySink.AddLine(new Vector2(initialLinePosition, Indicator.GetYByValue(currentPrice - Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
+                            geometrySink.AddLine(new Vector2(initialLinePosition,Indicator.GetYByPrice(prev + Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
+                            geometrySink.AddLine(new Vector2(initialLinePosition, Indicator.GetYByPrice(currentPrice - Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
                         }
                         geometrySink.AddLine(new Vector2(volumePixels, px));
                         // prev holds the cluster high, not the cluster key, so the gap test
@@ -204,7 +204,7 @@ namespace TelreVan.NT8
                 using (GeometrySink geometrySink = path.Open())
                 {
                     geometrySink.BeginFigure(points[0], FigureBegin.Hollow);
-                    geometrySink.AddLines(points);
+                    geometrySink.AddLines(Array.ConvertAll(points, p => (SharpDX.Mathematics.Interop.RawVector2)p));
                     geometrySink.EndFigure(FigureEnd.Open);
                     geometrySink.Close();
                     e.Presentation.RenderTarget.DrawGeometry(path, brush);
@@ -223,7 +223,7 @@ namespace TelreVan.NT8
                 using (GeometrySink geometrySink = path.Open())
                 {
                     geometrySink.BeginFigure(points[0], FigureBegin.Filled);
-                    geometrySink.AddLines(points);
+                    geometrySink.AddLines(Array.ConvertAll(points, p => (SharpDX.Mathematics.Interop.RawVector2)p));
                     geometrySink.EndFigure(FigureEnd.Open);
                     geometrySink.Close();
                     e.Presentation.RenderTarget.FillGeometry(path, brush);
@@ -283,8 +283,8 @@ namespace TelreVan.NT8
                         }
                         else if (prev > 0 && Math.Round((price2 - prev) / Indicator.__TickSize) > ((IVolumeProfileIndicator)Indicator).TicksPerLevel)
                         {
-                            geometrySink.AddLine(new Vector2(initialLinePosition, Indicator.GetYByValue(prev + Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
-                            geometrySink.AddLine(new Vector2(initialLinePosition, Indicator.GetYByValue(price2 - Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
+                            geometrySink.AddLine(new Vector2(initialLinePosition, Indicator.GetYByPrice(prev + Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
+                            geometrySink.AddLine(new Vector2(initialLinePosition, Indicator.GetYByPrice(price2 - Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
                         }
 
                         geometrySink.AddLine(new Vector2(v3.X, v3.Y));
@@ -572,7 +572,7 @@ namespace TelreVan.NT8
             }           
             RectangleF bounds = Bounds;
 
-            var py = Indicator.GetYByValue(price);
+            var py = Indicator.GetYByPrice(price);
             var tf = ProfilePosition == ProfilePosition.Left ? ((VolumeProfileRenderArgs)e).tfLabelRight : ((VolumeProfileRenderArgs)e).tfLabelLeft;
             if (levelMode == LevelMode.Naked || levelMode == LevelMode.Extended)
             {
@@ -718,7 +718,7 @@ namespace TelreVan.NT8
         /// </summary>
         protected override void RenderTPORow(RenderArgs e, double price, RectangleF bounds)
         {
-            if (((VolumeProfileRenderArgs)e).tfTPO != null)
+            if (((VolumeProfileRenderArgs)e).tfTPOLetter != null)
             {
                 float x = TPOPosition == ProfilePosition.Left ? bounds.Left : (bounds.Right - bounds.Width);
 
@@ -736,7 +736,7 @@ namespace TelreVan.NT8
                     }
                     else
                     {
-                        using (TextLayout textLayout = new TextLayout(Globals.DirectWriteFactory, period.Letter.ToString(), ((VolumeProfileRenderArgs)e).tfTPO, bounds.Width, bounds.Height))
+                        using (TextLayout textLayout = new TextLayout(Globals.DirectWriteFactory, period.Letter.ToString(), ((VolumeProfileRenderArgs)e).tfTPOLetter, bounds.Width, bounds.Height))
                         {
                             var brush = ((IVolumeProfileIndicator)Indicator).TPORotateColors ? ((VolumeProfileRenderArgs)e).TPOPeriodIndexToBrush(period.Index) : ((VolumeProfileRenderArgs)e).TPOPeriodIndexToBrush(0);
                             if(brush != null)
@@ -754,7 +754,7 @@ namespace TelreVan.NT8
         /// </summary>
         protected override void RenderTPOSplit(RenderArgs e, TPOPeriod split, RectangleF bounds)
         {
-            if (((VolumeProfileRenderArgs)e).tfTPO != null)
+            if (((VolumeProfileRenderArgs)e).tfTPOLetter != null)
             {
                 float x = this.TPOPosition == ProfilePosition.Left ? bounds.Left : (bounds.Right - bounds.Width);
                 var first = true;
@@ -781,7 +781,7 @@ namespace TelreVan.NT8
                     }
                     else
                     {
-                        using (TextLayout textLayout = new TextLayout(Globals.DirectWriteFactory, split.Letter.ToString(), ((VolumeProfileRenderArgs)e).tfTPO, bounds.Width, yy - y))
+                        using (TextLayout textLayout = new TextLayout(Globals.DirectWriteFactory, split.Letter.ToString(), ((VolumeProfileRenderArgs)e).tfTPOLetter, bounds.Width, yy - y))
                         {
                             var brush = ((IVolumeProfileIndicator)Indicator).TPORotateColors ? ((VolumeProfileRenderArgs)e).TPOPeriodIndexToBrush(split.Index) : ((VolumeProfileRenderArgs)e).TPOPeriodIndexToBrush(0);
                             if (brush != null)
@@ -802,7 +802,7 @@ namespace TelreVan.NT8
             float firstLineY;
             float lastLineY;
             double poc = 0;
-            if (((IVolumeProfileIndicator)Indicator).TPOShowVA)
+            if (((IVolumeProfileIndicator)Indicator).TPOShowVAHVAL)
             { //VA                                                            
                 clusterHigh = ((Profile2)ModelItem).GetClusterHigh(((Profile2)ModelItem).TPO_VAH);
                 Indicator.GetYsAroundPrices(clusterHigh, ((Profile2)ModelItem).TPO_VAL, out firstLineY, out lastLineY);
@@ -855,13 +855,13 @@ namespace TelreVan.NT8
         protected override void AutoscaleTextFormatsTPO(RenderArgs e, ref float tpoCellMaxWidth, float tpoCellHeight)
         {
             TextFormat autoscaleTF;
-            var newBounds = Helper.AutoscaleTextFormat("W", AutoscaleTextFormatType.Vertical, 0, tpoCellHeight, ((ChartProfilesView)View).tfTPO, FONT_SIZE_TPO, MAX_FONT_SIZE_DEFAULT, MAX_FONT_SIZE_SQUARE, out autoscaleTF);
+            var newBounds = Helper.AutoscaleTextFormat("W", AutoscaleTextFormatType.Vertical, 0, tpoCellHeight, ((ChartProfilesView)View).tfTPOLetter, FONT_SIZE_TPO, MAX_FONT_SIZE_DEFAULT, MAX_FONT_SIZE_SQUARE, out autoscaleTF);
             if (autoscaleTF != null && newBounds.Width > tpoCellMaxWidth * 1.1f)
-                newBounds = Helper.AutoscaleTextFormat("W", AutoscaleTextFormatType.Horizontal, tpoCellMaxWidth, 0, ((ChartProfilesView)View).tfTPO, FONT_SIZE_TPO, MAX_FONT_SIZE_DEFAULT, MAX_FONT_SIZE_SQUARE, out autoscaleTF);
+                newBounds = Helper.AutoscaleTextFormat("W", AutoscaleTextFormatType.Horizontal, tpoCellMaxWidth, 0, ((ChartProfilesView)View).tfTPOLetter, FONT_SIZE_TPO, MAX_FONT_SIZE_DEFAULT, MAX_FONT_SIZE_SQUARE, out autoscaleTF);
 
             if (autoscaleTF != null)
-                ((VolumeProfileRenderArgs)e).tfTPO?.Dispose();
-            ((VolumeProfileRenderArgs)e).tfTPO = autoscaleTF;
+                ((VolumeProfileRenderArgs)e).tfTPOLetter?.Dispose();
+            ((VolumeProfileRenderArgs)e).tfTPOLetter = autoscaleTF;
             tpoCellMaxWidth = newBounds.Width;
         }
 
@@ -870,7 +870,7 @@ namespace TelreVan.NT8
         /// </summary>
         protected override float GetTPOCellMinWidth(RenderArgs e)
         {
-            return ((VolumeProfileRenderArgs)e).tfTPO != null ? Helper.MeasureTextFormat("W", ((VolumeProfileRenderArgs)e).tfTPO, ProfileViewItem.FONT_SIZE_LADDER_VALUE).Width : 0;
+            return ((VolumeProfileRenderArgs)e).tfTPOLetter != null ? Helper.MeasureTextFormat("W", ((VolumeProfileRenderArgs)e).tfTPOLetter, ProfileViewItem.FONT_SIZE_LADDER_VALUE).Width : 0;
 
         }
 
@@ -981,7 +981,7 @@ namespace TelreVan.NT8
             // uses it when no visible bar changed firstLineY.
             var firstIdx = values.Max(x => x.Key);
             var firstPrice = values[firstIdx];
-            float firstLineY = Indicator.GetYByValue(firstPrice); 
+            float firstLineY = Indicator.GetYByPrice(firstPrice); 
             bool first = true;
             using (PathGeometry path = new PathGeometry(Globals.D2DFactory))
             {
@@ -998,7 +998,7 @@ namespace TelreVan.NT8
                         if (values.ContainsKey(i))
                         {
                             X = Indicator.GetXByBarIdx(i);
-                            firstLineY = Indicator.GetYByValue(values[i]);
+                            firstLineY = Indicator.GetYByPrice(values[i]);
                             if (first)
                             {
                                 geometrySink.BeginFigure(new Vector2(X, firstLineY), FigureBegin.Hollow);
@@ -1066,7 +1066,7 @@ namespace TelreVan.NT8
                         if (((Profile2)ModelItem).VWAPs.ContainsKey(i))
                         {
                             X = Indicator.GetXByBarIdx(i);
-                            firstLineY = Indicator.GetYByValue(((Profile2)ModelItem).VWAPs[i]);
+                            firstLineY = Indicator.GetYByPrice(((Profile2)ModelItem).VWAPs[i]);
                             if (first == false)
                             {
                                 geometrySink.BeginFigure(new Vector2(X, firstLineY), FigureBegin.Hollow);
@@ -1122,7 +1122,7 @@ namespace TelreVan.NT8
                         if (((Profile2)ModelItem).Deviations.ContainsKey(i))
                         {
                             X = Indicator.GetXByBarIdx(i);
-                            firstLineY = Indicator.GetYByValue(((Profile2)ModelItem).VWAPs[i] + ((Profile2)ModelItem).Deviations[i] * sigma);
+                            firstLineY = Indicator.GetYByPrice(((Profile2)ModelItem).VWAPs[i] + ((Profile2)ModelItem).Deviations[i] * sigma);
                             if (first == false)
                             {
                                 geometrySink.BeginFigure(new Vector2(X, firstLineY), FigureBegin.Hollow);

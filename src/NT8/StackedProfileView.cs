@@ -73,9 +73,9 @@ namespace TelreVan.NT8
             tfTotalRight.TextAlignment = TextAlignment.Trailing;
             tfTotalRight.ParagraphAlignment = ParagraphAlignment.Near;
 
-            TPOLetterTextFormat = ((mzVolumeProfile)Indicator).TPOLetterFont.ToDirectWriteTextFormat();
-            TPOLetterTextFormat.TextAlignment = TextAlignment.Center;
-            TPOLetterTextFormat.ParagraphAlignment = ParagraphAlignment.Center;
+            tfTPOLetter = ((mzVolumeProfile)Indicator).TPOLetterFont.ToDirectWriteTextFormat();
+            tfTPOLetter.TextAlignment = TextAlignment.Center;
+            tfTPOLetter.ParagraphAlignment = ParagraphAlignment.Center;
         }
 
         public override void Render(RenderArgs args)
@@ -89,7 +89,7 @@ namespace TelreVan.NT8
                 CreateGraphics();
 
                 ((VolumeProfileRenderArgs)args).tfLadderValue = tfLadderValue;
-                ((VolumeProfileRenderArgs)args).tfTPOLetter = TPOLetterTextFormat;
+                ((VolumeProfileRenderArgs)args).tfTPOLetter = tfTPOLetter;
                 ((VolumeProfileRenderArgs)args).tfLabelLeft = tfLabelLeft;
                 ((VolumeProfileRenderArgs)args).tfLabelRight = tfLabelRight;
                 ((VolumeProfileRenderArgs)args).tfTotalLeft = tfTotalLeft;
@@ -107,7 +107,7 @@ namespace TelreVan.NT8
                 // The item may swap in its own ladder or letter format; keep that one so it is
                 // disposed on the next render.
                 if (((VolumeProfileRenderArgs)args).tfLadderValue != null) { tfLadderValue = ((VolumeProfileRenderArgs)args).tfLadderValue; }
-                if (((VolumeProfileRenderArgs)args).tfTPOLetter != null) { TPOLetterTextFormat = ((VolumeProfileRenderArgs)args).tfTPOLetter; }
+                if (((VolumeProfileRenderArgs)args).tfTPOLetter != null) { tfTPOLetter = ((VolumeProfileRenderArgs)args).tfTPOLetter; }
             }
         }
     }

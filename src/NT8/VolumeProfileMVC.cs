@@ -59,7 +59,7 @@ namespace TelreVan.NT8
 				StackedProfileViewModels[i] = new StackedProfileViewModel(Indicator, this, ChartProfilesViewModel.Model.Data, i);
 			}
 			// The hint exists only in Lite mode; otherwise chartHint stays null.
-			chartHint = ((Indicator.UsageMode == UsageModeEnum.Lite) ? new ChartHint(Indicator)
+			chartHint = ((Indicator.UsageMode == IndicatorMode.Chart) ? new ChartHint(Indicator)
 			{
 				Interval = 20000,
 				Text = $"Click Left mouse + {Indicator.AddProfileKey} to add Volume Profile"
@@ -116,11 +116,11 @@ namespace TelreVan.NT8
         /// </summary>
         public override void Render(RenderArgs e)
         {
-            int num = (((IVolumeProfileIndicator)Indicator).TPORotateColors ? ((VolumeProfileRenderArgs)(object)e).brush_0.Length : 1);
+            int num = (((IVolumeProfileIndicator)Indicator).TPORotateColors ? ((VolumeProfileRenderArgs)(object)e).TPOPeriodBrushes.Length : 1);
             for (int i = 0; i < num; i++)
             {
-                ((SharpDX.DisposeBase)((VolumeProfileRenderArgs)(object)e).brush_0[i])?.Dispose();
-                ((VolumeProfileRenderArgs)(object)e).brush_0[i] = ((mzVolumeProfile)(object)Indicator).TPOBrush[i].ToDxBrush(((Presentation)(object)e.Presentation).RenderTarget);
+                ((SharpDX.DisposeBase)((VolumeProfileRenderArgs)(object)e).TPOPeriodBrushes[i])?.Dispose();
+                ((VolumeProfileRenderArgs)(object)e).TPOPeriodBrushes[i] = ((mzVolumeProfile)(object)Indicator).TPOBrush[i].ToDxBrush(((Presentation)(object)e.Presentation).RenderTarget);
             }
             // The brushes are refreshed before this early return, so they stay current even when
             // base.Render is skipped.
@@ -146,7 +146,7 @@ namespace TelreVan.NT8
 
         protected override DateTime CalcLevelStopTime(LevelBase level, int x)
         {
-            int x2 = Indicator.imethod_0((level as ContinuousLevel).StartTime);
+            int x2 = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
             int num = Math.Max(x - x2, (int)Indicator.GetBarSpace());
             if (x2 + num > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
             {
@@ -157,12 +157,12 @@ namespace TelreVan.NT8
 
 
         /// <summary>
-        /// Profile levels snap to the tick size and are never continuous, unlike volume-delta
+        /// Profile levels snap to the tick size and are never zero-based, unlike volume-delta
         /// levels.
         /// </summary>
         public override LevelBase CreateLevel(IVisual owner, int y)
         {
-            return ((LevelsIndicator)(object)Indicator).CreateLevel(owner, Indicator.RoundToTickSize(((IChartHost)Indicator).__ChartScale.GetValueByY((float)y)), continuous: false);
+            return ((LevelsIndicator)(object)Indicator).CreateLevel(owner, Indicator.RoundToTickSize(((IChartHost)Indicator).__ChartScale.GetValueByY((float)y)), zeroBased: false);
         }
 
         /// <summary>

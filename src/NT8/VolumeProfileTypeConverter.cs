@@ -95,7 +95,7 @@ namespace TelreVan.NT8
                 // Ladder saturation only matters for the Ladder presentation; removing it twice
                 // when mode is also None does no harm because a missing name gives a null
                 // descriptor.
-                if (indicator.ProfilePresentation != ProfilePresentation.Ladder)
+                if (indicator.ProfilePresentation != ProfilePresentation.Ladders)
                 {
                     properties.Remove(properties["LaddersSaturation"]);
                 }
