@@ -376,9 +376,9 @@ namespace TelreVan
             // Data is processed only when both a creation mode and a visible profile type are set.
             this.State = this.Creation != ProfileCreation.None && (this.Indicator as IVolumeProfileIndicator).ShowProfileType != ProfileType.None ? ModelState.ProcessingData : ModelState.CollectingData;
 
-            // With no creation mode the existing profiles are kept, so a level-size change must
-            // re-aggregate them in place.
-            if (e.PropertyName.Equals("TicksPerLevel") && this.Creation == ProfileCreation.None)
+            // With no creation mode, or custom profiles, the existing profiles are kept, so a
+            // level-size change must re-aggregate them in place.
+            if (e.PropertyName.Equals("TicksPerLevel") && (this.Creation == ProfileCreation.None || this.Creation == ProfileCreation.Custom))
             {
                 foreach (Profile2 profile in this)
                     profile.RebuildAggregatedLadders();

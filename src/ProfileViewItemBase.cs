@@ -289,6 +289,7 @@ namespace TelreVan
 			VolumeProfileBaseRenderArgs args = (VolumeProfileBaseRenderArgs)e;
 			IVolumeProfileIndicator indicator = (IVolumeProfileIndicator)Indicator;
 			Profile2 profile = (Profile2)ModelItem;
+			args.RenderedViewsCount++;
 
 			if (profile.IsEmpty)
 			{
