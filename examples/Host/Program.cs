@@ -73,7 +73,15 @@ namespace TelreVan.Host
 				}
 			}
 
-			NinjaScriptHost.Render(indicator, chart, scale);
+			// One frame, drawn into an off-screen bitmap.
+			using (var imaging = new SharpDX.WIC.ImagingFactory())
+			using (var bitmap = new SharpDX.WIC.Bitmap(imaging, panel.W, panel.H, SharpDX.WIC.PixelFormat.Format32bppPBGRA, SharpDX.WIC.BitmapCreateCacheOption.CacheOnLoad))
+			using (var target = new SharpDX.Direct2D1.WicRenderTarget(NinjaTrader.Core.Globals.D2DFactory, bitmap, new SharpDX.Direct2D1.RenderTargetProperties()))
+			{
+				target.BeginDraw();
+				NinjaScriptHost.Render(indicator, chart, scale, target);
+				target.EndDraw();
+			}
 
 			Console.WriteLine("indicator        : " + indicator.IndicatorName() + " (" + indicator.State + ")");
 			Console.WriteLine("bars             : " + (indicator.CurrentBar + 1));
