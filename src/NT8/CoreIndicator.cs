@@ -43,7 +43,6 @@ namespace TelreVan.NT8
 		protected bool updatePlatformBarBrushes;
 		protected bool showPopupInfo;
 		private bool terminated;
-		private bool visible = true;
 		private bool workingTimeFilter;
 		private TimeSpan startTime, stopTime = new TimeSpan(23, 59, 59);
 		private bool optimizeRenderPerformance;
@@ -263,14 +262,17 @@ namespace TelreVan.NT8
 		[Browsable(false), XmlIgnore]
 		public IndicatorMode UsageMode { get { return IndicatorMode.Chart; } }
 
-		[Browsable(false)]
+		/// <summary>
+		/// The platform's visibility: a hidden indicator is not rendered.
+		/// </summary>
+		[Browsable(false), XmlIgnore]
 		public bool Visible
 		{
-			get { return visible; }
+			get { return IsVisible; }
 			set
 			{
-				if (visible == value) return;
-				visible = value;
+				if (IsVisible == value) return;
+				IsVisible = value;
 				OnPropertyChanged("Visible");
 				ForceRefreshChart();
 			}
