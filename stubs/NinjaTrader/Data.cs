@@ -48,10 +48,6 @@ namespace NinjaTrader.Data
 		public long Volume { get; private set; }
 		public long Serial { get; private set; }
 
-		public override string ToString()
-		{
-			return string.Format("{0} {1} {2}x{3} bid={4} ask={5}", Time, MarketDataType, Price, Volume, Bid, Ask);
-		}
 	}
 
 	/// <summary>A level II (order book) change.</summary>
@@ -82,10 +78,6 @@ namespace NinjaTrader.Data
 		/// <summary>True when the whole book is cleared.</summary>
 		public bool IsReset { get; private set; }
 
-		public override string ToString()
-		{
-			return string.Format("{0} {1} {2} #{3} {4}x{5}", Time, MarketDataType, Operation, Position, Price, Volume);
-		}
 	}
 
 	/// <summary>How bars are built.</summary>
@@ -104,11 +96,6 @@ namespace NinjaTrader.Data
 	{
 		public BarsPeriodType BarsPeriodType { get; set; } = BarsPeriodType.Minute;
 		public int Value { get; set; } = 1;
-
-		public override string ToString()
-		{
-			return Value + " " + BarsPeriodType;
-		}
 	}
 
 	/// <summary>The bars of a data series: one time, open, high, low, close and volume per bar, oldest first.</summary>
@@ -158,10 +145,8 @@ namespace NinjaTrader.Data
 		}
 
 		public DateTime GetTime(int index) { return Get(times, index); }
-		public double GetOpen(int index) { return Get(opens, index); }
 		public double GetHigh(int index) { return Get(highs, index); }
 		public double GetLow(int index) { return Get(lows, index); }
-		public double GetClose(int index) { return Get(closes, index); }
 		public double GetVolume(int index) { return Get(volumes, index); }
 
 		/// <summary>Index of the first bar whose time is at or after the given time (Count - 1 when all are earlier, -1 when empty).</summary>
@@ -227,29 +212,6 @@ namespace NinjaTrader.Data
 			DateTime start = SessionStart(bars, time, includesEndTimeStamp);
 			DateTime end = start + Length(bars);
 			return includesEndTimeStamp ? time > start && time <= end : time >= start && time < end;
-		}
-
-		/// <summary>Moves ActualSessionBegin/End to the session that holds the time (or the next one, when the time lies between sessions).</summary>
-		public bool GetNextSession(DateTime time, bool includesEndTimeStamp)
-		{
-			DateTime start = SessionStart(bars, time, includesEndTimeStamp);
-			DateTime end = start + Length(bars);
-			bool outside = includesEndTimeStamp ? time > end : time >= end;
-			if (outside)
-			{
-				start = start.AddDays(1);
-				end = start + Length(bars);
-			}
-			ActualSessionBegin = start;
-			ActualSessionEnd = end;
-			return true;
-		}
-
-		/// <summary>The trading day of the session that holds the time: the date its session ends on.</summary>
-		public DateTime GetTradingDay(DateTime time)
-		{
-			DateTime start = SessionStart(bars, time, true);
-			return (start + Length(bars)).AddTicks(-1).Date;
 		}
 
 		private static TimeSpan Length(Bars bars)

@@ -282,16 +282,5 @@ namespace NinjaTrader.Gui.Chart
 			double slots = (chartControl.CanvasRight - chartControl.Properties.BarMarginRight - x) / (double)chartControl.Properties.BarDistance;
 			return ToIndex - (int)Math.Round(slots);
 		}
-
-		/// <summary>Index of the first bar at or after the time.</summary>
-		public int GetBarIdxByTime(ChartControl chartControl, DateTime time)
-		{
-			return Bars == null ? -1 : Bars.GetBar(time);
-		}
-
-		public DateTime GetTimeByBarIdx(ChartControl chartControl, int barIndex)
-		{
-			return Bars == null ? DateTime.MinValue : Bars.GetTime(barIndex);
-		}
 	}
 }
