@@ -24,14 +24,14 @@ namespace TelreVan.NT8
         public override void CalcBounds(RenderArgs e)
         {
             float yOpen, yOpenAbove;
-            // Takes the Y just below and just above each price, so the marker body covers the
+            // Takes the Y just above and just below each price, so the marker body covers the
             // whole tick row of both open and close.
             Indicator.GetYsAroundPrice(Open, out yOpen, out yOpenAbove);
             float yClose, yCloseAbove;
             Indicator.GetYsAroundPrice(Close, out yClose, out yCloseAbove);
 
-            // Screen Y grows downward: the smaller Y of the two lower edges is the top and the
-            // larger upper edge is the bottom.
+            // Screen Y grows downward: the smaller Y of the two upper edges is the top and the
+            // larger lower edge is the bottom.
             float top = Math.Min(yOpen, yClose);
             float bottom = Math.Max(yOpenAbove, yCloseAbove);
 

@@ -212,7 +212,6 @@ namespace TelreVan.NT8
 			{
 				if (chartControl.Properties.BarMarginRight < margin.Min)
 					chartControl.Properties.BarMarginRight = margin.Min;
-				ChartRightMargin = chartControl.Properties.BarMarginRight;
 			}
 			return margin;
 		}
@@ -325,8 +324,15 @@ namespace TelreVan.NT8
 		[Browsable(false), XmlIgnore]
 		public ToolbarButtonDescriptor[] ToolbarButtons { get; set; }
 
+		/// <summary>
+		/// The chart's right margin: pixels between the end of the bars and the canvas' right edge.
+		/// </summary>
 		[Browsable(false), XmlIgnore]
-		public int ChartRightMargin { get; set; }
+		public int ChartRightMargin
+		{
+			get { return ChartControl != null ? ChartControl.Properties.BarMarginRight : 0; }
+			set { if (ChartControl != null) ChartControl.Properties.BarMarginRight = value; }
+		}
 		#endregion
 
 		#region State
@@ -459,7 +465,10 @@ namespace TelreVan.NT8
 
 		public int GetChartLeft() { ChartPanel p = GetChartPanel(); return p != null ? p.X : 0; }
 
-		public int GetChartRight() { ChartPanel p = GetChartPanel(); return p != null ? p.X + p.W : 0; }
+		/// <summary>
+		/// Where the bars end and the right margin begins.
+		/// </summary>
+		public int GetChartRight() { return GetCanvasRight() - ChartRightMargin; }
 
 		public System.Drawing.RectangleF GetChartBounds()
 		{
@@ -512,19 +521,19 @@ namespace TelreVan.NT8
 		}
 
 		/// <summary>
-		/// The band of one tick that starts at the price; the result is its height.
+		/// The band of one tick below the price: y0 at the price, y1 a tick lower; the result is its height.
 		/// </summary>
 		public float GetYsByPricePerTick(double price0, out float y0, out float y1)
 		{
-			return GetYsByPrice(price0, price0 + TickSize, out y0, out y1);
+			return GetYsByPrice(price0, price0 - TickSize, out y0, out y1);
 		}
 
 		/// <summary>
-		/// The band of one tick centred on the price; the result is its height.
+		/// The band of one tick centred on the price, top (y0) first; the result is its height.
 		/// </summary>
 		public float GetYsAroundPrice(double price0, out float y0, out float y1)
 		{
-			return GetYsByPrice(price0 - TickSize / 2, price0 + TickSize / 2, out y0, out y1);
+			return GetYsByPrice(price0 + TickSize / 2, price0 - TickSize / 2, out y0, out y1);
 		}
 
 		public float GetYsAroundPrices(double high, double low, out float yHigh, out float yLow)

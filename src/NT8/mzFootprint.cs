@@ -825,9 +825,7 @@ namespace TelreVan.NT8
 
         public override ChartMargin GetCustomChartRightMargin(ChartControl chartControl)
         {
-            // Max = 0 here; because of that, the range test in ControlMargin fails whenever this
-            // margin is what the base returns.
-            return new ChartMargin() { Min = this.CustomChartRightMargin, Max = 0 };
+            return new ChartMargin() { Min = this.CustomChartRightMargin, Max = int.MaxValue };
         }
 
         /// <summary>
