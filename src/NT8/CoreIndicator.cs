@@ -47,6 +47,7 @@ namespace TelreVan.NT8
 		private TimeSpan startTime, stopTime = new TimeSpan(23, 59, 59);
 		private bool optimizeRenderPerformance;
 		private int maximalRenderMs = 100;
+		private System.Windows.Forms.Integration.WindowsFormsHost popupHost;
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
@@ -87,8 +88,9 @@ namespace TelreVan.NT8
 					case State.Terminated:
 						terminated = true;
 						PropertyChanged -= OnIndicatorPropertyChanged;
+						IIndicatorMVC mvc = indicatorMVC;
 						if (__Dispatcher != null && ChartControl != null)
-							__Dispatcher.InvokeAsync(DetachEventHandlers);
+							__Dispatcher.InvokeAsync(() => DetachEventHandlers(mvc));
 						indicatorMVC?.OnTermination();
 						DisposeUnmanagedGraphics();
 						indicatorMVC?.Dispose();
@@ -563,20 +565,53 @@ namespace TelreVan.NT8
 					button.CreateButton(System.Windows.Media.Brushes.Black);
 					ChartControl.OwnerChart.MainMenu.Add(button.Button);
 				}
+			HostPopup(indicatorMVC.PopupControl);
+		}
+
+		/// <summary>
+		/// Lays the MVC's hover popup over the chart: the host takes the label's place (chart pixels) and visibility, the
+		/// label sits at the host's origin.
+		/// </summary>
+		private void HostPopup(System.Windows.Forms.Label popup)
+		{
+			if (popup == null) return;
+			var host = popupHost = new System.Windows.Forms.Integration.WindowsFormsHost { Child = popup, HorizontalAlignment = System.Windows.HorizontalAlignment.Left, VerticalAlignment = System.Windows.VerticalAlignment.Top, Visibility = System.Windows.Visibility.Collapsed };
+			popup.LocationChanged += (s, e) =>
+			{
+				if (popup.Location.IsEmpty) return;
+				host.Margin = new System.Windows.Thickness(popup.Left, popup.Top, 0, 0);
+				popup.Location = System.Drawing.Point.Empty;
+			};
+			popup.VisibleChanged += (s, e) => host.Visibility = popup.Visible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+			UserControlCollection.Add(host);
 		}
 
 		public void DetachEventHandlers()
 		{
-			if (ChartControl == null || indicatorMVC == null) return;
-			ChartControl.MouseMove -= indicatorMVC.OnMouseMove;
-			ChartControl.PreviewMouseLeftButtonDown -= indicatorMVC.OnMouseDown;
-			ChartControl.PreviewMouseLeftButtonUp -= indicatorMVC.OnMouseUp;
+			DetachEventHandlers(indicatorMVC);
+		}
+
+		/// <summary>
+		/// Detaches the handlers of the MVC that was attached; at termination it is already gone from indicatorMVC.
+		/// </summary>
+		private void DetachEventHandlers(IIndicatorMVC mvc)
+		{
+			if (ChartControl == null || mvc == null) return;
+			ChartControl.MouseMove -= mvc.OnMouseMove;
+			ChartControl.PreviewMouseLeftButtonDown -= mvc.OnMouseDown;
+			ChartControl.PreviewMouseLeftButtonUp -= mvc.OnMouseUp;
 			ChartControl.PreviewMouseLeftButtonDown -= OnChartMouseDown;
-			ChartControl.PreviewKeyDown -= indicatorMVC.OnKeyDown;
-			ChartControl.PreviewKeyUp -= indicatorMVC.OnKeyUp;
+			ChartControl.PreviewKeyDown -= mvc.OnKeyDown;
+			ChartControl.PreviewKeyUp -= mvc.OnKeyUp;
 			if (ToolbarButtons != null && ChartControl.OwnerChart != null)
 				foreach (ToolbarButtonDescriptor button in ToolbarButtons)
 					if (button.Button != null) ChartControl.OwnerChart.MainMenu.Remove(button.Button);
+			if (popupHost != null)
+			{
+				UserControlCollection.Remove(popupHost);
+				popupHost.Dispose();
+				popupHost = null;
+			}
 		}
 
 		private void OnChartMouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
@@ -584,11 +619,14 @@ namespace TelreVan.NT8
 			if (e.ClickCount == 2) indicatorMVC?.OnMouseDoubleClick(sender, e);
 		}
 
-		public void ForceRefreshChart() { ChartControl?.InvalidateVisual(); }
+		/// <summary>
+		/// Repaints the chart through its dispatcher, so timer threads may call it.
+		/// </summary>
+		public void ForceRefreshChart() { ChartControl c = ChartControl; c?.Dispatcher.InvokeAsync(c.InvalidateVisual); }
 
-		public void InvalidateChartVisual() { ChartControl?.InvalidateVisual(); }
+		public void InvalidateChartVisual() { ForceRefreshChart(); }
 
-		public void RefreshChart() { indicatorMVC?.TryRefreshChart(); }
+		public void RefreshChart() { ForceRefreshChart(); }
 		#endregion
 
 		#region Messages and logging

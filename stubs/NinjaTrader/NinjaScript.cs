@@ -238,6 +238,9 @@ namespace NinjaTrader.NinjaScript.Indicators
 		/// <summary>The chart the indicator is on (null when not on a chart). Its panels are ChartControl.ChartPanels.</summary>
 		public ChartControl ChartControl { get; internal set; }
 
+		/// <summary>WPF elements the script lays over the chart; it adds and removes them on the chart's thread.</summary>
+		public System.Collections.ObjectModel.ObservableCollection<System.Windows.FrameworkElement> UserControlCollection { get; } = new System.Collections.ObjectModel.ObservableCollection<System.Windows.FrameworkElement>();
+
 		/// <summary>The scale of the indicator's panel (its panel is ChartScale.ChartPanel).</summary>
 		public ChartScale ChartScale { get; internal set; }
 
