@@ -220,7 +220,7 @@ namespace TelreVan.NT8
 
 		private void OnIndicatorPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			indicatorMVC?.PropertyChangedEventHandler(sender, e);
+			lock (sync) indicatorMVC?.PropertyChangedEventHandler(sender, e);
 		}
 
 		protected void OnPropertyChanged(string propertyName)
@@ -287,17 +287,33 @@ namespace TelreVan.NT8
 		}
 
 		[Display(Name = "Start time", GroupName = "Working time", Order = 1)]
+		[XmlIgnore]
 		public TimeSpan StartTime
 		{
 			get { return startTime; }
 			set { startTime = value; OnPropertyChanged("StartTime"); }
 		}
 
+		[Browsable(false)]
+		public string StartTimeSerializable
+		{
+			get { return StartTime.ToString(); }
+			set { StartTime = TimeSpan.Parse(value, System.Globalization.CultureInfo.InvariantCulture); }
+		}
+
 		[Display(Name = "Stop time", GroupName = "Working time", Order = 2)]
+		[XmlIgnore]
 		public TimeSpan StopTime
 		{
 			get { return stopTime; }
 			set { stopTime = value; OnPropertyChanged("StopTime"); }
+		}
+
+		[Browsable(false)]
+		public string StopTimeSerializable
+		{
+			get { return StopTime.ToString(); }
+			set { StopTime = TimeSpan.Parse(value, System.Globalization.CultureInfo.InvariantCulture); }
 		}
 
 		[Browsable(false)]
@@ -370,7 +386,8 @@ namespace TelreVan.NT8
 
 		public bool CheckModelIncrementalRefresh(bool refreshEventOccured)
 		{
-			return refreshEventOccured || ModelIncrementRefresh != ModelIncrementRefresh.None;
+			return refreshEventOccured || ModelIncrementRefresh == ModelIncrementRefresh.HistoricalRealtime
+				|| (ModelIncrementRefresh == ModelIncrementRefresh.Realtime && State == State.Realtime);
 		}
 
 		public int ChartUID()
@@ -381,12 +398,12 @@ namespace TelreVan.NT8
 
 		#region Licence
 		/// <summary>
-		/// True when a valid licence of the product family covers the feature bits (0 = any product).
+		/// True when a valid licence of a product the feature bits name covers them (0 = any product).
 		/// </summary>
 		public bool CheckLicense(int features)
 		{
 			ProductFamilyLicensing l = licensing;
-			return l != null && l.CheckLicense(productDescriptors, features);
+			return l != null && l.CheckLicense(features == 0 ? productDescriptors : productDescriptors.Where(d => (d.Id & features) != 0).ToArray(), features);
 		}
 
 		[Browsable(false), XmlIgnore]
