@@ -8,8 +8,8 @@ using SharpDX.DirectWrite;
 namespace TelreVan.NT8
 {
 	/// <summary>
-	/// Colour function of a ColorRenderArgs slot: the brush for a value on a side. Solid and custom
-	/// brushes are shared; every other mode makes a new brush that the caller disposes.
+	/// Colour function of a ColorRenderArgs slot: the brush for a value on a side. Solid brushes and the
+	/// footprint's custom brushes are shared; every other mode makes a new brush that the caller disposes.
 	/// </summary>
 	public delegate SharpDX.Direct2D1.Brush ColorFunctionDx(RenderArgs args, int index, TradeSide side, long value);
 
@@ -26,7 +26,6 @@ namespace TelreVan.NT8
 			new SaturationPreset { MinAlpha = 50, MaxAlpha = 255 },
 			new SaturationPreset { MinAlpha = 80, MaxAlpha = 255 },
 			new SaturationPreset { MinAlpha = 110, MaxAlpha = 255 },
-			new SaturationPreset { MinAlpha = 150, MaxAlpha = 255 },
 		};
 
 		public static ColorFunctionDx GetColorFunctionDx(ColorMode mode, bool delta)
@@ -57,12 +56,14 @@ namespace TelreVan.NT8
 		}
 
 		/// <summary>
-		/// Custom ranges belong to the footprint's own thresholds.
+		/// Custom ranges belong to the footprint's own thresholds; elsewhere a new brush of the solid colour.
 		/// </summary>
 		private static SharpDX.Direct2D1.Brush CustomColorDx(RenderArgs args, int index, TradeSide side, long value)
 		{
 			mzFootprint footprint = (args as BaseFootprintRenderArgs)?.Indicator as mzFootprint;
-			return footprint != null ? footprint.CustomRangeColorFunctionDx(args, index, side, value) : SolidColorDx(args, index, side, value);
+			if (footprint != null) return footprint.CustomRangeColorFunctionDx(args, index, side, value);
+			SharpDX.Direct2D1.SolidColorBrush solid = SolidColorDx(args, index, side, value) as SharpDX.Direct2D1.SolidColorBrush;
+			return solid != null ? new SharpDX.Direct2D1.SolidColorBrush(args.Presentation.RenderTarget, solid.Color) { Opacity = solid.Opacity } : null;
 		}
 
 		/// <summary>

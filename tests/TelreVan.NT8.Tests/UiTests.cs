@@ -16,6 +16,8 @@ namespace TelreVan.NT8.Tests
         {
             Assert.Equal(new[] { 0, 1, 2 }, new FootprintDecimalPlacesCollectionConverter().GetStandardValues().Cast<int>());
             Assert.Equal(new[] { 1, 2, 3, 4, 5 }, new TriangleLineThicknessCollectionConverter().GetStandardValues().Cast<int>());
+            // The saturation preset properties are [Range(1, 4)].
+            Assert.Equal(new[] { 1, 2, 3, 4 }, new SaturationPresetCollectionConverter().GetStandardValues().Cast<int>());
 
             int[] dividers = new FootprintDividersCollectionConverter().GetStandardValues().Cast<int>().ToArray();
             Assert.Equal(10, dividers.Length);
