@@ -278,10 +278,8 @@ namespace TelreVan
 						{
 							// Percentage mode: the display threshold is the top
 							// DisplayVolumePercentage of the range from 0 to MaxVolume. With
-							// MaxVolume 2000 and 30 percent, blocks need at least 1400. The
-							// product is computed in long arithmetic and truncated before
-							// Math.Round sees it.
-							return (long)Math.Round((double)(this.MaxVolume * (100 - _indicator.DisplayVolumePercentage) / 100));
+							// MaxVolume 2000 and 30 percent, blocks need at least 1400.
+							return (long)Math.Round(this.MaxVolume * (100 - _indicator.DisplayVolumePercentage) / 100.0);
 						}
 
 						// Zero or a negative percentage hides everything, because no volume
@@ -317,7 +315,7 @@ namespace TelreVan
 						// MaxVolume. With display 1400, max 2000 and 25 percent, it is 1400 + 600
 						// * 75 / 100 = 1850. DisplayVolume must be computed first, which
 						// RefreshModelIndicators does.
-						return (long)Math.Round((double)(this.DisplayVolume + (this.MaxVolume - this.DisplayVolume) * (100 - _indicator.ExtremeVolumePercentage) / 100));
+						return (long)Math.Round(this.DisplayVolume + (this.MaxVolume - this.DisplayVolume) * (100 - _indicator.ExtremeVolumePercentage) / 100.0);
 					}
 				case MarketDepthFilteringMode.Absolute:
 					{
@@ -1008,6 +1006,13 @@ namespace TelreVan
 			MarketDepthResult _res;
 			long _volume;
 			QuoteEventArgs _fire;
+
+			// A reset takes every row off through this path, so each removal reaches the blocks.
+			if (e.IsReset)
+			{
+				this.OrderBook.RemoveAll(e.Time, this.OnMarketDepth);
+				return;
+			}
 
 			// This is read before OrderBook.OnMarketDepth, because that call may change
 			// FirstEvent.

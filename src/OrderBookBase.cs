@@ -120,6 +120,12 @@ namespace TelreVan {
         public MarketDepthResult OnMarketDepth(OrderBookEventArgs e)
         {
             MarketDepthResult result = new MarketDepthResult {Result = false, Price = e.Price};
+            if (e.IsReset)
+            {
+                RemoveAll(e.Time, x => OnMarketDepth(x));
+                result.Result = true;
+                return result;
+            }
             List<OrderBookPosition> rows = Rows[(int) e.Side];
 
             // The snapshot is loaded before the event itself is applied, so a first Update at
@@ -133,10 +139,8 @@ namespace TelreVan {
                         rows.Add(new OrderBookPosition(e.Rows[i].Price, e.Rows[i].Volume, e.Rows[i].MarketMaker));
                 }
 
-                // MaxVolume is recomputed from this side only, which can lower a larger value set
-                // earlier by the other side.
                 if (rows.Count > 0)
-                    MaxVolume = rows.Max(x => x.Volume);
+                    MaxVolume = Math.Max(MaxVolume, rows.Max(x => x.Volume));
 
                 FirstEvent[(int) e.Side] = false;
             }
@@ -151,7 +155,7 @@ namespace TelreVan {
                     result.Price = rows[e.Position].Price;
                     long og_volume = rows[e.Position].Volume;
                     rows.RemoveAt(e.Position);
-                    RecalculateMaxVolume(rows, og_volume); //only recalculate if we removed the MaxVolume
+                    RecalculateMaxVolume(og_volume); //only recalculate if we removed the MaxVolume
                 }
                 else
                     return result;
@@ -171,7 +175,7 @@ namespace TelreVan {
                         //if new volume is bigger than MaxVolume, then new max
                         MaxVolume = e.Volume;
                     else
-                        RecalculateMaxVolume(rows, og_volume); //recalculate in case we updated MaxVolume.
+                        RecalculateMaxVolume(og_volume); //recalculate in case we updated MaxVolume.
                 }
                 else if (e.Position == rows.Count)
                 {
@@ -201,13 +205,38 @@ namespace TelreVan {
         /// Scans the list only when the changed row held at least the current maximum; e.g. max
         /// 500, row of 300 removed, no scan.
         /// </summary>
-        private void RecalculateMaxVolume(List<OrderBookPosition> list, long Previously_removed_element_volume)
+        private void RecalculateMaxVolume(long Previously_removed_element_volume)
         {
             //It was possible that the MaxVolume element was removed or update with a lower volume
             //BUT it could also be that the removed/updated volume wasn't the MaxVolume, in which case we NEEDN'T/SHOULDN'T recalculate
             
             if(Previously_removed_element_volume >= MaxVolume)
-                MaxVolume =  (list.Count > 0 ? list.OrderBy(x => x.Volume).Last().Volume : 0);
+                MaxVolume = Rows.SelectMany(x => x).Select(x => x.Volume).DefaultIfEmpty(0).Max();
+        }
+
+        /// <summary>
+        /// Takes every row off both sides through the given handler, one platform Remove at
+        /// position 0 at a time, so each removal follows the book's Remove rule.
+        /// </summary>
+        public void RemoveAll(DateTime time, Action<OrderBookEventArgs> remove)
+        {
+            foreach (TradeSide side in new[] { TradeSide.Ask, TradeSide.Bid })
+                while (Rows[(int) side].Count > 0)
+                    remove(new RemoveFirstRow(side, time));
+        }
+
+        /// <summary>
+        /// Takes the best row off a side, as a platform Remove at position 0 would.
+        /// </summary>
+        private class RemoveFirstRow : OrderBookEventArgs
+        {
+            public RemoveFirstRow(TradeSide side, DateTime time)
+            {
+                Side = side;
+                Operation = OrderBookOperation.Remove;
+                Position = 0;
+                Time = time;
+            }
         }
 
         public long GetVolume(double price, TradeSide side)

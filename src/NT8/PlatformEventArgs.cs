@@ -54,30 +54,7 @@ namespace TelreVan.NT8
 			MarketDepthEventArgs args = e as MarketDepthEventArgs;
 			if (args == null)
 				return new MarketDepthResult();
-			if (args.IsReset)
-			{
-				// The rows are taken off through the book's own Remove rule, which also brings
-				// MaxVolume back to 0 once both sides are empty.
-				foreach (TradeSide side in new[] { TradeSide.Ask, TradeSide.Bid })
-					while (Rows[(int) side].Count > 0)
-						OnMarketDepth(new RemoveFirstRow(side, args.Time));
-				return new MarketDepthResult { Result = true, Price = args.Price };
-			}
 			return OnMarketDepth(new PlatformOrderBookEventArgs(args, this));
-		}
-
-		/// <summary>
-		/// Takes the best row off a side, as a platform Remove at position 0 would.
-		/// </summary>
-		private class RemoveFirstRow : OrderBookEventArgs
-		{
-			public RemoveFirstRow(TradeSide side, DateTime time)
-			{
-				Side = side;
-				Operation = OrderBookOperation.Remove;
-				Position = 0;
-				Time = time;
-			}
 		}
 	}
 }

@@ -56,7 +56,7 @@ namespace TelreVan.NT8.Tests
 			Assert.Equal(30, book.GetSpreadVolume(TradeSide.Ask));
 			Assert.Equal(80, book.MaxVolume);
 
-			// An update of the largest row to less rescans the side for the new maximum.
+			// An update of the largest row to less rescans the book for the new maximum.
 			book.OnMarketDepth(Depth(MarketDataType.Ask, Operation.Update, 1, 100.50, 10));
 			Assert.Equal(30, book.MaxVolume);
 
@@ -156,19 +156,41 @@ namespace TelreVan.NT8.Tests
 		}
 
 		[Fact]
+		public void MaxVolumeIsTheLargestRowOfBothSides()
+		{
+			var book = new OrderBook(null, 10, false);
+			book.OnMarketDepth(Depth(MarketDataType.Bid, Operation.Add, 0, 100.00, 80));
+			// A side's first event keeps the other side's larger maximum.
+			book.OnMarketDepth(new SnapshotEventArgs(TradeSide.Ask, 0, 100.25, 60, new OrderBookPosition(100.25, 60, "")));
+			Assert.Equal(80, book.MaxVolume);
+
+			// Lowering the maximum rescans both sides, so the bid's 80 wins over the asks.
+			book.OnMarketDepth(Depth(MarketDataType.Ask, Operation.Add, 1, 100.50, 100));
+			book.OnMarketDepth(Depth(MarketDataType.Ask, Operation.Update, 1, 100.50, 10));
+			Assert.Equal(80, book.MaxVolume);
+			// Removing the last row of the side with the maximum leaves the other side's.
+			book.OnMarketDepth(Depth(MarketDataType.Bid, Operation.Remove, 0, 0, 0));
+			Assert.Equal(60, book.MaxVolume);
+		}
+
+		[Fact]
 		public void ResetEmptiesBothSides()
 		{
 			var book = new OrderBook(null, 10, false);
-			book.OnMarketDepth(Depth(MarketDataType.Ask, Operation.Add, 0, 100.25, 30));
-			book.OnMarketDepth(Depth(MarketDataType.Ask, Operation.Add, 1, 100.50, 5));
-			book.OnMarketDepth(Depth(MarketDataType.Bid, Operation.Add, 0, 100.00, 80));
+			// Sent as a platform event, and as MarketDepthMVC sends it, already converted.
+			foreach (var send in new Func<MarketDepthEventArgs, MarketDepthResult>[] { e => book.OnMarketDepth(e), e => book.OnMarketDepth(new PlatformOrderBookEventArgs(e, book)) })
+			{
+				book.OnMarketDepth(Depth(MarketDataType.Ask, Operation.Add, 0, 100.25, 30));
+				book.OnMarketDepth(Depth(MarketDataType.Ask, Operation.Add, 1, 100.50, 5));
+				book.OnMarketDepth(Depth(MarketDataType.Bid, Operation.Add, 0, 100.00, 80));
 
-			Assert.True(book.OnMarketDepth(Depth(MarketDataType.Ask, Operation.Remove, 0, 0, 0, "", true)).Result);
+				Assert.True(send(Depth(MarketDataType.Ask, Operation.Update, 0, 100.75, 7, "", true)).Result);
 
-			Assert.Empty(book.Rows[(int) TradeSide.Ask]);
-			Assert.Empty(book.Rows[(int) TradeSide.Bid]);
-			Assert.Equal(0, book.MaxVolume);
-			Assert.Equal(0, book.BestBid);
+				Assert.Empty(book.Rows[(int) TradeSide.Ask]);
+				Assert.Empty(book.Rows[(int) TradeSide.Bid]);
+				Assert.Equal(0, book.MaxVolume);
+				Assert.Equal(0, book.BestBid);
+			}
 		}
 
 		[Fact]
