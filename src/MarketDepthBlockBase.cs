@@ -67,8 +67,8 @@ namespace TelreVan
 
             owner.AddBlock(this, e.BarIdx);
 
-            // Called after registration, so an equal-volume left block can absorb this new block
-            // at once.
+            // Called after registration, so an equal-volume left block on the same side can absorb
+            // this new block at once.
             SetVolume(Descriptor.Volume, DateTime.MinValue);
         }
 
@@ -107,8 +107,8 @@ namespace TelreVan
 
         public void SetVolume(long value, DateTime time)
         {
-            // left block has the same volume: merge into it
-            if (LeftBlock != null && LeftBlock.Volume == value)
+            // left block has the same volume and side: merge into it
+            if (LeftBlock != null && LeftBlock.Volume == value && LeftBlock.Descriptor.Side == Descriptor.Side)
             {
                 ((MarketDepthBlockBase)LeftBlock).IsLive = true;
                 LeftBlock.Descriptor.StopBarIdx = Descriptor.StopBarIdx;

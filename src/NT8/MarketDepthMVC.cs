@@ -271,10 +271,9 @@ namespace TelreVan.NT8
 
                     Brush brush = null;
                     // A row is flagged when its volume is below the first extreme value and at
-                    // least LevelIIImbalanceRatio times the side's mean volume. The mean uses
-                    // integer division.
+                    // least LevelIIImbalanceRatio times the side's mean volume.
                     if (((IMarketDepthIndicator) Indicator).ShowLevelIIImbalance && (row.Volume < args.ExtremeValue[0]) &&
-                        (((float) row.Volume / (totalVolume / __rows.Count)) >= ((IMarketDepthIndicator) Indicator).LevelIIImbalanceRatio))
+                        (((float) row.Volume / ((float) totalVolume / __rows.Count)) >= ((IMarketDepthIndicator) Indicator).LevelIIImbalanceRatio))
                     {
                         brush = side == TradeSide.Bid
                             ? ((mzMarketDepth) Indicator).LevelIIImbalanceBidBrushDx

@@ -49,7 +49,7 @@ namespace TelreVan.NT8
 
 		public override void CalcBounds(RenderArgs args)
 		{
-			Bounds = new RectangleF(args.Bounds.Left, (float)args.Bounds.Height - (float)((mzMarketDepth)Indicator).LiquidityMigrationPlotsHeightPx, (float)args.Bounds.Width + BACKGROUND_RIGHT_MARGIN, (float)((mzMarketDepth)Indicator).LiquidityMigrationPlotsHeightPx);
+			Bounds = new RectangleF(args.Bounds.Left, (float)args.Bounds.Bottom - (float)((mzMarketDepth)Indicator).LiquidityMigrationPlotsHeightPx, (float)args.Bounds.Width + BACKGROUND_RIGHT_MARGIN, (float)((mzMarketDepth)Indicator).LiquidityMigrationPlotsHeightPx);
 			SharpDX.DirectWrite.Factory directWriteFactory = NinjaTrader.Core.Globals.DirectWriteFactory;
 			RectangleF bounds = (RectangleF)Bounds;
 			// Gives the widest expected scale label: the value at half the plot height, from the
@@ -146,7 +146,7 @@ namespace TelreVan.NT8
 				{
 					RenderScale(args, num, num2);
 				}
-				RenderScale(args, (num == 0) ? (-SCALE_ANCHOR_STEP_PX / PixelsPerValue) : High, -num2);
+				RenderScale(args, (num == 0) ? (-num2 / PixelsPerValue) : High, -num2);
 			}
 		}
 

@@ -143,9 +143,10 @@ namespace TelreVan.NT8 {
 				// Without a passing license check, nothing beyond the first base render is drawn,
 				// and the chart margin is not adjusted.
 				if (CheckLicense(8)) {
-					// The margin is adjusted before the panel bounds are read, so the bounds below
-					// reflect it.
-					ControlMargin(chartControl);
+					// With LevelIIControlMargin on, the margin is adjusted before the panel bounds are
+					// read, so the bounds below reflect it.
+					if (LevelIIControlMargin)
+						ControlMargin(chartControl);
 
 					var panel = GetChartPanel();
 

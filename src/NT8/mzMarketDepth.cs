@@ -18,6 +18,8 @@ namespace TelreVan.NT8 {
 
 		// Model
 
+		private bool m_MultipleMarketMaker;
+
 		private int m_MaxMarketDepth = 10;
 
 		private int m_HistoryDepthBars = 2000;
@@ -40,23 +42,14 @@ namespace TelreVan.NT8 {
 		[Display(Name = "Multiple Market Maker", GroupName = "Common", Order = 0, Description = "Multiple Market Maker support for stock markets. Don't turn it on for futures via IQfeed!")]
 		[Model]
 		public bool MultipleMarketMaker {
-			get {
-				if (IndicatorMVC == null) {
-					return false;
-				}
-
-				// The value lives only in the order book of the MVC object, not in a field of this
-				// class. Before Initialize creates the MVC, the getter always reports false.
-				return ((MarketDepthMVC) IndicatorMVC).OrderBook.MultipleMarketMaker;
-			}
+			get { return m_MultipleMarketMaker; }
 			set {
-				// The comparison goes through the getter. With no MVC, setting true passes this
-				// check, but nothing is stored, and the notification still fires.
-				if (MultipleMarketMaker == value) {
+				if (m_MultipleMarketMaker == value) {
 					return;
 				}
 
-				// Without an MVC there is nowhere to keep the flag, so the assignment is skipped.
+				// Saved values arrive before Initialize creates the MVC, whose book then takes the flag.
+				m_MultipleMarketMaker = value;
 				if (IndicatorMVC != null) {
 					((MarketDepthMVC) IndicatorMVC).OrderBook.MultipleMarketMaker = value;
 				}
