@@ -202,7 +202,7 @@ namespace TelreVan {
             return result;
         }
         /// <summary>
-        /// Scans the list only when the changed row held at least the current maximum; e.g. max
+        /// Scans both sides only when the changed row held at least the current maximum; e.g. max
         /// 500, row of 300 removed, no scan.
         /// </summary>
         private void RecalculateMaxVolume(long Previously_removed_element_volume)
