@@ -344,7 +344,7 @@ namespace TelreVan.NT8
             switch (VolumeDeltaMode)
             {
                 case VolumeDeltaMode.Delta:
-                    return ((VolumeDeltaMVC)IndicatorMVC).VolumeDeltaBars.Delta;
+                    return ((VolumeDeltaMVC)IndicatorMVC).VolumeDeltaBars.ChartDelta;
 
                 case VolumeDeltaMode.Volume:
                     switch (VolumeAlign)
