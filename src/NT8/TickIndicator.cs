@@ -404,13 +404,10 @@ namespace TelreVan.NT8
 			set {
 				if (spreadTradesProcessing == value) return;
 
-				// The message is shown before the value is stored, and the value is stored in both
-				// cases.
-				if (this is mzMarketDepth && (__State == State.Realtime || __State == State.Historical)) {
-					NTMessageBox.Show("'Spread trades' option is not supported here", ProductName);
-				}
-				else {
-					NTMessageBox.Show(MSG_RELOAD_SCRIPT_HISTORICAL, ProductName);
+				// While running, a message is shown before the value is stored; the value is stored
+				// in every state.
+				if (__State == State.Realtime || __State == State.Historical) {
+					NTMessageBox.Show(this is mzMarketDepth ? "'Spread trades' option is not supported here" : MSG_RELOAD_SCRIPT_HISTORICAL, ProductName);
 				}
 				spreadTradesProcessing = value;
 				OnPropertyChanged("SpreadTradesProcessing");
