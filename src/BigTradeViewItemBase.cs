@@ -159,14 +159,10 @@ namespace TelreVan
 						break;
 				}
 				this.x = (int)this.Owner.Indicator.GetXByBarIdx(barIdx);
-				// Markers whose bar starts right of the chart area are skipped, so the
-				// right-margin check below can never return for them.
-				if (this.x <= this.Owner.Indicator.GetChartRight()) {
+				// Markers in the right margin are drawn only when DrawOnRightMargin is on.
+				if (this.Owner.Indicator.DrawOnRightMargin || this.x <= this.Owner.Indicator.GetChartRight()) {
 					this.y = (int)this.Owner.Indicator.GetYByPrice(price);
 					if (this.Owner.Indicator.MarkerType == TradeMarkerType.Line) {
-						if (!this.Owner.Indicator.DrawOnRightMargin && this.x > this.Owner.Indicator.GetChartRight()) {
-							return;
-						}
 						this.DrawLine(args, this.Owner.Indicator.VolumesPosition, this.Owner.Indicator.ShowTradePOC);
 						return;
 					} else if (this.Owner.Indicator.MarkerType == TradeMarkerType.Bubble || this.Owner.Indicator.MarkerType == TradeMarkerType.Box) {
