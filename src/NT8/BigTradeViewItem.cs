@@ -126,10 +126,8 @@ namespace TelreVan.NT8
 							// Volume bounds
 							IcebergVolumeBounds = new RectangleF( icebergX, (float)y + lineWidth / 2.0f + 6f, iTextLayout.Metrics.Width, iTextLayout.Metrics.Height + 2f );
 
-							using ( Brush textBrush = ((mzBigTrade)(Owner.Indicator)).IcebergBorderStroke.BrushDX )
-							{
-								rt.DrawTextLayout( new Vector2( IcebergVolumeBounds.Left, IcebergVolumeBounds.Top ), iTextLayout, textBrush, DrawTextOptions.Clip );
-							}
+							Brush textBrush = ((mzBigTrade)(Owner.Indicator)).IcebergBorderStroke.BrushDX;
+							rt.DrawTextLayout( new Vector2( IcebergVolumeBounds.Left, IcebergVolumeBounds.Top ), iTextLayout, textBrush, DrawTextOptions.Clip );
 						}
 					}
 
