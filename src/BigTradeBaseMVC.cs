@@ -79,6 +79,7 @@ namespace TelreVan
 			{
 				TradesView.MaxViewsCount = (Indicator as IBigTradesIndicator).ShowLastNTrades;
 				RefreshView();
+				this.modelRebuilded = false;
 
 				// showTradesCnt counts every trade that passes the filters, not only those drawn,
 				// so it can exceed the limit and trigger the message.
