@@ -295,9 +295,9 @@ namespace TelreVan
         /// <returns></returns>
         private long getIcebergVolumeQty(QuoteEventArgs e)
         {
-            // Quoted volume minus the book volume not yet filled, floored at 0. Example: book
-            // total 10, filled 8, quote 5 gives 5-(10-8) = 3.
-            return Math.Max(0, e.Volume - (this.currentReconstrTradeVolume - this.ReconstructedTrade.Volume));
+            // Quoted volume minus the book volume not yet filled, both floored at 0. Example: book
+            // total 10, filled 8, quote 5 gives 5-(10-8) = 3; filled 15, quote 7 gives 7.
+            return Math.Max(0, e.Volume - Math.Max(0, this.currentReconstrTradeVolume - this.ReconstructedTrade.Volume));
         }
 
         private bool validateQuoteEndReconstructedTradeCondition(QuoteEventArgs e)
