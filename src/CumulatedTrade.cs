@@ -182,7 +182,6 @@ namespace TelreVan
         /// is reset only when a new reconstructed trade starts.
         /// </summary>
         private int currentReconstrTradeVolume = 0;
-        private int singleTradeVolume = 0;
         /// <summary>
         /// Book volume still left at the current price, reduced by every tick. A negative value is
         /// filled volume beyond the displayed size.
@@ -418,7 +417,7 @@ namespace TelreVan
                     if (isFirstTradeOnPrice = this.ReconstructedTrade.StopPrice != e.Price)
                     {
                         // work only first time when new price achieved
-                        this.singleTradeVolume = this.remainingOnBookVolume = (int)this.orderBook.GetVolume(e.Price, e.Side);
+                        this.remainingOnBookVolume = (int)this.orderBook.GetVolume(e.Price, e.Side);
                         this.currentReconstrTradeVolume += this.remainingOnBookVolume;
                     }
 
@@ -501,8 +500,6 @@ namespace TelreVan
                 {
                     this.SingleTrades.Add(this.Trade);
                 }
-
-                this.Trade.Smart = Trade.Volume == this.singleTradeVolume;
 
                 if (!((IOrderFlowIndicator)Indicator).ReconstructTape && this.ValidateFilters(this.Trade, endOfReconstructedTrade))
                 {
