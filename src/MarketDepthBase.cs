@@ -844,11 +844,12 @@ namespace TelreVan
 					barIdx = this.Min(x => x.Key);
 
 					// Only part of the oldest bar's list is removed here. Trades are inserted at
-					// index 0, so index 0 holds the newest trade of that bar.
+					// index 0, so the oldest trades of that bar are at the end.
 					if (this[barIdx].Count > totalCountToRemove)
 					{
-						maxVolumeCountToRemove = Math.Max(this[barIdx].GetRange(0, totalCountToRemove).ToList().Max(t => t.Volume), maxVolumeCountToRemove);
-						this[barIdx].RemoveRange(0, totalCountToRemove);
+						int first = this[barIdx].Count - totalCountToRemove;
+						maxVolumeCountToRemove = Math.Max(this[barIdx].GetRange(first, totalCountToRemove).ToList().Max(t => t.Volume), maxVolumeCountToRemove);
+						this[barIdx].RemoveRange(first, totalCountToRemove);
 						totalCountToRemove = 0;
 					}
 					else
@@ -885,7 +886,7 @@ namespace TelreVan
 				{
 					buffer = new List<ITrade>();
 					// The newest trade goes first within its bar. Eviction relies on this order
-					// when it uses RemoveRange(0, n).
+					// when it removes from the end.
 					buffer.Insert(0, trade);
 					Add(trade.StartBarIdx, buffer);
 				}

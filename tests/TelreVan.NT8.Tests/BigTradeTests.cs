@@ -131,7 +131,7 @@ namespace TelreVan.NT8.Tests
             var view = new TradesViewBase(null, 3);
             var big = MakeTrade(TradeSide.Ask, T0, 1, 100.0, 90);
             view.Add(big);
-            view.Add(MakeTrade(TradeSide.Bid, T0, 2, 100.0, 20));
+            view.Add(MakeTrade(TradeSide.Bid, T0, 2, 100.0, 40));
             var newest = MakeTrade(TradeSide.Ask, T0, 2, 100.0, 30);
             view.Add(newest);
             Assert.Equal(3, view.ViewsCount);
@@ -141,13 +141,13 @@ namespace TelreVan.NT8.Tests
             view.Add(MakeTrade(TradeSide.Bid, T0, 3, 100.0, 10));
             Assert.Equal(3, view.ViewsCount);
             Assert.False(view.ContainsKey(1));
-            Assert.Equal(30, view.MaxVolume);         // the evicted trade held the maximum
+            Assert.Equal(40, view.MaxVolume);         // the evicted trade held the maximum
 
             view.MaxViewsCount = 1;
             view.Add(MakeTrade(TradeSide.Bid, T0, 4, 100.0, 5));
             Assert.Equal(3, view.ViewsCount);         // one out, one in per add
-            Assert.Single(view[2]);                   // the oldest bar gives up one trade
-            Assert.Equal(20, view.MaxVolume);
+            Assert.Same(newest, Assert.Single(view[2])); // the oldest bar gives up its oldest trade
+            Assert.Equal(30, view.MaxVolume);
 
             view.Clear();
             Assert.Equal(0, view.ViewsCount);
