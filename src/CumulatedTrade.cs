@@ -182,7 +182,6 @@ namespace TelreVan
         /// is reset only when a new reconstructed trade starts.
         /// </summary>
         private int currentReconstrTradeVolume = 0;
-        private int singleTradeVolume = 0;
         /// <summary>
         /// Book volume still left at the current price, reduced by every tick. A negative value is
         /// filled volume beyond the displayed size.
@@ -295,9 +294,9 @@ namespace TelreVan
         /// <returns></returns>
         private long getIcebergVolumeQty(QuoteEventArgs e)
         {
-            // Quoted volume minus the book volume not yet filled, floored at 0. Example: book
-            // total 10, filled 8, quote 5 gives 5-(10-8) = 3.
-            return Math.Max(0, e.Volume - (this.currentReconstrTradeVolume - this.ReconstructedTrade.Volume));
+            // Quoted volume minus the book volume not yet filled, both floored at 0. Example: book
+            // total 10, filled 8, quote 5 gives 5-(10-8) = 3; filled 15, quote 7 gives 7.
+            return Math.Max(0, e.Volume - Math.Max(0, this.currentReconstrTradeVolume - this.ReconstructedTrade.Volume));
         }
 
         private bool validateQuoteEndReconstructedTradeCondition(QuoteEventArgs e)
@@ -418,7 +417,7 @@ namespace TelreVan
                     if (isFirstTradeOnPrice = this.ReconstructedTrade.StopPrice != e.Price)
                     {
                         // work only first time when new price achieved
-                        this.singleTradeVolume = this.remainingOnBookVolume = (int)this.orderBook.GetVolume(e.Price, e.Side);
+                        this.remainingOnBookVolume = (int)this.orderBook.GetVolume(e.Price, e.Side);
                         this.currentReconstrTradeVolume += this.remainingOnBookVolume;
                     }
 
@@ -501,8 +500,6 @@ namespace TelreVan
                 {
                     this.SingleTrades.Add(this.Trade);
                 }
-
-                this.Trade.Smart = Trade.Volume == this.singleTradeVolume;
 
                 if (!((IOrderFlowIndicator)Indicator).ReconstructTape && this.ValidateFilters(this.Trade, endOfReconstructedTrade))
                 {
