@@ -168,6 +168,15 @@ namespace TelreVan
         {
             return ((month / 3) + (month % 3 > 0 ? 1 : 0));
         }
+
+        /// <summary>
+        /// Weeks start on Monday; a new week starts when the Monday of the week changes, so a
+        /// week running over New Year stays one week and the week after it starts a new one.
+        /// </summary>
+        protected static bool __isNewWeek(DateTime prior, DateTime current)
+        {
+            return current.Date.AddDays(-(((int)current.DayOfWeek + 6) % 7)) != prior.Date.AddDays(-(((int)prior.DayOfWeek + 6) % 7));
+        }
         
         /// <summary>
         /// Decides per live market event whether to open a new profile, then returns the profiles
@@ -185,10 +194,9 @@ namespace TelreVan
             switch (this.Creation)
             {
                 case ProfileCreation.Custom:
-                    // Custom creation makes no profiles here; the event goes to the registered
-                    // subscribers, and the current Last profile is appended to that same list
-                    // below.
-                    returnItems = this.dataEventSubscribers;
+                    // Custom creation makes no profiles here; the event goes to a copy of the
+                    // registered (developing) subscribers only, each once.
+                    returnItems = new List<IModelItem2>(this.dataEventSubscribers);
                     break;
                 case ProfileCreation.Composite:
                     newprofile = lastModel == null;
@@ -226,17 +234,11 @@ namespace TelreVan
                     break;
                 case ProfileCreation.Weekly:
                 case ProfileCreation.Weeks:
-                    // Weeks start on Monday and use the en-US calendar rule, so the split does not
-                    // depend on the machine culture; a week-number drop at year end does not
-                    // trigger a new profile here.
-                    CultureInfo myCI = new CultureInfo("en-US");
                     // A missing prior item forces a new profile because there is no earlier week
                     // to compare against.
                     newprofile = (lastModel == null
                         || this.Data.Last.Prior == null
-                        || (first
-                            && myCI.Calendar.GetWeekOfYear(this.Data.Last.Begin, myCI.DateTimeFormat.CalendarWeekRule, DayOfWeek.Monday) >
-                            myCI.Calendar.GetWeekOfYear(this.Data.Last.Prior.Begin, myCI.DateTimeFormat.CalendarWeekRule, DayOfWeek.Monday)));
+                        || (first && __isNewWeek(this.Data.Last.Prior.Begin, this.Data.Last.Begin)));
                     break;
                 case ProfileCreation.Monthly:
                 case ProfileCreation.Months:
@@ -263,7 +265,7 @@ namespace TelreVan
             if (e.FirstTickOfBar)
                 lastModel?.CalculatePerBarAttributes();
 
-            if (this.Creation != ProfileCreation.None)
+            if (this.Creation != ProfileCreation.None && this.Creation != ProfileCreation.Custom)
             {
                 if (newprofile)
                     AddItem(e, ChartProfilesModel.CREATE_VIEW);
@@ -318,10 +320,8 @@ namespace TelreVan
 
         protected bool ProcessDataItem_Weekly_Weeks(IDataItem dataItem, Profile2 lastItem)
         {
-            CultureInfo myCI = new CultureInfo("en-US");
             return (lastItem == null || dataItem.Prior == null
-                    || (myCI.Calendar.GetWeekOfYear(dataItem.Begin, myCI.DateTimeFormat.CalendarWeekRule, DayOfWeek.Monday) >
-                        myCI.Calendar.GetWeekOfYear(dataItem.Prior.Begin, myCI.DateTimeFormat.CalendarWeekRule, DayOfWeek.Monday))
+                    || __isNewWeek(dataItem.Prior.Begin, dataItem.Begin)
                     && dataItem.BeginBarIdx > lastItem.BeginBarIdx);
         }
 
@@ -374,7 +374,7 @@ namespace TelreVan
         {
             ReadSettings();
             // Data is processed only when both a creation mode and a visible profile type are set.
-            this.State = this.Creation != ProfileCreation.None && (this.Indicator as IVolumeProfileIndicator).ShowProfileType != ProfileType.None ? ModelState.ProcessingData : ModelState.CollectingData;
+            this.State = this.Creation != ProfileCreation.None && this.GetShowProfileType() != ProfileType.None ? ModelState.ProcessingData : ModelState.CollectingData;
 
             // With no creation mode, or custom profiles, the existing profiles are kept, so a
             // level-size change must re-aggregate them in place.
@@ -605,8 +605,10 @@ namespace TelreVan
             {
                 if (this.firstDataEvent == true)
                 {
-                    if (this.Ago > 0 && e.FirstTickOfBar == false && this.Last != null)
-                        (this.Last as Profile2).AssignRange((this.Last as Profile2).BeginBarIdx, (this.Last as Profile2).EndBarIdx-1);
+                    // The dropped bar is no longer processed, so it is added once it closes.
+                    if (this.Ago > 0 && e.FirstTickOfBar == false && this.Last != null
+                        && (this.Last as Profile2).AssignRange((this.Last as Profile2).BeginBarIdx, (this.Last as Profile2).EndBarIdx-1))
+                        this.lastProcessedBarIdx = (this.Last as Profile2).EndBarIdx;
                     firstDataEvent = false;
                 }
             }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Serialization;
 using Xunit;
 
 namespace TelreVan.NT8.Tests
@@ -20,6 +22,65 @@ namespace TelreVan.NT8.Tests
         public void QuarterlyProfilesSplitAtQuarterMonths()
         {
             Assert.Equal(new[] { 1, 1, 1, 2, 2, 2, 3, 3, 3, 4, 4, 4 }, Enumerable.Range(1, 12).Select(QuarterlyModel.Quarter));
+        }
+
+        class ProfilesModel : ChartProfilesModel
+        {
+            ProfilesModel() : base(null, null, -1) { }
+            public static bool NewWeek(DateTime prior, DateTime current) { return __isNewWeek(prior, current); }
+
+            // The constructor reads the indicator's settings, and no indicator loads here.
+            public static ProfilesModel Custom(IModelItem2 last)
+            {
+                var model = (ProfilesModel)FormatterServices.GetUninitializedObject(typeof(ProfilesModel));
+                model.Creation = ProfileCreation.Custom;
+                model.IsExternalData = true;
+                model.State = ModelState.ProcessingData;
+                model.dataEventSubscribers = new List<IModelItem2>();
+                model.Last = last;
+                return model;
+            }
+        }
+
+        class Receiver : IModelItem2
+        {
+            public int Events;
+            public int Id { get; set; }
+            public Model Model { get; set; }
+            public IViewItem ViewItem { get; set; }
+            public bool HasView { get; set; }
+            public bool IsEmpty { get { return Events == 0; } }
+            public void OnDataEvent(IMarketDataEvent e) { Events++; }
+            public void AddDataItem(IDataItem dataItem) { }
+            public void AddModelItem(IModelItem2 modelItem) { }
+            public void CalculatePerDataEventAttributes(IMarketDataEvent e) { }
+            public void CalculatePerDataItemAttributes(IDataItem dataItem) { }
+            public void CalculateOptimizedAttributes() { }
+            public void CalculatePerBarAttributes() { }
+            public void CalculateOverallAttributes() { }
+        }
+
+        [Fact]
+        public void WeeklyProfilesSplitWhenTheMondayOfTheWeekChanges()
+        {
+            Assert.True(ProfilesModel.NewWeek(new DateTime(2023, 12, 29), new DateTime(2024, 1, 2)));
+            Assert.False(ProfilesModel.NewWeek(new DateTime(2024, 12, 30), new DateTime(2025, 1, 2, 9, 30, 0)));
+            Assert.True(ProfilesModel.NewWeek(new DateTime(2024, 3, 10, 23, 0, 0), new DateTime(2024, 3, 11)));
+            Assert.False(ProfilesModel.NewWeek(new DateTime(2024, 3, 11), new DateTime(2024, 3, 17, 23, 0, 0)));
+        }
+
+        [Fact]
+        public void CustomProfilesGetEachLiveTradeOnceAndOnlyWhileDeveloping()
+        {
+            var closed = new Receiver { Id = 1 };
+            var developing = new Receiver { Id = 2 };
+            var model = ProfilesModel.Custom(closed);
+            model.AddDataEventSubscriber(developing);
+            for (int i = 0; i < 3; i++)
+                model.OnDataEvent(new ExecutionEventArgs { Price = 100, EffectiveVolume = 1, Side = TradeSide.Ask });
+
+            Assert.Equal(3, developing.Events);
+            Assert.Equal(0, closed.Events);
         }
 
         [Fact]
