@@ -620,9 +620,9 @@ namespace TelreVan
                 return price;
             }
             double val = Indicator.RoundToTickSize(Indicator.__TickSize * ((ChartProfilesModel)Model).TicksPerLevel);
-            // The cast to int truncates the band number. RoundToTickSize is applied first so that
-            // floating-point noise such as 3.9999 does not drop the price into the band below.
-            return Indicator.RoundToTickSize(Low + (int)Indicator.RoundToTickSize((price - Low) / val) * val);
+            // Whole ticks above Low are counted (rounding absorbs floating-point noise), then
+            // integer-divided into the band number.
+            return Indicator.RoundToTickSize(Low + (int)Math.Round((price - Low) / Indicator.__TickSize) / ((ChartProfilesModel)Model).TicksPerLevel * val);
         }
 
         /// <summary>
@@ -638,7 +638,7 @@ namespace TelreVan
             double val = Indicator.RoundToTickSize(Indicator.__TickSize * ((ChartProfilesModel)Model).TicksPerLevel);
             // Example: Low 100, 4 ticks of 0.25 make a band 1.00 wide, and a price of 101.50 gives
             // 100 + 2*1.00 - 0.25 = 101.75.
-            return Math.Min(Indicator.RoundToTickSize(Low + (int)Indicator.RoundToTickSize((price - Low) / val + 1.0) * val - Indicator.__TickSize), High);
+            return Math.Min(Indicator.RoundToTickSize(Low + ((int)Math.Round((price - Low) / Indicator.__TickSize) / ((ChartProfilesModel)Model).TicksPerLevel + 1) * val - Indicator.__TickSize), High);
         }
 
         public double GetClusterRange()
@@ -652,28 +652,23 @@ namespace TelreVan
 
         protected override void ProcessDataEvent(IMarketDataEvent e)
         {
+            double price = e.Price;
             base.ProcessDataEvent(e);
-            // The base call has already credited this price, so the indexer finds the key. When
-            // levels are aggregated, though, the trade price is looked up in a banded ladder and
-            // may not be a key there.
+            // The base call has already credited this price and written its level key (the band
+            // low when levels are aggregated) onto the event, so the indexer finds the key.
             long b = EffectiveLadder()[e.Price];
             if (b > POCVolume)
             {
                 POCVolume = b;
-                // In the NA branch only the sell side is refreshed, and the indexer expects a sell
-                // entry at this price.
-                if (e.Side == TradeSide.NA)
-                {
-                    SellPOCVolume = EffectiveLadderBidAsk()[1][e.Price];
-                }
-                else
-                {
-                    EffectiveLadderBidAsk()[1].TryGetValue(e.Price, out long value);
-                    SellPOCVolume = value;
-                    EffectiveLadderBidAsk()[0].TryGetValue(e.Price, out long value2);
-                    BuyPOCVolume = value2;
-                }
+                // A side-less trade may leave either side without an entry at this level.
+                EffectiveLadderBidAsk()[1].TryGetValue(e.Price, out long value);
+                SellPOCVolume = value;
+                EffectiveLadderBidAsk()[0].TryGetValue(e.Price, out long value2);
+                BuyPOCVolume = value2;
             }
+            // The band lookups are done: the event gets its trade price back for VWAP, mean, IB
+            // and the next receivers.
+            e.Price = price;
             EndBarIdx = e.BarIdx;
             mean[e.BarIdx] = e.Price;
             // Trades within the first TPOInitialBalancePeriod minutes after Begin define the opening range.
@@ -915,9 +910,9 @@ namespace TelreVan
             // would be lost afterwards.
             bool hasNewLow = price < Low;
             base.AddVolumeToLadders(price, volume, side);
-            // Side 0 (Ask) adds to delta and every other side subtracts, so delta is buy minus
-            // sell volume; NA trades also count as selling here.
-            long value = (side != 0) ? (-volume) : volume;
+            // Ask adds to delta and Bid subtracts, so delta is buy minus sell volume; NA trades
+            // add nothing.
+            long value = side == TradeSide.Ask ? volume : side == TradeSide.Bid ? -volume : 0;
             lock (Deltas)
             {
                 if (Deltas.ContainsKey(price))
@@ -953,13 +948,11 @@ namespace TelreVan
             {
                 AggregatedLadder[result] = volume;
             }
-            if (AggregatedLadderBidAsk[(int)side].ContainsKey(result))
+            // Side-less volume only reaches the net band ladder, as in ProfileBase.
+            if (side != TradeSide.NA)
             {
-                AggregatedLadderBidAsk[(int)side][result] += volume;
-            }
-            else
-            {
-                AggregatedLadderBidAsk[(int)side][result] = volume;
+                AggregatedLadderBidAsk[(int)side].TryGetValue(result, out long sideVolume);
+                AggregatedLadderBidAsk[(int)side][result] = sideVolume + volume;
             }
             lock (AggregatedDeltas)
             {
@@ -1201,7 +1194,7 @@ namespace TelreVan
                 // When several levels tie for the most letters, the lowest-priced one is taken as
                 // the POC, because the dictionary is sorted ascending.
                 TPO_VAL = (TPO_POC = TPOLadder.First((KeyValuePair<double, List<TPOPeriod>> y) => y.Value.Count == lettersCount).Key);
-                TPO_VAH = ((((ChartProfilesModel)Model).TicksPerLevel <= 1) ? TPO_VAL : GetClusterHigh(TPO_VAL));
+                TPO_VAH = TPO_VAL;
                 List<double> list = TPOLadder.Keys.ToList();
                 int index = list.IndexOf(TPO_POC);
                 int num = index;
@@ -1246,7 +1239,7 @@ namespace TelreVan
                 // POCVolume has to be current, by calling CalcPOCVolume first, or First finds no
                 // level with that volume and throws.
                 VAL = (POC = ladder.Where((KeyValuePair<double, long> kv) => kv.Value == POCVolume).First().Key);
-                VAH = ((((ChartProfilesModel)Model).TicksPerLevel <= 1) ? VAL : GetClusterHigh(VAL));
+                VAH = VAL;
                 List<double> list = ladder.Keys.ToList();
                 int lower = list.IndexOf(POC);
                 int upper = lower;

@@ -108,8 +108,8 @@ namespace TelreVan
 			}
 			End = e.Time;
 
-			// The returned price is written back onto the event so the time-at-price mark below
-			// uses it.
+			// The returned price (the level key) is written back onto the event so the
+			// time-at-price mark below uses it; Profile2 gives the event its trade price back.
 			e.Price = AddVolumeToLadders(e.Price, e.EffectiveVolume, e.Side);
 			TradesNumber++;
 			ProcessTPOEvent(e);
