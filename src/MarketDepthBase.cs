@@ -670,9 +670,9 @@ namespace TelreVan
 		/// </summary>
 		public void OnDataEvent(IMarketDataEvent e, OnTPOLetter onTPOLetterCallback)
 		{
-			// Ticks that do not change price are ignored. Only price moves can open a period or
-			// add a block.
-			if (e.PriorPrice != e.Price)
+			// Ticks that do not change price are ignored, unless a new period starts: it opens on
+			// time, as when periods are rebuilt from the events.
+			if (e.PriorPrice != e.Price || IsNewTPOPeriod(e.Time))
 			{
 				if (IsNewTPOPeriod(e.Time))
 					Add(e.Time);
