@@ -92,11 +92,8 @@ namespace TelreVan
 					current.SetProfileViewAttributes(Controller.Selected == current);
 				}
 			}
-			// Level display changes rebuild items; a ticks-per-level change resets without items.
-			if (e.PropertyName.Equals("POCMode") || e.PropertyName.Equals("VAHVALMode") || e.PropertyName.Equals("VWAPMode"))
-			{
-				Reset(true);
-			}
+			// Level display changes are already in the items (above); a ticks-per-level change
+			// resets the layout without rebuilding items.
 			if (e.PropertyName.Equals("TicksPerLevel"))
 			{
 				Reset(false);

@@ -68,6 +68,7 @@ namespace TelreVan
 			View = view;
 			ModelItem = modelItem;
 			StackedSlot = stackedSlot;
+			Bounds = RectangleF.Empty;
 			ProfileCreation = ((ChartProfilesModel)modelItem.Model).Creation;
 			SetProfileViewAttributes(true);
 		}

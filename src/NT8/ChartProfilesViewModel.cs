@@ -30,10 +30,13 @@ namespace TelreVan.NT8
             var ma = TelreVan.Model.GetModelAttribute(sender.GetType(), e.PropertyName);
             if (ma != null && ma.Profile.HasFlag(ProfileModelAttribute.Chart))
             {
-                // Chart-attribute changes only recalculate when Creation stays Original before and
-                // after the change. Any other combination rebuilds the profiles completely.
+                // Custom profiles are kept when Creation stays Custom: each is re-assigned its
+                // range, which rebuilds what the setting feeds (VWAP, TPO letters, IB). Any other
+                // combination rebuilds the profiles completely.
                 if (((ChartProfilesModel)Model).Creation == ProfileCreation.Custom && previousCreation == ProfileCreation.Custom)
                 {
+                    foreach (Profile2 profile in Model)
+                        profile.AssignRangeUI(profile.BeginBarIdx, profile.EndBarIdx);
                     Model.CalculateOptimizedAndOverallAttributes();
                 }
                 else

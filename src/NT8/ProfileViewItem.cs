@@ -356,9 +356,9 @@ namespace TelreVan.NT8
 
             var ladder = ((Profile2)ModelItem).EffectiveLadder();
             // Capacity rule. Each level adds at most two gap points plus one vertex, and one slot
-            // is kept for the closing baseline point. Example: 10 levels gives 21 slots.
-            var buyPoints = new Vector2[ladder.Count * 2 +1]; //+ 1 for last line 
-            var sellPoints = new Vector2[ladder.Count * 2 + 1]; //+ 1 for last line 
+            // is kept for the closing baseline point. Example: 10 levels gives 31 slots.
+            var buyPoints = new Vector2[ladder.Count * 3 + 1]; //+ 1 for last line 
+            var sellPoints = new Vector2[ladder.Count * 3 + 1]; //+ 1 for last line 
 
             var buyIdx = 0;
             var sellIdx = 0;

@@ -60,10 +60,10 @@ namespace TelreVan.NT8
                     properties.Remove(pProfilePresentation);
                 }
 
-                // Session and Composite creation have no count of last profiles to show; None
+                // Custom and Composite creation have no count of last profiles to show; None
                 // repeats in the condition and changes nothing.
                 if (indicator.ProfileCreation == ProfileCreation.None ||
-                    indicator.ProfileCreation == ProfileCreation.Session ||
+                    indicator.ProfileCreation == ProfileCreation.Custom ||
                     indicator.ProfileCreation == ProfileCreation.Composite ||
                     indicator.ProfileCreation == ProfileCreation.None)
                 {
@@ -129,11 +129,11 @@ namespace TelreVan.NT8
                     properties.Remove(properties["StackedProfileCreation1"]);
                 }
 
-                // A stacked slot with no type, no creation, or Session creation has no N and no
+                // A stacked slot with no type, no creation, or Custom creation has no N and no
                 // own look settings, so these are hidden.
                 if (indicator.StackedShowProfileType1 == ProfileType.None ||
                     indicator.StackedProfileCreation1 == ProfileCreation.None ||
-                    indicator.StackedProfileCreation1 == ProfileCreation.Session)
+                    indicator.StackedProfileCreation1 == ProfileCreation.Custom)
                 {
                     properties.Remove(properties["StackedCreationN1"]);
                     properties.Remove(properties["StackedProfileMode1"]);
@@ -160,7 +160,7 @@ namespace TelreVan.NT8
 
                 if (indicator.StackedShowProfileType2 == ProfileType.None ||
                     indicator.StackedProfileCreation2 == ProfileCreation.None ||
-                    indicator.StackedProfileCreation2 == ProfileCreation.Session)
+                    indicator.StackedProfileCreation2 == ProfileCreation.Custom)
                 {
                     properties.Remove(properties["StackedCreationN2"]);
                     properties.Remove(properties["StackedProfileMode2"]);
@@ -184,7 +184,7 @@ namespace TelreVan.NT8
 
                 if (indicator.StackedShowProfileType3 == ProfileType.None ||
                     indicator.StackedProfileCreation3 == ProfileCreation.None ||
-                    indicator.StackedProfileCreation3 == ProfileCreation.Session)
+                    indicator.StackedProfileCreation3 == ProfileCreation.Custom)
                 {
                     properties.Remove(properties["StackedCreationN3"]);
                     properties.Remove(properties["StackedProfileMode3"]);

@@ -528,7 +528,7 @@ namespace TelreVan.NT8 {
             }
         }
 
-        private float profileRightMargin_ = 0f;
+        private float profileRightMargin_ = 300f;
 
         /// <summary>
         /// Chart right margin kept free for the stacked profiles
