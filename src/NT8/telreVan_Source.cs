@@ -434,9 +434,10 @@ namespace TelreVan.NT8
           // resistance stroke.
           LevelDirection direction = zeroBased ? ((value > 0.0) ? LevelDirection.Up : LevelDirection.Down) : ((value >= GetCurrentChartValue(value)) ? LevelDirection.Up : LevelDirection.Down);
           // Up levels take ResistanceLevelStroke and Down levels take LevelStroke. The new level
-          // also takes the current LevelAlertEvent.
+          // also takes the current UseLevelAlert and LevelAlertEvent.
           level = (LevelBase) new ContinuousLevel((ILevelsIndicator) this, owner, value, direction == LevelDirection.Up ? this.ResistanceLevelStroke : this.LevelStroke)
           {
+            UseAlert  = UseLevelAlert,
             Event     = LevelAlertEvent,
             Direction = direction
           };
