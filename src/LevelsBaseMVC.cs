@@ -162,9 +162,6 @@ namespace TelreVan
                                 {
                                     case ControlState.Moving:
                                         activeLevel.AssignValue(((ILevelsIndicator)Indicator).GetLevelValueByY(position.Y));
-                                        // Stops the mouse-up from opening the level UI after a
-                                        // drag.
-                                        canOpenUI = false;
                                         break;
                                     case ControlState.Resizing:
                                         activeLevel.AssignStop(new ChartTimePoint
@@ -174,6 +171,9 @@ namespace TelreVan
                                         });
                                         break;
                                 }
+                                // Stops the mouse-up from opening the level UI after a drag or
+                                // resize.
+                                canOpenUI = false;
                                 // The next click must pick a level again instead of continuing on
                                 // this one.
                                 activeLevel = null; // forbid for drag existing level another intend
