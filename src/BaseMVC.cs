@@ -117,7 +117,7 @@ namespace TelreVan
 				PopupControl.AutoSize = true;
 
 				Indicator.ToolbarButtons = new ToolbarButtonDescriptor[2];
-				Indicator.ToolbarButtons[0] = new ToolbarButtonDescriptor() { Text = SHOW, Handler = UIVisibleClick };
+				Indicator.ToolbarButtons[0] = new ToolbarButtonDescriptor() { Text = Indicator.Visible ? SHOW : HIDE, Handler = UIVisibleClick };
 				// The trailing spaces are part of the caption and widen the settings button.
 				Indicator.ToolbarButtons[1] = new ToolbarButtonDescriptor() { Text = Indicator.IndicatorName() + "  ", Handler = UISettingsClick };
 			}
