@@ -252,7 +252,7 @@ namespace TelreVan.Licensing
                         return;
                     }
 
-                    if ( productDescriptors.ContainsKey( productId ) )
+                    if ( template != null && productDescriptors.ContainsKey( productId ) )
                     {
                         KeyHelper.Log( "Activating ..." );
                         ActivationForm activationForm = new ActivationForm( serviceUrl , productId , key , "Activating product..." );

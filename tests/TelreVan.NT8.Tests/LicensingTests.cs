@@ -18,7 +18,7 @@ namespace TelreVan.NT8.Tests
     {
         const string TypedKey = "TEST1-TEST2-TEST3-TEST4-TEST5";
         static readonly int[] FeatureBits = { 1, 2, 4, 8, 16, 0 };
-        static string FilePath => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + AppDetails.DataSubfolder + "\\Settings.xml";
+        internal static string FilePath => Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + AppDetails.DataSubfolder + "\\Settings.xml";
 
         static readonly ProductDescriptor[] Products =
         {
@@ -27,7 +27,7 @@ namespace TelreVan.NT8.Tests
         };
 
         // Runs action while a timer answers the dialogs it opens: the key-entry dialog gets the key and OK,
-        // a MessageBox is read and closed. Returns the messages the user was shown.
+        // a MessageBox is read and closed, another window's title is noted. Returns the texts the user was shown.
         static List<string> Answer(string key, Action action)
         {
             var shown = new List<string>();
@@ -41,7 +41,7 @@ namespace TelreVan.NT8.Tests
                     {
                         if (form is DbgForm dbg) { dbg.DbgInfo = key; dbg.DialogResult = DialogResult.OK; }
                         else if (text.DeclaringType.IsInstanceOfType(form)) { shown.Add((string)text.GetValue(form)); form.Close(); }
-                        else handled.Remove(form); // e.g. the waiting dialog, which closes itself
+                        else shown.Add(form.Text); // e.g. the waiting dialog, which closes itself
                     }
                 };
                 timer.Start();
@@ -51,7 +51,7 @@ namespace TelreVan.NT8.Tests
         }
 
         // Runs test with the given settings stored, then puts the settings file back as it was.
-        static void WithSettings(Dictionary<string, string> stored, Action test)
+        internal static void WithSettings(Dictionary<string, string> stored, Action test)
         {
             string saved = File.Exists(FilePath) ? File.ReadAllText(FilePath) : null;
             try
@@ -79,14 +79,13 @@ namespace TelreVan.NT8.Tests
             {
                 var licensing = new ProductFamilyLicensing(Products, 1);
 
-                int productId = 0; // as Validate passes it: the key decides the product
-                var shown = Answer(TypedKey, () => licensing.ShowActivationDialog(ref productId));
-                Assert.Equal(new[] { "The license key '" + TypedKey + "' is not for this product." }, shown);
-
-                productId = 1; // a known product: the key goes to online activation behind the waiting dialog
-                shown = Answer(TypedKey, () => licensing.ShowActivationDialog(ref productId));
-                Assert.Single(shown);
-                Assert.StartsWith("Activation error: ", shown[0]);
+                // 0 as Validate passes it, 1 as a known product asks again: a key no template accepts goes no further.
+                foreach (int id in new[] { 0, 1 })
+                {
+                    int productId = id;
+                    var shown = Answer(TypedKey, () => licensing.ShowActivationDialog(ref productId));
+                    Assert.Equal(new[] { "The license key '" + TypedKey + "' is not for this product." }, shown);
+                }
 
                 var settings = new Settings();
                 settings.LoadSettings();
@@ -115,6 +114,14 @@ namespace TelreVan.NT8.Tests
                 Assert.All(FeatureBits, bits => Assert.False(licensing.CheckLicense(Products, bits)));
 
                 Assert.Empty(Answer(TypedKey, licensing.Validate)); // runs once per instance
+
+                int productId = 1; // online activation of the stored key: refused behind the waiting dialog
+                shown = Answer(TypedKey, () => licensing.Activate(ref productId));
+                Assert.Equal(2, shown.Count);
+                Assert.Equal("Please Wait", shown[0]);
+                Assert.StartsWith("Activation error: ", shown[1]);
+                Assert.Null(licensing.ActivationKey);
+                Assert.All(FeatureBits, bits => Assert.False(licensing.CheckLicense(Products, bits)));
             });
         }
 
