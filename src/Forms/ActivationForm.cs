@@ -63,11 +63,15 @@ namespace TelreVan.Forms
             licensingClient.OnLicensingComplete +=
                 new LicensingCompleteEventHandler( licensingClient_OnLicensingComplete );
 
-            // The request starts before the dialog is shown. Completion is marshalled through
+            base.ShowDialog(); //hang on UI thread here
+        }
+
+        protected override void OnShown ( EventArgs e )
+        {
+            base.OnShown( e );
+            // The request starts once the window is shown: completion is marshalled through
             // Invoke, which needs the form's handle to exist.
             licensingClient.BeginAcquireLicense();
-
-            base.ShowDialog(); //hang on UI thread here
         }
 
         private void licensingClient_OnLicensingComplete ()

@@ -2,11 +2,10 @@
 // stored activation and online activation of a key. Without the SDK nothing can be verified and no
 // licence server is contacted, so this stand-in refuses: IsLicenseValid() is false with a refusing
 // LicenseStatus, and BeginAcquireLicense() always ends in OnLicensingException, raised from another
-// thread once the subscriber's window is up, as a server's refusal would arrive.
+// thread, as a server's refusal would arrive.
 using System;
 using System.IO;
 using System.Threading;
-using System.Windows.Forms;
 
 namespace SoftActivate.Licensing
 {
@@ -60,11 +59,6 @@ namespace SoftActivate.Licensing
 
         private void Refuse()
         {
-            // The reply comes after the caller's waiting window is up (at most about 10 s of waiting).
-            Control window = OnLicensingException?.Target as Control;
-            for (int i = 0; i < 500 && window != null && !window.IsHandleCreated; i++)
-                Thread.Sleep(20);
-            Thread.Sleep(100);
             LicenseStatus = LICENSE_STATUS.Invalid;
             OnLicensingException?.Invoke(new Exception("The license key was refused by the licensing service."));
         }
