@@ -14,13 +14,10 @@ namespace NinjaTrader.Cbi
 	/// <summary>Instrument-wide settings shared by all contracts of a product.</summary>
 	public class MasterInstrument
 	{
-		public MasterInstrument(string name, double tickSize)
+		public MasterInstrument(double tickSize)
 		{
-			Name = name;
 			TickSize = tickSize;
 		}
-
-		public string Name { get; set; }
 
 		public double TickSize { get; set; }
 
@@ -38,17 +35,9 @@ namespace NinjaTrader.Cbi
 	{
 		public Instrument(string fullName, double tickSize)
 		{
-			FullName = fullName;
-			MasterInstrument = new MasterInstrument(fullName, tickSize);
+			MasterInstrument = new MasterInstrument(tickSize);
 		}
-
-		public string FullName { get; set; }
 
 		public MasterInstrument MasterInstrument { get; private set; }
-
-		public override string ToString()
-		{
-			return FullName;
-		}
 	}
 }

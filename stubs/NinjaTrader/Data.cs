@@ -22,13 +22,9 @@ namespace NinjaTrader.Data
 			Ask = ask;
 			Bid = bid;
 			Price = price;
-			Instrument = instrument;
-			IsReset = isReset;
 			MarketDataType = marketDataType;
-			Last = last;
 			Time = time;
 			Volume = volume;
-			Serial = serial;
 		}
 
 		/// <summary>The item the host plays in: type, price, volume, time and the best bid/ask at that moment.</summary>
@@ -40,13 +36,9 @@ namespace NinjaTrader.Data
 		public double Ask { get; private set; }
 		public double Bid { get; private set; }
 		public double Price { get; private set; }
-		public Instrument Instrument { get; private set; }
-		public bool IsReset { get; private set; }
 		public MarketDataType MarketDataType { get; private set; }
-		public double Last { get; private set; }
 		public DateTime Time { get; private set; }
 		public long Volume { get; private set; }
-		public long Serial { get; private set; }
 
 	}
 
@@ -84,11 +76,7 @@ namespace NinjaTrader.Data
 	public enum BarsPeriodType
 	{
 		Tick,
-		Volume,
-		Range,
-		Second,
 		Minute,
-		Day,
 	}
 
 	/// <summary>The bar type and size (for example Minute 5, Tick 1).</summary>
@@ -102,7 +90,6 @@ namespace NinjaTrader.Data
 	public class Bars
 	{
 		internal readonly List<DateTime> times = new List<DateTime>();
-		internal readonly List<double> opens = new List<double>();
 		internal readonly List<double> highs = new List<double>();
 		internal readonly List<double> lows = new List<double>();
 		internal readonly List<double> closes = new List<double>();
@@ -113,8 +100,6 @@ namespace NinjaTrader.Data
 			BarsPeriod = new BarsPeriod();
 			SessionLength = TimeSpan.FromDays(1);
 		}
-
-		public Instrument Instrument { get; set; }
 
 		public BarsPeriod BarsPeriod { get; set; }
 
@@ -147,7 +132,6 @@ namespace NinjaTrader.Data
 		public DateTime GetTime(int index) { return Get(times, index); }
 		public double GetHigh(int index) { return Get(highs, index); }
 		public double GetLow(int index) { return Get(lows, index); }
-		public double GetVolume(int index) { return Get(volumes, index); }
 
 		/// <summary>Index of the first bar whose time is at or after the given time (Count - 1 when all are earlier, -1 when empty).</summary>
 		public int GetBar(DateTime time)
@@ -164,7 +148,6 @@ namespace NinjaTrader.Data
 		public void Add(DateTime time, double open, double high, double low, double close, double volume)
 		{
 			times.Add(time);
-			opens.Add(open);
 			highs.Add(high);
 			lows.Add(low);
 			closes.Add(close);
@@ -198,10 +181,6 @@ namespace NinjaTrader.Data
 		{
 			this.bars = bars;
 		}
-
-		public DateTime ActualSessionBegin { get; private set; }
-
-		public DateTime ActualSessionEnd { get; private set; }
 
 		/// <summary>True when the time lies inside a session. With includesEndTimeStamp a time equal to the session end is inside
 		/// (bar times stamp the bar's close), and the session start is not.</summary>

@@ -15,7 +15,6 @@ namespace NinjaTrader.Gui
 		Solid = 0,
 		Dash,
 		DashDot,
-		DashDotDot,
 		Dot,
 	}
 
@@ -102,7 +101,6 @@ namespace NinjaTrader.Gui
 			{
 				case DashStyleHelper.Dash: return D2D.DashStyle.Dash;
 				case DashStyleHelper.DashDot: return D2D.DashStyle.DashDot;
-				case DashStyleHelper.DashDotDot: return D2D.DashStyle.DashDotDot;
 				case DashStyleHelper.Dot: return D2D.DashStyle.Dot;
 				default: return D2D.DashStyle.Solid;
 			}

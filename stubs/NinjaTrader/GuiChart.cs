@@ -8,12 +8,10 @@ using D2D = SharpDX.Direct2D1;
 
 namespace NinjaTrader.Gui.Chart
 {
-	/// <summary>Side of the panel a price scale sits on.</summary>
+	/// <summary>Side of the panel a price scale sits on (Right is the default an indicator has).</summary>
 	public enum ScaleJustification
 	{
 		Right,
-		Left,
-		Overlay,
 	}
 
 	/// <summary>The chart window.</summary>
@@ -58,7 +56,6 @@ namespace NinjaTrader.Gui.Chart
 			BarWidth = 3;
 			CanvasLeft = 0;
 			CanvasRight = 800;
-			ChartPanels = new List<ChartPanel>();
 			BarsArray = new List<ChartBars>();
 		}
 
@@ -85,9 +82,6 @@ namespace NinjaTrader.Gui.Chart
 		public int CanvasLeft { get; set; }
 
 		public int CanvasRight { get; set; }
-
-		/// <summary>The panels of the chart, top to bottom.</summary>
-		public List<ChartPanel> ChartPanels { get; private set; }
 
 		/// <summary>The bar series shown on the chart; the first is the primary one.</summary>
 		public List<ChartBars> BarsArray { get; private set; }
@@ -122,8 +116,6 @@ namespace NinjaTrader.Gui.Chart
 	/// <summary>A panel of the chart: its rectangle in the control and the value range it shows.</summary>
 	public class ChartPanel
 	{
-		public ChartPanel() : this(0, 0, 800, 400) { }
-
 		public ChartPanel(int x, int y, int w, int h)
 		{
 			X = x;
@@ -147,8 +139,6 @@ namespace NinjaTrader.Gui.Chart
 	{
 		private double minValue, maxValue;
 
-		public ChartScale(ChartPanel chartPanel) : this(chartPanel, chartPanel == null ? 0 : chartPanel.MinValue, chartPanel == null ? 1 : chartPanel.MaxValue) { }
-
 		public ChartScale(ChartPanel chartPanel, double minValue, double maxValue)
 		{
 			ChartPanel = chartPanel;
@@ -158,8 +148,6 @@ namespace NinjaTrader.Gui.Chart
 
 		/// <summary>The panel this scale belongs to.</summary>
 		public ChartPanel ChartPanel { get; private set; }
-
-		public ScaleJustification ScaleJustification { get; set; }
 
 		public double MinValue
 		{
@@ -232,18 +220,14 @@ namespace NinjaTrader.Gui.Chart
 		}
 	}
 
-	/// <summary>Settings of a bar series on the chart: the loaded date range and the style.</summary>
+	/// <summary>Settings of a bar series on the chart: the last loaded date and the style.</summary>
 	public class ChartBarsProperties
 	{
 		public ChartBarsProperties()
 		{
-			From = DateTime.Today;
 			To = DateTime.Today;
 			ChartStyle = new ChartStyle();
 		}
-
-		/// <summary>First date loaded.</summary>
-		public DateTime From { get; set; }
 
 		/// <summary>Last date loaded (the host moves it forward as bars are added).</summary>
 		public DateTime To { get; set; }

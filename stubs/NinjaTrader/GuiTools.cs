@@ -37,11 +37,6 @@ namespace NinjaTrader.Gui.Tools
 				Italic ? DW.FontStyle.Italic : DW.FontStyle.Normal,
 				(float)(Size > 0 ? Size : 12));
 		}
-
-		public override string ToString()
-		{
-			return (Family == null ? "" : Family.Source) + " " + Size + (Bold ? " bold" : "") + (Italic ? " italic" : "");
-		}
 	}
 
 	/// <summary>Base of the platform's windows; Caption is the window title.</summary>

@@ -29,26 +29,18 @@ namespace NinjaTrader.NinjaScript
 	{
 		OnBarClose,
 		OnEachTick,
-		OnPriceChange,
 	}
 
 	/// <summary>Alert priority.</summary>
 	public enum Priority
 	{
 		High,
-		Medium,
-		Low,
 	}
 
 	/// <summary>A value per bar, read bars-ago: [0] is the bar being processed (CurrentBar), [1] the one before.</summary>
 	public interface ISeries<T>
 	{
 		T this[int barsAgo] { get; }
-
-		int Count { get; }
-
-		/// <summary>The value of the bar with this absolute index (0 = oldest).</summary>
-		T GetValueAt(int barIndex);
 	}
 
 	/// <summary>A series over one column of a Bars, read relative to the owner's CurrentBar. Out-of-range reads give default(T).</summary>
@@ -64,8 +56,6 @@ namespace NinjaTrader.NinjaScript
 		}
 
 		public T this[int barsAgo] { get { return GetValueAt(owner.CurrentBar - barsAgo); } }
-
-		public int Count { get { return owner.Bars == null ? 0 : owner.Bars.Count; } }
 
 		public T GetValueAt(int barIndex)
 		{
@@ -235,7 +225,7 @@ namespace NinjaTrader.NinjaScript.Indicators
 		/// <summary>The primary bars as shown on the chart.</summary>
 		public ChartBars ChartBars { get; internal set; }
 
-		/// <summary>The chart the indicator is on (null when not on a chart). Its panels are ChartControl.ChartPanels.</summary>
+		/// <summary>The chart the indicator is on (null when not on a chart).</summary>
 		public ChartControl ChartControl { get; internal set; }
 
 		/// <summary>The scale of the indicator's panel (its panel is ChartScale.ChartPanel).</summary>
@@ -261,13 +251,6 @@ namespace NinjaTrader.NinjaScript.Indicators
 
 		/// <summary>Outline brush per bar.</summary>
 		public BrushSeries CandleOutlineBrushes { get; private set; }
-
-		/// <summary>Asks the chart to draw again.</summary>
-		public void ForceRefresh()
-		{
-			if (ChartControl != null)
-				ChartControl.InvalidateVisual();
-		}
 
 		/// <summary>Called before each render to set MinValue/MaxValue for the visible bars. The stand-in has no plots to
 		/// measure, so by default the range is left as it is.</summary>
@@ -300,21 +283,15 @@ namespace NinjaTrader.NinjaScript
 			script.HostStateChange();
 		}
 
-		/// <summary>Puts the indicator on a chart: instrument, chart control and the scale of its panel. The panel is added to
-		/// the chart's panels and the indicator's bars to its BarsArray when missing.</summary>
+		/// <summary>Puts the indicator on a chart: instrument, chart control and the scale of its panel. The indicator's bars are
+		/// added to the chart's BarsArray when missing.</summary>
 		public static void Attach(Indicator indicator, Instrument instrument, ChartControl chartControl, ChartScale chartScale)
 		{
 			indicator.Instrument = instrument;
-			indicator.Bars.Instrument = instrument;
 			indicator.ChartControl = chartControl;
 			indicator.ChartScale = chartScale;
-			if (chartControl != null)
-			{
-				if (chartScale != null && chartScale.ChartPanel != null && !chartControl.ChartPanels.Contains(chartScale.ChartPanel))
-					chartControl.ChartPanels.Add(chartScale.ChartPanel);
-				if (!chartControl.BarsArray.Contains(indicator.ChartBars))
-					chartControl.BarsArray.Add(indicator.ChartBars);
-			}
+			if (chartControl != null && !chartControl.BarsArray.Contains(indicator.ChartBars))
+				chartControl.BarsArray.Add(indicator.ChartBars);
 		}
 
 		/// <summary>Adds a bar, makes it the current bar (first tick) and calls OnBarUpdate. On a chart the visible range
@@ -338,8 +315,6 @@ namespace NinjaTrader.NinjaScript
 					? current + 1
 					: Math.Max(1, (int)((chartControl.CanvasRight - chartControl.CanvasLeft) / chartControl.Properties.BarDistance));
 				chartBars.FromIndex = Math.Max(0, current - visible + 1);
-				if (current == 0 || time.Date < chartBars.Properties.From)
-					chartBars.Properties.From = time.Date;
 				if (time.Date > chartBars.Properties.To)
 					chartBars.Properties.To = time.Date;
 			}
