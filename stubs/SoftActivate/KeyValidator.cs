@@ -7,13 +7,8 @@ namespace SoftActivate.Licensing
 {
     public class KeyValidator
     {
-        private readonly LicenseTemplate template;
-        private readonly string licenseKey;
-
         public KeyValidator(LicenseTemplate template, string licenseKey)
         {
-            this.template = template;
-            this.licenseKey = licenseKey;
         }
 
         public bool IsKeyValid()

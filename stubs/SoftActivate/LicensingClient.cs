@@ -16,11 +16,6 @@ namespace SoftActivate.Licensing
 #pragma warning restore 0067
         public event LicensingExceptionEventHandler OnLicensingException;
 
-        private readonly string serviceUrl;
-        private readonly LicenseTemplate template;
-        private readonly string licenseKey;
-        private readonly int productId;
-
         public TIME_VALIDATION_METHOD TimeValidationMethod { get; set; }
         public LICENSE_STATUS LicenseStatus { get; private set; } = LICENSE_STATUS.Invalid;
         public DateTime LicenseExpirationDate { get; private set; }
@@ -30,8 +25,6 @@ namespace SoftActivate.Licensing
         // Offline: validates a stored activation.
         public LicensingClient(LicenseTemplate template, string licenseKey, Stream asymKeyStore, string hardwareId, string activationKey)
         {
-            this.template = template;
-            this.licenseKey = licenseKey;
             HardwareId = hardwareId;
             ActivationKey = activationKey;
         }
@@ -39,10 +32,6 @@ namespace SoftActivate.Licensing
         // Online: activates licenseKey for productId on this computer.
         public LicensingClient(string serviceUrl, LicenseTemplate template, string licenseKey, Stream asymKeyStore, int productId)
         {
-            this.serviceUrl = serviceUrl;
-            this.template = template;
-            this.licenseKey = licenseKey;
-            this.productId = productId;
             HardwareId = KeyHelper.GetCurrentHardwareId(false);
         }
 
