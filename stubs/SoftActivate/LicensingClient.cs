@@ -2,11 +2,10 @@
 // stored activation and online activation of a key. Without the SDK nothing can be verified and no
 // licence server is contacted, so this stand-in refuses: IsLicenseValid() is false with a refusing
 // LicenseStatus, and BeginAcquireLicense() always ends in OnLicensingException, raised from another
-// thread once the subscriber's window is up, as a server's refusal would arrive.
+// thread, as a server's refusal would arrive.
 using System;
 using System.IO;
 using System.Threading;
-using System.Windows.Forms;
 
 namespace SoftActivate.Licensing
 {
@@ -17,11 +16,6 @@ namespace SoftActivate.Licensing
 #pragma warning restore 0067
         public event LicensingExceptionEventHandler OnLicensingException;
 
-        private readonly string serviceUrl;
-        private readonly LicenseTemplate template;
-        private readonly string licenseKey;
-        private readonly int productId;
-
         public TIME_VALIDATION_METHOD TimeValidationMethod { get; set; }
         public LICENSE_STATUS LicenseStatus { get; private set; } = LICENSE_STATUS.Invalid;
         public DateTime LicenseExpirationDate { get; private set; }
@@ -31,8 +25,6 @@ namespace SoftActivate.Licensing
         // Offline: validates a stored activation.
         public LicensingClient(LicenseTemplate template, string licenseKey, Stream asymKeyStore, string hardwareId, string activationKey)
         {
-            this.template = template;
-            this.licenseKey = licenseKey;
             HardwareId = hardwareId;
             ActivationKey = activationKey;
         }
@@ -40,10 +32,6 @@ namespace SoftActivate.Licensing
         // Online: activates licenseKey for productId on this computer.
         public LicensingClient(string serviceUrl, LicenseTemplate template, string licenseKey, Stream asymKeyStore, int productId)
         {
-            this.serviceUrl = serviceUrl;
-            this.template = template;
-            this.licenseKey = licenseKey;
-            this.productId = productId;
             HardwareId = KeyHelper.GetCurrentHardwareId(false);
         }
 
@@ -60,11 +48,6 @@ namespace SoftActivate.Licensing
 
         private void Refuse()
         {
-            // The reply comes after the caller's waiting window is up (at most about 10 s of waiting).
-            Control window = OnLicensingException?.Target as Control;
-            for (int i = 0; i < 500 && window != null && !window.IsHandleCreated; i++)
-                Thread.Sleep(20);
-            Thread.Sleep(100);
             LicenseStatus = LICENSE_STATUS.Invalid;
             OnLicensingException?.Invoke(new Exception("The license key was refused by the licensing service."));
         }
