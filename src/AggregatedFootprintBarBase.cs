@@ -222,7 +222,7 @@ namespace TelreVan
         {
             double ts = Indicator.RoundToTickSize(Indicator.__TickSize * Indicator.TicksPerLevel);
 
-            return Indicator.RoundToTickSize(Lo + (int)Indicator.RoundToTickSize((price - Lo) / ts) * ts);
+            return Indicator.RoundToTickSize(Lo + (int)Math.Round((price - Lo) / Indicator.__TickSize) / Indicator.TicksPerLevel * ts);
         }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace TelreVan
         {
             double ts = Indicator.RoundToTickSize(Indicator.__TickSize * Indicator.TicksPerLevel);
 
-            return Math.Min(Indicator.RoundToTickSize(Lo + (int)Indicator.RoundToTickSize((price - Lo) / ts + 1) * ts - Indicator.__TickSize), Hi);
+            return Math.Min(Indicator.RoundToTickSize(Lo + ((int)Math.Round((price - Lo) / Indicator.__TickSize) / Indicator.TicksPerLevel + 1) * ts - Indicator.__TickSize), Hi);
         }
 
         public override double GetClusterRange()
@@ -249,6 +249,7 @@ namespace TelreVan
                 {
                     BuildModel();
                 }
+                MaxTradesNumber = __getTradesNumbers().Count > 0 ? __getTradesNumbers().Values.Max() : 0;
             }
             base.RefreshModel(args);
         }

@@ -74,7 +74,6 @@ namespace TelreVan
 		public long 	AbsoluteDeltaTotal { get { return absoluteDeltaTotal; } private set { absoluteDeltaTotal = value; } }
 		/// <summary>
 		/// This is the average absolute delta per price level, rounded. It is 0 for an empty bar.
-		/// It is only current when CalcAbsoluteDeltaTotal ran in the last refresh.
 		/// </summary>
 		public long AbsoluteDeltaAverage 
 		{
@@ -215,10 +214,7 @@ namespace TelreVan
 		public virtual void RefreshModel(RefreshModelArgs args)
 		{
 			CalcMaxAbsDelta();
-			if(((IFootprintIndicator)Indicator).StatisticGridShow && ((IFootprintIndicator)Indicator).StatisticGridShowArr[FootprintBaseMVC.STATGRID_ABSOLUTEDELTAAVERAGE])
-			{
-				CalcAbsoluteDeltaTotal();
-			}
+			CalcAbsoluteDeltaTotal();
 			CalcVA(((IFootprintIndicator)Indicator).BarVAPercentage);
 			if(((IFootprintIndicator)Indicator).ShowImbalance || ((IFootprintIndicator)Indicator).ShowAbsorption
 				|| ((IFootprintIndicator)Indicator).ShowImbalanceSRZones || ((IFootprintIndicator)Indicator).ShowAbsorptionSRZones
@@ -250,8 +246,9 @@ namespace TelreVan
 			long filteredVolume = ((e.TickVolume >= ((IFootprintIndicator)Indicator).TradeVolumeFilter) ? e.TickVolume : 0);
 			// COTLow is reset whenever a trade prints at or below the bar low, so it sums signed
 			// volume since the low was last touched. Bid trades subtract and the rest add. COTHigh
-			// works the same way at the high.
-			if(e.Price <= Lo)
+			// works the same way at the high. Lo is still 0 on the bar's first trade, which resets
+			// both, as Hi (also 0) does for the high.
+			if(e.Price <= Lo || Lo == 0)
 			{
 				COTLow = 0;
 			}
@@ -286,6 +283,8 @@ namespace TelreVan
 				}
 				TradesNumber++;
 				AddVolumeToRows(e);
+				// OnBarUpdate updates the clusters, which are read below.
+				OnBarUpdate(e);
 				// minDelta and maxDelta start at the long extremes. The MinDelta and MaxDelta
 				// getters report 0 until a trade has passed the filter.
 				minDelta = Math.Min(minDelta, Delta);
@@ -302,9 +301,11 @@ namespace TelreVan
 					CheckNotifications(e);	
 				}
 			}
-			
-			// OnBarUpdate runs for every trade, including ones that were filtered out.
-			OnBarUpdate(e);
+			else
+			{
+				// OnBarUpdate runs for every trade, including ones that were filtered out.
+				OnBarUpdate(e);
+			}
 		}
 		
 		private void CheckNotifications(ExecutionEventArgs e)
@@ -456,12 +457,12 @@ namespace TelreVan
 		protected void CalcAbsoluteDeltaTotal()
 		{
 			AbsoluteDeltaTotal = 0;
-			foreach(KeyValuePair<double, long> kv in RowsBidAsk)
+			foreach(KeyValuePair<double, long> kv in __getRowsBidAsk())
 			{
 				long bidVolume = 0;
 				long askVolume = 0;
-				Rows[(int)TradeSide.Bid].TryGetValue(kv.Key, out bidVolume);
-				Rows[(int)TradeSide.Ask].TryGetValue(kv.Key, out askVolume);
+				__getRows()[(int)TradeSide.Bid].TryGetValue(kv.Key, out bidVolume);
+				__getRows()[(int)TradeSide.Ask].TryGetValue(kv.Key, out askVolume);
 				AbsoluteDeltaTotal += Math.Abs(bidVolume - askVolume);
 			}
 		}
@@ -541,11 +542,12 @@ namespace TelreVan
 					__getRows()[1].TryGetValue(kv.Key, out askVolume);
 					__getRows()[0].TryGetValue(clusterLow1, out bidVolume);
 					
-					// Depth is counted in whole clusters between Close and the level and is
-					// truncated by the int cast. With a tick of 0.25, a level 1.0 below Close has
-					// a depth of 4. A zero opposing volume gives float infinity or NaN in the
+					// Depth is counted in whole clusters between Close and the level: the quotient
+					// is rounded to 6 places so float error (0.01 / 0.01 as 0.999...) does not drop
+					// a level, then truncated. With a tick of 0.25, a level 1.0 below Close has a
+					// depth of 4. A zero opposing volume gives float infinity or NaN in the
 					// ratio, and NaN never passes the test.
-					if((int)(( Close - kv.Key ) / GetClusterRange()) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth &&
+					if((int)Math.Round(( Close - kv.Key ) / GetClusterRange(), 6) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth &&
 					   (float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f &&
 					   !(askVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter))
 					{
@@ -555,13 +557,13 @@ namespace TelreVan
 					{
 						UpdateAbsorptionNotification(
 							(
-					    	( (int)( ( Close - kv.Key ) / GetClusterRange() ) ) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth )
+					    	( (int)Math.Round( ( Close - kv.Key ) / GetClusterRange(), 6 ) ) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth )
 					    		&& ( (float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f )
 					    		&& !( askVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter )
 						    , kv.Key, askVolume, TradeSide.Bid);
 					}
 					
-					if((int)((clusterLow1 - Close) / GetClusterRange()) >= ((IFootprintIndicator)Indicator).AbsorptionDepth &&
+					if((int)Math.Round((clusterLow1 - Close) / GetClusterRange(), 6) >= ((IFootprintIndicator)Indicator).AbsorptionDepth &&
 					   (float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f &&
 					   !(bidVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter))
 					{
@@ -570,7 +572,7 @@ namespace TelreVan
 					if(args.Action.HasFlag(RefreshModelAction.Notify) && Indicator.IsRealtime)
 					{
 						UpdateAbsorptionNotification(
-						    ( ( (int)( ( clusterLow1 - Close ) / GetClusterRange() ) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth ) )
+						    ( ( (int)Math.Round( ( clusterLow1 - Close ) / GetClusterRange(), 6 ) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth ) )
 					    	    && ( (float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f )
 					      		&& !( bidVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter )
 							, clusterLow1, bidVolume, TradeSide.Ask);
@@ -623,9 +625,7 @@ namespace TelreVan
 			SortedDictionary<double, long> volumes = this.__getRowsBidAsk();
 			if (volumes.Count > 0)
 			{
-				// The sum is divided by 100 as a long before the multiply, so the part below 100
-				// is dropped. A total of 1099 with va 70 gives 10 * 70 = 700, not 769.
-				long targetVolume = (long)Math.Round((double)(volumes.Sum((KeyValuePair<double, long> kv) => { return kv.Value; } ) / (100L) * va));
+				long targetVolume = (long)Math.Round((double)volumes.Sum((KeyValuePair<double, long> kv) => { return kv.Value; } ) / 100.0 * va);
 				// This is a stable sort by descending volume over price-ascending keys, so when
 				// levels tie the lowest price becomes the POC.
 				POCLevels = volumes.OrderByDescending((KeyValuePair<double, long> x) => { return x.Value; } ).ToList<KeyValuePair<double, long>>();
@@ -685,12 +685,12 @@ namespace TelreVan
 		protected virtual SortedDictionary<double, int> __getTradesNumbers() { return TradesNumbers; }
 		
 		/// <summary>
-		/// With All scaling the maximum is shared across all bars through Owner. Otherwise it
-		/// is this bar's own value.
+		/// With Chart or All scaling the maximum is shared across bars through Owner. With Bar
+		/// scaling it is this bar's own value.
 		/// </summary>
 		protected long __getMaxPOCVolume(int footprint)
 		{
-			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.All))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale != ClusterScale.Bar))
 			{
 				return ((FootprintBarsBase)Owner).MaxPOCVolume[footprint];
 			}
@@ -699,7 +699,7 @@ namespace TelreVan
 		protected long __getMaxPOCVolume(int footprint, TradeSide side)
 		{
 			
-            if ((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.All))
+            if ((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale != ClusterScale.Bar))
 			{
 				return ((FootprintBarsBase)Owner).MaxSideVolume[footprint][(int)side];
 			}
@@ -708,7 +708,7 @@ namespace TelreVan
 
 		protected long __getMaxAbsDelta(int footprint)
 		{
-			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.All))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale != ClusterScale.Bar))
 			{
 				return ((FootprintBarsBase)Owner).MaxAbsDelta[footprint];
 			}
@@ -717,7 +717,7 @@ namespace TelreVan
 		
 		protected long __getMaxTradesNumber(int footprint)
 		{
-			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale == ClusterScale.All))
+			if((((IFootprintIndicator)Indicator).FootprintPresentation[footprint].ClusterScale != ClusterScale.Bar))
 			{
 				return ((FootprintBarsBase)Owner).MaxTradesNumber[footprint];
 			}

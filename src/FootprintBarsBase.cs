@@ -539,11 +539,11 @@ namespace TelreVan
                     return x.Volume;
                 }).Last<IFootprintBar>().Volume;
                 this.StatMaxSideVolume[1] = list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
-                    return x.GetPOCVolume(TradeSide.Bid);
-                }).Last<IFootprintBar>().GetPOCVolume(TradeSide.Bid);
+                    return x.SellVolume;
+                }).Last<IFootprintBar>().SellVolume;
                 this.StatMaxSideVolume[0] = list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
-                    return x.GetPOCVolume(TradeSide.Ask);
-                }).Last<IFootprintBar>().GetPOCVolume(TradeSide.Ask);
+                    return x.BuyVolume;
+                }).Last<IFootprintBar>().BuyVolume;
                 // Bars are ranked by absolute value, and then the absolute value of the winner is
                 // taken. For example, deltas of 40 and −90 give 90.
                 this.StatMaxAbsDelta = Math.Abs(list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
@@ -555,11 +555,9 @@ namespace TelreVan
                 this.StatMaxAbsDeltaAverage = list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
                     return x.AbsoluteDeltaAverage;
                 }).Last<IFootprintBar>().AbsoluteDeltaAverage;
-                // This takes the highest signed cumulative delta, not the highest in absolute
-                // value.
-                this.StatMaxAbsDeltaCumulative = list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
-                    return x.DeltaCumulative;
-                }).Last<IFootprintBar>().DeltaCumulative;
+                this.StatMaxAbsDeltaCumulative = Math.Abs(list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
+                    return Math.Abs(x.DeltaCumulative);
+                }).Last<IFootprintBar>().DeltaCumulative);
                 this.StatMaxAbsMinDelta = Math.Abs(list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
                     return Math.Abs(x.MinDelta);
                 }).Last<IFootprintBar>().MinDelta);
@@ -569,9 +567,9 @@ namespace TelreVan
                 this.StatMaxAbsDeltaChange = Math.Abs(list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
                     return Math.Abs(x.DeltaChange);
                 }).Last<IFootprintBar>().DeltaChange);
-                this.StatMaxTradesNumber = list.OrderBy<IFootprintBar, int>(delegate (IFootprintBar x) {
-                    return x.MaxTradesNumber;
-                }).Last<IFootprintBar>().MaxTradesNumber;
+                this.StatMaxTradesNumber = list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
+                    return x.TradesNumber;
+                }).Last<IFootprintBar>().TradesNumber;
                 this.StatMaxAbsCOTLow = Math.Abs(list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
                     return Math.Abs(x.COTLow);
                 }).Last<IFootprintBar>().COTLow);
