@@ -39,22 +39,22 @@ namespace TelreVan
 
         public void RefreshModel(RefreshModelArgs args, SortedDictionary<double, long>[] levels, int consecutiveLevels, long volumeFilter)
         {
-            // Earlier zones may have been ended by a new extreme, so they are checked before this
-            // bar's zones are replaced.
-            if (args.Action.HasFlag(RefreshModelAction.BuildModel) || bar.IsNewHi || bar.IsNewLo)
+            // Earlier zones may have been ended by a new extreme (or, by close or POC, on any
+            // refresh), so they are checked before this bar's zones are replaced.
+            if (args.Action.HasFlag(RefreshModelAction.BuildModel) || bar.IsNewHi || bar.IsNewLo || SRZoneBase.GetEnding(Indicator, Type) != SRZoneEnding.ByBarHighLow)
             {
                 ((FootprintBarsBase)bar.Owner).CheckSRZonesEnding(bar, this.Type);
             }
 
-            __refreshModel(ref Zones[(int)TradeSide.Bid], TradeSide.Bid, levels[(int)TradeSide.Bid], consecutiveLevels, volumeFilter);
-            __refreshModel(ref Zones[(int)TradeSide.Ask], TradeSide.Ask, levels[(int)TradeSide.Ask], consecutiveLevels, volumeFilter);
+            __refreshModel(args, ref Zones[(int)TradeSide.Bid], TradeSide.Bid, levels[(int)TradeSide.Bid], consecutiveLevels, volumeFilter);
+            __refreshModel(args, ref Zones[(int)TradeSide.Ask], TradeSide.Ask, levels[(int)TradeSide.Ask], consecutiveLevels, volumeFilter);
         }
 
         /// <summary>
         /// Splits the levels into runs whose gaps are no wider than one cluster range, and keeps
         /// runs that pass the volume and level-count filters.
         /// </summary>
-        private void __refreshModel(ref List<ISRZone> srzones, TradeSide tradeSide, SortedDictionary<double, long> levels, int requiredLevels, long volumeFilter)
+        private void __refreshModel(RefreshModelArgs args, ref List<ISRZone> srzones, TradeSide tradeSide, SortedDictionary<double, long> levels, int requiredLevels, long volumeFilter)
         {
             List<ISRZone> current = new List<ISRZone>();
 
@@ -78,7 +78,7 @@ namespace TelreVan
             // The last run is never closed inside the loop.
             __checkIfZoneIsValid(consecutives, current, tradeSide, requiredLevels, volumeFilter);
 
-            if (Indicator.IsRealtime)
+            if (args.Action.HasFlag(RefreshModelAction.Notify) && Indicator.IsRealtime)
             {
                 if ((Type == SRZoneType.AskIsResistance && ((IFootprintIndicator)Indicator).AbsorptionSRZoneAlert) || (Type == SRZoneType.AskIsSupport && ((IFootprintIndicator)Indicator).ImbalanceSRZoneAlert))
                 {
@@ -171,8 +171,8 @@ namespace TelreVan
 
         public bool Intersects(ISRZone zone)
         {
-            // Strict comparisons, so zones that only touch at one edge do not intersect.
-            return Indicator.Compare(Hi, zone.Lo) > 0 && Indicator.Compare(Lo, zone.Hi) < 0;
+            // Lo and Hi are both inside the zone, so a shared edge price counts as overlap.
+            return Indicator.Compare(Hi, zone.Lo) >= 0 && Indicator.Compare(Lo, zone.Hi) <= 0;
         }
 
         /// <summary>
@@ -199,20 +199,28 @@ namespace TelreVan
             return (int)((itop.Lo - ibottom.Hi) / Indicator.__TickSize);
         }
 
+        public static SRZoneEnding GetEnding(IIndicator Indicator, SRZoneType type)
+        {
+            return type == SRZoneType.AskIsResistance ? ((IFootprintIndicator)Indicator).AbsoprtionSRZoneEnding : ((IFootprintIndicator)Indicator).ImbalanceSRZoneEnding;
+        }
+
         /// <summary>
-        /// A zone ends when a later bar trades beyond its far edge; which edge that is depends on
-        /// the zone type and side.
+        /// A zone ends when a later bar's high/low, close or POC (the type's "S/R zone ending")
+        /// goes beyond its far edge; which edge that is depends on the zone type and side.
         /// </summary>
         public bool CheckOnBarEnding(SRZoneType type, IFootprintBar __bar)
         {
             bool res = false;
+            SRZoneEnding ending = GetEnding(Indicator, type);
+            double barHi = ending == SRZoneEnding.ByBarClose ? __bar.Close : ending == SRZoneEnding.ByBarPOC ? __bar.POC : __bar.Hi;
+            double barLo = ending == SRZoneEnding.ByBarClose ? __bar.Close : ending == SRZoneEnding.ByBarPOC ? __bar.POC : __bar.Lo;
             if (type == SRZoneType.AskIsSupport)
             {
-                res = Side == TradeSide.Bid ? (Indicator.Compare(__bar.Hi, Hi) > 0) : (Indicator.Compare(__bar.Lo, Lo) < 0);
+                res = Side == TradeSide.Bid ? (Indicator.Compare(barHi, Hi) > 0) : (Indicator.Compare(barLo, Lo) < 0);
             }
             else
             {
-                res = Side == TradeSide.Bid ? (Indicator.Compare(__bar.Lo, Lo) < 0) : (Indicator.Compare(__bar.Hi, Hi) > 0);
+                res = Side == TradeSide.Bid ? (Indicator.Compare(barLo, Lo) < 0) : (Indicator.Compare(barHi, Hi) > 0);
             }
             if (res)
             {

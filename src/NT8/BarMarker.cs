@@ -13,6 +13,7 @@ namespace TelreVan.NT8
         static int PaddingY = 0;
         public BarMarker(IIndicator Indicator, IVisual Owner) : base(Indicator, Owner)
         {
+            BarIdx = ((CandleBase)Owner).BarIdx;
             Bounds = new RectangleF();
         }
 
@@ -48,7 +49,8 @@ namespace TelreVan.NT8
 
         public override void Render(RenderArgs e)
         {
-            if (((mzFootprint)Indicator).ShowBarMarker)
+            // Bars left of the view are rendered for their S/R zones; their markers are not drawn.
+            if (((mzFootprint)Indicator).ShowBarMarker && BarIdx >= e.FromIndex)
             {
                 base.Render(e);
 

@@ -48,7 +48,8 @@ namespace TelreVan.NT8
 				// Skips zones that closed before the first visible bar; open zones always render.
 				if ( zone.EndBar == null || zone.EndBar.BarIdx >= args.FromIndex )
 				{
-					float endX = ( (FootprintRenderArgs)args).SRZoneMaximalEnd;
+					float maximalEnd = ( (FootprintRenderArgs)args).SRZoneMaximalEnd;
+					float endX = maximalEnd;
 
 					// Closed
 					if ( zone.EndBar != null && zone.EndBar.BarIdx >= args.FromIndex && zone.EndBar.BarIdx <= args.ToIndex )
@@ -60,6 +61,8 @@ namespace TelreVan.NT8
 
 					( (FootprintRenderArgs)args).SRZoneMaximalEnd = endX;
 					( (SRZoneBase)zone ).Render( args );
+					// A closed zone's end must not clip the zones after it.
+					( (FootprintRenderArgs)args).SRZoneMaximalEnd = maximalEnd;
 				}
 			}
 		}

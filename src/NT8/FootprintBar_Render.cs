@@ -150,13 +150,20 @@ namespace TelreVan.NT8
 
                 if (Indicator.ShowAbsorptionSRZones && session != null)
                 {
-                    // The absorption break only clips zones when the session bar is visible. A
-                    // session bar before the range gives no clip, unlike the imbalance case.
-                    if (!isCurrentSession && Indicator.AbsorptionSRZonesBreakOnSession && session.BarIdx >= e.FromIndex)
-                        args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)session).Bounds).Right);
+                    // As for imbalance zones: a session bar before the range hides the zones.
+                    if (!isCurrentSession && Indicator.AbsorptionSRZonesBreakOnSession)
+                    {
+                        if (session.BarIdx >= e.FromIndex && session.BarIdx <= e.ToIndex)
+                            args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)session).Bounds).Right);
+                        else if (session.BarIdx < e.FromIndex)
+                            args.SRZoneMaximalEnd = 0;
+                    }
 
-                    args.ZoneBrushIdx = BaseFootprintRenderArgs.ABSORPTION_ZONE;
-                    AbsorptionSRZones.Render(e);
+                    if (args.SRZoneMaximalEnd > 0)
+                    {
+                        args.ZoneBrushIdx = BaseFootprintRenderArgs.ABSORPTION_ZONE;
+                        AbsorptionSRZones.Render(e);
+                    }
                 }
             }
 
@@ -828,7 +835,7 @@ namespace TelreVan.NT8
             {
                 bool imbalanceBid = Indicator.ImbalanceHighlightValues && isImbalanceForValue(TradeSide.Bid, price);
                 bool imbalanceAsk = Indicator.ImbalanceHighlightValues && isImbalanceForValue(TradeSide.Ask, price);
-                if (!Indicator.ShowOnlyImbalance || imbalanceBid || imbalanceAsk)
+                if (!Indicator.ShowOnlyImbalance || isImbalanceForValue(TradeSide.Bid, price) || isImbalanceForValue(TradeSide.Ask, price))
                 {
                     if (!Indicator.ShowOnlyAbsorption || isAbsorptionForValue(TradeSide.Bid, price) || isAbsorptionForValue(TradeSide.Ask, price))
                     {

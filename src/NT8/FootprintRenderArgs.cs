@@ -128,10 +128,9 @@ namespace TelreVan.NT8
 
 		public override void Render( RenderArgs args )
 		{
-			SharpDX.RectangleF r = (SharpDX.RectangleF)bar.Bounds;
-			// The zone starts just right of the bar body center plus half a bar width and the
+			// The zone starts just right of the bar body: the bar's x plus half a bar width and the
 			// inner margin.
-			float x = r.Left + r.Width / 2f + args.BarWidth / 2f + FootprintBarsBase.INNER_MARGIN;
+			float x = Indicator.GetXByBarIdx(bar.BarIdx) + args.BarWidth / 2f + FootprintBarsBase.INNER_MARGIN;
 
 			float targetX = ( (FootprintRenderArgs)args).SRZoneMaximalEnd;
 

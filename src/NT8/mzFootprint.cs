@@ -2508,6 +2508,7 @@ namespace TelreVan.NT8
         /// Percent of bar volume that the value area covers, with a default of 68.
         /// </summary>
         [Display(Name = "VA, %", Description = "", Order = 11, GroupName = "Bar Volume Profile")]
+        [ModelAttribute]
         [Range(1, 100)]
         public float BarVAPercentage
         {

@@ -112,7 +112,7 @@ namespace TelreVan.NT8
           if (this.barStatisticsTextFormats[index] != null)
             this.barStatisticsTextFormats[index].Dispose();
 
-          this.barStatisticsTextFormats[index] = (((mzFootprint) this.Indicator).FootprintPresentation[index].ValuesFont as NinjaTrader.Gui.Tools.SimpleFont).ToDirectWriteTextFormat();
+          this.barStatisticsTextFormats[index] = ((mzFootprint) this.Indicator).StatisticsSimpleFont.ToDirectWriteTextFormat();
           this.barStatisticsTextFormats[index].TextAlignment = SharpDX.DirectWrite.TextAlignment.Leading;
           this.barStatisticsTextFormats[index].ParagraphAlignment = SharpDX.DirectWrite.ParagraphAlignment.Near;
         }
