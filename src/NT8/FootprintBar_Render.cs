@@ -539,7 +539,7 @@ namespace TelreVan.NT8
                     
                     // A row one tick above the previous one is stretched down to meet it, so
                     // rounding leaves no gap between adjacent cells.
-                    if (!first && price - prevPrice == Indicator.TickSize) // prevent space between rectangles
+                    if (!first && Indicator.Compare(price - prevPrice, Indicator.TickSize) == 0) // prevent space between rectangles
                         yLo = yHiPrev;
 
                     // The high of the cluster is stored rather than its price, so the tick test
@@ -1005,11 +1005,11 @@ namespace TelreVan.NT8
                 args.FootprintTextFormats[footprint].tfVolumeDelta.ParagraphAlignment = ParagraphAlignment.Center;
 
                 //imbalance
-                args.FootprintTextFormats[footprint].tfImbalanceBid = new TextFormat(Globals.DirectWriteFactory, Indicator.ImbalanceSimpleFont.Family.FamilyNames.First().Value, Indicator.ImbalanceSimpleFont.Bold ? FontWeight.Bold : FontWeight.Regular, Indicator.ImbalanceSimpleFont.Italic ? FontStyle.Italic : FontStyle.Normal, fontSize);
+                args.FootprintTextFormats[footprint].tfImbalanceBid = new TextFormat(Globals.DirectWriteFactory, Indicator.ImbalanceSimpleFont.Family.FamilyNames.First().Value, Indicator.ImbalanceSimpleFont.Bold ? FontWeight.Bold : FontWeight.Regular, Indicator.ImbalanceSimpleFont.Italic ? FontStyle.Italic : FontStyle.Normal, format.FontSize);
                 args.FootprintTextFormats[footprint].tfImbalanceBid.TextAlignment = TextAlignment.Trailing;
                 args.FootprintTextFormats[footprint].tfImbalanceBid.ParagraphAlignment = ParagraphAlignment.Center;
 
-                args.FootprintTextFormats[footprint].tfImbalanceAsk = new TextFormat(Globals.DirectWriteFactory, Indicator.ImbalanceSimpleFont.Family.FamilyNames.First().Value, Indicator.ImbalanceSimpleFont.Bold ? FontWeight.Bold : FontWeight.Regular, Indicator.ImbalanceSimpleFont.Italic ? FontStyle.Italic : FontStyle.Normal, fontSize);
+                args.FootprintTextFormats[footprint].tfImbalanceAsk = new TextFormat(Globals.DirectWriteFactory, Indicator.ImbalanceSimpleFont.Family.FamilyNames.First().Value, Indicator.ImbalanceSimpleFont.Bold ? FontWeight.Bold : FontWeight.Regular, Indicator.ImbalanceSimpleFont.Italic ? FontStyle.Italic : FontStyle.Normal, format.FontSize);
                 args.FootprintTextFormats[footprint].tfImbalanceAsk.TextAlignment = TextAlignment.Leading;
                 args.FootprintTextFormats[footprint].tfImbalanceAsk.ParagraphAlignment = ParagraphAlignment.Center;
             }

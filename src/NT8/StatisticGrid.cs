@@ -419,11 +419,11 @@ namespace TelreVan.NT8
                                 footprintRenderArgs.GridStatisticTextFormat, textLength, float.MaxValue)
                             { WordWrapping = SharpDX.DirectWrite.WordWrapping.NoWrap })
                             {
-                                // With AutoscaleValues on the text is drawn even when it overflows
-                                // the cell; otherwise it needs both the height margin and the full
-                                // width. The && binds tighter than ||, so the autoscale flag alone
-                                // is enough.
-                                if (((IFootprintIndicator)Indicator).AutoscaleValues || (bottom - top) > (ly.Metrics.Height * FONT_HEIGHT_PADDING)
+                                // With the grid's autoscale on the text is drawn even when it
+                                // overflows the cell; otherwise it needs both the height margin and
+                                // the full width. The && binds tighter than ||, so the autoscale
+                                // flag alone is enough.
+                                if (((IFootprintIndicator)Indicator).StatisticGridAutoscaleValues || (bottom - top) > (ly.Metrics.Height * FONT_HEIGHT_PADDING)
                                     && textLength >= ly.Metrics.Width)
                                 {
                                     footprintRenderArgs.Presentation.RenderTarget.DrawTextLayout(
