@@ -211,6 +211,9 @@ namespace TelreVan
         public bool CheckOnBarEnding(SRZoneType type, IFootprintBar __bar)
         {
             bool res = false;
+            // Only a later bar ends a zone; the forming bar's own zones are rebuilt on each refresh.
+            if (__bar == BeginBar)
+                return false;
             SRZoneEnding ending = GetEnding(Indicator, type);
             double barHi = ending == SRZoneEnding.ByBarClose ? __bar.Close : ending == SRZoneEnding.ByBarPOC ? __bar.POC : __bar.Hi;
             double barLo = ending == SRZoneEnding.ByBarClose ? __bar.Close : ending == SRZoneEnding.ByBarPOC ? __bar.POC : __bar.Lo;
