@@ -150,13 +150,20 @@ namespace TelreVan.NT8
 
                 if (Indicator.ShowAbsorptionSRZones && session != null)
                 {
-                    // The absorption break only clips zones when the session bar is visible. A
-                    // session bar before the range gives no clip, unlike the imbalance case.
-                    if (!isCurrentSession && Indicator.AbsorptionSRZonesBreakOnSession && session.BarIdx >= e.FromIndex)
-                        args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)session).Bounds).Right);
+                    // As for imbalance zones: a session bar before the range hides the zones.
+                    if (!isCurrentSession && Indicator.AbsorptionSRZonesBreakOnSession)
+                    {
+                        if (session.BarIdx >= e.FromIndex && session.BarIdx <= e.ToIndex)
+                            args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)session).Bounds).Right);
+                        else if (session.BarIdx < e.FromIndex)
+                            args.SRZoneMaximalEnd = 0;
+                    }
 
-                    args.ZoneBrushIdx = BaseFootprintRenderArgs.ABSORPTION_ZONE;
-                    AbsorptionSRZones.Render(e);
+                    if (args.SRZoneMaximalEnd > 0)
+                    {
+                        args.ZoneBrushIdx = BaseFootprintRenderArgs.ABSORPTION_ZONE;
+                        AbsorptionSRZones.Render(e);
+                    }
                 }
             }
 
@@ -532,7 +539,7 @@ namespace TelreVan.NT8
                     
                     // A row one tick above the previous one is stretched down to meet it, so
                     // rounding leaves no gap between adjacent cells.
-                    if (!first && price - prevPrice == Indicator.TickSize) // prevent space between rectangles
+                    if (!first && Indicator.Compare(price - prevPrice, Indicator.TickSize) == 0) // prevent space between rectangles
                         yLo = yHiPrev;
 
                     // The high of the cluster is stored rather than its price, so the tick test
@@ -828,7 +835,7 @@ namespace TelreVan.NT8
             {
                 bool imbalanceBid = Indicator.ImbalanceHighlightValues && isImbalanceForValue(TradeSide.Bid, price);
                 bool imbalanceAsk = Indicator.ImbalanceHighlightValues && isImbalanceForValue(TradeSide.Ask, price);
-                if (!Indicator.ShowOnlyImbalance || imbalanceBid || imbalanceAsk)
+                if (!Indicator.ShowOnlyImbalance || isImbalanceForValue(TradeSide.Bid, price) || isImbalanceForValue(TradeSide.Ask, price))
                 {
                     if (!Indicator.ShowOnlyAbsorption || isAbsorptionForValue(TradeSide.Bid, price) || isAbsorptionForValue(TradeSide.Ask, price))
                     {
@@ -998,11 +1005,11 @@ namespace TelreVan.NT8
                 args.FootprintTextFormats[footprint].tfVolumeDelta.ParagraphAlignment = ParagraphAlignment.Center;
 
                 //imbalance
-                args.FootprintTextFormats[footprint].tfImbalanceBid = new TextFormat(Globals.DirectWriteFactory, Indicator.ImbalanceSimpleFont.Family.FamilyNames.First().Value, Indicator.ImbalanceSimpleFont.Bold ? FontWeight.Bold : FontWeight.Regular, Indicator.ImbalanceSimpleFont.Italic ? FontStyle.Italic : FontStyle.Normal, fontSize);
+                args.FootprintTextFormats[footprint].tfImbalanceBid = new TextFormat(Globals.DirectWriteFactory, Indicator.ImbalanceSimpleFont.Family.FamilyNames.First().Value, Indicator.ImbalanceSimpleFont.Bold ? FontWeight.Bold : FontWeight.Regular, Indicator.ImbalanceSimpleFont.Italic ? FontStyle.Italic : FontStyle.Normal, format.FontSize);
                 args.FootprintTextFormats[footprint].tfImbalanceBid.TextAlignment = TextAlignment.Trailing;
                 args.FootprintTextFormats[footprint].tfImbalanceBid.ParagraphAlignment = ParagraphAlignment.Center;
 
-                args.FootprintTextFormats[footprint].tfImbalanceAsk = new TextFormat(Globals.DirectWriteFactory, Indicator.ImbalanceSimpleFont.Family.FamilyNames.First().Value, Indicator.ImbalanceSimpleFont.Bold ? FontWeight.Bold : FontWeight.Regular, Indicator.ImbalanceSimpleFont.Italic ? FontStyle.Italic : FontStyle.Normal, fontSize);
+                args.FootprintTextFormats[footprint].tfImbalanceAsk = new TextFormat(Globals.DirectWriteFactory, Indicator.ImbalanceSimpleFont.Family.FamilyNames.First().Value, Indicator.ImbalanceSimpleFont.Bold ? FontWeight.Bold : FontWeight.Regular, Indicator.ImbalanceSimpleFont.Italic ? FontStyle.Italic : FontStyle.Normal, format.FontSize);
                 args.FootprintTextFormats[footprint].tfImbalanceAsk.TextAlignment = TextAlignment.Leading;
                 args.FootprintTextFormats[footprint].tfImbalanceAsk.ParagraphAlignment = ParagraphAlignment.Center;
             }
