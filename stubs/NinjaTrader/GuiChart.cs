@@ -129,12 +129,11 @@ namespace NinjaTrader.Gui.Chart
 		public int W { get; set; }
 		public int H { get; set; }
 
-		public double MinValue { get; set; }
 		public double MaxValue { get; set; }
 	}
 
 	/// <summary>The value axis of a panel: value &lt;-&gt; y, MaxValue at the panel's top (Y) and MinValue at its bottom (Y + H).
-	/// Setting MinValue/MaxValue sets the panel's too.</summary>
+	/// Setting MaxValue sets the panel's too.</summary>
 	public class ChartScale
 	{
 		private double minValue, maxValue;
@@ -152,7 +151,7 @@ namespace NinjaTrader.Gui.Chart
 		public double MinValue
 		{
 			get { return minValue; }
-			set { minValue = value; if (ChartPanel != null) ChartPanel.MinValue = value; }
+			set { minValue = value; }
 		}
 
 		public double MaxValue

@@ -77,14 +77,7 @@ namespace NinjaTrader.NinjaScript
 
 		public Brush this[int barsAgo]
 		{
-			get { return GetValueAt(owner.CurrentBar - barsAgo); }
 			set { Set(owner.CurrentBar - barsAgo, value); }
-		}
-
-		public Brush GetValueAt(int barIndex)
-		{
-			Brush brush;
-			return brushes.TryGetValue(barIndex, out brush) ? brush : null;
 		}
 
 		public void Set(int barIndex, Brush brush)

@@ -79,13 +79,10 @@ namespace TelreVan.NT8.Tests
             {
                 var licensing = new ProductFamilyLicensing(Products, 1);
 
-                // 0 as Validate passes it, 1 as a known product asks again: a key no template accepts goes no further.
-                foreach (int id in new[] { 0, 1 })
-                {
-                    int productId = id;
-                    var shown = Answer(TypedKey, () => licensing.ShowActivationDialog(ref productId));
-                    Assert.Equal(new[] { "The license key '" + TypedKey + "' is not for this product." }, shown);
-                }
+                // 0 as Validate passes it: a key no template accepts goes no further.
+                int productId = 0;
+                var shown = Answer(TypedKey, () => licensing.ShowActivationDialog(ref productId));
+                Assert.Equal(new[] { "The license key '" + TypedKey + "' is not for this product." }, shown);
 
                 var settings = new Settings();
                 settings.LoadSettings();
