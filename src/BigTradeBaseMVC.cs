@@ -79,7 +79,6 @@ namespace TelreVan
 			{
 				TradesView.MaxViewsCount = (Indicator as IBigTradesIndicator).ShowLastNTrades;
 				RefreshView();
-				this.modelRebuilded = false;
 
 				// showTradesCnt counts every trade that passes the filters, not only those drawn,
 				// so it can exceed the limit and trigger the message.
@@ -95,14 +94,16 @@ namespace TelreVan
 		public override void RefreshView()
 		{
 			TradesView.Clear();
+			this.modelRebuilded = false;
 
             var trades = (Indicator as IOrderFlowIndicator).ReconstructTape == true ? ReconstructedTrades : SingleTrades;
 			if (trades != null)
 			{
                 showTradesCnt = 0;
                 Boolean show = true;
+                var shown = new List<Trade>();
 				// Goes from newest to oldest so that when the limit is hit, the rightmost trades
-				// are the ones kept.
+				// are the ones kept; they are added oldest first, as live trades come.
 				for (int i = trades.Count - 1; i >= 0; i--)
                 {
                     show = showTradesCnt < (Indicator as IBigTradesIndicator).ShowLastNTrades;
@@ -111,11 +112,13 @@ namespace TelreVan
                     {
                         if (show == true)
                         {
-                            CreateAddView(trade as Trade);
+                            shown.Add(trade);
                         }
                         showTradesCnt++;
                     }
 				}
+				for (int i = shown.Count - 1; i >= 0; i--)
+					CreateAddView(shown[i]);
 			}
 
 			TradesView.RefreshView();

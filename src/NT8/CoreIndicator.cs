@@ -48,6 +48,7 @@ namespace TelreVan.NT8
 		private bool optimizeRenderPerformance;
 		private int maximalRenderMs = 100;
 		private System.Windows.Forms.Integration.WindowsFormsHost popupHost;
+		private const int PopupOffset = 16;
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
@@ -586,8 +587,8 @@ namespace TelreVan.NT8
 		}
 
 		/// <summary>
-		/// Lays the MVC's hover popup over the chart: the host takes the label's place (chart pixels) and visibility, the
-		/// label sits at the host's origin.
+		/// Lays the MVC's hover popup over the chart: the host takes the label's place (chart pixels), moved PopupOffset right
+		/// and down so that the chart under the cursor keeps the mouse, and its visibility; the label sits at the host's origin.
 		/// </summary>
 		private void HostPopup(System.Windows.Forms.Label popup)
 		{
@@ -596,10 +597,14 @@ namespace TelreVan.NT8
 			popup.LocationChanged += (s, e) =>
 			{
 				if (popup.Location.IsEmpty) return;
-				host.Margin = new System.Windows.Thickness(popup.Left, popup.Top, 0, 0);
+				host.Margin = new System.Windows.Thickness(popup.Left + PopupOffset, popup.Top + PopupOffset, 0, 0);
 				popup.Location = System.Drawing.Point.Empty;
 			};
-			popup.VisibleChanged += (s, e) => host.Visibility = popup.Visible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+			popup.VisibleChanged += (s, e) =>
+			{
+				var visibility = popup.Visible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
+				host.Dispatcher.InvokeAsync(() => host.Visibility = visibility);
+			};
 			UserControlCollection.Add(host);
 		}
 

@@ -152,6 +152,15 @@ namespace TelreVan.NT8.Tests
             view.Clear();
             Assert.Equal(0, view.ViewsCount);
             Assert.Equal(0, view.MaxVolume);
+
+            // A rebuild adds the chosen trades oldest first, as they came live, so a new trade evicts bar 10's oldest.
+            view.MaxViewsCount = 3;
+            var b = MakeTrade(TradeSide.Ask, T0, 10, 100.0, 2);
+            view.Add(MakeTrade(TradeSide.Ask, T0, 10, 100.0, 1));
+            view.Add(b);
+            view.Add(MakeTrade(TradeSide.Bid, T0, 11, 100.0, 3));
+            view.Add(MakeTrade(TradeSide.Bid, T0, 12, 100.0, 4));
+            Assert.Same(b, Assert.Single(view[10]));
         }
     }
 }
