@@ -51,6 +51,7 @@ namespace TelreVan
                 if (_isNewLo)
                 {
                     BuildModel();
+                    MaxTradesNumber = __getTradesNumbers().Count > 0 ? __getTradesNumbers().Values.Max() : 0;
                     CalcUnfinishedAuction();
                     return;
                 }

@@ -595,7 +595,7 @@ namespace TelreVan
 
         /// <summary>
         /// On the first event after a rebuild in Ago mode mid-bar, the last profile drops its
-        /// final, still forming bar.
+        /// final, still forming bar, or is dropped itself when it holds only that bar.
         /// </summary>
         public override void OnDataEvent(IMarketDataEvent e)
         {
@@ -606,9 +606,13 @@ namespace TelreVan
                 if (this.firstDataEvent == true)
                 {
                     // The dropped bar is no longer processed, so it is added once it closes.
-                    if (this.Ago > 0 && e.FirstTickOfBar == false && this.Last != null
-                        && (this.Last as Profile2).AssignRange((this.Last as Profile2).BeginBarIdx, (this.Last as Profile2).EndBarIdx-1))
-                        this.lastProcessedBarIdx = (this.Last as Profile2).EndBarIdx;
+                    if (this.Ago > 0 && e.FirstTickOfBar == false && this.Last != null)
+                    {
+                        Profile2 last = this.Last as Profile2;
+                        this.lastProcessedBarIdx = last.EndBarIdx - 1;
+                        if (!last.AssignRange(last.BeginBarIdx, last.EndBarIdx - 1))
+                            RemoveItem(last);
+                    }
                     firstDataEvent = false;
                 }
             }

@@ -655,8 +655,9 @@ namespace TelreVan
             double price = e.Price;
             base.ProcessDataEvent(e);
             // The base call has already credited this price and written its level key (the band
-            // low when levels are aggregated) onto the event, so the indexer finds the key.
-            long b = EffectiveLadder()[e.Price];
+            // low when levels are aggregated) onto the event; after a new low the rebuilt bands
+            // leave out a band holding only side-less volume, so the key may be missing.
+            EffectiveLadder().TryGetValue(e.Price, out long b);
             if (b > POCVolume)
             {
                 POCVolume = b;

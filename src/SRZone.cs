@@ -39,11 +39,19 @@ namespace TelreVan
 
         public void RefreshModel(RefreshModelArgs args, SortedDictionary<double, long>[] levels, int consecutiveLevels, long volumeFilter)
         {
-            // Earlier zones may have been ended by a new extreme (or, by close or POC, on any
-            // refresh), so they are checked before this bar's zones are replaced.
-            if (args.Action.HasFlag(RefreshModelAction.BuildModel) || bar.IsNewHi || bar.IsNewLo || SRZoneBase.GetEnding(Indicator, Type) != SRZoneEnding.ByBarHighLow)
+            // Earlier zones may have been ended by this bar's new extreme, or by the close or POC
+            // of a completed bar (this one, or the one before it while this one forms), so they
+            // are checked before this bar's zones are replaced.
+            FootprintBarsBase owner = (FootprintBarsBase)bar.Owner;
+            if (SRZoneBase.GetEnding(Indicator, Type) != SRZoneEnding.ByBarHighLow)
             {
-                ((FootprintBarsBase)bar.Owner).CheckSRZonesEnding(bar, this.Type);
+                IFootprintBar completed = bar == owner.Last ? owner.BeforeLast : bar;
+                if (completed != null)
+                    owner.CheckSRZonesEnding(completed, this.Type);
+            }
+            else if (args.Action.HasFlag(RefreshModelAction.BuildModel) || bar.IsNewHi || bar.IsNewLo)
+            {
+                owner.CheckSRZonesEnding(bar, this.Type);
             }
 
             __refreshModel(args, ref Zones[(int)TradeSide.Bid], TradeSide.Bid, levels[(int)TradeSide.Bid], consecutiveLevels, volumeFilter);
@@ -211,10 +219,10 @@ namespace TelreVan
         public bool CheckOnBarEnding(SRZoneType type, IFootprintBar __bar)
         {
             bool res = false;
-            // Only a later bar ends a zone; the forming bar's own zones are rebuilt on each refresh.
-            if (__bar == BeginBar)
-                return false;
+            // Only a later bar ends a zone, and a bar without rows (POC 0) has no POC to end one.
             SRZoneEnding ending = GetEnding(Indicator, type);
+            if (__bar.BarIdx <= BeginBar.BarIdx || (ending == SRZoneEnding.ByBarPOC && __bar.POC == 0))
+                return false;
             double barHi = ending == SRZoneEnding.ByBarClose ? __bar.Close : ending == SRZoneEnding.ByBarPOC ? __bar.POC : __bar.Hi;
             double barLo = ending == SRZoneEnding.ByBarClose ? __bar.Close : ending == SRZoneEnding.ByBarPOC ? __bar.POC : __bar.Lo;
             if (type == SRZoneType.AskIsSupport)
