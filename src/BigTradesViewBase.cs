@@ -33,8 +33,7 @@ namespace TelreVan
 			int count = 0;
 			List<BigTradeViewItemBase> items = new List<BigTradeViewItemBase>();
 			// Walking from the newest bar backwards means the cap keeps the most recent trades;
-			// the inner break only leaves the current bar, so later bars add at most one item each
-			// once the count is reached.
+			// once the count is reached, both the current bar and the walk over bars stop.
 			for (int i = e.ToIndex; i >= e.FromIndex; i--) {
 				List<ITrade> trades;
 				if (this.TryGetValue(i, out trades)) {
@@ -45,6 +44,9 @@ namespace TelreVan
 							break;
 						}
 					}
+				}
+				if (count >= e.RenderViewsCount) {
+					break;
 				}
 			}
 			// Drawn in reverse collection order, oldest first, so newer markers paint on top.
