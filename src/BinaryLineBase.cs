@@ -58,8 +58,11 @@ namespace TelreVan
 
 		public Boolean TryGet(int barIdx, out SerieItem item)
 		{
-			// Unlike Set and CurrentState, this read does not lock the series.
-			return series.TryGetValue(barIdx, out item);
+			// Like Set and CurrentState, this read locks the series.
+			lock (series)
+			{
+				return series.TryGetValue(barIdx, out item);
+			}
 		}
 
 		public abstract void Render(BinaryLineBaseRenderArgs args);
