@@ -229,9 +229,9 @@ namespace TelreVan
                 if (((IOrderFlowIndicator)Indicator).OrderflowApplyMode == OrderflowApplyMode.OnTheFly
                     || (((IOrderFlowIndicator)Indicator).OrderflowApplyMode == OrderflowApplyMode.ChartReload && ((IOrderFlowIndicator)Indicator).ReconstructTape))
                 {
-                    // Overwrites the flag set for SingleTrades above, so only this second check
-                    // decides the final value in the on-the-fly branch.
-                    this.modelRebuilded = this.ReconstructedTrades == null;
+                    // Keeps the flag set for SingleTrades above, so a list created by either check
+                    // marks the model as rebuilt.
+                    this.modelRebuilded = this.modelRebuilded || this.ReconstructedTrades == null;
                     if (this.ReconstructedTrades == null)
                     {
                         this.ReconstructedTrades = new List<ITrade>();
