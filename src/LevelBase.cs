@@ -36,7 +36,7 @@ namespace TelreVan
 
         protected double prevValue;
         /// <summary>
-        /// Latched true once price approached from the armed side, and stays set after that.
+        /// Latched true once price approached from the armed side, and stays set until a new value is assigned.
         /// </summary>
         protected bool canFire = false;
 
@@ -66,6 +66,7 @@ namespace TelreVan
         public virtual void AssignValue(double value)
         {
             Value = prevValue = value;
+            canFire = false;
             if (Direction != LevelDirection.UpDown)
             {
                 if (value > ((ILevelsIndicator)Indicator).GetCurrentChartValue(value))

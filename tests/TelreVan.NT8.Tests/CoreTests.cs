@@ -36,9 +36,11 @@ namespace TelreVan.NT8.Tests
             Assert.Equal(System.Windows.Input.Key.None, translator.ToWindowsKey((KeyBase)99));
         }
 
+        private class LevelAlert : AlertBase { public LevelAlert() : base(null, null) { } }
+
         private class Level : LevelBase
         {
-            public Level(double value, LevelDirection direction, AlertEvent e) : base(null, null, value) { Direction = direction; Event = e; }
+            public Level(double value, LevelDirection direction, AlertEvent e) : base(null, null, value) { Direction = direction; Event = e; Alert = new LevelAlert(); }
             public override void OnTermination() { }
             public override void RenderTargetChanged() { }
             public override void AssignStop(ChartTimePoint stop) { }
@@ -68,6 +70,8 @@ namespace TelreVan.NT8.Tests
             Assert.False(both.CheckAlert(98, t));
             Assert.False(both.CheckAlert(99, t));    // prevValue below: armed from below
             Assert.True(both.CheckAlert(101, t));
+            both.AssignValue(105);                   // moved: the approach to the old value does not arm it
+            Assert.False(both.CheckAlert(104, t));
         }
     }
 }
