@@ -64,7 +64,7 @@ namespace TelreVan
 		///  Convert addTicks to price by value of the best bid price.
 		/// </summary>
 		/// <param name="addTicks">
-		///  Return price = BestBidPrice + addTicks * ticksize.
+		///  Return price = BestBidPrice - addTicks * ticksize.
 		/// </param>
 		public abstract double GetPriceFromBestBid(int addTicks);
 
@@ -250,9 +250,12 @@ namespace TelreVan
 		{
 			this.OrderBook.MarketDepth = ((IMarketDepthIndicator)this.Indicator).MaxMarketDepth;
 
-			foreach (KeyValuePair<int, MarketDepthBlocks> _kvp in this.Blocks)
+			lock (this.Indicator.Sync)
 			{
-				_kvp.Value.RefreshModel(args);
+				foreach (KeyValuePair<int, MarketDepthBlocks> _kvp in this.Blocks)
+				{
+					_kvp.Value.RefreshModel(args);
+				}
 			}
 
 			RefreshBlocks();
@@ -447,8 +450,14 @@ namespace TelreVan
 			while (_fromOrderBookIndex >= args.FromIndexAdjusted && args.RenderedViewsCount < args.RenderViewsCount)
 			{
 				MarketDepthBlocks _blocks;
+				bool _found;
 
-				if (this.Blocks.TryGetValue(_fromOrderBookIndex, out _blocks))
+				lock (this.Indicator.Sync)
+				{
+					_found = this.Blocks.TryGetValue(_fromOrderBookIndex, out _blocks);
+				}
+
+				if (_found)
 				{
 					// Only the newest bar is still changed by quote events, so only its segment is
 					// drawn under the lock.
@@ -789,24 +798,23 @@ namespace TelreVan
 
 			lock (_sync)
 			{
-				// The filled bars are copied under the lock, and the maxima are then computed
-				// outside it.
+				// The filled bars are copied and the maxima are computed under the lock.
 				_filled = this.Blocks.Where(x => x.Value.Count > 0).ToDictionary(x => x.Key, x => x.Value);
-			}
 
-			if (_filled.Count > 0)
-			{
-				this.MaxVolume = _filled.Max(x => x.Value.Max(y => y.Value.Volume));
-			}
-
-			foreach (MarketDepthBlocks _o in _filled.Values)
-			{
-				// This uses the current ExtremeVolume, which RefreshModel recomputes afterwards.
-				var __blocks = _o.ToList().Where(x => x.Value.Volume < this.ExtremeVolume);
-
-				if (__blocks.Count() > 0)
+				if (_filled.Count > 0)
 				{
-					this.MaxUnderExtremeVolume = Math.Max(this.MaxUnderExtremeVolume, __blocks.Max(x => x.Value.Volume));
+					this.MaxVolume = _filled.Max(x => x.Value.Max(y => y.Value.Volume));
+				}
+
+				foreach (MarketDepthBlocks _o in _filled.Values)
+				{
+					// This uses the current ExtremeVolume, which RefreshModel recomputes afterwards.
+					var __blocks = _o.ToList().Where(x => x.Value.Volume < this.ExtremeVolume);
+
+					if (__blocks.Count() > 0)
+					{
+						this.MaxUnderExtremeVolume = Math.Max(this.MaxUnderExtremeVolume, __blocks.Max(x => x.Value.Volume));
+					}
 				}
 			}
 		}
