@@ -210,7 +210,10 @@ namespace TelreVan
                     if (args.RenderedViewsCount >= args.RenderViewsCount)
                         break;
                     MarketDepthBlocks marketDepthBlocks;
-                    if (Blocks.TryGetValue(i, out marketDepthBlocks))
+                    bool found;
+                    lock (Indicator.Sync)
+                        found = Blocks.TryGetValue(i, out marketDepthBlocks);
+                    if (found)
                     {
                         // Only the newest bar's blocks can change while rendering, so only that
                         // bar is drawn under the lock.
