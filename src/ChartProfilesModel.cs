@@ -121,7 +121,7 @@ namespace TelreVan
         public override void RemoveItem(IModelItem2 modelItem)
         {
             this.Profiles.Remove(modelItem);
-            lock (this.dataEventSubscribers)
+            lock (this.dataEventSubscribersLock)
                 this.dataEventSubscribers.Remove(modelItem);
             if (this.Last != null && (this.Last as Profile2).Id == (modelItem as Profile2).Id)
                 this.Last = this.Profiles.Count > 0 ? this.Profiles.Last() : null;

@@ -64,6 +64,7 @@ namespace TelreVan
 		private readonly IIndicator _indicator;
 
 		protected List<IModelItem2> dataEventSubscribers { get; set; }
+		protected object dataEventSubscribersLock = new object();
 
 		public Model(IIndicator indicator, ViewModel viewModel)
 		{
@@ -80,7 +81,7 @@ namespace TelreVan
 
 		public void AddDataEventSubscriber(IModelItem2 modelItem)
 		{
-			lock (dataEventSubscribers)
+			lock (dataEventSubscribersLock)
 			{
 				// Duplicates are detected by Id, so two distinct instances with the same Id
 				// register once.
@@ -93,7 +94,7 @@ namespace TelreVan
 		
 		public void RemoveDataEventSubscriber(IModelItem2 modelItem) 
 		{
-			lock (dataEventSubscribers)
+			lock (dataEventSubscribersLock)
 			{
 				// Removal uses the list's equality, not Id, unlike the add path.
 				dataEventSubscribers.Remove(modelItem); 
@@ -110,7 +111,7 @@ namespace TelreVan
 			// indicator asks for historical and realtime increments.
 			if (State == ModelState.ProcessingData || (State == ModelState.CollectingData && Indicator.ModelIncrementRefresh == ModelIncrementRefresh.HistoricalRealtime))
 			{
-				lock (dataEventSubscribers)
+				lock (dataEventSubscribersLock)
 				{
 					// The subscriber list is replaced wholesale by what ProcessDataEvent returns,
 					// so items added through AddDataEventSubscriber survive only if that method

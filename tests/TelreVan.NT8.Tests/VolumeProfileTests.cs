@@ -37,6 +37,7 @@ namespace TelreVan.NT8.Tests
                 model.IsExternalData = true;
                 model.State = ModelState.ProcessingData;
                 model.dataEventSubscribers = new List<IModelItem2>();
+                model.dataEventSubscribersLock = new object();
                 model.Last = last;
                 return model;
             }
