@@ -118,15 +118,16 @@ namespace TelreVan.NT8
 
             base.Render(args);
 
-            // After the pass, formats that items placed in the args replace the view's own. The
-            // old instance is freed by the next render's DisposeGraphics only if it is still the
-            // one this view holds.
+            // After the pass, formats that items placed in the args replace the view's own. An item
+            // frees the ladder format it replaces in the args; the letter format is not in the args,
+            // so it is freed here. The held one is freed by the next render's DisposeGraphics.
             if (vpArgs.tfLadderValue != null)
             {
                 tfLadderValue = vpArgs.tfLadderValue;
             }
             if (vpArgs.tfTPOLetter != null)
             {
+                if (!ReferenceEquals(vpArgs.tfTPOLetter, tfTPOLetter)) tfTPOLetter?.Dispose();
                 tfTPOLetter = tfTPOLetter = vpArgs.tfTPOLetter;
             }
         }
