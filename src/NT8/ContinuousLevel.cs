@@ -162,7 +162,7 @@ namespace TelreVan.NT8
             if (Duration == LevelDuration.Custom)
                 right = Indicator.GetXByTime(StopTime);
             else
-                right = DrawOnRightCanvas ? Indicator.GetCanvasRight() : Math.Min(0, Indicator.GetCanvasRight() - Indicator.ChartRightMargin);
+                right = DrawOnRightCanvas ? Indicator.GetCanvasRight() : Math.Max(0, Indicator.GetCanvasRight() - Indicator.ChartRightMargin);
 
             // The line is at least MIN_SPOT_THIKNESS high so a thin line can still be hit with the
             // mouse.
