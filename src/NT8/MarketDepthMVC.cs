@@ -362,6 +362,7 @@ namespace TelreVan.NT8
                 using (GeometrySink sink = geometry.Open())
                 {
                     int currentIndex = 0;
+                    bool figureStarted = false;
                     foreach (OrderBookPosition row in __rows)
                     {
                         if (rowsCoords.ContainsKey(row.Price))
@@ -376,12 +377,14 @@ namespace TelreVan.NT8
 
                             // The figure starts on the row's near edge: the top for bids and the
                             // bottom for asks.
-                            if (currentIndex == 0)
+                            if (!figureStarted)
+                            {
                                 sink.BeginFigure(
                                     new SharpDX.Vector2(currentVolMarkerX,
                                         side == TradeSide.Bid ? pointCoordinates.X : pointCoordinates.Y),
                                     FigureBegin.Hollow);
-
+                                figureStarted = true;
+                            }
                             else if (currentIndex > 0 &&
                                      Indicator.RoundToTickSize(System.Math.Abs(prevPrice - row.Price)) >
                                      Indicator.__TickSize)
@@ -396,9 +399,8 @@ namespace TelreVan.NT8
                         }
 
                         // The figure is ended on the last row even if that row has no coordinate,
-                        // so BeginFigure and EndFigure can fall out of pairing when the first row
-                        // is off screen.
-                        if (currentIndex == __rows.Count() - 1)
+                        // provided a figure was begun.
+                        if (currentIndex == __rows.Count() - 1 && figureStarted)
                             sink.EndFigure(FigureEnd.Open);
 
                         prevPrice = row.Price;
