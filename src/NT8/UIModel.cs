@@ -65,9 +65,9 @@ namespace TelreVan.NT8 {
 				Settings dicProps;
 				// Properties with the same group and Order overwrite each other; the last one read
 				// wins.
-				if (! dic.TryGetValue(displayAttribute.GroupName, out dicProps)) dic[displayAttribute.GroupName] = dicProps = new Settings();
+				if (! dic.TryGetValue(displayAttribute.GroupName ?? "", out dicProps)) dic[displayAttribute.GroupName ?? ""] = dicProps = new Settings();
 
-				dicProps[displayAttribute.Order] = new Setting{
+				dicProps[displayAttribute.GetOrder() ?? 0] = new Setting{
 					Property			= prop,
 					displayAttribute	= displayAttribute,
 				};
