@@ -870,6 +870,16 @@ namespace TelreVan
                     {
                         AddVolumeToLadders(item3.Key, item3.Value, TradeSide.Ask);
                     }
+                    // Side-less volume at a price is what the net ladder holds beyond its bid and ask.
+                    foreach (KeyValuePair<double, long> item in profileBase.Ladder)
+                    {
+                        profileBase.LadderBidAsk[1].TryGetValue(item.Key, out long bidVolume);
+                        profileBase.LadderBidAsk[0].TryGetValue(item.Key, out long askVolume);
+                        if (item.Value != bidVolume + askVolume)
+                        {
+                            AddVolumeToLadders(item.Key, item.Value - bidVolume - askVolume, TradeSide.NA);
+                        }
+                    }
                 }
                 // The bar's mean price is the average of the open/close midpoint and the high/low
                 // midpoint.

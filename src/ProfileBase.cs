@@ -66,11 +66,21 @@ namespace TelreVan
 			{
 				foreach (var priceVolume in LadderBidAsk[(int)TradeSide.Bid]) clone.AddVolumeToLadders(priceVolume.Key, priceVolume.Value, TradeSide.Bid);
 				foreach (var priceVolume in LadderBidAsk[(int)TradeSide.Ask]) clone.AddVolumeToLadders(priceVolume.Key, priceVolume.Value, TradeSide.Ask);
+				foreach (var priceVolume in Ladder)
+				{
+					long bidVolume, askVolume;
+					LadderBidAsk[(int)TradeSide.Bid].TryGetValue(priceVolume.Key, out bidVolume);
+					LadderBidAsk[(int)TradeSide.Ask].TryGetValue(priceVolume.Key, out askVolume);
+					long naVolume = priceVolume.Value - bidVolume - askVolume;
+					if (naVolume != 0) clone.AddVolumeToLadders(priceVolume.Key, naVolume, TradeSide.NA);
+				}
 			}
 
-			// Each minute's price set is shared with the clone, not copied.
-			foreach (var timePriceSet in TPOEvents_0) clone.TPOEvents_0.Add(timePriceSet.Key, timePriceSet.Value);
+			// Each minute's price set is copied for the clone.
+			foreach (var timePriceSet in TPOEvents_0) clone.TPOEvents_0.Add(timePriceSet.Key, new Dictionary<double, int>(timePriceSet.Value));
 
+			clone.Open = Open;
+			clone.Close = Close;
 			// Set after the ladders because AddVolumeToLadders does not count trades.
 			clone.TradesNumber = TradesNumber;
 			return clone;
@@ -173,10 +183,10 @@ namespace TelreVan
 					Ladder.Remove(price);
 					if (Ladder.Count > 0)
 					{
-						// Max and Min against the current extremes can never shrink the range, so
-						// removing the top or bottom level leaves High and Low unchanged.
-						High = Max(High, Ladder.Keys.Max());
-						Low = Min(Low, Ladder.Keys.Min());
+						// The extremes are taken from the remaining levels, so removing the top or
+						// bottom level shrinks the range.
+						High = Ladder.Keys.Max();
+						Low = Ladder.Keys.Min();
 					}
 				}
 			}
