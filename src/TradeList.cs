@@ -15,6 +15,7 @@ namespace TelreVan
 
         public void Dispose()
         {
+            Reset();
         }
 
         /// <summary>

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 namespace TelreVan.NT8.Tests
@@ -93,6 +95,9 @@ namespace TelreVan.NT8.Tests
             Assert.Equal(2, list.Count);
             Assert.DoesNotContain(a, list);
             Assert.Same(c, list.GetLowest());
+
+            Assert.Same(b, ((IEnumerable<ITrade>)list).First());   // an enumeration left early
+            Assert.Equal(new ITrade[] { b, c }, ((IEnumerable<ITrade>)list).ToArray());   // does not cut the next one short
         }
 
         [Fact]
