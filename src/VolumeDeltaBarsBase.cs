@@ -155,9 +155,9 @@ namespace TelreVan {
                 else {
                     IVolumeDeltaBar volumeDeltaBar;
                     // The new bar opens where the previous index closed (its Delta plus
-                    // OpenDelta), which chains the running delta across bars; a gap at StartBarIdx
+                    // OpenDelta), which chains the running delta across bars; a gap at StopBarIdx
                     // - 1 restarts it at 0.
-                    delta = this.Bars.TryGetValue(trade.StartBarIdx - 1, out volumeDeltaBar) ? volumeDeltaBar.Delta + volumeDeltaBar.OpenDelta : 0;
+                    delta = this.Bars.TryGetValue(trade.StopBarIdx - 1, out volumeDeltaBar) ? volumeDeltaBar.Delta + volumeDeltaBar.OpenDelta : 0;
                 }
                 this.currentBar = this.CreateVolumeDeltaBar(this, delta, trade.StopBarIdx);
                 this.currentBar.AddVolume(trade);
