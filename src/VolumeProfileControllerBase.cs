@@ -168,9 +168,8 @@ namespace TelreVan
 				float num4 = Indicator.GetChartRight() + ((IVolumeProfileIndicator)Indicator).StackedLeftMargin;
 				for (int i = 0; i < STACKED_COUNT; i++)
 				{
-					// Only the creation mode is checked here, so a panel with type None still gets
-					// a slot and shifts later panels although it was not counted in the width.
-					if (((IVolumeProfileIndicator)Indicator).StackedProfileCreation[i] != ProfileCreation.None)
+					// Slots are given only to the panels counted in the width above.
+					if (((IVolumeProfileIndicator)Indicator).StackedProfileCreation[i] != ProfileCreation.None && ((IVolumeProfileIndicator)Indicator).StackedShowProfileType[i] != ProfileType.None)
 					{
 						if (num3 > 0)
 						{
