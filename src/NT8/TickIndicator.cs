@@ -274,19 +274,19 @@ namespace TelreVan.NT8
 
 					// Splits an odd volume with the extra unit on the ask side: volume 5 gives ask
 					// 3 and bid 2, and volume 1 gives a single ask entry of 1.
-					long askVolume = e.Volume / 2;
-					long bidVolume = askVolume + (e.Volume % 2);
-					sides = (askVolume == 0)
+					long bidVolume = e.Volume / 2;
+					long askVolume = bidVolume + (e.Volume % 2);
+					sides = (bidVolume == 0)
 						? new[]{new TradeVolume {
 							Side = TradeSide.Ask,
-							Volume = (int) bidVolume
+							Volume = (int) askVolume
 						}}
 						: new[]{new TradeVolume {
 							Side = TradeSide.Ask,
-							Volume = (int) bidVolume
+							Volume = (int) askVolume
 						}, new TradeVolume {
 							Side = TradeSide.Bid,
-							Volume = (int) askVolume
+							Volume = (int) bidVolume
 						}};
 				}
 				else if (this.SpreadTradesProcessing == SpreadTradesProcessing.LastKnownSide) {
@@ -364,13 +364,13 @@ namespace TelreVan.NT8
 				ChartPanel panel = GetChartPanel();
 				if (panel == null) return;
 
-				using (var textFont1 = new SharpDX.DirectWrite.TextFormat(Globals.DirectWriteFactory, "Arial", 16)
+				using (var textFormat = new SharpDX.DirectWrite.TextFormat(Globals.DirectWriteFactory, "Arial", 16)
 						{TextAlignment = SharpDX.DirectWrite.TextAlignment.Leading, ParagraphAlignment = SharpDX.DirectWrite.ParagraphAlignment.Near}) {
 
-					using (var textLayout = new TextLayout(Globals.DirectWriteFactory, WarningString(), textFont1, panel.W, panel.H))
-					using (var greenBrush = new SolidColorBrush(__RenderTarget, new Color4(new Color3(1, 0, 0), 1)))
+					using (var textLayout = new TextLayout(Globals.DirectWriteFactory, WarningString(), textFormat, panel.W, panel.H))
+					using (var warningBrush = new SolidColorBrush(__RenderTarget, new Color4(new Color3(1, 0, 0), 1)))
 					{
-						__RenderTarget.DrawTextLayout(new Vector2(panel.X + 40, WarningOffset(chartScale) + chartScale.GetYByValue(panel.MaxValue)), textLayout, greenBrush);
+						__RenderTarget.DrawTextLayout(new Vector2(panel.X + 40, WarningOffset(chartScale) + chartScale.GetYByValue(panel.MaxValue)), textLayout, warningBrush);
 					}
 				}
 			}
