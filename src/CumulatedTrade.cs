@@ -43,14 +43,14 @@ namespace TelreVan
                 // The side must be picked before the volume is overwritten. Equal volumes give the
                 // incoming trade's side with a net volume of zero, e.g. Ask 5 then Bid 5 leaves
                 // Bid with 0.
-                TradeSide tmp = this.CumulatedVolume > trade.Volume ? this.CumulatedSide : trade.Side;
+                TradeSide netSide = this.CumulatedVolume > trade.Volume ? this.CumulatedSide : trade.Side;
                 // Net volume after an opposing trade: Ask 7 then Bid 3 leaves Ask with 4, and Ask
                 // 3 then Bid 7 leaves Bid with 4.
                 this.CumulatedVolume = Math.Abs(this.CumulatedVolume - trade.Volume);
                 // Iceberg volume is netted the same way, but its sign does not follow
                 // CumulatedSide, so it can belong to the side that lost the volume comparison.
                 this.CumulatedIcebergVolume = Math.Abs(this.CumulatedIcebergVolume - trade.IcebergVolume);
-                this.CumulatedSide = tmp;
+                this.CumulatedSide = netSide;
             }
 
             // Start and stop run in the direction of the net side: low to high when ask wins, high
