@@ -992,8 +992,8 @@ namespace TelreVan.NT8 {
                     BidExtremalBrush = bidBrush, AskExtremalBrush = askBrush,
                     BidBrushDx = bidBrushDX, AskBrushDx = askBrushDX,
                     BidExtremalBrushDx = bidBrushDX, AskExtremalBrushDx = askBrushDX,
-                    MinAlpha = (byte)((SaturationPreset) Helper.SaturationPreset[SaturationPresetNumber - 1]).MinAlpha,
-                    MaxAlpha = (byte)((SaturationPreset) Helper.SaturationPreset[SaturationPresetNumber - 1]).MaxAlpha,
+                    MinAlpha = (byte)Helper.SaturationPreset[SaturationPresetNumber - 1].MinAlpha,
+                    MaxAlpha = (byte)Helper.SaturationPreset[SaturationPresetNumber - 1].MaxAlpha,
                     ColorFunctionDx = Helper.GetColorFunctionDx(this.ColorMode, false)
                 };
 
