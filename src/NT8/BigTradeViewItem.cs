@@ -68,7 +68,7 @@ namespace TelreVan.NT8
 			// the moved line.
 			float y = ( poc ) ? this.y = (int)Owner.Indicator.GetYByPrice( POC ) : this.y;
 
-			LineBounds = new Rectangle(x, (int)((float)y - Math.Round(lineWidth / 2.0f)), LINE_LENGTH, (int)Math.Round(lineWidth));
+			LineBounds = new Rectangle(x, (int)(y - Math.Round(lineWidth / 2.0f)), LINE_LENGTH, (int)Math.Round(lineWidth));
 
 			// Thin lines get a hit box at least four pixels tall so they can still be picked with
 			// the mouse.
@@ -78,13 +78,13 @@ namespace TelreVan.NT8
 			if ( !args.Bounds.IntersectsWith( LineBounds ) )
 				return;
 
-			RenderTarget rt = ((Presentation)args.Presentation).RenderTarget;
+			RenderTarget rt = args.Presentation.RenderTarget;
 			// Brushes made per call in non-default color modes are disposed here; in default mode
 			// the brush is shared and must stay alive.
 			Brush brush = ( args.ColorRender[0].ColorFunctionDx( args, 0, Side, Volume ) );
 			if ( brush != null )
 			{
-				rt.DrawLine( new Vector2( x, (float)y ), new Vector2( x + LINE_LENGTH, (float)y ), brush, lineWidth, stroke.StrokeStyle );
+				rt.DrawLine( new Vector2( x, y ), new Vector2( x + LINE_LENGTH, y ), brush, lineWidth, stroke.StrokeStyle );
 				if ( Owner.Indicator.ColorMode != ColorMode.Solid )
 				{
 					brush.Dispose();
@@ -111,7 +111,7 @@ namespace TelreVan.NT8
 						// body.
 						float volumeX = ( Owner.Indicator.VolumesPosition == VolumesPosition.OutsideLeft || Owner.Indicator.VolumesPosition == VolumesPosition.Inside ) ? this.x + Owner.Indicator.GetBarWidth() : Math.Max( this.x + LINE_LENGTH - vTextLayout.Metrics.Width, this.x + Owner.Indicator.GetBarWidth() );
 						// Volume bounds
-						VolumeBounds = new RectangleF( volumeX, (float)y - lineWidth / 2.0f - vTextLayout.Metrics.Height - 6f, vTextLayout.Metrics.Width, vTextLayout.Metrics.Height );
+						VolumeBounds = new RectangleF( volumeX, y - lineWidth / 2.0f - vTextLayout.Metrics.Height - 6f, vTextLayout.Metrics.Width, vTextLayout.Metrics.Height );
 
 						Brush textBrush = ( ( Side == TradeSide.Ask ) ? ((mzBigTrade)(Owner.Indicator)).BuyLineStroke.BrushDX : ((mzBigTrade)(Owner.Indicator)).SellLineStroke.BrushDX );
 						rt.DrawTextLayout( new Vector2( VolumeBounds.Left, VolumeBounds.Top ), vTextLayout, textBrush, DrawTextOptions.Clip );
@@ -124,7 +124,7 @@ namespace TelreVan.NT8
 
 							float icebergX = ( Owner.Indicator.VolumesPosition == VolumesPosition.OutsideLeft || Owner.Indicator.VolumesPosition == VolumesPosition.Inside ) ? this.x + Owner.Indicator.GetBarWidth() : Math.Max( this.x + LINE_LENGTH - iTextLayout.Metrics.Width, this.x + Owner.Indicator.GetBarWidth() );
 							// Volume bounds
-							IcebergVolumeBounds = new RectangleF( icebergX, (float)y + lineWidth / 2.0f + 6f, iTextLayout.Metrics.Width, iTextLayout.Metrics.Height + 2f );
+							IcebergVolumeBounds = new RectangleF( icebergX, y + lineWidth / 2.0f + 6f, iTextLayout.Metrics.Width, iTextLayout.Metrics.Height + 2f );
 
 							Brush textBrush = ((mzBigTrade)(Owner.Indicator)).IcebergBorderStroke.BrushDX;
 							rt.DrawTextLayout( new Vector2( IcebergVolumeBounds.Left, IcebergVolumeBounds.Top ), iTextLayout, textBrush, DrawTextOptions.Clip );
@@ -144,7 +144,7 @@ namespace TelreVan.NT8
 		{
 			if ( args.Bounds.IntersectsWith( ShapeBounds ) )
 			{
-				RenderTarget rt = ( (Presentation)args.Presentation ).RenderTarget;
+				RenderTarget rt = args.Presentation.RenderTarget;
 
 				Brush brushShape = ( args.ColorRender[0].ColorFunctionDx( args, 0, Side, Volume ) );
 				if ( brushShape != null )
@@ -324,7 +324,7 @@ namespace TelreVan.NT8
 		protected override void DrawVolumeForShape( RenderArgs args, VolumesPosition position )
 		{
             TextFormat tf = null;
-			RenderTarget rt = ( (Presentation)args.Presentation ).RenderTarget;
+			RenderTarget rt = args.Presentation.RenderTarget;
 
             // A fixed-size format is needed unless Inside with autoscale, which builds its own
             // format below.
