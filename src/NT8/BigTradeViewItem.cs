@@ -50,14 +50,14 @@ namespace TelreVan.NT8
 		{
 			// Spare length per unit of volume; the largest trade reaches MaxLineLength bars, e.g.
 			// min 2, max 10, MaxVolume 400 gives 0.02 bars per lot.
-			float fl = (float)Math.Max(0, Owner.Indicator.MaxLineLength - Owner.Indicator.MinLineLength) / (float)Owner.MaxVolume;
+			float lengthPerVolume = (float)Math.Max(0, Owner.Indicator.MaxLineLength - Owner.Indicator.MinLineLength) / (float)Owner.MaxVolume;
 			// Length in pixels is bars times bar spacing, so lines keep their proportions when the
 			// chart is zoomed.
-			int LINE_LENGTH = (int)( ( Owner.Indicator.MinLineLength + fl * Volume ) * Owner.Indicator.GetBarSpace() );
+			int lineLength = (int)( ( Owner.Indicator.MinLineLength + lengthPerVolume * Volume ) * Owner.Indicator.GetBarSpace() );
 
 			// Clip by chart panel width
 			if ( !Owner.Indicator.DrawOnRightMargin )
-				LINE_LENGTH = Math.Min( LINE_LENGTH, Math.Max( 0, Owner.Indicator.GetChartRight() - x ) );
+				lineLength = Math.Min( lineLength, Math.Max( 0, Owner.Indicator.GetChartRight() - x ) );
 
             NinjaTrader.Gui.Stroke stroke = ( Side == TradeSide.Ask ) ? ((mzBigTrade)Owner.Indicator).BuyLineStroke : ((mzBigTrade)Owner.Indicator).SellLineStroke;
 			// Thickness scales with volume relative to the largest trade but never drops below one
@@ -68,7 +68,7 @@ namespace TelreVan.NT8
 			// the moved line.
 			float y = ( poc ) ? this.y = (int)Owner.Indicator.GetYByPrice( POC ) : this.y;
 
-			LineBounds = new Rectangle(x, (int)(y - Math.Round(lineWidth / 2.0f)), LINE_LENGTH, (int)Math.Round(lineWidth));
+			LineBounds = new Rectangle(x, (int)(y - Math.Round(lineWidth / 2.0f)), lineLength, (int)Math.Round(lineWidth));
 
 			// Thin lines get a hit box at least four pixels tall so they can still be picked with
 			// the mouse.
@@ -84,7 +84,7 @@ namespace TelreVan.NT8
 			Brush brush = ( args.ColorRender[0].ColorFunctionDx( args, 0, Side, Volume ) );
 			if ( brush != null )
 			{
-				rt.DrawLine( new Vector2( x, y ), new Vector2( x + LINE_LENGTH, y ), brush, lineWidth, stroke.StrokeStyle );
+				rt.DrawLine( new Vector2( x, y ), new Vector2( x + lineLength, y ), brush, lineWidth, stroke.StrokeStyle );
 				if ( Owner.Indicator.ColorMode != ColorMode.Solid )
 				{
 					brush.Dispose();
@@ -109,7 +109,7 @@ namespace TelreVan.NT8
 
 						// Right-aligned text ends at the line tip but never starts left of the bar
 						// body.
-						float volumeX = ( Owner.Indicator.VolumesPosition == VolumesPosition.OutsideLeft || Owner.Indicator.VolumesPosition == VolumesPosition.Inside ) ? this.x + Owner.Indicator.GetBarWidth() : Math.Max( this.x + LINE_LENGTH - vTextLayout.Metrics.Width, this.x + Owner.Indicator.GetBarWidth() );
+						float volumeX = ( Owner.Indicator.VolumesPosition == VolumesPosition.OutsideLeft || Owner.Indicator.VolumesPosition == VolumesPosition.Inside ) ? this.x + Owner.Indicator.GetBarWidth() : Math.Max( this.x + lineLength - vTextLayout.Metrics.Width, this.x + Owner.Indicator.GetBarWidth() );
 						// Volume bounds
 						VolumeBounds = new RectangleF( volumeX, y - lineWidth / 2.0f - vTextLayout.Metrics.Height - 6f, vTextLayout.Metrics.Width, vTextLayout.Metrics.Height );
 
@@ -122,7 +122,7 @@ namespace TelreVan.NT8
 						using ( TextLayout iTextLayout = new TextLayout( NinjaTrader.Core.Globals.DirectWriteFactory, IcebergVolume.ToString(), tf, 500, 500 ) )
 						{
 
-							float icebergX = ( Owner.Indicator.VolumesPosition == VolumesPosition.OutsideLeft || Owner.Indicator.VolumesPosition == VolumesPosition.Inside ) ? this.x + Owner.Indicator.GetBarWidth() : Math.Max( this.x + LINE_LENGTH - iTextLayout.Metrics.Width, this.x + Owner.Indicator.GetBarWidth() );
+							float icebergX = ( Owner.Indicator.VolumesPosition == VolumesPosition.OutsideLeft || Owner.Indicator.VolumesPosition == VolumesPosition.Inside ) ? this.x + Owner.Indicator.GetBarWidth() : Math.Max( this.x + lineLength - iTextLayout.Metrics.Width, this.x + Owner.Indicator.GetBarWidth() );
 							// Volume bounds
 							IcebergVolumeBounds = new RectangleF( icebergX, y + lineWidth / 2.0f + 6f, iTextLayout.Metrics.Width, iTextLayout.Metrics.Height + 2f );
 
@@ -195,7 +195,7 @@ namespace TelreVan.NT8
 					{
 
 						// Check filter
-						long val = ( Owner.Indicator.OrderType == OrderFlowOrderType.Market ) ? DomPressureVolume : MarketLimitVolume;
+						long domVolume = ( Owner.Indicator.OrderType == OrderFlowOrderType.Market ) ? DomPressureVolume : MarketLimitVolume;
 						long min, max;
 						if ( Owner.Indicator.OrderType == OrderFlowOrderType.Market )
 						{
@@ -208,7 +208,7 @@ namespace TelreVan.NT8
 							max = Owner.Indicator.MarketLimitFilterMax;
 						}
 
-						if ( val > 0 && TelreVan.Helper.CheckFilter( val, min, max ) )
+						if ( domVolume > 0 && TelreVan.Helper.CheckFilter( domVolume, min, max ) )
 						{
 							// Draw dom volume of market/limit triangle
 							float arrowX, arrowY, arrowBottom;
@@ -224,21 +224,21 @@ namespace TelreVan.NT8
 								minChartShapeWidth = maxChartShapeWidth * Owner.Indicator.MinShapeExtent / Owner.Indicator.MaxShapeExtent;
 							}
 
-							// T and minT are areas of equilateral triangles with those side
+							// maxArea and minArea are areas of equilateral triangles with those side
 							// lengths, so triangle area, not side, grows linearly with volume.
-							double T = Math.Sqrt(3)/4.0 * Math.Pow(maxChartShapeWidth, 2);
-							double minT = Math.Sqrt(3) / 4.0 * Math.Pow(minChartShapeWidth, 2);
+							double maxArea = Math.Sqrt(3)/4.0 * Math.Pow(maxChartShapeWidth, 2);
+							double minArea = Math.Sqrt(3) / 4.0 * Math.Pow(minChartShapeWidth, 2);
 							// Guards against MinShapeExtent above MaxShapeExtent, which would make
 							// area shrink as volume grows.
-							if ( minT > T )
-								minT = T;
+							if ( minArea > maxArea )
+								minArea = maxArea;
 
-							double ratio = (float)val / (float)Owner.MaxVolume;
-							double t = minT + (T - minT) * ratio;
+							double ratio = (float)domVolume / (float)Owner.MaxVolume;
+							double area = minArea + (maxArea - minArea) * ratio;
 
 							// Side recovered from area: area = sqrt(3)/4 * side squared, e.g. area
 							// 43.3 gives side 10 and height 8.66.
-							float arrowWidth = (float)Math.Sqrt( 4 * t / Math.Sqrt(3) );
+							float arrowWidth = (float)Math.Sqrt( 4 * area / Math.Sqrt(3) );
 							float arrowHeight = (float)Math.Sqrt(3) / 2f * arrowWidth;
 
 							// Order flow mode points the triangle out of the opposite edge from
