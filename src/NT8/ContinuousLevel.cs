@@ -234,7 +234,7 @@ namespace TelreVan.NT8
 
             if (rcf.Width > 0)
             {
-                ((Presentation)e.Presentation).RenderTarget.DrawLine(
+                e.Presentation.RenderTarget.DrawLine(
                     new Vector2(rcf.Left, rcf.Top + rcf.Height / 2),
                     new Vector2(rcf.Right, rcf.Top + rcf.Height / 2),
                     Stroke.BrushDX, Stroke.Width, Stroke.StrokeStyle
@@ -259,7 +259,7 @@ namespace TelreVan.NT8
 
                         dragBounds = new System.Drawing.RectangleF(left, rcf.Top, width, rcf.Height);
                         
-                        ((Presentation)e.Presentation).RenderTarget.FillRectangle(Helper.FromSystemDrawingRetcangleF(dragBounds), Stroke.BrushDX);
+                        e.Presentation.RenderTarget.FillRectangle(Helper.FromSystemDrawingRetcangleF(dragBounds), Stroke.BrushDX);
 
                         if (((LevelsIndicator)Indicator).LevelValuePosition != LevelValuePosition.None)
                         {
@@ -268,8 +268,8 @@ namespace TelreVan.NT8
 
                             // A new DirectX brush is made on each render and disposed right after
                             // drawing.
-                            SharpDX.Direct2D1.Brush textBrush = (((LevelsIndicator)Indicator).LevelValueBrush).ToDxBrush(((Presentation)e.Presentation).RenderTarget);
-                            ((Presentation)e.Presentation).RenderTarget.DrawTextLayout(new Vector2(left, rcf.Top + rcf.Height / 2 - textLayout.Metrics.LayoutHeight / 2), textLayout, textBrush, DrawTextOptions.Clip);
+                            SharpDX.Direct2D1.Brush textBrush = (((LevelsIndicator)Indicator).LevelValueBrush).ToDxBrush(e.Presentation.RenderTarget);
+                            e.Presentation.RenderTarget.DrawTextLayout(new Vector2(left, rcf.Top + rcf.Height / 2 - textLayout.Metrics.LayoutHeight / 2), textLayout, textBrush, DrawTextOptions.Clip);
                             textBrush.Dispose();
                         }
                         
