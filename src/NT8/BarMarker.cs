@@ -77,11 +77,11 @@ namespace TelreVan.NT8
 
                 if (brush != null)
                 {
-                    ((Presentation)e.Presentation).RenderTarget.FillRectangle((RectangleF)Bounds, brush);
+                    e.Presentation.RenderTarget.FillRectangle((RectangleF)Bounds, brush);
                     // The outline is drawn only when the body is wider than 4 pixels, which keeps
                     // thin markers from being filled entirely by their border.
                     if (((RectangleF)Bounds).Width > 4)
-                        ((Presentation)e.Presentation).RenderTarget.DrawRectangle((RectangleF)Bounds, ((CoreIndicator)Indicator).__ChartBars.Properties.ChartStyle.Stroke.BrushDX);
+                        e.Presentation.RenderTarget.DrawRectangle((RectangleF)Bounds, ((CoreIndicator)Indicator).__ChartBars.Properties.ChartStyle.Stroke.BrushDX);
                 }
             }
         }

@@ -29,9 +29,9 @@ namespace TelreVan.NT8
                 using (TextLayout tl = new TextLayout(Globals.DirectWriteFactory, Text, tfHint, e.Bounds.Width, e.Bounds.Height))
                 {
                     // 50% grey at 0.8 opacity.
-                    using (SharpDX.Direct2D1.Brush brush = new SolidColorBrush(((Presentation)e.Presentation).RenderTarget, new Color4(new Color3(0.5f, 0.5f, 0.5f), 0.8f)))
+                    using (SharpDX.Direct2D1.Brush brush = new SolidColorBrush(e.Presentation.RenderTarget, new Color4(new Color3(0.5f, 0.5f, 0.5f), 0.8f)))
                     {
-                        ((Presentation)e.Presentation).RenderTarget.DrawTextLayout(
+                        e.Presentation.RenderTarget.DrawTextLayout(
                             new Vector2((Indicator as IChartHost).__ChartPanel.X + 40, 60),
                             tl, brush
                         );
