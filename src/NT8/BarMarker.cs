@@ -24,17 +24,17 @@ namespace TelreVan.NT8
 
         public override void CalcBounds(RenderArgs e)
         {
-            float yOpen, yOpenAbove;
+            float yOpenTop, yOpenBottom;
             // Takes the Y just above and just below each price, so the marker body covers the
             // whole tick row of both open and close.
-            Indicator.GetYsAroundPrice(Open, out yOpen, out yOpenAbove);
-            float yClose, yCloseAbove;
-            Indicator.GetYsAroundPrice(Close, out yClose, out yCloseAbove);
+            Indicator.GetYsAroundPrice(Open, out yOpenTop, out yOpenBottom);
+            float yCloseTop, yCloseBottom;
+            Indicator.GetYsAroundPrice(Close, out yCloseTop, out yCloseBottom);
 
             // Screen Y grows downward: the smaller Y of the two upper edges is the top and the
             // larger lower edge is the bottom.
-            float top = Math.Min(yOpen, yClose);
-            float bottom = Math.Max(yOpenAbove, yCloseAbove);
+            float top = Math.Min(yOpenTop, yCloseTop);
+            float bottom = Math.Max(yOpenBottom, yCloseBottom);
 
             // The body is centred on the bar X and inset by PaddingX on each side; widths and
             // heights are clamped at 0 so a narrow bar gives an empty rectangle rather than a
