@@ -108,7 +108,7 @@ namespace TelreVan
                 {
                     show = showTradesCnt < (Indicator as IBigTradesIndicator).ShowLastNTrades;
                     var trade = trades[i] as Trade;
-					if (ValidateFilters(trade as Trade, END_OF_RECONSTRUCTED_TRADE))
+					if (ValidateFilters(trade, END_OF_RECONSTRUCTED_TRADE))
                     {
                         if (show == true)
                         {
@@ -229,7 +229,7 @@ namespace TelreVan
                     {
                         if (view.Visible == true && view.IsInside(pos.X, pos.Y))
                         {
-                            visuals.Add((ISimpleVisual)view);
+                            visuals.Add(view);
                         }
                     }
                 }
