@@ -123,26 +123,26 @@ namespace TelreVan
         }
 
         /// <summary>
-        /// Looks up the property on T, not on the runtime type of obj; a missing property gives
+        /// Looks up the property on T, not on the runtime type of instance; a missing property gives
         /// null.
         /// </summary>
-        public static object GetPropertyValue<T>(object obj, string PropertyName)
+        public static object GetPropertyValue<T>(object instance, string PropertyName)
         {
-            var fields = typeof(T).GetProperty(PropertyName);
-            if (fields != null)
-                return fields.GetValue(obj);
+            var property = typeof(T).GetProperty(PropertyName);
+            if (property != null)
+                return property.GetValue(instance);
             else
                 return null;
         }
 
-        public static T[] ConcatArrays<T>(params T[][] list)
+        public static T[] ConcatArrays<T>(params T[][] arrays)
         {
-            var result = new T[list.Sum(a => a.Length)];
+            var result = new T[arrays.Sum(a => a.Length)];
             int offset = 0;
-            for (int x = 0; x < list.Length; x++)
+            for (int x = 0; x < arrays.Length; x++)
             {
-                list[x].CopyTo(result, offset);
-                offset += list[x].Length;
+                arrays[x].CopyTo(result, offset);
+                offset += arrays[x].Length;
             }
             return result;
         }
