@@ -26,11 +26,11 @@ namespace TelreVan
         {
             Trade highest = null;
 
-            foreach (var tradeSim in this)
+            foreach (var trade in this)
             {
-                if (highest == null || tradeSim.Hi > highest.Hi)
+                if (highest == null || trade.Hi > highest.Hi)
                 {
-                    highest = tradeSim;
+                    highest = trade;
                 }
             }
 
@@ -41,11 +41,11 @@ namespace TelreVan
         {
             Trade lowest = null;
 
-            foreach (var tradeSim in this)
+            foreach (var trade in this)
             {
-                if (lowest == null || tradeSim.Lo < lowest.Lo)
+                if (lowest == null || trade.Lo < lowest.Lo)
                 {
-                    lowest = tradeSim;
+                    lowest = trade;
                 }
             }
 
