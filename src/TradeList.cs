@@ -80,7 +80,7 @@ namespace TelreVan
 
         IEnumerator<ITrade> IEnumerable<ITrade>.GetEnumerator()
         {
-            return (IEnumerator<ITrade>)this;
+            return this;
         }
 
         /// <summary>
