@@ -40,7 +40,7 @@ namespace TelreVan.NT8 {
 		/// row per property in Order order.
 		/// </summary>
 		public static void Generate<T>(StackPanel panel, CoreIndicator model) {
-			var dic = new Dictionary<string, Settings>();
+			var groups = new Dictionary<string, Settings>();
 
 			foreach (var prop in typeof(T).GetProperties()) {
 				// Only properties declared in this assembly are shown, so platform properties are
@@ -62,34 +62,34 @@ namespace TelreVan.NT8 {
 
 				if (displayAttribute == null || ! browsable) continue;
 
-				Settings dicProps;
+				Settings groupSettings;
 				// Properties with the same group and Order overwrite each other; the last one read
 				// wins.
-				if (! dic.TryGetValue(displayAttribute.GroupName ?? "", out dicProps)) dic[displayAttribute.GroupName ?? ""] = dicProps = new Settings();
+				if (! groups.TryGetValue(displayAttribute.GroupName ?? "", out groupSettings)) groups[displayAttribute.GroupName ?? ""] = groupSettings = new Settings();
 
-				dicProps[displayAttribute.GetOrder() ?? 0] = new Setting{
+				groupSettings[displayAttribute.GetOrder() ?? 0] = new Setting{
 					Property			= prop,
 					displayAttribute	= displayAttribute,
 				};
 			}
 
-			var orderedData = from kv in dic orderby kv.Key select kv;
-			foreach (var tabPage in orderedData) {
-				var exp = new Expander {
-					Header		= tabPage.Key,
+			var orderedData = from kv in groups orderby kv.Key select kv;
+			foreach (var settingsGroup in orderedData) {
+				var expander = new Expander {
+					Header		= settingsGroup.Key,
 					IsExpanded	= true,
 				};
 
 				// Rows equals the number of distinct Order values, so each property gets its own
 				// row.
 				var grid = new UniformGrid{
-					Rows		= tabPage.Value.Keys.Count(),
+					Rows		= settingsGroup.Value.Keys.Count(),
 					Columns		= 2,
 					DataContext	= model,
 				};
-				exp.Content = grid;
+				expander.Content = grid;
 
-				var orderedProps = from kv in tabPage.Value orderby kv.Key select kv;
+				var orderedProps = from kv in settingsGroup.Value orderby kv.Key select kv;
 				int row = 0;
 				foreach (var propOrder in orderedProps) {
 					var label 			= new Label {
@@ -111,7 +111,7 @@ namespace TelreVan.NT8 {
 					row++;
 				}
 
-				panel.Children.Add(exp);
+				panel.Children.Add(expander);
 			}
 		}
 		private static UIElement GenerateUIElement(CoreIndicator coreIndicator, PropertyInfo propertyInfo) {
