@@ -49,31 +49,31 @@ namespace SettingsPersistence
         public string GetValue(string node)
         {
             // The node name goes straight into the XPath, so it must be a valid element name.
-            XmlNode c = config.SelectSingleNode("/settings/" + node);
+            XmlNode valueNode = config.SelectSingleNode("/settings/" + node);
             // If the node is null, return null
-            if (c == null)
+            if (valueNode == null)
                 return null;
 
             // Return the node text
-            return c.InnerText;
+            return valueNode.InnerText;
         }
 
         public void SetValue(string node, string value)
         {
-            XmlNode c = config.SelectSingleNode("/settings/" + node);
+            XmlNode valueNode = config.SelectSingleNode("/settings/" + node);
 
             // If node is null, create it.
-            if (c == null)
+            if (valueNode == null)
             {
                 // New values are added as direct children of the settings root.
-                c = config.CreateNode(XmlNodeType.Element, node, null);
-                c.InnerText = value;
-                config.SelectSingleNode("settings").AppendChild(c);
+                valueNode = config.CreateNode(XmlNodeType.Element, node, null);
+                valueNode.InnerText = value;
+                config.SelectSingleNode("settings").AppendChild(valueNode);
                 return;
             }
 
             // Set node text
-            c.InnerText = value;
+            valueNode.InnerText = value;
             
         }
     }
