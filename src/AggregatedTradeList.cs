@@ -7,6 +7,6 @@ namespace TelreVan
         /// <summary>
         /// Explicit implementation that exposes the elements as the interface type.
         /// </summary>
-        IAggregatedTrade IAggregatedTradeList.this[int index] { get { return ( IAggregatedTrade ) base[index]; } }
+        IAggregatedTrade IAggregatedTradeList.this[int index] { get { return base[index]; } }
     }
 }
