@@ -11,36 +11,36 @@ namespace TelreVan.NT8
         public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object component, Attribute[] attrs)
         {
             // Call the base class implementation
-            var bt = component as mzBigTrade;
+            var indicator = component as mzBigTrade;
             // Uses the base converter's property list when it supports one, otherwise falls back
             // to the component's own descriptors, so hiding works either way.
             var res = (PropertyDescriptorCollection)(base.GetPropertiesSupported(context) ? base.GetProperties(context, component, attrs) : TypeDescriptor.GetProperties(component, attrs));
 
             // Removal is skipped when the component is not an mzBigTrade, and the full list is
             // returned unchanged.
-            if (bt != null && res != null)
+            if (indicator != null && res != null)
             {
-                if (bt.OrderType == OrderFlowOrderType.Market)
+                if (indicator.OrderType == OrderFlowOrderType.Market)
                 {
                     // Removing a name that is not in the list passes null to Remove, which leaves
                     // the collection as it was.
                     res.Remove(res[StringTable.Messages.Hus9GvbjwV(76)]);
                     res.Remove(res[StringTable.Messages.Hus9GvbjwV(120)]);
                 }
-                else if (bt.OrderType == OrderFlowOrderType.MarketLimit)
+                else if (indicator.OrderType == OrderFlowOrderType.MarketLimit)
                 {
                     res.Remove(res[StringTable.Messages.Hus9GvbjwV(164)]);
                     res.Remove(res[StringTable.Messages.Hus9GvbjwV(208)]);
                 }
 
-                if (bt.IcebergAlgo != IcebergAlgo.Fuzzy)
+                if (indicator.IcebergAlgo != IcebergAlgo.Fuzzy)
                 {
                     res.Remove(res[StringTable.Messages.Hus9GvbjwV(252)]);
                 }
 
                 // The default marker type hides all marker sizing and style entries; any other
                 // type hides the other group instead.
-                if (bt.MarkerType == default(TradeMarkerType))
+                if (indicator.MarkerType == default(TradeMarkerType))
                 {
                     res.Remove(res[StringTable.Messages.Hus9GvbjwV(448)]);
                     res.Remove(res[StringTable.Messages.Hus9GvbjwV(480)]);
@@ -61,7 +61,7 @@ namespace TelreVan.NT8
 
                     // Bar markers also drop three more entries; every other non-default marker
                     // drops a single different one.
-                    if (bt.MarkerType == TradeMarkerType.Bar)
+                    if (indicator.MarkerType == TradeMarkerType.Bar)
                     {
                         res.Remove(res[StringTable.Messages.Hus9GvbjwV(448)]);
                         res.Remove(res[StringTable.Messages.Hus9GvbjwV(480)]);
