@@ -14,7 +14,7 @@ namespace TelreVan.NT8
             var indicator = component as mzBigTrade;
             // Uses the base converter's property list when it supports one, otherwise falls back
             // to the component's own descriptors, so hiding works either way.
-            var res = (PropertyDescriptorCollection)(base.GetPropertiesSupported(context) ? base.GetProperties(context, component, attrs) : TypeDescriptor.GetProperties(component, attrs));
+            var res = base.GetPropertiesSupported(context) ? base.GetProperties(context, component, attrs) : TypeDescriptor.GetProperties(component, attrs);
 
             // Removal is skipped when the component is not an mzBigTrade, and the full list is
             // returned unchanged.
