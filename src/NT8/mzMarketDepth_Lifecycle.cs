@@ -160,8 +160,8 @@ namespace TelreVan.NT8 {
 						AskBrushDx = AskBaseBrushDx,
 						BidExtremalBrushDx = BidAboveExpectedBrushDx,
 						AskExtremalBrushDx = AskAboveExpectedBrushDx,
-						MinAlpha = (byte) ((SaturationPreset) Helper.SaturationPreset[LevelIISaturationPresetNumber - 1]).MinAlpha,
-						MaxAlpha = (byte) ((SaturationPreset) Helper.SaturationPreset[LevelIISaturationPresetNumber - 1]).MaxAlpha,
+						MinAlpha = (byte) Helper.SaturationPreset[LevelIISaturationPresetNumber - 1].MinAlpha,
+						MaxAlpha = (byte) Helper.SaturationPreset[LevelIISaturationPresetNumber - 1].MaxAlpha,
 						ColorFunctionDx = Helper.GetColorFunctionDx(this.LevelIIColorMode, false),
 					};
 
@@ -176,8 +176,8 @@ namespace TelreVan.NT8 {
 						AskBrushDx = AskBaseBrushDx,
 						BidExtremalBrushDx = BidAboveExpectedBrushDx,
 						AskExtremalBrushDx = AskAboveExpectedBrushDx,
-						MinAlpha = (byte) ((SaturationPreset) Helper.SaturationPreset[SaturationPresetNumber - 1]).MinAlpha,
-						MaxAlpha = (byte) ((SaturationPreset) Helper.SaturationPreset[SaturationPresetNumber - 1]).MaxAlpha,
+						MinAlpha = (byte) Helper.SaturationPreset[SaturationPresetNumber - 1].MinAlpha,
+						MaxAlpha = (byte) Helper.SaturationPreset[SaturationPresetNumber - 1].MaxAlpha,
 						ColorFunctionDx = Helper.GetColorFunctionDx(this.ColorMode, false),
 					};
 
