@@ -82,9 +82,8 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 	public override void Render(MarketDepthBaseRenderArgs args)
 	{
 		bool flag = false;
-		bool flag2 = false;
 		bool flag3 = false;
-		bool flag4 = flag2;
+		bool flag4 = false;
 		if (IsVisible())
 		{
 			CalcBounds(args);
@@ -94,8 +93,8 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 			if (Bounds != null)
 			{
 				System.Drawing.RectangleF systemDrawingRectangleFBounds = GetSystemDrawingRectangleFBounds();
-				bool flag5 = flag = ((SharpDX.RectangleF)Bounds).Width > 0f && ((MarketDepthRenderArgs)args).Bounds.IntersectsWith(systemDrawingRectangleFBounds);
-				if (flag5)
+				flag = ((SharpDX.RectangleF)Bounds).Width > 0f && ((MarketDepthRenderArgs)args).Bounds.IntersectsWith(systemDrawingRectangleFBounds);
+				if (flag)
 				{
 					RenderLevel(args);
 					flag3 = true;
