@@ -44,32 +44,32 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 		System.Drawing.Point coords;
 		if (((MarketDepthBaseRenderArgs)args).RowCoords.TryGetValue(Descriptor.Price, out coords))
 		{
-			float num = Indicator.GetBarSpace();
+			float barSpace = Indicator.GetBarSpace();
 			float xByBarIdx = Indicator.GetXByBarIdx(Descriptor.StartBarIdx);
 			// Right edge: half a bar space past the stop bar's centre, or past the start bar's
 			// centre when both indices are equal.
-			float num2 = ((Descriptor.StopBarIdx != Descriptor.StartBarIdx) ? Indicator.GetXByBarIdx(Descriptor.StopBarIdx) : xByBarIdx) + num / 2f;
+			float rightBorder = ((Descriptor.StopBarIdx != Descriptor.StartBarIdx) ? Indicator.GetXByBarIdx(Descriptor.StopBarIdx) : xByBarIdx) + barSpace / 2f;
 			// A level spanning several bars starts half a bar space before the start bar's centre.
 			// A single-bar level is one bar space wide, ending at the right edge.
-			float leftBorder = ((Descriptor.StopBarIdx > Descriptor.StartBarIdx) ? (xByBarIdx - num / 2f) : (num2 - num));
+			float leftBorder = ((Descriptor.StopBarIdx > Descriptor.StartBarIdx) ? (xByBarIdx - barSpace / 2f) : (rightBorder - barSpace));
 			// A right neighbour cuts this level short only if it was drawn in this same iteration
 			// and is visible. Otherwise its bounds may be stale, so the level's own right edge is
 			// used.
-			float right = (((RightBlock != null) && ((MarketDepthBlockBase)RightBlock).RenderIteration == ((MarketDepthBaseRenderArgs)args).Iteration && ((MarketDepthBlockBase)RightBlock).IsVisible()) ? ((MarketDepthBlockBase)RightBlock).GetSystemDrawingRectangleFBounds().Left : num2);
+			float right = (((RightBlock != null) && ((MarketDepthBlockBase)RightBlock).RenderIteration == ((MarketDepthBaseRenderArgs)args).Iteration && ((MarketDepthBlockBase)RightBlock).IsVisible()) ? ((MarketDepthBlockBase)RightBlock).GetSystemDrawingRectangleFBounds().Left : rightBorder);
 			// A level still open at the last visible bar runs past the plot area by
 			// ExtendLevelsPx, but never past the canvas.
 			if ((Indicator.ExtendLevelsPx > 0) && (Descriptor.StopBarIdx >= args.ToIndex))
 			{
-				float num3 = args.CanvasRight - args.ChartRightMargin;
+				float chartRight = args.CanvasRight - args.ChartRightMargin;
 				// The variable that held the bar space is reused for the width, clamped to zero so
 				// a left edge past the limit gives an empty rectangle rather than a negative one.
-				num = Math.Max(0f, Math.Min(num3 + (float)Indicator.ExtendLevelsPx, (float)Indicator.GetCanvasRight()) - leftBorder);
+				barSpace = Math.Max(0f, Math.Min(chartRight + (float)Indicator.ExtendLevelsPx, (float)Indicator.GetCanvasRight()) - leftBorder);
 			}else{
-				num = Math.Max(0f, Math.Min(args.CanvasRight - args.ChartRightMargin + num / 2f, right) - leftBorder);
+				barSpace = Math.Max(0f, Math.Min(args.CanvasRight - args.ChartRightMargin + barSpace / 2f, right) - leftBorder);
 			}
 
 			// RowCoords gives the row's top in X and its bottom in Y, so the height is Y minus X.
-			Bounds = new SharpDX.RectangleF(leftBorder, (float)coords.X, num, (float)(coords.Y - coords.X));
+			Bounds = new SharpDX.RectangleF(leftBorder, (float)coords.X, barSpace, (float)(coords.Y - coords.X));
 		}
 		else
 		{
@@ -81,23 +81,23 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 
 	public override void Render(MarketDepthBaseRenderArgs args)
 	{
-		bool flag = false;
-		bool flag3 = false;
-		bool flag4 = false;
+		bool onScreen = false;
+		bool levelRendered = false;
+		bool boundsCalculated = false;
 		if (IsVisible())
 		{
 			CalcBounds(args);
 			// Marks that bounds were computed this frame, so the migration pass below does not
 			// compute them again.
-			flag4 = true;
+			boundsCalculated = true;
 			if (Bounds != null)
 			{
-				System.Drawing.RectangleF systemDrawingRectangleFBounds = GetSystemDrawingRectangleFBounds();
-				flag = ((SharpDX.RectangleF)Bounds).Width > 0f && ((MarketDepthRenderArgs)args).Bounds.IntersectsWith(systemDrawingRectangleFBounds);
-				if (flag)
+				System.Drawing.RectangleF drawingBounds = GetSystemDrawingRectangleFBounds();
+				onScreen = ((SharpDX.RectangleF)Bounds).Width > 0f && ((MarketDepthRenderArgs)args).Bounds.IntersectsWith(drawingBounds);
+				if (onScreen)
 				{
 					RenderLevel(args);
-					flag3 = true;
+					levelRendered = true;
 				}
 			}
 		}
@@ -105,17 +105,17 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 		// rectangle is on screen.
 		if (Indicator.ShowLiquidityMigration && Migration != 0)
 		{
-			if (!flag4)
+			if (!boundsCalculated)
 			{
 				CalcBounds(args);
 				if (Bounds != null)
 				{
-					System.Drawing.RectangleF systemDrawingRectangleFBounds2 = GetSystemDrawingRectangleFBounds();
-					flag = systemDrawingRectangleFBounds2.Width > 0f && args.Bounds.IntersectsWith(systemDrawingRectangleFBounds2);
+					System.Drawing.RectangleF drawingBounds = GetSystemDrawingRectangleFBounds();
+					onScreen = drawingBounds.Width > 0f && args.Bounds.IntersectsWith(drawingBounds);
 				}
 			}
 
-			if (flag3 || flag)
+			if (levelRendered || onScreen)
 			{
 				RenderMigration(args);
 			}
@@ -129,46 +129,46 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 		RenderIteration = args.Iteration;
 		SharpDX.RectangleF rect = (SharpDX.RectangleF)Bounds;
 		SharpDX.Direct2D1.RenderTarget renderTarget = ((Presentation)args.Presentation).RenderTarget;
-		SharpDX.Direct2D1.Brush dx = ((ColorRenderArgs)args.ColorRender[MarketDepthBaseMVC.HISTORICAL_DOM]).ColorFunctionDx(args, MarketDepthBaseMVC.HISTORICAL_DOM, Descriptor.Side, Volume);
-		if (dx != null)
+		SharpDX.Direct2D1.Brush fillBrushDx = ((ColorRenderArgs)args.ColorRender[MarketDepthBaseMVC.HISTORICAL_DOM]).ColorFunctionDx(args, MarketDepthBaseMVC.HISTORICAL_DOM, Descriptor.Side, Volume);
+		if (fillBrushDx != null)
 		{
-			renderTarget.FillRectangle(rect, dx);
+			renderTarget.FillRectangle(rect, fillBrushDx);
 			// Brushes are disposed only outside Solid colour mode; in Solid mode the colour
 			// function's brush is kept and reused.
 			if (Indicator.ColorMode != ColorMode.Solid)
 			{
-				dx.Dispose();
+				fillBrushDx.Dispose();
 			}
 		}
 		if (Indicator.ShowVolumes || Indicator.ShowMaxVolumes)
 		{
-			string text = null;
+			string volumeText = null;
 			if (Indicator.ShowVolumes)
 			{
-				text = Volume.ToString();
+				volumeText = Volume.ToString();
 			}
 			if (Indicator.ShowMaxVolumes)
 			{
-				if (string.IsNullOrEmpty(text))
+				if (string.IsNullOrEmpty(volumeText))
 				{
-					text = maxVolume.ToString();
+					volumeText = maxVolume.ToString();
 				}
 				else if (maxVolume > Descriptor.Volume)
 				{
-					text += string.Format(" ({0})", maxVolume);
+					volumeText += string.Format(" ({0})", maxVolume);
 				}
 			}
 			// Volume text is laid out only when the rectangle passes the minimum size. The 1.6
 			// factor lets text run somewhat taller than the row.
 			if (rect.Width >= args.HistoricalVolumeMinWidth && rect.Height * 1.6 > (double)args.HistoricalVolumeMinHeight)
 			{
-				using (SharpDX.DirectWrite.TextLayout textLayout = new SharpDX.DirectWrite.TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, text, ((MarketDepthRenderArgs)args).tfVolume, 200f, rect.Height))
+				using (SharpDX.DirectWrite.TextLayout textLayout = new SharpDX.DirectWrite.TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, volumeText, ((MarketDepthRenderArgs)args).tfVolume, 200f, rect.Height))
 				{
 					if (rect.Width > textLayout.Metrics.Width && rect.Height * 1.6 > (double)textLayout.Metrics.Height)
 					{
-						using (SharpDX.Direct2D1.Brush dx2 = NinjaTrader.Gui.DxExtensions.ToDxBrush(((MarketDepthMVC)owner).GetVolumeTextBrush(args, Descriptor.Side, Volume), renderTarget))
+						using (SharpDX.Direct2D1.Brush textBrushDx = NinjaTrader.Gui.DxExtensions.ToDxBrush(((MarketDepthMVC)owner).GetVolumeTextBrush(args, Descriptor.Side, Volume), renderTarget))
 						{
-							renderTarget.DrawTextLayout(new SharpDX.Vector2(rect.X, rect.Y), textLayout, dx2, SharpDX.Direct2D1.DrawTextOptions.Clip);
+							renderTarget.DrawTextLayout(new SharpDX.Vector2(rect.X, rect.Y), textLayout, textBrushDx, SharpDX.Direct2D1.DrawTextOptions.Clip);
 						}
 					}
 				}
@@ -198,9 +198,9 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 		}
 		if (brush != null)
 		{
-			using (SharpDX.Direct2D1.Brush brush2 = NinjaTrader.Gui.DxExtensions.ToDxBrush(brush, renderTarget))
+			using (SharpDX.Direct2D1.Brush markerBrushDx = NinjaTrader.Gui.DxExtensions.ToDxBrush(brush, renderTarget))
 			{
-				renderTarget.FillRectangle(new SharpDX.RectangleF(rect.Left + 1f, rect.Bottom - 1f - (float)LC_MARKER_SIZE, (float)LC_MARKER_SIZE, (float)LC_MARKER_SIZE), brush2);
+				renderTarget.FillRectangle(new SharpDX.RectangleF(rect.Left + 1f, rect.Bottom - 1f - (float)LC_MARKER_SIZE, (float)LC_MARKER_SIZE, (float)LC_MARKER_SIZE), markerBrushDx);
 			}
 		}
 
@@ -215,9 +215,9 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 		}
 		if (brush != null)
 		{
-			using (SharpDX.Direct2D1.Brush brush3 = NinjaTrader.Gui.DxExtensions.ToDxBrush(brush, ((Presentation)args.Presentation).RenderTarget))
+			using (SharpDX.Direct2D1.Brush outlineBrushDx = NinjaTrader.Gui.DxExtensions.ToDxBrush(brush, ((Presentation)args.Presentation).RenderTarget))
 			{
-				renderTarget.DrawRectangle(TelreVan.NT8.Helper.InflateRetcangleF(rect, -1f, -1f), brush3);
+				renderTarget.DrawRectangle(TelreVan.NT8.Helper.InflateRetcangleF(rect, -1f, -1f), outlineBrushDx);
 			}
 		}
 	}
