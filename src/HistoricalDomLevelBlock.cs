@@ -128,8 +128,8 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 		// when it was drawn this frame.
 		RenderIteration = args.Iteration;
 		SharpDX.RectangleF rect = (SharpDX.RectangleF)Bounds;
-		SharpDX.Direct2D1.RenderTarget renderTarget = ((Presentation)args.Presentation).RenderTarget;
-		SharpDX.Direct2D1.Brush fillBrushDx = ((ColorRenderArgs)args.ColorRender[MarketDepthBaseMVC.HISTORICAL_DOM]).ColorFunctionDx(args, MarketDepthBaseMVC.HISTORICAL_DOM, Descriptor.Side, Volume);
+		SharpDX.Direct2D1.RenderTarget renderTarget = args.Presentation.RenderTarget;
+		SharpDX.Direct2D1.Brush fillBrushDx = args.ColorRender[MarketDepthBaseMVC.HISTORICAL_DOM].ColorFunctionDx(args, MarketDepthBaseMVC.HISTORICAL_DOM, Descriptor.Side, Volume);
 		if (fillBrushDx != null)
 		{
 			renderTarget.FillRectangle(rect, fillBrushDx);
@@ -183,7 +183,7 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 	protected void RenderMigration(MarketDepthBaseRenderArgs args)
 	{
 		SharpDX.RectangleF rect = (SharpDX.RectangleF)Bounds;
-		SharpDX.Direct2D1.RenderTarget renderTarget = ((Presentation)args.Presentation).RenderTarget;
+		SharpDX.Direct2D1.RenderTarget renderTarget = args.Presentation.RenderTarget;
 		System.Windows.Media.Brush brush = null;
 		if ((Migration & Migration.LeftAdded) != 0)
 		{
@@ -215,7 +215,7 @@ internal class HistoricalDomLevelBlock : MarketDepthBlockBase
 		}
 		if (brush != null)
 		{
-			using (SharpDX.Direct2D1.Brush outlineBrushDx = NinjaTrader.Gui.DxExtensions.ToDxBrush(brush, ((Presentation)args.Presentation).RenderTarget))
+			using (SharpDX.Direct2D1.Brush outlineBrushDx = NinjaTrader.Gui.DxExtensions.ToDxBrush(brush, args.Presentation.RenderTarget))
 			{
 				renderTarget.DrawRectangle(TelreVan.NT8.Helper.InflateRetcangleF(rect, -1f, -1f), outlineBrushDx);
 			}
