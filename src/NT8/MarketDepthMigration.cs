@@ -62,22 +62,22 @@ namespace TelreVan.NT8
 				// line so it stays visible.
 				if (rectangleF.Height > 0f)
 				{
-					((Presentation)e.Presentation).RenderTarget.FillRectangle(rectangleF, brushDx);
-					((Presentation)e.Presentation).RenderTarget.DrawRectangle(rectangleF, stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+					e.Presentation.RenderTarget.FillRectangle(rectangleF, brushDx);
+					e.Presentation.RenderTarget.DrawRectangle(rectangleF, stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
 				}
 				else
 				{
-					((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(rectangleF.Left, rectangleF.Top), new SharpDX.Vector2(rectangleF.Right, rectangleF.Bottom), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+					e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(rectangleF.Left, rectangleF.Top), new SharpDX.Vector2(rectangleF.Right, rectangleF.Bottom), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
 				}
 				// Wicks run from the body to the Hi and Lo edges, and only where they reach past
 				// the body.
 				if (bounds.Top < rectangleF.Top)
 				{
-					((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, bounds.Top), new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, rectangleF.Top), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+					e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, bounds.Top), new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, rectangleF.Top), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
 				}
 				if (bounds.Bottom > rectangleF.Bottom)
 				{
-					((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, bounds.Bottom), new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, rectangleF.Bottom), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+					e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, bounds.Bottom), new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, rectangleF.Bottom), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
 				}
 			}
 		}
