@@ -37,11 +37,10 @@ namespace TelreVan.NT8
 		public override void RenderCandle(RenderArgs e)
 		{
 			RectangleF bounds = (RectangleF)Bounds;
-			float right = bounds.Right;
 			RectangleF plotBounds = ((MarketDepthMigrations)Owner).PlotBounds;
 			// A candle that crosses the plot's right edge, into the scale area, is not drawn at
 			// all.
-			if (!(right > plotBounds.Right))
+			if (!(bounds.Right > plotBounds.Right))
 			{
 				SharpDX.Direct2D1.Brush brushDx;
 				Stroke stroke;
