@@ -27,11 +27,11 @@ namespace TelreVan.NT8
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(BarIdx);
 			float barWidth = Indicator.GetBarWidth();
-			float num = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)EffectiveHi * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
-			float num2 = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)EffectiveLo * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
+			float hiY = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)EffectiveHi * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
+			float loY = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)EffectiveLo * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
 			// Larger values sit higher on screen, so the top comes from EffectiveHi and the height
 			// is the Lo y minus the Hi y.
-			Bounds = new RectangleF(xByBarIdx - barWidth / 2f, num, barWidth, num2 - num);
+			Bounds = new RectangleF(xByBarIdx - barWidth / 2f, hiY, barWidth, loY - hiY);
 		}
 
 		public override void RenderCandle(RenderArgs e)
@@ -54,29 +54,29 @@ namespace TelreVan.NT8
 					brushDx = ((mzMarketDepth)Indicator).LiquidityMigrationPlotsDownBrushDx;
 					stroke = ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke;
 				}
-				float num = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)Math.Max(EffectiveOpen, EffectiveClose) * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
-				float num2 = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)Math.Min(EffectiveOpen, EffectiveClose) * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
-				RectangleF rectangleF = new RectangleF(bounds.Left, num, bounds.Width, num2 - num);
+				float bodyTop = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)Math.Max(EffectiveOpen, EffectiveClose) * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
+				float bodyBottom = ((MarketDepthMigrationsBase)Owner).ZeroX - (float)Math.Min(EffectiveOpen, EffectiveClose) * ((MarketDepthMigrationsBase)Owner).PixelsPerValue;
+				RectangleF body = new RectangleF(bounds.Left, bodyTop, bounds.Width, bodyBottom - bodyTop);
 				// Open equal to close gives a zero-height body, which is drawn as a horizontal
 				// line so it stays visible.
-				if (rectangleF.Height > 0f)
+				if (body.Height > 0f)
 				{
-					e.Presentation.RenderTarget.FillRectangle(rectangleF, brushDx);
-					e.Presentation.RenderTarget.DrawRectangle(rectangleF, stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+					e.Presentation.RenderTarget.FillRectangle(body, brushDx);
+					e.Presentation.RenderTarget.DrawRectangle(body, stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
 				}
 				else
 				{
-					e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(rectangleF.Left, rectangleF.Top), new SharpDX.Vector2(rectangleF.Right, rectangleF.Bottom), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+					e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(body.Left, body.Top), new SharpDX.Vector2(body.Right, body.Bottom), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
 				}
 				// Wicks run from the body to the Hi and Lo edges, and only where they reach past
 				// the body.
-				if (bounds.Top < rectangleF.Top)
+				if (bounds.Top < body.Top)
 				{
-					e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, bounds.Top), new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, rectangleF.Top), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+					e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, bounds.Top), new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, body.Top), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
 				}
-				if (bounds.Bottom > rectangleF.Bottom)
+				if (bounds.Bottom > body.Bottom)
 				{
-					e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, bounds.Bottom), new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, rectangleF.Bottom), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
+					e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, bounds.Bottom), new SharpDX.Vector2(bounds.Left + bounds.Width / 2f, body.Bottom), stroke.BrushDX, stroke.Width, stroke.StrokeStyle);
 				}
 			}
 		}
