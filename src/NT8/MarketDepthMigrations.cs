@@ -49,7 +49,7 @@ namespace TelreVan.NT8
 
 		public override void CalcBounds(RenderArgs args)
 		{
-			Bounds = new RectangleF(args.Bounds.Left, (float)args.Bounds.Bottom - (float)((mzMarketDepth)Indicator).LiquidityMigrationPlotsHeightPx, (float)args.Bounds.Width + BACKGROUND_RIGHT_MARGIN, (float)((mzMarketDepth)Indicator).LiquidityMigrationPlotsHeightPx);
+			Bounds = new RectangleF(args.Bounds.Left, args.Bounds.Bottom - (float)((mzMarketDepth)Indicator).LiquidityMigrationPlotsHeightPx, args.Bounds.Width + BACKGROUND_RIGHT_MARGIN, (float)((mzMarketDepth)Indicator).LiquidityMigrationPlotsHeightPx);
 			SharpDX.DirectWrite.Factory directWriteFactory = NinjaTrader.Core.Globals.DirectWriteFactory;
 			RectangleF bounds = (RectangleF)Bounds;
 			// Gives the widest expected scale label: the value at half the plot height, from the
@@ -68,7 +68,7 @@ namespace TelreVan.NT8
 			bounds = (RectangleF)Bounds;
 			// The plot gives up enough width for the scale labels plus three anchor widths, but
 			// never grows past the background.
-			float width2 = Math.Min(bounds.Width, ((Presentation)args.Presentation).ChartPanel.W - width);
+			float width2 = Math.Min(bounds.Width, args.Presentation.ChartPanel.W - width);
 			bounds = (RectangleF)Bounds;
 			PlotBounds = new RectangleF(left, top, width2, bounds.Height);
 			// Scale values are reset every frame. With no items in range, PixelsPerValue stays
@@ -119,7 +119,7 @@ namespace TelreVan.NT8
 			base.Render(args);
 			if (((mzMarketDepth)Indicator).ShowLiquidityMigrationPlotsBackground)
 			{
-				((Presentation)args.Presentation).RenderTarget.FillRectangle(PlotBounds, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBackgroundBrushDx);
+				args.Presentation.RenderTarget.FillRectangle(PlotBounds, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBackgroundBrushDx);
 			}
 			if (renderRange.Count == 0)
 			{
@@ -160,24 +160,24 @@ namespace TelreVan.NT8
 				// on ZeroX.
 				if (ZeroX == num2)
 				{
-					SharpDX.Direct2D1.RenderTarget renderTarget = ((Presentation)args.Presentation).RenderTarget;
+					SharpDX.Direct2D1.RenderTarget renderTarget = args.Presentation.RenderTarget;
 					plot = PlotBounds;
 					SharpDX.Vector2 point = new SharpDX.Vector2(plot.Left, ZeroX);
 					plot = PlotBounds;
-					renderTarget.DrawLine(point, new SharpDX.Vector2(plot.Right, num2), ((Presentation)args.Presentation).ChartControl.Properties.AxisPen.BrushDX, ((Presentation)args.Presentation).ChartControl.Properties.AxisPen.Width);
+					renderTarget.DrawLine(point, new SharpDX.Vector2(plot.Right, num2), args.Presentation.ChartControl.Properties.AxisPen.BrushDX, args.Presentation.ChartControl.Properties.AxisPen.Width);
 				}
-				SharpDX.Direct2D1.RenderTarget renderTarget2 = ((Presentation)args.Presentation).RenderTarget;
+				SharpDX.Direct2D1.RenderTarget renderTarget2 = args.Presentation.RenderTarget;
 				plot = PlotBounds;
 				SharpDX.Vector2 point2 = new SharpDX.Vector2(plot.Right, num2);
 				plot = PlotBounds;
-				renderTarget2.DrawLine(point2, new SharpDX.Vector2(plot.Right + SCALE_ANCHOR_PX, num2), ((Presentation)args.Presentation).ChartControl.Properties.AxisPen.BrushDX);
+				renderTarget2.DrawLine(point2, new SharpDX.Vector2(plot.Right + SCALE_ANCHOR_PX, num2), args.Presentation.ChartControl.Properties.AxisPen.BrushDX);
 				using (SharpDX.DirectWrite.TextLayout textLayout = new SharpDX.DirectWrite.TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, Math.Round((double)num).ToString(), ((MarketDepthRenderArgs)args).tfVolume, 200f, 100f))
 				{
-					SharpDX.Direct2D1.RenderTarget renderTarget3 = ((Presentation)args.Presentation).RenderTarget;
+					SharpDX.Direct2D1.RenderTarget renderTarget3 = args.Presentation.RenderTarget;
 					plot = PlotBounds;
 					// The layout box is 100 px high, so y - 50 roughly centres the label on its
 					// tick.
-					renderTarget3.DrawTextLayout(new SharpDX.Vector2(plot.Right + SCALE_ANCHOR_PX * 2, num2 - 50f), textLayout, ((Presentation)args.Presentation).ChartControl.Properties.AxisPen.BrushDX, SharpDX.Direct2D1.DrawTextOptions.Clip);
+					renderTarget3.DrawTextLayout(new SharpDX.Vector2(plot.Right + SCALE_ANCHOR_PX * 2, num2 - 50f), textLayout, args.Presentation.ChartControl.Properties.AxisPen.BrushDX, SharpDX.Direct2D1.DrawTextOptions.Clip);
 				}
 			}
 		}
@@ -207,8 +207,8 @@ namespace TelreVan.NT8
 					SharpDX.Vector2 vector2 = new SharpDX.Vector2(xByBarIdx, num2);
 					if (!flag)
 					{
-						((Presentation)args.Presentation).RenderTarget.DrawLine(v, vector, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.StrokeStyle);
-						((Presentation)args.Presentation).RenderTarget.DrawLine(v2, vector2, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.StrokeStyle);
+						args.Presentation.RenderTarget.DrawLine(v, vector, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.StrokeStyle);
+						args.Presentation.RenderTarget.DrawLine(v2, vector2, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.StrokeStyle);
 					}
 					else
 					{
@@ -249,7 +249,7 @@ namespace TelreVan.NT8
 						SharpDX.Vector2 vector = new SharpDX.Vector2(xByBarIdx, num);
 						if (!flag)
 						{
-							((Presentation)args.Presentation).RenderTarget.DrawLine(v, vector, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.StrokeStyle);
+							args.Presentation.RenderTarget.DrawLine(v, vector, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.StrokeStyle);
 						}
 						else
 						{
