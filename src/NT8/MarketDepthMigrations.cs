@@ -61,21 +61,15 @@ namespace TelreVan.NT8
 				width = textLayout.Metrics.Width;
 			}
 			width += SCALE_ANCHOR_PX * 3;
-			bounds = (RectangleF)Bounds;
-			float left = bounds.X;
-			bounds = (RectangleF)Bounds;
-			float top = bounds.Y;
-			bounds = (RectangleF)Bounds;
 			// The plot gives up enough width for the scale labels plus three anchor widths, but
 			// never grows past the background.
 			float width2 = Math.Min(bounds.Width, args.Presentation.ChartPanel.W - width);
-			bounds = (RectangleF)Bounds;
-			PlotBounds = new RectangleF(left, top, width2, bounds.Height);
+			PlotBounds = new RectangleF(bounds.X, bounds.Y, width2, bounds.Height);
 			// Scale values are reset every frame. With no items in range, PixelsPerValue stays
 			// zero and the scale is not drawn.
 			Low = 0L;
 			High = 0L;
-			float num = (ZeroX = 0f);
+			ZeroX = 0f;
 			PixelsPerValue = 0f;
 			if (renderRange.Count > 0)
 			{
@@ -104,13 +98,11 @@ namespace TelreVan.NT8
 				long num2 = ((High - Low > 0) ? (High - Low) : High);
 				if (num2 > 0)
 				{
-					bounds = (RectangleF)Bounds;
 					PixelsPerValue = bounds.Height / (float)num2;
 				}
-				bounds = PlotBounds;
 				// ZeroX is the screen y of value 0. A value v maps to ZeroX - v * PixelsPerValue,
 				// so High sits at the plot's top.
-				ZeroX = bounds.Top + (float)High * PixelsPerValue;
+				ZeroX = PlotBounds.Top + (float)High * PixelsPerValue;
 			}
 		}
 
@@ -155,29 +147,18 @@ namespace TelreVan.NT8
 			for (float num = start; (step > 0) ? (num <= High) : (num > Low); num += step / PixelsPerValue)
 			{
 				float num2 = ZeroX - num * PixelsPerValue;
-				RectangleF plot;
 				// The zero axis line is drawn across the plot only on the tick that lands exactly
 				// on ZeroX.
 				if (ZeroX == num2)
 				{
-					SharpDX.Direct2D1.RenderTarget renderTarget = args.Presentation.RenderTarget;
-					plot = PlotBounds;
-					SharpDX.Vector2 point = new SharpDX.Vector2(plot.Left, ZeroX);
-					plot = PlotBounds;
-					renderTarget.DrawLine(point, new SharpDX.Vector2(plot.Right, num2), args.Presentation.ChartControl.Properties.AxisPen.BrushDX, args.Presentation.ChartControl.Properties.AxisPen.Width);
+					args.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(PlotBounds.Left, ZeroX), new SharpDX.Vector2(PlotBounds.Right, num2), args.Presentation.ChartControl.Properties.AxisPen.BrushDX, args.Presentation.ChartControl.Properties.AxisPen.Width);
 				}
-				SharpDX.Direct2D1.RenderTarget renderTarget2 = args.Presentation.RenderTarget;
-				plot = PlotBounds;
-				SharpDX.Vector2 point2 = new SharpDX.Vector2(plot.Right, num2);
-				plot = PlotBounds;
-				renderTarget2.DrawLine(point2, new SharpDX.Vector2(plot.Right + SCALE_ANCHOR_PX, num2), args.Presentation.ChartControl.Properties.AxisPen.BrushDX);
+				args.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(PlotBounds.Right, num2), new SharpDX.Vector2(PlotBounds.Right + SCALE_ANCHOR_PX, num2), args.Presentation.ChartControl.Properties.AxisPen.BrushDX);
 				using (SharpDX.DirectWrite.TextLayout textLayout = new SharpDX.DirectWrite.TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, Math.Round((double)num).ToString(), ((MarketDepthRenderArgs)args).tfVolume, 200f, 100f))
 				{
-					SharpDX.Direct2D1.RenderTarget renderTarget3 = args.Presentation.RenderTarget;
-					plot = PlotBounds;
 					// The layout box is 100 px high, so y - 50 roughly centres the label on its
 					// tick.
-					renderTarget3.DrawTextLayout(new SharpDX.Vector2(plot.Right + SCALE_ANCHOR_PX * 2, num2 - 50f), textLayout, args.Presentation.ChartControl.Properties.AxisPen.BrushDX, SharpDX.Direct2D1.DrawTextOptions.Clip);
+					args.Presentation.RenderTarget.DrawTextLayout(new SharpDX.Vector2(PlotBounds.Right + SCALE_ANCHOR_PX * 2, num2 - 50f), textLayout, args.Presentation.ChartControl.Properties.AxisPen.BrushDX, SharpDX.Direct2D1.DrawTextOptions.Clip);
 				}
 			}
 		}
