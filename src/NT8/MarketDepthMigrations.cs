@@ -55,16 +55,16 @@ namespace TelreVan.NT8
 			// Gives the widest expected scale label: the value at half the plot height, from the
 			// previous frame's scale. The label width then sets how much room the scale gets.
 			double value = Math.Round((double)(bounds.Height / 2f / -PixelsPerValue));
-			float width;
+			float scaleWidth;
 			using (SharpDX.DirectWrite.TextLayout textLayout = new SharpDX.DirectWrite.TextLayout(directWriteFactory, value.ToString(), ((MarketDepthRenderArgs)args).tfVolume, 200f, 100f))
 			{
-				width = textLayout.Metrics.Width;
+				scaleWidth = textLayout.Metrics.Width;
 			}
-			width += SCALE_ANCHOR_PX * 3;
+			scaleWidth += SCALE_ANCHOR_PX * 3;
 			// The plot gives up enough width for the scale labels plus three anchor widths, but
 			// never grows past the background.
-			float width2 = Math.Min(bounds.Width, args.Presentation.ChartPanel.W - width);
-			PlotBounds = new RectangleF(bounds.X, bounds.Y, width2, bounds.Height);
+			float plotWidth = Math.Min(bounds.Width, args.Presentation.ChartPanel.W - scaleWidth);
+			PlotBounds = new RectangleF(bounds.X, bounds.Y, plotWidth, bounds.Height);
 			// Scale values are reset every frame. With no items in range, PixelsPerValue stays
 			// zero and the scale is not drawn.
 			Low = 0L;
@@ -95,10 +95,10 @@ namespace TelreVan.NT8
 				}
 				// With a flat range, High alone sets the span. For example, High = Low = 40 gives
 				// 40 units across the full height.
-				long num2 = ((High - Low > 0) ? (High - Low) : High);
-				if (num2 > 0)
+				long span = ((High - Low > 0) ? (High - Low) : High);
+				if (span > 0)
 				{
-					PixelsPerValue = bounds.Height / (float)num2;
+					PixelsPerValue = bounds.Height / (float)span;
 				}
 				// ZeroX is the screen y of value 0. A value v maps to ZeroX - v * PixelsPerValue,
 				// so High sits at the plot's top.
@@ -130,50 +130,50 @@ namespace TelreVan.NT8
 			{
 				// When the range crosses zero, the scale is anchored at 0 and drawn both upward
 				// and downward. Otherwise it is drawn downward from High.
-				long num = ((High > 0 && Low < 0) ? 0 : High);
+				long anchorValue = ((High > 0 && Low < 0) ? 0 : High);
 				// Ticks are at least SCALE_ANCHOR_STEP_PX apart, even when one unit covers fewer
 				// pixels.
-				int num2 = Math.Max(SCALE_ANCHOR_STEP_PX, (int)PixelsPerValue);
-				if (num == 0)
+				int stepPx = Math.Max(SCALE_ANCHOR_STEP_PX, (int)PixelsPerValue);
+				if (anchorValue == 0)
 				{
-					RenderScale(args, num, num2);
+					RenderScale(args, anchorValue, stepPx);
 				}
-				RenderScale(args, (num == 0) ? (-num2 / PixelsPerValue) : High, -num2);
+				RenderScale(args, (anchorValue == 0) ? (-stepPx / PixelsPerValue) : High, -stepPx);
 			}
 		}
 
 		private void RenderScale(RenderArgs args, float start, int step)
 		{
-			for (float num = start; (step > 0) ? (num <= High) : (num > Low); num += step / PixelsPerValue)
+			for (float value = start; (step > 0) ? (value <= High) : (value > Low); value += step / PixelsPerValue)
 			{
-				float num2 = ZeroX - num * PixelsPerValue;
+				float y = ZeroX - value * PixelsPerValue;
 				// The zero axis line is drawn across the plot only on the tick that lands exactly
 				// on ZeroX.
-				if (ZeroX == num2)
+				if (ZeroX == y)
 				{
-					args.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(PlotBounds.Left, ZeroX), new SharpDX.Vector2(PlotBounds.Right, num2), args.Presentation.ChartControl.Properties.AxisPen.BrushDX, args.Presentation.ChartControl.Properties.AxisPen.Width);
+					args.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(PlotBounds.Left, ZeroX), new SharpDX.Vector2(PlotBounds.Right, y), args.Presentation.ChartControl.Properties.AxisPen.BrushDX, args.Presentation.ChartControl.Properties.AxisPen.Width);
 				}
-				args.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(PlotBounds.Right, num2), new SharpDX.Vector2(PlotBounds.Right + SCALE_ANCHOR_PX, num2), args.Presentation.ChartControl.Properties.AxisPen.BrushDX);
-				using (SharpDX.DirectWrite.TextLayout textLayout = new SharpDX.DirectWrite.TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, Math.Round((double)num).ToString(), ((MarketDepthRenderArgs)args).tfVolume, 200f, 100f))
+				args.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(PlotBounds.Right, y), new SharpDX.Vector2(PlotBounds.Right + SCALE_ANCHOR_PX, y), args.Presentation.ChartControl.Properties.AxisPen.BrushDX);
+				using (SharpDX.DirectWrite.TextLayout textLayout = new SharpDX.DirectWrite.TextLayout(NinjaTrader.Core.Globals.DirectWriteFactory, Math.Round((double)value).ToString(), ((MarketDepthRenderArgs)args).tfVolume, 200f, 100f))
 				{
 					// The layout box is 100 px high, so y - 50 roughly centres the label on its
 					// tick.
-					args.Presentation.RenderTarget.DrawTextLayout(new SharpDX.Vector2(PlotBounds.Right + SCALE_ANCHOR_PX * 2, num2 - 50f), textLayout, args.Presentation.ChartControl.Properties.AxisPen.BrushDX, SharpDX.Direct2D1.DrawTextOptions.Clip);
+					args.Presentation.RenderTarget.DrawTextLayout(new SharpDX.Vector2(PlotBounds.Right + SCALE_ANCHOR_PX * 2, y - 50f), textLayout, args.Presentation.ChartControl.Properties.AxisPen.BrushDX, SharpDX.Direct2D1.DrawTextOptions.Clip);
 				}
 			}
 		}
 
 		protected void RenderOfferBid(RenderArgs args)
 		{
-			SharpDX.Vector2 v = new SharpDX.Vector2(0f, 0f);
-			SharpDX.Vector2 v2 = new SharpDX.Vector2(0f, 0f);
+			SharpDX.Vector2 prevBidPoint = new SharpDX.Vector2(0f, 0f);
+			SharpDX.Vector2 prevOfferPoint = new SharpDX.Vector2(0f, 0f);
 			// No line is drawn for the first item found, since there is no previous point yet.
 			// Bars missing from Items are skipped, and their neighbours are joined directly.
-			bool flag = true;
+			bool firstPoint = true;
 			for (int i = args.FromIndexAdjusted; i <= args.ToIndexAdjusted; i++)
 			{
-				MarketDepthMigrationBase value;
-				if (Items.TryGetValue(i, out value))
+				MarketDepthMigrationBase migration;
+				if (Items.TryGetValue(i, out migration))
 				{
 					float xByBarIdx = Indicator.GetXByBarIdx(i);
 					// Bars are drawn left to right, so the first bar past the plot's right edge
@@ -182,33 +182,33 @@ namespace TelreVan.NT8
 					{
 						break;
 					}
-					float num = ZeroX - (float)value.EffectiveBid * PixelsPerValue;
-					float num2 = ZeroX - (float)value.EffectiveOffer * PixelsPerValue;
-					SharpDX.Vector2 vector = new SharpDX.Vector2(xByBarIdx, num);
-					SharpDX.Vector2 vector2 = new SharpDX.Vector2(xByBarIdx, num2);
-					if (!flag)
+					float bidY = ZeroX - (float)migration.EffectiveBid * PixelsPerValue;
+					float offerY = ZeroX - (float)migration.EffectiveOffer * PixelsPerValue;
+					SharpDX.Vector2 bidPoint = new SharpDX.Vector2(xByBarIdx, bidY);
+					SharpDX.Vector2 offerPoint = new SharpDX.Vector2(xByBarIdx, offerY);
+					if (!firstPoint)
 					{
-						args.Presentation.RenderTarget.DrawLine(v, vector, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.StrokeStyle);
-						args.Presentation.RenderTarget.DrawLine(v2, vector2, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.StrokeStyle);
+						args.Presentation.RenderTarget.DrawLine(prevBidPoint, bidPoint, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.StrokeStyle);
+						args.Presentation.RenderTarget.DrawLine(prevOfferPoint, offerPoint, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsOfferDownStroke.StrokeStyle);
 					}
 					else
 					{
-						flag = false;
+						firstPoint = false;
 					}
-					v = new SharpDX.Vector2(xByBarIdx, num);
-					v2 = new SharpDX.Vector2(xByBarIdx, num2);
+					prevBidPoint = new SharpDX.Vector2(xByBarIdx, bidY);
+					prevOfferPoint = new SharpDX.Vector2(xByBarIdx, offerY);
 				}
 			}
 		}
 
 		protected void RenderOfferBidDelta(RenderArgs args)
 		{
-			SharpDX.Vector2 v = new SharpDX.Vector2(0f, 0f);
-			bool flag = true;
+			SharpDX.Vector2 prevPoint = new SharpDX.Vector2(0f, 0f);
+			bool firstPoint = true;
 			for (int i = args.FromIndexAdjusted; i <= args.ToIndexAdjusted; i++)
 			{
-				MarketDepthMigrationBase value;
-				if (Items.TryGetValue(i, out value))
+				MarketDepthMigrationBase migration;
+				if (Items.TryGetValue(i, out migration))
 				{
 					// Candle items draw themselves through their own Render. Line mode joins
 					// each bar's offer minus bid with one line.
@@ -216,7 +216,7 @@ namespace TelreVan.NT8
 					{
 						if (Plot == LiquidityMigrationPlot.Candle)
 						{
-							value.Render(args);
+							migration.Render(args);
 						}
 					}
 					else
@@ -226,17 +226,17 @@ namespace TelreVan.NT8
 						{
 							break;
 						}
-						float num = ZeroX - (float)(value.EffectiveOffer - value.EffectiveBid) * PixelsPerValue;
-						SharpDX.Vector2 vector = new SharpDX.Vector2(xByBarIdx, num);
-						if (!flag)
+						float deltaY = ZeroX - (float)(migration.EffectiveOffer - migration.EffectiveBid) * PixelsPerValue;
+						SharpDX.Vector2 point = new SharpDX.Vector2(xByBarIdx, deltaY);
+						if (!firstPoint)
 						{
-							args.Presentation.RenderTarget.DrawLine(v, vector, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.StrokeStyle);
+							args.Presentation.RenderTarget.DrawLine(prevPoint, point, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.BrushDX, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.Width, ((mzMarketDepth)Indicator).LiquidityMigrationPlotsBidUpStroke.StrokeStyle);
 						}
 						else
 						{
-							flag = false;
+							firstPoint = false;
 						}
-						v = new SharpDX.Vector2(xByBarIdx, num);
+						prevPoint = new SharpDX.Vector2(xByBarIdx, deltaY);
 					}
 				}
 			}
