@@ -1026,7 +1026,7 @@ namespace TelreVan
 			// FirstEvent.
 			_isFirstEvent = this.OrderBook.FirstEvent[(int)e.Side];
 
-			_res = (MarketDepthResult)this.OrderBook.OnMarketDepth(e);
+			_res = this.OrderBook.OnMarketDepth(e);
 
 			if (!_res.Result || !(_res.Price > 0))
 			{
@@ -1229,7 +1229,7 @@ namespace TelreVan
 							if (((IMarketDepthIndicator)this.Indicator).ShowLiquidityMigration &&
 								_kvp.Value.Migration != Migration.None || _kvp.Value.IsVisible())
 							{
-								visuals.Add((ISimpleVisual)_kvp.Value);
+								visuals.Add(_kvp.Value);
 							}
 						}
 					}
