@@ -692,7 +692,7 @@ namespace TelreVan
                     {
                         if (((MarketDepthBlockBase)pair.Value).IsInside(pos.X, pos.Y))
                             if ((Indicator as IMarketDepthIndicator).ShowLiquidityMigration && pair.Value.Migration != Migration.None || pair.Value.IsVisible())
-                                visuals.Add((ISimpleVisual)pair.Value);
+                                visuals.Add(pair.Value);
                     }
                 }
             }
