@@ -334,7 +334,7 @@ namespace TelreVan
 		private void CalculateChartGrig(RenderArgs args)
 		{
 			float _y, _space, _ignored;
-			float _x1 = 0, _x2 = 0;
+			float _top = 0, _bottom = 0;
 			double _lastKey = 0;
 			object _sync = this.Indicator.Sync;
 
@@ -345,18 +345,18 @@ namespace TelreVan
 					_space = this.Indicator.GetYsByPricePerTick(_kvp.Key, out _y, out _ignored);
 
 					// Rows of neighbouring ticks share a border.
-					if (_x1 == 0 || _lastKey == 0 || (int)Math.Round((_kvp.Key - _lastKey) / this.Indicator.__TickSize) > 1)
+					if (_top == 0 || _lastKey == 0 || (int)Math.Round((_kvp.Key - _lastKey) / this.Indicator.__TickSize) > 1)
 					{
-						_x2 = _y + _space / 2;
+						_bottom = _y + _space / 2;
 					}
 					else
 					{
-						_x2 = _x1;
+						_bottom = _top;
 					}
 
-					_x1 = _y - _space / 2;
+					_top = _y - _space / 2;
 
-					this.rowsCoords[_kvp.Key] = new System.Drawing.Point((int)_x1, (int)_x2);
+					this.rowsCoords[_kvp.Key] = new System.Drawing.Point((int)_top, (int)_bottom);
 					_lastKey = _kvp.Key;
 				}
 			}
@@ -806,10 +806,10 @@ namespace TelreVan
 					this.MaxVolume = _filled.Max(x => x.Value.Max(y => y.Value.Volume));
 				}
 
-				foreach (MarketDepthBlocks _o in _filled.Values)
+				foreach (MarketDepthBlocks _barBlocks in _filled.Values)
 				{
 					// This uses the current ExtremeVolume, which RefreshModel recomputes afterwards.
-					var __blocks = _o.ToList().Where(x => x.Value.Volume < this.ExtremeVolume);
+					var __blocks = _barBlocks.ToList().Where(x => x.Value.Volume < this.ExtremeVolume);
 
 					if (__blocks.Count() > 0)
 					{
@@ -906,16 +906,16 @@ namespace TelreVan
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void AddBlock(IMarketDepthBlock block, int barIdx)
 		{
-			MarketDepthBlocks _prev;
+			MarketDepthBlocks _barBlocks;
 
-			if (!this.Blocks.TryGetValue(barIdx, out _prev))
+			if (!this.Blocks.TryGetValue(barIdx, out _barBlocks))
 			{
-				_prev = new MarketDepthBlocks();
-				this.Blocks[barIdx] = _prev;
+				_barBlocks = new MarketDepthBlocks();
+				this.Blocks[barIdx] = _barBlocks;
 				RefreshBlocks();
 			}
 
-			_prev[block.Descriptor.Price] = block;
+			_barBlocks[block.Descriptor.Price] = block;
 
 			if (this.chartGrid.ContainsKey(block.Descriptor.Price) == false)
 			{
@@ -937,18 +937,18 @@ namespace TelreVan
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void RemoveBlock(IMarketDepthBlock block)
 		{
-			MarketDepthBlocks _disposable;
+			MarketDepthBlocks _barBlocks;
 
 			// A block is stored in every bar from StartBarIdx to StopBarIdx, so it is removed from
 			// each of them.
 			for (int _i = block.Descriptor.StartBarIdx; _i <= block.Descriptor.StopBarIdx; ++_i)
 			{
-				if (this.Blocks.TryGetValue(_i, out _disposable))
+				if (this.Blocks.TryGetValue(_i, out _barBlocks))
 				{
-					_disposable.Remove(block.Descriptor.Price);
+					_barBlocks.Remove(block.Descriptor.Price);
 
 					// Do not store empty collections - optimize a memory usage.
-					if (_disposable.Count == 0)
+					if (_barBlocks.Count == 0)
 					{
 						this.Blocks.Remove(_i);
 					}
@@ -1080,10 +1080,10 @@ namespace TelreVan
 						// blocks match the book.
 						if (_isFirstEvent)
 						{
-							foreach (OrderBookPosition _omm in this.OrderBook.AggregateCloneRows(e.Side))
+							foreach (OrderBookPosition _row in this.OrderBook.AggregateCloneRows(e.Side))
 							{
-								this.OnUpdate(new QuoteEventArgs(this.Indicator.__CurrentBar, _omm.Price,
-									_omm.Volume, e.Time, e.Side));
+								this.OnUpdate(new QuoteEventArgs(this.Indicator.__CurrentBar, _row.Price,
+									_row.Volume, e.Time, e.Side));
 							}
 
 							break;
@@ -1184,13 +1184,13 @@ namespace TelreVan
 				// totals forward. Later calls recompute the totals from the blocks.
 				if (!this.Migrations.Items.ContainsKey(barIdx) || reset)
 				{
-					MarketDepthMigrationBase _mm;
+					MarketDepthMigrationBase _prevMigration;
 
 					// We make a summary bid and offer which transfer to right.
-					if (!reset && this.Migrations.Items.TryGetValue(barIdx - 1, out _mm))
+					if (!reset && this.Migrations.Items.TryGetValue(barIdx - 1, out _prevMigration))
 					{
-						_iBid = _mm.Bid + _mm.OpenBid;
-						_iOffer = _mm.Offer + _mm.OpenOffer;
+						_iBid = _prevMigration.Bid + _prevMigration.OpenBid;
+						_iOffer = _prevMigration.Offer + _prevMigration.OpenOffer;
 					}
 
 					lock (this.Migrations.Items)
