@@ -269,21 +269,21 @@ namespace TelreVan
             {
                 lock (Indicator.Sync)
                 {
-                    var c = REMOVE_BLOCKS_GRANULARITY;
+                    var toRemove = REMOVE_BLOCKS_GRANULARITY;
                     // Removes at least REMOVE_BLOCKS_GRANULARITY of the oldest bars, while any
                     // remain, and then keeps going until the count is below HistoryDepthBars.
                     // Trimming in batches avoids trimming again on every new bar.
-                    while (c > 0 && Blocks.Count > 0 || Blocks.Count >= (Indicator as IMarketDepthIndicator).HistoryDepthBars)
+                    while (toRemove > 0 && Blocks.Count > 0 || Blocks.Count >= (Indicator as IMarketDepthIndicator).HistoryDepthBars)
                     {
                         var key = Blocks.Keys.Min();
-                        var list = Blocks[key];
+                        var oldestBlocks = Blocks[key];
                         // RemoveBlock also clears the block from every bar in its
                         // StartBarIdx..StopBarIdx range and can drop this bar's entry from Blocks.
                         // Blocks.Remove below then has nothing left to remove, which is harmless.
-                        while (list.Count > 0)
-                            RemoveBlock(list[list.Keys.Min()]);
+                        while (oldestBlocks.Count > 0)
+                            RemoveBlock(oldestBlocks[oldestBlocks.Keys.Min()]);
                         Blocks.Remove(key);
-                        c--;
+                        toRemove--;
                     }
                 }
             }
@@ -358,10 +358,10 @@ namespace TelreVan
                         else
                         {
                             quoteEvent = new QuoteEventArgs(Indicator.__CurrentBar, e.Price, volume, e.Time, e.Side);
-                            var newVol = OnUpdate(quoteEvent);
+                            var prevVolume = OnUpdate(quoteEvent);
                             // Notify is skipped when the previous volume is at or above the
                             // extreme threshold.
-                            if (newVol < ExtremeVolume)
+                            if (prevVolume < ExtremeVolume)
                                 (Indicator as IMarketDepthIndicator).Notify(quoteEvent);
                         }
                         break;
@@ -395,8 +395,8 @@ namespace TelreVan
                 double askVol = OrderBook.GetVolumeTillPrice(lowAsk, TradeSide.Ask);
                 double bidVol = OrderBook.GetVolumeTillPrice(hiBid, TradeSide.Bid);
 
-                var ex1 = BinaryLineBase.SerieItemState.Inactive;
-                var ex2 = BinaryLineBase.SerieItemState.Inactive;
+                var askState = BinaryLineBase.SerieItemState.Inactive;
+                var bidState = BinaryLineBase.SerieItemState.Inactive;
                 if (askVol > 0 || bidVol > 0)
                 {
                     // Imbalance is the percentage by which the larger side exceeds the smaller,
@@ -405,16 +405,16 @@ namespace TelreVan
                     if (askVol == 0 || bidVol == 0 || (Math.Max(askVol, bidVol) / Math.Min(askVol, bidVol) - 1) * 100 >= (Indicator as IMarketDepthIndicator).ImbalancePercentage)
                     {
                         if (askVol > bidVol)
-                            ex1 = BinaryLineBase.SerieItemState.Active;
+                            askState = BinaryLineBase.SerieItemState.Active;
                         else if (bidVol > askVol)
-                            ex2 = BinaryLineBase.SerieItemState.Active;
+                            bidState = BinaryLineBase.SerieItemState.Active;
                     }
                 }
 
                 // imbalance[0] follows the ask side and imbalance[1] the bid side.
                 // OnCalculateMinMax takes its max from the first and its min from the second.
-                imbalance[0].Set(Indicator.__CurrentBar, lowAsk, ex1);
-                imbalance[1].Set(Indicator.__CurrentBar, hiBid, ex2);
+                imbalance[0].Set(Indicator.__CurrentBar, lowAsk, askState);
+                imbalance[1].Set(Indicator.__CurrentBar, hiBid, bidState);
             }
         }
 
@@ -548,7 +548,7 @@ namespace TelreVan
 
         public long OnUpdate(QuoteEventArgs e)
         {
-            long takenLiquid = 0;
+            long prevVolume = 0;
             MarketDepthBlocks blocks;
             IMarketDepthBlock block;
             if (Blocks.TryGetValue(e.BarIdx, out blocks) && blocks.TryGetValue(e.Price, out block))
@@ -568,7 +568,7 @@ namespace TelreVan
                         {
                             // Returns the volume from before the update. OnMarketDepth compares
                             // this against ExtremeVolume.
-                            takenLiquid = block.Descriptor.Volume;
+                            prevVolume = block.Descriptor.Volume;
                             ((MarketDepthBlockBase)block).Update(e.Volume, e.Time, (Indicator as IMarketDepthIndicator).HoldHigherVolume);
                         }
                     }
@@ -587,7 +587,7 @@ namespace TelreVan
                 CreateAddBlock(e, leftBlock);
             }
 
-            return takenLiquid;
+            return prevVolume;
         }
 
         public void OnRemove(QuoteEventArgs e)
@@ -620,11 +620,11 @@ namespace TelreVan
                     filteredBlocks = Blocks.Where(x => x.Value.Count > 0).ToDictionary(x => x.Key, x => x.Value);
                 if (filteredBlocks.Count > 0)
                     MaxVolume = filteredBlocks.Max(x => x.Value.Max(y => y.Value.Volume));
-                foreach (var list in filteredBlocks.Values)
+                foreach (var barBlocks in filteredBlocks.Values)
                 {
                     // Uses the ExtremeVolume from before this refresh, because the thresholds are
                     // recalculated only after this method returns.
-                    var underExtremeBlocks = list.ToList().Where(x => x.Value.Volume < ExtremeVolume);
+                    var underExtremeBlocks = barBlocks.ToList().Where(x => x.Value.Volume < ExtremeVolume);
                     if (underExtremeBlocks.Count() > 0)
                         MaxUnderExtremeVolume = Math.Max(MaxUnderExtremeVolume, underExtremeBlocks.Max(x => x.Value.Volume));
                 }
