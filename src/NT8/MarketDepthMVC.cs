@@ -267,7 +267,7 @@ namespace TelreVan.NT8
 
                 if (((IMarketDepthIndicator) Indicator).ShowLevelIIHistogram)
                 {
-                    var rect = new SharpDX.RectangleF((float) (rightMargin - width), (float) point.X, width, height);
+                    var rect = new SharpDX.RectangleF(rightMargin - width, (float) point.X, width, height);
 
                     Brush brush = null;
                     // A row is flagged when its volume is below the first extreme value and at
@@ -311,7 +311,7 @@ namespace TelreVan.NT8
                         {
                             var br = GetVolumeTextBrush((MarketDepthBaseRenderArgs) args, side, row.Volume).ToDxBrush(args.Presentation.RenderTarget);
                             args.Presentation.RenderTarget.DrawTextLayout(
-                                new SharpDX.Vector2((float) (rightMargin - testLayout.Metrics.Width - 4),
+                                new SharpDX.Vector2(rightMargin - testLayout.Metrics.Width - 4,
                                     point.X), testLayout,
                                 br, DrawTextOptions.Clip);
                             br.Dispose();
@@ -333,7 +333,7 @@ namespace TelreVan.NT8
                         var br = GetTotalVolumeTextBrushDx(side);
 
                         args.Presentation.RenderTarget.DrawTextLayout(
-                            new SharpDX.Vector2((float) (rightMargin - testLayout.Metrics.Width - 4),
+                            new SharpDX.Vector2(rightMargin - testLayout.Metrics.Width - 4,
                                 side == TradeSide.Bid ? point.Y : point.X - (point.Y - point.X)), testLayout, br);
                     }
                 }
