@@ -184,11 +184,11 @@ namespace TelreVan.NT8
         protected override System.DateTime CalcLevelStopTime(LevelBase level, int x)
         {
             var ptStart = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
-            var hight = System.Math.Max(x - ptStart, (int) Indicator.GetBarSpace());
-            if (ptStart + hight > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
+            var width = System.Math.Max(x - ptStart, (int) Indicator.GetBarSpace());
+            if (ptStart + width > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
                 return System.DateTime.MaxValue;
 
-            return Indicator.GetTimeByX(ptStart + hight);
+            return Indicator.GetTimeByX(ptStart + width);
         }
         
         public System.Windows.Media.Brush AskVolumeTextBrush
