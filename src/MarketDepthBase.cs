@@ -833,7 +833,7 @@ namespace TelreVan
 				/// local var
 				int barIdx;
 				int totalCountToRemove = TOP_DELTA;
-				int maxVolumeCountToRemove = 0;
+				int maxRemovedVolume = 0;
 
 				while (totalCountToRemove > 0)
 				{
@@ -848,7 +848,7 @@ namespace TelreVan
 					if (this[barIdx].Count > totalCountToRemove)
 					{
 						int first = this[barIdx].Count - totalCountToRemove;
-						maxVolumeCountToRemove = Math.Max(this[barIdx].GetRange(first, totalCountToRemove).ToList().Max(t => t.Volume), maxVolumeCountToRemove);
+						maxRemovedVolume = Math.Max(this[barIdx].GetRange(first, totalCountToRemove).ToList().Max(t => t.Volume), maxRemovedVolume);
 						this[barIdx].RemoveRange(first, totalCountToRemove);
 						totalCountToRemove = 0;
 					}
@@ -857,7 +857,7 @@ namespace TelreVan
 						// Here the whole oldest bar is dropped and the remainder is carried to the
 						// next smallest key. Max throws on an empty list, so every stored list
 						// must stay non-empty.
-						maxVolumeCountToRemove = Math.Max(this[barIdx].Max(t => t.Volume), maxVolumeCountToRemove);
+						maxRemovedVolume = Math.Max(this[barIdx].Max(t => t.Volume), maxRemovedVolume);
 						totalCountToRemove -= this[barIdx].Count;
 						this.Remove(barIdx);
 					}
@@ -870,7 +870,7 @@ namespace TelreVan
 
 				// The cached maximum is rescanned only when a removed trade carried it. Remaining
 				// trades can never exceed it, so an unchanged maximum needs no work.
-				if (maxVolumeCountToRemove == MaxVolume)
+				if (maxRemovedVolume == MaxVolume)
 				{
 					MaxVolume = 0;
 					foreach (KeyValuePair<int, List<ITrade>> kv in this)
