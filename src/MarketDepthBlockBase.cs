@@ -82,13 +82,13 @@ namespace TelreVan
             if (LeftBlock != null)
             {
                 // Against a left block on the other side, the whole volume counts as added.
-                long lddelta = (Descriptor.Side == LeftBlock.Descriptor.Side) ? Volume - LeftBlock.Volume : Volume;
-                if (lddelta >= Indicator.AddedVolumeFilter)
+                long leftDelta = (Descriptor.Side == LeftBlock.Descriptor.Side) ? Volume - LeftBlock.Volume : Volume;
+                if (leftDelta >= Indicator.AddedVolumeFilter)
                 {
                     Migration |= Migration.LeftAdded;
                 }
                 // removed
-                else if (lddelta < 0 && Math.Abs(lddelta) >= Indicator.RemovedVolumeFilter)
+                else if (leftDelta < 0 && Math.Abs(leftDelta) >= Indicator.RemovedVolumeFilter)
                 {
                     Migration |= Migration.LeftRemoved;
                 }
