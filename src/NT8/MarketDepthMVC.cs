@@ -184,11 +184,11 @@ namespace TelreVan.NT8
         protected override System.DateTime CalcLevelStopTime(LevelBase level, int x)
         {
             var ptStart = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
-            var hight = System.Math.Max(x - ptStart, (int) Indicator.GetBarSpace());
-            if (ptStart + hight > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
+            var width = System.Math.Max(x - ptStart, (int) Indicator.GetBarSpace());
+            if (ptStart + width > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
                 return System.DateTime.MaxValue;
 
-            return Indicator.GetTimeByX(ptStart + hight);
+            return Indicator.GetTimeByX(ptStart + width);
         }
         
         public System.Windows.Media.Brush AskVolumeTextBrush
@@ -267,7 +267,7 @@ namespace TelreVan.NT8
 
                 if (((IMarketDepthIndicator) Indicator).ShowLevelIIHistogram)
                 {
-                    var rect = new SharpDX.RectangleF((float) (rightMargin - width), (float) point.X, width, height);
+                    var rect = new SharpDX.RectangleF(rightMargin - width, (float) point.X, width, height);
 
                     Brush brush = null;
                     // A row is flagged when its volume is below the first extreme value and at
@@ -311,7 +311,7 @@ namespace TelreVan.NT8
                         {
                             var br = GetVolumeTextBrush((MarketDepthBaseRenderArgs) args, side, row.Volume).ToDxBrush(args.Presentation.RenderTarget);
                             args.Presentation.RenderTarget.DrawTextLayout(
-                                new SharpDX.Vector2((float) (rightMargin - testLayout.Metrics.Width - 4),
+                                new SharpDX.Vector2(rightMargin - testLayout.Metrics.Width - 4,
                                     point.X), testLayout,
                                 br, DrawTextOptions.Clip);
                             br.Dispose();
@@ -333,7 +333,7 @@ namespace TelreVan.NT8
                         var br = GetTotalVolumeTextBrushDx(side);
 
                         args.Presentation.RenderTarget.DrawTextLayout(
-                            new SharpDX.Vector2((float) (rightMargin - testLayout.Metrics.Width - 4),
+                            new SharpDX.Vector2(rightMargin - testLayout.Metrics.Width - 4,
                                 side == TradeSide.Bid ? point.Y : point.X - (point.Y - point.X)), testLayout, br);
                     }
                 }
