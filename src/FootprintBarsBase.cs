@@ -78,8 +78,8 @@ namespace TelreVan
 
         public bool AddBar(ExecutionEventArgs e)
         {
-            bool flag = false;
-            bool flag2;
+            bool added = false;
+            bool startsSession;
             if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.Daily)
             {
                 if (this.Last != null)
@@ -87,20 +87,20 @@ namespace TelreVan
                     DateTime time = this.Indicator.GetBarTime(this.Last.BarIdx);
                     // A new session starts when the calendar day moves forward. The year test
                     // catches the year rollover, where DayOfYear drops from about 365 back to 1.
-                    flag2 = (time.DayOfYear < e.Time.DayOfYear) || (time.Year < e.Time.Year);
+                    startsSession = (time.DayOfYear < e.Time.DayOfYear) || (time.Year < e.Time.Year);
                 }
                 else
                 {
-                    flag2 = true;
+                    startsSession = true;
                 }
             }
             else
             {
                 // In session-template mode the platform's first-bar-of-session flag decides. The
                 // very first bar always opens a session.
-                flag2 = (this.Last == null) || this.Indicator.__IsFirstBarOfSession;
+                startsSession = (this.Last == null) || this.Indicator.__IsFirstBarOfSession;
             }
-            if (flag2)
+            if (startsSession)
             {
                 this.Sessions.Add(new SessionBase(this.Indicator as IFootprintIndicator, this, e.BarIdx));
             }
@@ -119,9 +119,9 @@ namespace TelreVan
                     this.Bars.Add(e.BarIdx, this.Last);
                 }
                 (this.Indicator as IFootprintIndicator).OnNewBar(e);
-                flag = true;
+                added = true;
             }
-            return flag;
+            return added;
         }
 
         public void CalculateScaledBounds(Dictionary<int, IFootprintBar> bars)
@@ -148,11 +148,11 @@ namespace TelreVan
         public void CheckSRZonesEnding(IFootprintBar bar, SRZoneType type)
         {
             // Any type other than Absorption uses the imbalance cache.
-            SRZonesCache class2 = (type == SRZoneType.AskIsResistance) ? this.absorptionZones : this.imbalanceZones;
+            SRZonesCache cache = (type == SRZoneType.AskIsResistance) ? this.absorptionZones : this.imbalanceZones;
             // Bid and ask zones are ended separately. Each side has its own dictionary in the
             // cache.
-            this.EndSRZones(TradeSide.Bid, class2, type, bar);
-            this.EndSRZones(TradeSide.Ask, class2, type, bar);
+            this.EndSRZones(TradeSide.Bid, cache, type, bar);
+            this.EndSRZones(TradeSide.Ask, cache, type, bar);
         }
 
         public override void Clear()
@@ -244,7 +244,7 @@ namespace TelreVan
 
         public void RefreshModel(RefreshModelArgs args)
         {
-            bool flag;
+            bool startsSession;
             if (args.Action.HasFlag(RefreshModelAction.BuildModel))
             {
                 this.BuildModel(args);
@@ -261,27 +261,27 @@ namespace TelreVan
                         if (this.BeforeLast != null)
                         {
                             time = this.Indicator.GetBarTime(this.BeforeLast.BarIdx);
-                            int num = time.DayOfYear;
+                            int previousDayOfYear = time.DayOfYear;
                             time = this.Indicator.GetBarTime(this.Last.BarIdx);
                             // This compares the new Last bar with the bar before it. A later
                             // calendar day starts a new fixed-time session.
-                            flag = num < time.DayOfYear;
+                            startsSession = previousDayOfYear < time.DayOfYear;
                         }
                         else
                         {
-                            flag = true;
+                            startsSession = true;
                         }
                     }
                     else
                     {
-                        flag = false;
+                        startsSession = false;
                     }
                 }
                 else
                 {
-                    flag = args.ExecutionEventArgs.FirstTickOfBar && args.ExecutionEventArgs.FirstBarOfSession;
+                    startsSession = args.ExecutionEventArgs.FirstTickOfBar && args.ExecutionEventArgs.FirstBarOfSession;
                 }
-                if (flag)
+                if (startsSession)
                 {
                     // The session is created from the current Last bar and the bar is added to it
                     // before its own model refresh. This ensures the bar's statistics see their
@@ -310,17 +310,17 @@ namespace TelreVan
 
         public bool TryAddBar(ExecutionEventArgs e)
         {
-            bool flag = true;
+            bool hasBar = true;
             // FirstTickOfBar is set from whether the index is already known. RefreshModel uses the
             // flag afterwards to decide whether a session boundary was crossed.
             e.FirstTickOfBar = !this.Bars.ContainsKey(e.BarIdx);
             if (e.FirstTickOfBar)
             {
-                flag = this.AddBar(e);
+                hasBar = this.AddBar(e);
             }
             // This returns true when the bar already exists. It returns false only when AddBar
             // could not attach the bar to a session.
-            return flag;
+            return hasBar;
         }
 
         public void VisualsAtPosition(Point pos, List<IVisual> visuals)
@@ -368,40 +368,40 @@ namespace TelreVan
             // stored bars in index order, since Dictionary keeps insertion order when nothing is
             // removed.
             this.Clear();
-            IFootprintBar bar = null;
+            IFootprintBar previousBar = null;
             lock (this.Bars)
             {
                 foreach (KeyValuePair<int, IFootprintBar> pair in this.Bars)
                 {
-                    IFootprintBar bar2 = pair.Value;
-                    bool flag;
-                    SessionBase item;
+                    IFootprintBar currentBar = pair.Value;
+                    bool startsSession;
+                    SessionBase session;
                     if ((this.Indicator as IFootprintIndicator).SessionDailyProfileMode == SessionDailyProfileMode.Daily)
                     {
                         // This is the same day-change rule as in AddBar, with its year check. The
-                        // first bar (bar == null) always opens a session.
-                        flag = (bar == null) || (this.Indicator.GetBarTime(bar.BarIdx).DayOfYear < this.Indicator.GetBarTime(bar2.BarIdx).DayOfYear) || (this.Indicator.GetBarTime(bar.BarIdx).Year < this.Indicator.GetBarTime(bar2.BarIdx).Year);
+                        // first bar (previousBar == null) always opens a session.
+                        startsSession = (previousBar == null) || (this.Indicator.GetBarTime(previousBar.BarIdx).DayOfYear < this.Indicator.GetBarTime(currentBar.BarIdx).DayOfYear) || (this.Indicator.GetBarTime(previousBar.BarIdx).Year < this.Indicator.GetBarTime(currentBar.BarIdx).Year);
                     }
                     else
                     {
-                        flag = (bar == null) || bar2.IsFirstBarOfSession;
+                        startsSession = (previousBar == null) || currentBar.IsFirstBarOfSession;
                     }
-                    if (flag)
+                    if (startsSession)
                     {
-                        item = new SessionBase(this.Indicator as IFootprintIndicator, this.Owner, bar2.BarIdx);
-                        this.Sessions.Add(item);
+                        session = new SessionBase(this.Indicator as IFootprintIndicator, this.Owner, currentBar.BarIdx);
+                        this.Sessions.Add(session);
                     }
                     else
                     {
                         // The else branch is only reached after a session has been added on the
                         // first pass, so Sessions is never empty here.
-                        item = (SessionBase) this.Sessions[this.Sessions.Count - 1];
+                        session = (SessionBase) this.Sessions[this.Sessions.Count - 1];
                     }
-                    item.AddBar((FootprintBarBase) bar2);
+                    session.AddBar((FootprintBarBase) currentBar);
                     // Each bar is refreshed after it joins its session, so per-session values
                     // build up in bar order.
-                    bar2.RefreshModel(args);
-                    bar = bar2;
+                    currentBar.RefreshModel(args);
+                    previousBar = currentBar;
                 }
             }
         }
@@ -581,7 +581,7 @@ namespace TelreVan
 
         private void EndSRZones(TradeSide side, SRZonesCache cache, SRZoneType type, IFootprintBar bar)
         {
-            List<int> list = new List<int>();
+            List<int> emptyKeys = new List<int>();
             // Zones are removed from the inner lists while iterating. This is allowed because only
             // the list changes, not the dictionary being enumerated. Keys whose list becomes empty
             // are collected and removed after the loop, since removing them during the foreach
@@ -589,34 +589,34 @@ namespace TelreVan
             foreach (KeyValuePair<int, List<ISRZone>> pair in cache.Zones[(int) side])
             {
                 int index = 0;
-                List<ISRZone> list2 = pair.Value;
-                while (index < list2.Count)
+                List<ISRZone> zones = pair.Value;
+                while (index < zones.Count)
                 {
-                    SRZoneBase base2 = (SRZoneBase) list2[index];
-                    if (base2.CheckOnBarEnding(type, bar))
+                    SRZoneBase zone = (SRZoneBase) zones[index];
+                    if (zone.CheckOnBarEnding(type, bar))
                     {
                         // The index is not advanced after a RemoveAt, because the next zone has
                         // shifted into this position.
-                        list2.RemoveAt(index);
-                        if (list2.Count == 0)
+                        zones.RemoveAt(index);
+                        if (zones.Count == 0)
                         {
-                            list.Add(pair.Key);
+                            emptyKeys.Add(pair.Key);
                         }
                         // Ended zones are keyed by the index of the bar where they began, not by
                         // the key they were cached under.
-                        if (!cache.EndedZones[(int) side].ContainsKey(base2.BeginBar.BarIdx))
+                        if (!cache.EndedZones[(int) side].ContainsKey(zone.BeginBar.BarIdx))
                         {
-                            cache.EndedZones[(int) side][base2.BeginBar.BarIdx] = new List<ISRZone>();
+                            cache.EndedZones[(int) side][zone.BeginBar.BarIdx] = new List<ISRZone>();
                         }
-                        cache.EndedZones[(int) side][base2.BeginBar.BarIdx].Add(base2);
+                        cache.EndedZones[(int) side][zone.BeginBar.BarIdx].Add(zone);
                         continue;
                     }
                     index++;
                 }
             }
-            foreach (int num3 in list)
+            foreach (int key in emptyKeys)
             {
-                cache.Zones[(int) side].Remove(num3);
+                cache.Zones[(int) side].Remove(key);
             }
         }
 
