@@ -127,10 +127,8 @@ namespace TelreVan
         public void CalculateScaledBounds(Dictionary<int, IFootprintBar> bars)
         {
             // Both bounds reset to 0. With no visible bars, the scale reports the range 0 to 0.
-            double num = 0.0;
-            double num2 = 0f;
-            this.BottomOnScale = num;
-            this.TopOnScale = num2;
+            this.BottomOnScale = 0.0;
+            this.TopOnScale = 0.0;
             if ((bars != null) && (bars.Count<KeyValuePair<int, IFootprintBar>>() > 0))
             {
                 List<IFootprintBar> list = bars.Values.ToList<IFootprintBar>();
