@@ -257,8 +257,8 @@ namespace TelreVan {
         /// double.MaxValue for min.
         /// </summary>
         public void OnCalculateMinMax(int fromIndex, int toIndex) {
-            double num1 = double.MinValue;
-            double num2 = double.MaxValue;
+            double max = double.MinValue;
+            double min = double.MaxValue;
             for (int index = fromIndex; index <= toIndex; ++index) {
                 IVolumeDeltaBar volumeDeltaBar;
                 if (this.Bars.TryGetValue(index, out volumeDeltaBar)) {
@@ -268,54 +268,54 @@ namespace TelreVan {
                         if (((IVolumeDeltaIndicator)this.Indicator).VolumeAlign != VolumeAlign.Total && ((IVolumeDeltaIndicator)this.Indicator).VolumeAlign != VolumeAlign.Stacked) {
                             if (((IVolumeDeltaIndicator)this.Indicator).VolumeAlign == VolumeAlign.Opposite) {
                                 if (((IVolumeDeltaIndicator)this.Indicator).VolumeMode == VolumeMode.Both || ((IVolumeDeltaIndicator)this.Indicator).VolumeMode == VolumeMode.Volume) {
-                                    num1 = Math.Max(num1, (double)volumeDeltaBar.VolumeBySide(TradeSide.Ask));
+                                    max = Math.Max(max, (double)volumeDeltaBar.VolumeBySide(TradeSide.Ask));
                                     // Bid volume is made negative so Opposite alignment draws ask
                                     // above zero and bid below it.
-                                    num2 = Math.Min(num2, (double)-volumeDeltaBar.VolumeBySide(TradeSide.Bid));
+                                    min = Math.Min(min, (double)-volumeDeltaBar.VolumeBySide(TradeSide.Bid));
                                 }
                                 else if (((IVolumeDeltaIndicator)this.Indicator).VolumeMode == VolumeMode.Icebergs) {
-                                    num1 = Math.Max(num1, (double)volumeDeltaBar.IcebergVolumeBySide(TradeSide.Ask));
-                                    num2 = Math.Min(num2, (double)-volumeDeltaBar.IcebergVolumeBySide(TradeSide.Bid));
+                                    max = Math.Max(max, (double)volumeDeltaBar.IcebergVolumeBySide(TradeSide.Ask));
+                                    min = Math.Min(min, (double)-volumeDeltaBar.IcebergVolumeBySide(TradeSide.Bid));
                                 }
                             }
                         }
                         else {
-                            double y = num1;
+                            double y = max;
                             int volume = volumeDeltaBar.Volume;
-                            num1 = Math.Max(y, (double)volume);
+                            max = Math.Max(y, (double)volume);
                             // The floor is pinned to 0 because these modes draw only positive
                             // heights.
-                            num2 = 0.0;
+                            min = 0.0;
                         }
                     }
                     else if (((IVolumeDeltaIndicator)this.Indicator).VolumeDeltaMode == VolumeDeltaMode.Delta) {
                         if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode == DeltaMode.Histogram) {
-                            double y = num1;
+                            double y = max;
                             // Histogram mode draws delta as a size, so the top is the larger magnitude
                             // of DeltaHi and DeltaLo, e.g. Hi 120 and Lo -300 give 300.
-                            int num3 = Math.Abs(volumeDeltaBar.DeltaHi);
-                            int num4 = Math.Abs(volumeDeltaBar.DeltaLo);
-                            if (num3 < num4)
-                                num3 = num4;
-                            int num5 = num3;
-                            num1 = Math.Max(y, (double)num5);
-                            num2 = 0.0;
+                            int absDelta = Math.Abs(volumeDeltaBar.DeltaHi);
+                            int absDeltaLo = Math.Abs(volumeDeltaBar.DeltaLo);
+                            if (absDelta < absDeltaLo)
+                                absDelta = absDeltaLo;
+                            int largestAbsDelta = absDelta;
+                            max = Math.Max(y, (double)largestAbsDelta);
+                            min = 0.0;
                         }
                         else if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode == DeltaMode.Candles) {
-                            num1 = Math.Max(num1, (double)volumeDeltaBar.DeltaHi);
-                            num2 = Math.Min(num2, (double)volumeDeltaBar.DeltaLo);
+                            max = Math.Max(max, (double)volumeDeltaBar.DeltaHi);
+                            min = Math.Min(min, (double)volumeDeltaBar.DeltaLo);
                         }
                         else if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode == DeltaMode.Cumulative) {
                             // Cumulative mode shifts the bar's high and low by its opening running
                             // delta, e.g. OpenDelta 1000 and DeltaLo -200 give a low of 800.
-                            num1 = Math.Max(num1, (double)(volumeDeltaBar.OpenDelta + volumeDeltaBar.DeltaHi));
-                            num2 = Math.Min(num2, (double)(volumeDeltaBar.OpenDelta + volumeDeltaBar.DeltaLo));
+                            max = Math.Max(max, (double)(volumeDeltaBar.OpenDelta + volumeDeltaBar.DeltaHi));
+                            min = Math.Min(min, (double)(volumeDeltaBar.OpenDelta + volumeDeltaBar.DeltaLo));
                         }
                     }
                 }
             }
-            this.Indicator.__MinValue = num2;
-            this.Indicator.__MaxValue = num1;
+            this.Indicator.__MinValue = min;
+            this.Indicator.__MaxValue = max;
         }
     }
 }
