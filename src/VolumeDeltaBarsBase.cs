@@ -280,9 +280,7 @@ namespace TelreVan {
                             }
                         }
                         else {
-                            double y = max;
-                            int volume = volumeDeltaBar.Volume;
-                            max = Math.Max(y, (double)volume);
+                            max = Math.Max(max, (double)volumeDeltaBar.Volume);
                             // The floor is pinned to 0 because these modes draw only positive
                             // heights.
                             min = 0.0;
@@ -290,15 +288,13 @@ namespace TelreVan {
                     }
                     else if (((IVolumeDeltaIndicator)this.Indicator).VolumeDeltaMode == VolumeDeltaMode.Delta) {
                         if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode == DeltaMode.Histogram) {
-                            double y = max;
                             // Histogram mode draws delta as a size, so the top is the larger magnitude
                             // of DeltaHi and DeltaLo, e.g. Hi 120 and Lo -300 give 300.
                             int absDelta = Math.Abs(volumeDeltaBar.DeltaHi);
                             int absDeltaLo = Math.Abs(volumeDeltaBar.DeltaLo);
                             if (absDelta < absDeltaLo)
                                 absDelta = absDeltaLo;
-                            int largestAbsDelta = absDelta;
-                            max = Math.Max(y, (double)largestAbsDelta);
+                            max = Math.Max(max, (double)absDelta);
                             min = 0.0;
                         }
                         else if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode == DeltaMode.Candles) {
