@@ -213,16 +213,16 @@ namespace TelreVan {
         }
 
         private void CalculateMaxValues(RenderArgs args) {
-            Dictionary<int, IVolumeDeltaBar> dictionary = null;
+            Dictionary<int, IVolumeDeltaBar> scannedBars = null;
             // All scans every bar; in Delta mode every bar is scanned too, and only Chart (visible bars) in
             // Volume mode limits the scan to the adjusted visible range. Any other case leaves the
-            // dictionary null and all maxima 0.
+            // scannedBars null and all maxima 0.
             if (((IVolumeDeltaIndicator)this.Indicator).BarMaxValue != BarMaxValue.All) {
                 if (((IVolumeDeltaIndicator)this.Indicator).VolumeDeltaMode == VolumeDeltaMode.Delta) {
-                    dictionary = this.Bars;
+                    scannedBars = this.Bars;
                 }
                 else if (((IVolumeDeltaIndicator)this.Indicator).BarMaxValue == BarMaxValue.Chart) {
-                    dictionary = Enumerable.ToDictionary<KeyValuePair<int,IVolumeDeltaBar>,int,IVolumeDeltaBar>(Enumerable.Where<KeyValuePair<int, IVolumeDeltaBar>>(this.Bars, (Func<KeyValuePair<int, IVolumeDeltaBar>, bool>)(x => {
+                    scannedBars = Enumerable.ToDictionary<KeyValuePair<int,IVolumeDeltaBar>,int,IVolumeDeltaBar>(Enumerable.Where<KeyValuePair<int, IVolumeDeltaBar>>(this.Bars, (Func<KeyValuePair<int, IVolumeDeltaBar>, bool>)(x => {
                         if (x.Key >= args.FromIndexAdjusted)
                             return x.Key <= args.ToIndexAdjusted;
                         return false;
@@ -230,16 +230,16 @@ namespace TelreVan {
                 }
             }
             else {
-                dictionary = this.Bars;
+                scannedBars = this.Bars;
             }
             // Reset before the early return so an empty or null set yields zeros instead of stale
             // maxima.
             this.MaxAbsDelta = 0;
             this.MaxBidAskVolume = 0;
             this.MaxVolume = 0;
-            if (dictionary == null || dictionary.Count <= 0)
+            if (scannedBars == null || scannedBars.Count <= 0)
                 return;
-            List<IVolumeDeltaBar> list = Enumerable.ToList<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)dictionary.Values);
+            List<IVolumeDeltaBar> list = Enumerable.ToList<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)scannedBars.Values);
             // Sorting ascending and taking the last item gives the largest value; each maximum
             // here sorts the list once.
             this.MaxVolume = Enumerable.Last<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)Enumerable.OrderBy<IVolumeDeltaBar,int>((IEnumerable<IVolumeDeltaBar>)list, (Func<IVolumeDeltaBar, int>)(x => x.Volume))).Volume;
