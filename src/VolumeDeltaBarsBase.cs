@@ -31,10 +31,10 @@ namespace TelreVan {
             get {
                 // -1 means no bar exists yet; otherwise the highest stored index is returned, not
                 // the most recently added one.
-                if (Enumerable.Count<KeyValuePair<int, IVolumeDeltaBar>>((IEnumerable<KeyValuePair<int, IVolumeDeltaBar>>)this.Bars) <= 0) {
+                if (Enumerable.Count<KeyValuePair<int, IVolumeDeltaBar>>(this.Bars) <= 0) {
                     return -1;
                 }
-                return Enumerable.Max((IEnumerable<int>)this.Bars.Keys);
+                return Enumerable.Max(this.Bars.Keys);
             }
         }
 
@@ -222,11 +222,11 @@ namespace TelreVan {
                     scannedBars = this.Bars;
                 }
                 else if (((IVolumeDeltaIndicator)this.Indicator).BarMaxValue == BarMaxValue.Chart) {
-                    scannedBars = Enumerable.ToDictionary<KeyValuePair<int,IVolumeDeltaBar>,int,IVolumeDeltaBar>(Enumerable.Where<KeyValuePair<int, IVolumeDeltaBar>>(this.Bars, (Func<KeyValuePair<int, IVolumeDeltaBar>, bool>)(x => {
+                    scannedBars = Enumerable.ToDictionary<KeyValuePair<int,IVolumeDeltaBar>,int,IVolumeDeltaBar>(Enumerable.Where<KeyValuePair<int, IVolumeDeltaBar>>(this.Bars, x => {
                         if (x.Key >= args.FromIndexAdjusted)
                             return x.Key <= args.ToIndexAdjusted;
                         return false;
-                    })), (Func<KeyValuePair<int, IVolumeDeltaBar>, int>)(x => x.Key), (Func<KeyValuePair<int, IVolumeDeltaBar>, IVolumeDeltaBar>)(x => x.Value));
+                    }), x => x.Key, x => x.Value);
                 }
             }
             else {
@@ -239,16 +239,16 @@ namespace TelreVan {
             this.MaxVolume = 0;
             if (scannedBars == null || scannedBars.Count <= 0)
                 return;
-            List<IVolumeDeltaBar> list = Enumerable.ToList<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)scannedBars.Values);
+            List<IVolumeDeltaBar> list = Enumerable.ToList<IVolumeDeltaBar>(scannedBars.Values);
             // Sorting ascending and taking the last item gives the largest value; each maximum
             // here sorts the list once.
-            this.MaxVolume = Enumerable.Last<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)Enumerable.OrderBy<IVolumeDeltaBar,int>((IEnumerable<IVolumeDeltaBar>)list, (Func<IVolumeDeltaBar, int>)(x => x.Volume))).Volume;
+            this.MaxVolume = Enumerable.Last<IVolumeDeltaBar>(Enumerable.OrderBy<IVolumeDeltaBar,int>(list, x => x.Volume)).Volume;
             // Ask and bid maxima are taken separately and the larger one kept, e.g. ask 300 and
             // bid 420 give 420.
-            this.MaxBidAskVolume = Math.Max(Enumerable.Last<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)Enumerable.OrderBy<IVolumeDeltaBar,int>((IEnumerable<IVolumeDeltaBar>)list, (Func<IVolumeDeltaBar, int>)(x => x.VolumeBySide(TradeSide.Ask)))).VolumeBySide(TradeSide.Ask), Enumerable.Last<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)Enumerable.OrderBy<IVolumeDeltaBar,int>((IEnumerable<IVolumeDeltaBar>)list, (Func<IVolumeDeltaBar, int>)(x => x.VolumeBySide(TradeSide.Bid)))).VolumeBySide(TradeSide.Bid));
+            this.MaxBidAskVolume = Math.Max(Enumerable.Last<IVolumeDeltaBar>(Enumerable.OrderBy<IVolumeDeltaBar,int>(list, x => x.VolumeBySide(TradeSide.Ask))).VolumeBySide(TradeSide.Ask), Enumerable.Last<IVolumeDeltaBar>(Enumerable.OrderBy<IVolumeDeltaBar,int>(list, x => x.VolumeBySide(TradeSide.Bid))).VolumeBySide(TradeSide.Bid));
             // Sorted by absolute delta, then made positive, so a bar with delta -500 beats one
             // with +400 and gives 500.
-            this.MaxAbsDelta = Math.Abs(Enumerable.Last<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)Enumerable.OrderBy<IVolumeDeltaBar,int>((IEnumerable<IVolumeDeltaBar>)list, (Func<IVolumeDeltaBar, int>)(x => Math.Abs(x.Delta)))).Delta);
+            this.MaxAbsDelta = Math.Abs(Enumerable.Last<IVolumeDeltaBar>(Enumerable.OrderBy<IVolumeDeltaBar,int>(list, x => Math.Abs(x.Delta))).Delta);
         }
 
         /// <summary>
