@@ -26,29 +26,29 @@ namespace TelreVan.NT8
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
 			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
-			float y = Indicator.GetYByPrice((double)this.volume[0]);
-			float y2 = Indicator.GetYByPrice((double)(-(double)this.volume[1]));
-			float y3 = Indicator.GetYByPrice(0.0);
-			RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y, volumeDeltaBarWidth, y3 - y);
-			RectangleF val2 = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y3, volumeDeltaBarWidth, y2 - y3);
-			if (val2.Height > 0f)
+			float askY = Indicator.GetYByPrice((double)this.volume[0]);
+			float bidY = Indicator.GetYByPrice((double)(-(double)this.volume[1]));
+			float zeroY = Indicator.GetYByPrice(0.0);
+			RectangleF askRect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, askY, volumeDeltaBarWidth, zeroY - askY);
+			RectangleF bidRect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, zeroY, volumeDeltaBarWidth, bidY - zeroY);
+			if (bidRect.Height > 0f)
 			{
 				int colorBase;
 				TradeSide tradeSide;
 				this.GetColorBase(TradeSide.Bid, VolumeAlign.Opposite, out colorBase, out tradeSide);
-				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Bid, colorBase, val2);
+				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Bid, colorBase, bidRect);
 			}
-			if (val.Height > 0f)
+			if (askRect.Height > 0f)
 			{
-				int colorBase2;
-				TradeSide tradeSide2;
-				this.GetColorBase(TradeSide.Ask, VolumeAlign.Opposite, out colorBase2, out tradeSide2);
-				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Ask, colorBase2, val);
+				int colorBase;
+				TradeSide tradeSide;
+				this.GetColorBase(TradeSide.Ask, VolumeAlign.Opposite, out colorBase, out tradeSide);
+				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Ask, colorBase, askRect);
 			}
 			// The outline wraps both halves as one box. It is drawn even when neither half was
 			// filled.
-			RectangleF val3 = RectangleF.Union(val2, val);
-			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(val3, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
+			RectangleF outline = RectangleF.Union(bidRect, askRect);
+			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(outline, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
 		}
 
 		/// <summary>
@@ -60,27 +60,27 @@ namespace TelreVan.NT8
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
 			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
-			float y = Indicator.GetYByPrice((double)this.volume[0]);
-			float y2 = Indicator.GetYByPrice((double)this.volume[1]);
-			float y3 = Indicator.GetYByPrice(0.0);
-			RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y2, volumeDeltaBarWidth, y3 - y2);
-			RectangleF val2 = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y - val.Height, volumeDeltaBarWidth, y3 - y);
-			if (val.Height > 0f)
+			float askY = Indicator.GetYByPrice((double)this.volume[0]);
+			float bidY = Indicator.GetYByPrice((double)this.volume[1]);
+			float zeroY = Indicator.GetYByPrice(0.0);
+			RectangleF bidRect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, bidY, volumeDeltaBarWidth, zeroY - bidY);
+			RectangleF askRect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, askY - bidRect.Height, volumeDeltaBarWidth, zeroY - askY);
+			if (bidRect.Height > 0f)
 			{
 				int colorBase;
 				TradeSide tradeSide;
 				this.GetColorBase(TradeSide.Bid, VolumeAlign.Stacked, out colorBase, out tradeSide);
-				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Bid, colorBase, val);
+				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Bid, colorBase, bidRect);
 			}
-			if (val2.Height > 0f)
+			if (askRect.Height > 0f)
 			{
-				int colorBase2;
-				TradeSide tradeSide2;
-				this.GetColorBase(TradeSide.Ask, VolumeAlign.Stacked, out colorBase2, out tradeSide2);
-				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Ask, colorBase2, val2);
+				int colorBase;
+				TradeSide tradeSide;
+				this.GetColorBase(TradeSide.Ask, VolumeAlign.Stacked, out colorBase, out tradeSide);
+				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Ask, colorBase, askRect);
 			}
-			RectangleF val3 = RectangleF.Union(val, val2);
-			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(val3, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
+			RectangleF outline = RectangleF.Union(bidRect, askRect);
+			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(outline, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
 		}
 
 		public override void RenderTotal(RenderArgs e)
@@ -88,17 +88,17 @@ namespace TelreVan.NT8
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
 			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
 			// The TradeSide.NA passed below is replaced by the side GetColorBase returns.
-			float y = Indicator.GetYByPrice((double)this.Volume);
-			float y2 = Indicator.GetYByPrice(0.0);
-			RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y, volumeDeltaBarWidth, y2 - y);
-			if (val.Height > 0f)
+			float volumeY = Indicator.GetYByPrice((double)this.Volume);
+			float zeroY = Indicator.GetYByPrice(0.0);
+			RectangleF rect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, volumeY, volumeDeltaBarWidth, zeroY - volumeY);
+			if (rect.Height > 0f)
 			{
 				int colorBase;
 				TradeSide tradeSide;
 				this.GetColorBase(TradeSide.NA, VolumeAlign.Total, out colorBase, out tradeSide);
-				this.FillVolume((VolumeDeltaRenderArgs)(object)e, tradeSide, colorBase, val);
+				this.FillVolume((VolumeDeltaRenderArgs)(object)e, tradeSide, colorBase, rect);
 			}
-			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(val, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
+			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(rect, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
 		}
 
 		/// <summary>
@@ -109,18 +109,18 @@ namespace TelreVan.NT8
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
 			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
-			float num = Indicator.GetYByPrice(0.0);
+			float zeroY = Indicator.GetYByPrice(0.0);
 			if (this.iceberg[1] > 0)
 			{
-				float y = Indicator.GetYByPrice((double)(-this.iceberg[1]));
-				RectangleF val = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, num, volumeDeltaBarWidth, y - num);
-				((Presentation)(object)e.Presentation).RenderTarget.FillRectangle(val, (Brush)(object)((mzVolumeDelta)(object)Indicator).SellIcebergVolumeBrushDx);
+				float sellY = Indicator.GetYByPrice((double)(-this.iceberg[1]));
+				RectangleF sellRect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, zeroY, volumeDeltaBarWidth, sellY - zeroY);
+				((Presentation)(object)e.Presentation).RenderTarget.FillRectangle(sellRect, (Brush)(object)((mzVolumeDelta)(object)Indicator).SellIcebergVolumeBrushDx);
 			}
 			if (this.iceberg[0] > 0)
 			{
-				float y2 = Indicator.GetYByPrice((double)this.iceberg[0]);
-				RectangleF val2 = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, y2, volumeDeltaBarWidth, num - y2);
-				((Presentation)(object)e.Presentation).RenderTarget.FillRectangle(val2, (Brush)(object)((mzVolumeDelta)(object)Indicator).BuyIcebergVolumeBrushDx);
+				float buyY = Indicator.GetYByPrice((double)this.iceberg[0]);
+				RectangleF buyRect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, buyY, volumeDeltaBarWidth, zeroY - buyY);
+				((Presentation)(object)e.Presentation).RenderTarget.FillRectangle(buyRect, (Brush)(object)((mzVolumeDelta)(object)Indicator).BuyIcebergVolumeBrushDx);
 			}
 		}
 
@@ -131,25 +131,25 @@ namespace TelreVan.NT8
 		private void FillVolume(VolumeDeltaRenderArgs renderArgs, TradeSide tradeSide, int colorBase, RectangleF rect)
 		{
 			bool useOneTimeBrush = ((mzVolumeDelta)(object)Indicator).VolumeColorMode != TelreVan.NT8.Volume.VolumeColorMode.SingleColor;
-			Brush val;
+			Brush brush;
 			// Filtering uses the magnitude, so a negative colorBase is judged by its absolute
 			// value.
 			if (System.Math.Abs(colorBase) < ((IVolumeDeltaIndicator)(object)Indicator).VolumeDeltaDisplayFilter)
 			{
-				val = ((ColorRenderArgs)renderArgs.ColorRender[0]).brush_0;
+				brush = ((ColorRenderArgs)renderArgs.ColorRender[0]).brush_0;
 				useOneTimeBrush = false;
 			}
 			else
 			{
-				val = ((ColorRenderArgs)renderArgs.ColorRender[0]).ColorFunctionDx(renderArgs, (int)((mzVolumeDelta)(object)Indicator).VolumeColorCode, tradeSide, colorBase);
+				brush = ((ColorRenderArgs)renderArgs.ColorRender[0]).ColorFunctionDx(renderArgs, (int)((mzVolumeDelta)(object)Indicator).VolumeColorCode, tradeSide, colorBase);
 				useOneTimeBrush = ((mzVolumeDelta)(object)Indicator).VolumeColorMode != TelreVan.NT8.Volume.VolumeColorMode.SingleColor;
 			}
-			if (val != null)
+			if (brush != null)
 			{
-				((Presentation)(object)renderArgs.Presentation).RenderTarget.FillRectangle(rect, (Brush)val);
+				((Presentation)(object)renderArgs.Presentation).RenderTarget.FillRectangle(rect, (Brush)brush);
 				if (useOneTimeBrush)
 				{
-					((DisposeBase)val).Dispose();
+					((DisposeBase)brush).Dispose();
 				}
 			}
 		}
