@@ -16,7 +16,7 @@ namespace TelreVan.NT8
 		/// <summary>
 		/// Brush for values under the display filter.
 		/// </summary>
-		public SharpDX.Direct2D1.Brush brush_0;
+		public SharpDX.Direct2D1.Brush BelowFilterBrushDx;
 		public byte MinAlpha, MaxAlpha;
 		public ColorFunctionDx ColorFunctionDx;
 	}

@@ -126,7 +126,7 @@ namespace TelreVan.NT8
 
 		/// <summary>
 		/// A brush from ColorFunctionDx is disposed right after the fill unless the mode is
-		/// SingleColor. brush_0 is shared and never disposed here. A null brush skips the fill.
+		/// SingleColor. BelowFilterBrushDx is shared and never disposed here. A null brush skips the fill.
 		/// </summary>
 		private void FillVolume(VolumeDeltaRenderArgs renderArgs, TradeSide tradeSide, int colorBase, RectangleF rect)
 		{
@@ -136,7 +136,7 @@ namespace TelreVan.NT8
 			// value.
 			if (System.Math.Abs(colorBase) < ((IVolumeDeltaIndicator)(object)Indicator).VolumeDeltaDisplayFilter)
 			{
-				brush = ((ColorRenderArgs)renderArgs.ColorRender[0]).brush_0;
+				brush = ((ColorRenderArgs)renderArgs.ColorRender[0]).BelowFilterBrushDx;
 				useOneTimeBrush = false;
 			}
 			else

@@ -131,7 +131,7 @@ namespace TelreVan.NT8
                     MinAlpha = VolumeDeltaMVC.MinVolumeAlpha,
                     MaxAlpha = VolumeDeltaMVC.MaxVolumeAlpha,
 
-                    brush_0 = BelowFilterVolumeDeltaBrushDx,
+                    BelowFilterBrushDx = BelowFilterVolumeDeltaBrushDx,
 
                     ColorFunctionDx = Helper.GetColorFunctionDx(VolumeColorMode, false)
                 };
@@ -147,7 +147,7 @@ namespace TelreVan.NT8
                     MinAlpha = VolumeDeltaMVC.MinVolumeAlpha,
                     MaxAlpha = VolumeDeltaMVC.MaxVolumeAlpha,
 
-                    brush_0 = BelowFilterVolumeDeltaBrushDx,
+                    BelowFilterBrushDx = BelowFilterVolumeDeltaBrushDx,
 
                     ColorFunctionDx = Helper.GetColorFunctionDx(VolumeColorMode, false)
                 };
