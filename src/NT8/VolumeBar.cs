@@ -25,9 +25,9 @@ namespace TelreVan.NT8
 		public override void RenderOpposite(RenderArgs e)
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
-			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
+			float volumeDeltaBarWidth = ((mzVolumeDelta)Indicator).GetVolumeDeltaBarWidth();
 			float askY = Indicator.GetYByPrice((double)this.volume[0]);
-			float bidY = Indicator.GetYByPrice((double)(-(double)this.volume[1]));
+			float bidY = Indicator.GetYByPrice(-(double)this.volume[1]);
 			float zeroY = Indicator.GetYByPrice(0.0);
 			RectangleF askRect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, askY, volumeDeltaBarWidth, zeroY - askY);
 			RectangleF bidRect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, zeroY, volumeDeltaBarWidth, bidY - zeroY);
@@ -36,19 +36,19 @@ namespace TelreVan.NT8
 				int colorBase;
 				TradeSide tradeSide;
 				this.GetColorBase(TradeSide.Bid, VolumeAlign.Opposite, out colorBase, out tradeSide);
-				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Bid, colorBase, bidRect);
+				this.FillVolume((VolumeDeltaRenderArgs)e, TradeSide.Bid, colorBase, bidRect);
 			}
 			if (askRect.Height > 0f)
 			{
 				int colorBase;
 				TradeSide tradeSide;
 				this.GetColorBase(TradeSide.Ask, VolumeAlign.Opposite, out colorBase, out tradeSide);
-				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Ask, colorBase, askRect);
+				this.FillVolume((VolumeDeltaRenderArgs)e, TradeSide.Ask, colorBase, askRect);
 			}
 			// The outline wraps both halves as one box. It is drawn even when neither half was
 			// filled.
 			RectangleF outline = RectangleF.Union(bidRect, askRect);
-			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(outline, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
+			e.Presentation.RenderTarget.DrawRectangle(outline, ((mzVolumeDelta)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)Indicator).VolumeBarStroke.StrokeStyle);
 		}
 
 		/// <summary>
@@ -59,7 +59,7 @@ namespace TelreVan.NT8
 		public override void RenderStacked(RenderArgs e)
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
-			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
+			float volumeDeltaBarWidth = ((mzVolumeDelta)Indicator).GetVolumeDeltaBarWidth();
 			float askY = Indicator.GetYByPrice((double)this.volume[0]);
 			float bidY = Indicator.GetYByPrice((double)this.volume[1]);
 			float zeroY = Indicator.GetYByPrice(0.0);
@@ -70,23 +70,23 @@ namespace TelreVan.NT8
 				int colorBase;
 				TradeSide tradeSide;
 				this.GetColorBase(TradeSide.Bid, VolumeAlign.Stacked, out colorBase, out tradeSide);
-				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Bid, colorBase, bidRect);
+				this.FillVolume((VolumeDeltaRenderArgs)e, TradeSide.Bid, colorBase, bidRect);
 			}
 			if (askRect.Height > 0f)
 			{
 				int colorBase;
 				TradeSide tradeSide;
 				this.GetColorBase(TradeSide.Ask, VolumeAlign.Stacked, out colorBase, out tradeSide);
-				this.FillVolume((VolumeDeltaRenderArgs)(object)e, TradeSide.Ask, colorBase, askRect);
+				this.FillVolume((VolumeDeltaRenderArgs)e, TradeSide.Ask, colorBase, askRect);
 			}
 			RectangleF outline = RectangleF.Union(bidRect, askRect);
-			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(outline, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
+			e.Presentation.RenderTarget.DrawRectangle(outline, ((mzVolumeDelta)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)Indicator).VolumeBarStroke.StrokeStyle);
 		}
 
 		public override void RenderTotal(RenderArgs e)
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
-			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
+			float volumeDeltaBarWidth = ((mzVolumeDelta)Indicator).GetVolumeDeltaBarWidth();
 			// The TradeSide.NA passed below is replaced by the side GetColorBase returns.
 			float volumeY = Indicator.GetYByPrice((double)this.Volume);
 			float zeroY = Indicator.GetYByPrice(0.0);
@@ -96,9 +96,9 @@ namespace TelreVan.NT8
 				int colorBase;
 				TradeSide tradeSide;
 				this.GetColorBase(TradeSide.NA, VolumeAlign.Total, out colorBase, out tradeSide);
-				this.FillVolume((VolumeDeltaRenderArgs)(object)e, tradeSide, colorBase, rect);
+				this.FillVolume((VolumeDeltaRenderArgs)e, tradeSide, colorBase, rect);
 			}
-			((Presentation)(object)e.Presentation).RenderTarget.DrawRectangle(rect, (Brush)(object)((mzVolumeDelta)(object)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)(object)Indicator).VolumeBarStroke.StrokeStyle);
+			e.Presentation.RenderTarget.DrawRectangle(rect, ((mzVolumeDelta)Indicator).VolumeBarStroke.BrushDX, ((mzVolumeDelta)Indicator).VolumeBarStroke.Width, ((mzVolumeDelta)Indicator).VolumeBarStroke.StrokeStyle);
 		}
 
 		/// <summary>
@@ -108,19 +108,19 @@ namespace TelreVan.NT8
 		public override void RenderIcebergsOpposite(RenderArgs e)
 		{
 			float xByBarIdx = Indicator.GetXByBarIdx(this.BarIdx);
-			float volumeDeltaBarWidth = ((mzVolumeDelta)(object)Indicator).GetVolumeDeltaBarWidth();
+			float volumeDeltaBarWidth = ((mzVolumeDelta)Indicator).GetVolumeDeltaBarWidth();
 			float zeroY = Indicator.GetYByPrice(0.0);
 			if (this.iceberg[1] > 0)
 			{
 				float sellY = Indicator.GetYByPrice((double)(-this.iceberg[1]));
 				RectangleF sellRect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, zeroY, volumeDeltaBarWidth, sellY - zeroY);
-				((Presentation)(object)e.Presentation).RenderTarget.FillRectangle(sellRect, (Brush)(object)((mzVolumeDelta)(object)Indicator).SellIcebergVolumeBrushDx);
+				e.Presentation.RenderTarget.FillRectangle(sellRect, ((mzVolumeDelta)Indicator).SellIcebergVolumeBrushDx);
 			}
 			if (this.iceberg[0] > 0)
 			{
 				float buyY = Indicator.GetYByPrice((double)this.iceberg[0]);
 				RectangleF buyRect = new RectangleF(xByBarIdx - volumeDeltaBarWidth / 2f, buyY, volumeDeltaBarWidth, zeroY - buyY);
-				((Presentation)(object)e.Presentation).RenderTarget.FillRectangle(buyRect, (Brush)(object)((mzVolumeDelta)(object)Indicator).BuyIcebergVolumeBrushDx);
+				e.Presentation.RenderTarget.FillRectangle(buyRect, ((mzVolumeDelta)Indicator).BuyIcebergVolumeBrushDx);
 			}
 		}
 
@@ -130,26 +130,26 @@ namespace TelreVan.NT8
 		/// </summary>
 		private void FillVolume(VolumeDeltaRenderArgs renderArgs, TradeSide tradeSide, int colorBase, RectangleF rect)
 		{
-			bool useOneTimeBrush = ((mzVolumeDelta)(object)Indicator).VolumeColorMode != TelreVan.NT8.Volume.VolumeColorMode.SingleColor;
+			bool useOneTimeBrush = ((mzVolumeDelta)Indicator).VolumeColorMode != TelreVan.NT8.Volume.VolumeColorMode.SingleColor;
 			Brush brush;
 			// Filtering uses the magnitude, so a negative colorBase is judged by its absolute
 			// value.
-			if (System.Math.Abs(colorBase) < ((IVolumeDeltaIndicator)(object)Indicator).VolumeDeltaDisplayFilter)
+			if (System.Math.Abs(colorBase) < ((IVolumeDeltaIndicator)Indicator).VolumeDeltaDisplayFilter)
 			{
-				brush = ((ColorRenderArgs)renderArgs.ColorRender[0]).BelowFilterBrushDx;
+				brush = renderArgs.ColorRender[0].BelowFilterBrushDx;
 				useOneTimeBrush = false;
 			}
 			else
 			{
-				brush = ((ColorRenderArgs)renderArgs.ColorRender[0]).ColorFunctionDx(renderArgs, (int)((mzVolumeDelta)(object)Indicator).VolumeColorCode, tradeSide, colorBase);
-				useOneTimeBrush = ((mzVolumeDelta)(object)Indicator).VolumeColorMode != TelreVan.NT8.Volume.VolumeColorMode.SingleColor;
+				brush = renderArgs.ColorRender[0].ColorFunctionDx(renderArgs, (int)((mzVolumeDelta)Indicator).VolumeColorCode, tradeSide, colorBase);
+				useOneTimeBrush = ((mzVolumeDelta)Indicator).VolumeColorMode != TelreVan.NT8.Volume.VolumeColorMode.SingleColor;
 			}
 			if (brush != null)
 			{
-				((Presentation)(object)renderArgs.Presentation).RenderTarget.FillRectangle(rect, (Brush)brush);
+				renderArgs.Presentation.RenderTarget.FillRectangle(rect, brush);
 				if (useOneTimeBrush)
 				{
-					((DisposeBase)brush).Dispose();
+					brush.Dispose();
 				}
 			}
 		}
@@ -161,7 +161,7 @@ namespace TelreVan.NT8
 		/// </summary>
 		private void GetColorBase(TradeSide tradeSide, VolumeAlign volumeAlign, out int colorBase, out TradeSide colorSide)
 		{
-			if (((mzVolumeDelta)(object)Indicator).VolumeColorCode == VolumeColorCode.UpDown)
+			if (((mzVolumeDelta)Indicator).VolumeColorCode == VolumeColorCode.UpDown)
 			{
 				colorBase = ((volumeAlign == VolumeAlign.Total) ? this.Volume : this.volume[(int)tradeSide]);
 				colorSide = ((!(Close < Open)) ? TradeSide.Ask : TradeSide.Bid);
