@@ -74,7 +74,7 @@ namespace TelreVan
 		public override void Render(RenderArgs e)
 		{
             // The zero line is drawn first, so the bars paint over it.
-            if (((IVolumeDeltaIndicator)(object)Indicator).ZeroLine)
+            if (((IVolumeDeltaIndicator)Indicator).ZeroLine)
                 RenderZeroLine(e);
 
             base.Render(e);
@@ -98,7 +98,7 @@ namespace TelreVan
 		{
 			// On a 1-tick chart with ReconstructTape, only reconstructed trades pass. Otherwise
 			// only single trades pass. The && binds before ?:.
-			return ((IVolumeDeltaIndicator)(object)Indicator).ReconstructTape && Indicator.Is1TickChart ? trade.Reconstructed : !trade.Reconstructed;
+			return ((IVolumeDeltaIndicator)Indicator).ReconstructTape && Indicator.Is1TickChart ? trade.Reconstructed : !trade.Reconstructed;
 		}
 
         protected override void OnFiltersValidated(Trade trade, bool endOfReconstructedTrade)
@@ -124,14 +124,14 @@ namespace TelreVan
 			// Delta compares the chart delta. Stacked or default Volume compares total volume.
 			// Opposite compares negative levels against negated bid volume and other levels
 			// against ask volume. Any other alignment gives false.
-			switch (((IVolumeDeltaIndicator)(object)Indicator).VolumeDeltaMode)
+			switch (((IVolumeDeltaIndicator)Indicator).VolumeDeltaMode)
 			{
 				case VolumeDeltaMode.Delta:
 					return level.CheckAlert(VolumeDeltaBars.ChartDelta, e.Time);
 				case VolumeDeltaMode.Volume:
-					if (((IVolumeDeltaIndicator)(object)Indicator).VolumeAlign != VolumeAlign.Stacked && ((IVolumeDeltaIndicator)(object)Indicator).VolumeAlign != default(VolumeAlign))
+					if (((IVolumeDeltaIndicator)Indicator).VolumeAlign != VolumeAlign.Stacked && ((IVolumeDeltaIndicator)Indicator).VolumeAlign != default(VolumeAlign))
 					{
-						if (((IVolumeDeltaIndicator)(object)Indicator).VolumeAlign == VolumeAlign.Opposite)
+						if (((IVolumeDeltaIndicator)Indicator).VolumeAlign == VolumeAlign.Opposite)
 						{
 							if (level.Value < 0.0)
 							{
