@@ -121,7 +121,7 @@ namespace TelreVan
 
 		protected override bool CheckAlert(LevelBase level, ExecutionEventArgs e)
 		{
-			// Delta compares the chart delta. Stacked or default Volume compares total volume.
+			// Delta compares the chart delta. Stacked or Total Volume compares total volume.
 			// Opposite compares negative levels against negated bid volume and other levels
 			// against ask volume. Any other alignment gives false.
 			switch (((IVolumeDeltaIndicator)Indicator).VolumeDeltaMode)
@@ -129,7 +129,7 @@ namespace TelreVan
 				case VolumeDeltaMode.Delta:
 					return level.CheckAlert(VolumeDeltaBars.ChartDelta, e.Time);
 				case VolumeDeltaMode.Volume:
-					if (((IVolumeDeltaIndicator)Indicator).VolumeAlign != VolumeAlign.Stacked && ((IVolumeDeltaIndicator)Indicator).VolumeAlign != default(VolumeAlign))
+					if (((IVolumeDeltaIndicator)Indicator).VolumeAlign != VolumeAlign.Stacked && ((IVolumeDeltaIndicator)Indicator).VolumeAlign != VolumeAlign.Total)
 					{
 						if (((IVolumeDeltaIndicator)Indicator).VolumeAlign == VolumeAlign.Opposite)
 						{
