@@ -47,13 +47,13 @@ namespace TelreVan.NT8
         /// </summary>
         protected override DateTime CalcLevelStopTime(LevelBase level, int x)
         {
-            int x2 = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
-            int num = Math.Max(x - x2, (int)Indicator.GetBarSpace());
-            if (x2 + num > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
+            int startX = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
+            int distance = Math.Max(x - startX, (int)Indicator.GetBarSpace());
+            if (startX + distance > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
             {
                 return DateTime.MaxValue;
             }
-            return Indicator.GetTimeByX(x2 + num);
+            return Indicator.GetTimeByX(startX + distance);
         }
 
         public override System.Drawing.Point GetPosition(object e)
