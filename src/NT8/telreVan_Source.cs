@@ -150,8 +150,8 @@ namespace TelreVan.NT8
           // With last true only index 0 is reset; otherwise every bar from 0 to __ChartBars.Count
           // - 1 gets the brush. Any exception from the brush series stops the loop, and the bars
           // not reached keep their old brushes.
-          int num = last ? 1 : ((CoreIndicator) this.Indicator).__ChartBars.Count;
-          for (int index = 0; index < num; ++index)
+          int barCount = last ? 1 : ((CoreIndicator) this.Indicator).__ChartBars.Count;
+          for (int index = 0; index < barCount; ++index)
           {
             ((CoreIndicator) this.Indicator).__BarBrushes[index] = brush;
             ((CoreIndicator) this.Indicator).__CandleOutlineBrushes[index] = brush;
@@ -230,14 +230,14 @@ namespace TelreVan.NT8
     {
       // The level starts at the device x of its StartTime. The stop point is at least one bar
       // space to the right of that start.
-      int num1 = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
+      int startX = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
       // Example: the start is at x=200 and the bar space is 8. A click at x=230 gives a stop at
       // 230, while a click at x=203 gives a stop at 208.
-      int num2 = Math.Max(x - num1, (int) this.Indicator.GetBarSpace());
+      int distance = Math.Max(x - startX, (int) this.Indicator.GetBarSpace());
 
       // If the stop would land past the canvas right edge less the right margin, DateTime.MaxValue
       // is returned instead of a bar time.
-      return num1 + num2 <= Indicator.GetCanvasRight() - Indicator.ChartRightMargin ? this.Indicator.GetTimeByX(num1 + num2) : DateTime.MaxValue;
+      return startX + distance <= Indicator.GetCanvasRight() - Indicator.ChartRightMargin ? this.Indicator.GetTimeByX(startX + distance) : DateTime.MaxValue;
     }
   }
 }
@@ -324,30 +324,30 @@ namespace TelreVan.NT8
       this.Topmost = true;
 
       // This shows whether the level is alarmed. It updates as the source raises changes.
-      Binding binding1 = new Binding("__Alarmed")
+      Binding binding = new Binding("__Alarmed")
       {
         Source = source, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
       };
 
-      labelAlarmed.SetBinding(ContentControl.ContentProperty, (BindingBase) binding1);
-      binding1 = new Binding("__UseAlert") {Source = source};
-      checkBoxUseAlert.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, (BindingBase) binding1);
+      labelAlarmed.SetBinding(ContentControl.ContentProperty, (BindingBase) binding);
+      binding = new Binding("__UseAlert") {Source = source};
+      checkBoxUseAlert.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, (BindingBase) binding);
       // The combo lists every AlertEvent value, so the bound SelectedItem must be one of them.
       this.comboBoxEvent.ItemsSource = (IEnumerable) System.Linq.Enumerable.Cast<AlertEvent>((IEnumerable) System.Enum.GetValues(typeof (AlertEvent)));
       
-      binding1 = new Binding("__Event") {Source = source};
-      comboBoxEvent.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, (BindingBase) binding1);
+      binding = new Binding("__Event") {Source = source};
+      comboBoxEvent.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, (BindingBase) binding);
       comboBoxDirection.ItemsSource = (IEnumerable) System.Linq.Enumerable.Cast<LevelDirection>((IEnumerable) System.Enum.GetValues(typeof (LevelDirection)));
       
-      binding1 = new Binding("__Direction") { Source = source };
-      comboBoxDirection.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, (BindingBase) binding1);
-      binding1 = new Binding("__Rearm") {Source = source};
-      checkBoxRearm.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, (BindingBase) binding1);
+      binding = new Binding("__Direction") { Source = source };
+      comboBoxDirection.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, (BindingBase) binding);
+      binding = new Binding("__Rearm") {Source = source};
+      checkBoxRearm.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, (BindingBase) binding);
       
       // This binding is two-way and updates on every keystroke. If the source setter throws, for
       // example on text that is not a number, the error shows as a validation error and does not
       // crash.
-      binding1 = new Binding("__RearmInterval")
+      binding = new Binding("__RearmInterval")
       {
         Source = source,
         Mode = BindingMode.TwoWay,
@@ -355,15 +355,15 @@ namespace TelreVan.NT8
         ValidatesOnExceptions = true
       };
 
-      this.textBoxRearmInterval.SetBinding(TextBox.TextProperty, (BindingBase) binding1);
+      this.textBoxRearmInterval.SetBinding(TextBox.TextProperty, (BindingBase) binding);
       
-      binding1 = new Binding("__SoundFile")
+      binding = new Binding("__SoundFile")
       {
         Source = source,
         UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
       };
       
-      this.textBoxSoundFile.SetBinding(TextBox.TextProperty, (BindingBase) binding1);
+      this.textBoxSoundFile.SetBinding(TextBox.TextProperty, (BindingBase) binding);
       this.PreviewKeyDown += new KeyEventHandler(this.LevelSettingsWindow_PreviewKeyDown);
     }
 
