@@ -24,9 +24,9 @@ namespace TelreVan.NT8
         /// axis pen.
         /// </summary>
         public override void RenderZeroLine(RenderArgs e) { 
-			Presentation presentation = (Presentation)(object)((VolumeDeltaRenderArgs)(object)e).Presentation;
+			Presentation presentation = ((VolumeDeltaRenderArgs)e).Presentation;
 			float y = Indicator.GetYByPrice(0.0);
-			presentation.RenderTarget.DrawLine(new Vector2(e.Bounds.Left, y), new Vector2((float)presentation.ChartControl.CanvasRight, y), (SharpDX.Direct2D1.Brush)(object)presentation.ChartControl.Properties.AxisPen.BrushDX);
+			presentation.RenderTarget.DrawLine(new Vector2(e.Bounds.Left, y), new Vector2((float)presentation.ChartControl.CanvasRight, y), presentation.ChartControl.Properties.AxisPen.BrushDX);
 		}
 
         /// <summary>
