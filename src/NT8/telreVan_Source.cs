@@ -41,7 +41,7 @@ namespace TelreVan.NT8
 
         if (textFormat != null) textFormat.Dispose();
 
-        this.footprintTextFormats[i] = (FootprintTextFormats) null;
+        this.footprintTextFormats[i] = null;
       }
 
       for (int i = 0; i < this.barStatisticsTextFormats.Length; i++)
@@ -50,7 +50,7 @@ namespace TelreVan.NT8
 
         if (textFormat != null) textFormat.Dispose();
 
-        this.barStatisticsTextFormats[i] = (SharpDX.DirectWrite.TextFormat) null;
+        this.barStatisticsTextFormats[i] = null;
       }
 
       if (this.gridStatisticTextFormat != null)
@@ -178,14 +178,14 @@ namespace TelreVan.NT8
       // on a 0..100 scale.
       if (((mzFootprint) this.Indicator).ShowImbalanceSRZones)
       {
-        ((FootprintRenderArgs) e).AskZoneBrushDx[BaseFootprintRenderArgs.IMBALANCE_ZONE] = Helper.BrushDxByValue(((Presentation) e.Presentation).RenderTarget, ((mzFootprint)this.Indicator).AskImbalanceBrush, 0.0f, 100L, (long)((mzFootprint)this.Indicator).ImbalanceSRZoneOpacity);
-        ((FootprintRenderArgs) e).BidZoneBrushDx[BaseFootprintRenderArgs.IMBALANCE_ZONE] = Helper.BrushDxByValue(((Presentation) e.Presentation).RenderTarget, ((mzFootprint)this.Indicator).BidImbalanceBrush, 0.0f, 100L, (long)((mzFootprint)this.Indicator).ImbalanceSRZoneOpacity);
+        ((FootprintRenderArgs) e).AskZoneBrushDx[BaseFootprintRenderArgs.IMBALANCE_ZONE] = Helper.BrushDxByValue(e.Presentation.RenderTarget, ((mzFootprint)this.Indicator).AskImbalanceBrush, 0.0f, 100L, (long)((mzFootprint)this.Indicator).ImbalanceSRZoneOpacity);
+        ((FootprintRenderArgs) e).BidZoneBrushDx[BaseFootprintRenderArgs.IMBALANCE_ZONE] = Helper.BrushDxByValue(e.Presentation.RenderTarget, ((mzFootprint)this.Indicator).BidImbalanceBrush, 0.0f, 100L, (long)((mzFootprint)this.Indicator).ImbalanceSRZoneOpacity);
       }
 
       if (((mzFootprint) this.Indicator).ShowAbsorptionSRZones)
       {
-        ((FootprintRenderArgs) e).AskZoneBrushDx[BaseFootprintRenderArgs.ABSORPTION_ZONE] = Helper.BrushDxByValue(((Presentation) e.Presentation).RenderTarget, ((mzFootprint)this.Indicator).BidAbsorptionStroke.Brush, 0.0f, 100L, (long)((mzFootprint)this.Indicator).AbsorptionSRZoneOpacity);
-        ((FootprintRenderArgs) e).BidZoneBrushDx[BaseFootprintRenderArgs.ABSORPTION_ZONE] = Helper.BrushDxByValue(((Presentation) e.Presentation).RenderTarget, ((mzFootprint)this.Indicator).AskAbsorptionStroke.Brush, 0.0f, 100L, (long)((mzFootprint)this.Indicator).AbsorptionSRZoneOpacity);
+        ((FootprintRenderArgs) e).AskZoneBrushDx[BaseFootprintRenderArgs.ABSORPTION_ZONE] = Helper.BrushDxByValue(e.Presentation.RenderTarget, ((mzFootprint)this.Indicator).BidAbsorptionStroke.Brush, 0.0f, 100L, (long)((mzFootprint)this.Indicator).AbsorptionSRZoneOpacity);
+        ((FootprintRenderArgs) e).BidZoneBrushDx[BaseFootprintRenderArgs.ABSORPTION_ZONE] = Helper.BrushDxByValue(e.Presentation.RenderTarget, ((mzFootprint)this.Indicator).AskAbsorptionStroke.Brush, 0.0f, 100L, (long)((mzFootprint)this.Indicator).AbsorptionSRZoneOpacity);
       }
 
       // The brushes must stay alive until base.Render has drawn with them, and they are disposed
@@ -268,7 +268,7 @@ namespace TelreVan.NT8
     {      
       // These are the choices offered in the property grid: the powers of ten from 1 up to
       // 1,000,000,000.
-      this.values = new ArrayList((ICollection) new int[10]
+      this.values = new ArrayList(new int[10]
       {
         1,
         10,
@@ -293,7 +293,7 @@ namespace TelreVan.NT8
 		public FootprintDecimalPlacesCollectionConverter()
     {
       // The only offered choices are 0, 1 and 2 decimal places.
-      this.values = new ArrayList((ICollection) new int[3]
+      this.values = new ArrayList(new int[3]
       {
         0,
         1,
@@ -329,20 +329,20 @@ namespace TelreVan.NT8
         Source = source, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
       };
 
-      labelAlarmed.SetBinding(ContentControl.ContentProperty, (BindingBase) binding);
+      labelAlarmed.SetBinding(ContentControl.ContentProperty, binding);
       binding = new Binding("__UseAlert") {Source = source};
-      checkBoxUseAlert.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, (BindingBase) binding);
+      checkBoxUseAlert.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, binding);
       // The combo lists every AlertEvent value, so the bound SelectedItem must be one of them.
-      this.comboBoxEvent.ItemsSource = (IEnumerable) System.Linq.Enumerable.Cast<AlertEvent>((IEnumerable) System.Enum.GetValues(typeof (AlertEvent)));
+      this.comboBoxEvent.ItemsSource = System.Linq.Enumerable.Cast<AlertEvent>(System.Enum.GetValues(typeof (AlertEvent)));
       
       binding = new Binding("__Event") {Source = source};
-      comboBoxEvent.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, (BindingBase) binding);
-      comboBoxDirection.ItemsSource = (IEnumerable) System.Linq.Enumerable.Cast<LevelDirection>((IEnumerable) System.Enum.GetValues(typeof (LevelDirection)));
+      comboBoxEvent.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, binding);
+      comboBoxDirection.ItemsSource = System.Linq.Enumerable.Cast<LevelDirection>(System.Enum.GetValues(typeof (LevelDirection)));
       
       binding = new Binding("__Direction") { Source = source };
-      comboBoxDirection.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, (BindingBase) binding);
+      comboBoxDirection.SetBinding(System.Windows.Controls.Primitives.Selector.SelectedItemProperty, binding);
       binding = new Binding("__Rearm") {Source = source};
-      checkBoxRearm.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, (BindingBase) binding);
+      checkBoxRearm.SetBinding(System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, binding);
       
       // This binding is two-way and updates on every keystroke. If the source setter throws, for
       // example on text that is not a number, the error shows as a validation error and does not
@@ -355,7 +355,7 @@ namespace TelreVan.NT8
         ValidatesOnExceptions = true
       };
 
-      this.textBoxRearmInterval.SetBinding(TextBox.TextProperty, (BindingBase) binding);
+      this.textBoxRearmInterval.SetBinding(TextBox.TextProperty, binding);
       
       binding = new Binding("__SoundFile")
       {
@@ -363,7 +363,7 @@ namespace TelreVan.NT8
         UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
       };
       
-      this.textBoxSoundFile.SetBinding(TextBox.TextProperty, (BindingBase) binding);
+      this.textBoxSoundFile.SetBinding(TextBox.TextProperty, binding);
       this.PreviewKeyDown += new KeyEventHandler(this.LevelSettingsWindow_PreviewKeyDown);
     }
 
@@ -435,7 +435,7 @@ namespace TelreVan.NT8
           LevelDirection direction = zeroBased ? ((value > 0.0) ? LevelDirection.Up : LevelDirection.Down) : ((value >= GetCurrentChartValue(value)) ? LevelDirection.Up : LevelDirection.Down);
           // Up levels take ResistanceLevelStroke and Down levels take LevelStroke. The new level
           // also takes the current UseLevelAlert and LevelAlertEvent.
-          level = (LevelBase) new ContinuousLevel((ILevelsIndicator) this, owner, value, direction == LevelDirection.Up ? this.ResistanceLevelStroke : this.LevelStroke)
+          level = new ContinuousLevel(this, owner, value, direction == LevelDirection.Up ? this.ResistanceLevelStroke : this.LevelStroke)
           {
             UseAlert  = UseLevelAlert,
             Event     = LevelAlertEvent,
@@ -495,7 +495,7 @@ namespace TelreVan.NT8
       }
       set
       {
-        if (object.Equals((object) this.levelStroke, (object) value))
+        if (object.Equals(this.levelStroke, value))
           return;
         this.levelStroke = value;
         OnPropertyChanged("LevelStroke");
@@ -511,7 +511,7 @@ namespace TelreVan.NT8
       }
       set
       {
-        if (object.Equals((object) this.resistanceLevelStroke, (object) value))
+        if (object.Equals(this.resistanceLevelStroke, value))
           return;
         this.resistanceLevelStroke = value;
         OnPropertyChanged("ResistanceLevelStroke");
@@ -562,7 +562,7 @@ namespace TelreVan.NT8
       }
       set
       {
-        if (object.Equals((object) this.levelValueBrush, (object) value))
+        if (object.Equals(this.levelValueBrush, value))
           return;
         this.levelValueBrush = value;
         OnPropertyChanged("LevelValueBrush");
@@ -595,7 +595,7 @@ namespace TelreVan.NT8
       }
       set
       {
-        if (object.Equals((object) this.levelValueFont, (object) value))
+        if (object.Equals(this.levelValueFont, value))
           return;
         this.levelValueFont = value;
         OnPropertyChanged("LevelValueFont");
