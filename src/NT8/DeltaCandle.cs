@@ -56,12 +56,12 @@ namespace TelreVan.NT8
 			// flat line at the zero level instead.
 			if (((SharpDX.RectangleF)Bounds).Height > 0)
 			{
-				SharpDX.Direct2D1.Brush b;
+				SharpDX.Direct2D1.Brush brush;
 				if (Math.Abs(Close) < ((IVolumeDeltaIndicator)Indicator).VolumeDeltaDisplayFilter)
-					b = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
+					brush = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
 				else
-					b = Close > Open ? ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx : ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
-				((Presentation)e.Presentation).RenderTarget.FillRectangle((SharpDX.RectangleF)(Bounds), b);
+					brush = Close > Open ? ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx : ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
+				((Presentation)e.Presentation).RenderTarget.FillRectangle((SharpDX.RectangleF)(Bounds), brush);
 				((Presentation)e.Presentation).RenderTarget.DrawRectangle((SharpDX.RectangleF)(Bounds), ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
 			}
 			else
@@ -73,15 +73,15 @@ namespace TelreVan.NT8
 		
 		public override void RenderCandle(RenderArgs e)
 		{
-			SharpDX.RectangleF o = (SharpDX.RectangleF)(Bounds);
-			SharpDX.Direct2D1.Brush b = null;
+			SharpDX.RectangleF bounds = (SharpDX.RectangleF)(Bounds);
+			SharpDX.Direct2D1.Brush brush = null;
 			
 			if (Math.Abs(Close) < ((IVolumeDeltaIndicator)Indicator).VolumeDeltaDisplayFilter)
-				b = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
+				brush = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
 			else if (Close > Open)
-				b = ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx;
+				brush = ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx;
 			else if (Close < Open)
-				b = ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
+				brush = ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
 
 			var hOff = ((IVolumeDeltaIndicator)Indicator).DeltaMode == DeltaMode.Cumulative ? OpenDelta : 0;
 			// The body always spans from the offset baseline to Close + offset, not from Open to
@@ -92,28 +92,28 @@ namespace TelreVan.NT8
 			// Screen Y grows downward, so ovBottom holds the smaller Y and ovTop the larger; the
 			// body's Height is therefore ovTop - ovBottom and is positive whenever Close differs
 			// from zero.
-			SharpDX.RectangleF b1 = new SharpDX.RectangleF(o.Left, ovBottom, o.Width, ovTop - ovBottom);
+			SharpDX.RectangleF body = new SharpDX.RectangleF(bounds.Left, ovBottom, bounds.Width, ovTop - ovBottom);
 			
 			// Render the Solid rectangle
-			if (b1.Height > 0)
+			if (body.Height > 0)
 			{
 				// When Close equals Open and the value passes the display filter, no brush is
 				// chosen, so the body gets an outline without a fill.
-				if (b != null)
+				if (brush != null)
 				{
-					((Presentation)e.Presentation).RenderTarget.FillRectangle(b1, b);
+					((Presentation)e.Presentation).RenderTarget.FillRectangle(body, brush);
 				}
-				((Presentation)e.Presentation).RenderTarget.DrawRectangle(b1, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
+				((Presentation)e.Presentation).RenderTarget.DrawRectangle(body, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
 			}
 			else
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(b1.Left, b1.Top), new SharpDX.Vector2(b1.Right, b1.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(body.Left, body.Top), new SharpDX.Vector2(body.Right, body.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
 			
 			// Wicks are drawn only where the Hi/Lo bounds reach beyond the body, from the bounds
 			// edge to the body edge at the bar's centre X.
-			if (o.Top < b1.Top)
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)o.Top), new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)b1.Top), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
-			if (o.Bottom > b1.Bottom)
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)o.Bottom), new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)b1.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+			if (bounds.Top < body.Top)
+				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2((float)bounds.Left + bounds.Width / 2, (float)bounds.Top), new SharpDX.Vector2((float)bounds.Left + bounds.Width / 2, (float)body.Top), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+			if (bounds.Bottom > body.Bottom)
+				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2((float)bounds.Left + bounds.Width / 2, (float)bounds.Bottom), new SharpDX.Vector2((float)bounds.Left + bounds.Width / 2, (float)body.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
 		}
 
 		public override string ToPopupString()
