@@ -36,9 +36,9 @@ namespace TelreVan.NT8
 			// In cumulative mode Hi and Lo are shifted by OpenDelta so the candle sits on the
 			// running total rather than on zero.
 			var hOff = ((IVolumeDeltaIndicator)Indicator).DeltaMode == DeltaMode.Cumulative ? OpenDelta : 0;
-			var yH = (float)Indicator.GetYByPrice(Hi + hOff);
-			var yL = (float)Indicator.GetYByPrice(Lo + hOff);
-			Bounds = new SharpDX.RectangleF((float)(x - w / 2), yH, (float)w, (float)(yL - yH));
+			var yH = Indicator.GetYByPrice(Hi + hOff);
+			var yL = Indicator.GetYByPrice(Lo + hOff);
+			Bounds = new SharpDX.RectangleF(x - w / 2, yH, w, yL - yH);
 		}
 		
 		public override void RenderHistogram(RenderArgs e)
@@ -50,7 +50,7 @@ namespace TelreVan.NT8
 			// zero and only the colour shows the sign.
 			var height = Indicator.GetYByPrice(Math.Abs(Close));
 			var zero = Indicator.GetYByPrice(0);
-			Bounds = new SharpDX.RectangleF((float)(x - w / 2), height, (float)w, (float)(zero - height));
+			Bounds = new SharpDX.RectangleF(x - w / 2, height, w, zero - height);
 			
 			// A zero-height rectangle cannot be filled, so a bar whose Close is zero is drawn as a
 			// flat line at the zero level instead.
@@ -61,13 +61,13 @@ namespace TelreVan.NT8
 					brush = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
 				else
 					brush = Close > Open ? ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx : ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
-				((Presentation)e.Presentation).RenderTarget.FillRectangle((SharpDX.RectangleF)(Bounds), brush);
-				((Presentation)e.Presentation).RenderTarget.DrawRectangle((SharpDX.RectangleF)(Bounds), ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
+				e.Presentation.RenderTarget.FillRectangle((SharpDX.RectangleF)(Bounds), brush);
+				e.Presentation.RenderTarget.DrawRectangle((SharpDX.RectangleF)(Bounds), ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
 			}
 			else
 			{
 				SharpDX.RectangleF r = (SharpDX.RectangleF)Bounds;
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(r.Left, r.Top), new SharpDX.Vector2(r.Right, r.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+				e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(r.Left, r.Top), new SharpDX.Vector2(r.Right, r.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
 			}
 		}
 		
@@ -101,19 +101,19 @@ namespace TelreVan.NT8
 				// chosen, so the body gets an outline without a fill.
 				if (brush != null)
 				{
-					((Presentation)e.Presentation).RenderTarget.FillRectangle(body, brush);
+					e.Presentation.RenderTarget.FillRectangle(body, brush);
 				}
-				((Presentation)e.Presentation).RenderTarget.DrawRectangle(body, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
+				e.Presentation.RenderTarget.DrawRectangle(body, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
 			}
 			else
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(body.Left, body.Top), new SharpDX.Vector2(body.Right, body.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+				e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(body.Left, body.Top), new SharpDX.Vector2(body.Right, body.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
 			
 			// Wicks are drawn only where the Hi/Lo bounds reach beyond the body, from the bounds
 			// edge to the body edge at the bar's centre X.
 			if (bounds.Top < body.Top)
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2((float)bounds.Left + bounds.Width / 2, (float)bounds.Top), new SharpDX.Vector2((float)bounds.Left + bounds.Width / 2, (float)body.Top), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+				e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2, bounds.Top), new SharpDX.Vector2(bounds.Left + bounds.Width / 2, body.Top), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
 			if (bounds.Bottom > body.Bottom)
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2((float)bounds.Left + bounds.Width / 2, (float)bounds.Bottom), new SharpDX.Vector2((float)bounds.Left + bounds.Width / 2, (float)body.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+				e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2, bounds.Bottom), new SharpDX.Vector2(bounds.Left + bounds.Width / 2, body.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
 		}
 
 		public override string ToPopupString()
