@@ -120,7 +120,7 @@ namespace TelreVan.NT8
                 // Slot 0 holds the buy/sell volume colours, and slot 1 holds the positive/negative
                 // delta colours. The bid side maps to sell or negative, and the ask side to buy or
                 // positive.
-                ColorRenderArgs bidPrice = vdra.ColorRender[0] = new ColorRenderArgs
+                vdra.ColorRender[0] = new ColorRenderArgs
                 {
                     BidBrush = SellVolumeBrush,
                     AskBrush = BuyVolumeBrush,
@@ -136,7 +136,7 @@ namespace TelreVan.NT8
                     ColorFunctionDx = Helper.GetColorFunctionDx(VolumeColorMode, false)
                 };
 
-                ColorRenderArgs bidCum = vdra.ColorRender[1] = new ColorRenderArgs
+                vdra.ColorRender[1] = new ColorRenderArgs
                 {
                     BidBrush = NegativeDeltaBrush,
                     AskBrush = PositiveDeltaBrush,
