@@ -11,42 +11,42 @@ namespace TelreVan {
         /// All four maps are keyed by bar index, so SortedDictionary keeps them in bar order for
         /// plotting.
         /// </summary>
-        private SortedDictionary<int, double> _cs_component_pocs;
-        private SortedDictionary<int, double> _vahs_sorted_dict_;
-        private SortedDictionary<int, double> _vals_sorted_dict_;
-        private SortedDictionary<int, Int64> _dict_deltas_;
+        private SortedDictionary<int, double> pocs;
+        private SortedDictionary<int, double> vahs;
+        private SortedDictionary<int, double> vals;
+        private SortedDictionary<int, Int64> deltasCumulative;
 
         public SortedDictionary<int, double> POCs 
         {
-            get { return _cs_component_pocs; }
-            protected set { _cs_component_pocs = value; }
+            get { return pocs; }
+            protected set { pocs = value; }
         }
 
         public SortedDictionary<int, double> VAHs
         {
-            get { return _vahs_sorted_dict_; }
-            protected set { _vahs_sorted_dict_ = value; }
+            get { return vahs; }
+            protected set { vahs = value; }
         }
 
         public SortedDictionary<int, double> VALs
         {
-            get { return _vals_sorted_dict_; }
-            protected set { _vals_sorted_dict_ = value; }
+            get { return vals; }
+            protected set { vals = value; }
         }
 
         public SortedDictionary<int, long> DeltasCumulative
         {
-            get { return _dict_deltas_; }
-            protected set { _dict_deltas_ = value; }
+            get { return deltasCumulative; }
+            protected set { deltasCumulative = value; }
         }
 
         public SessionBase(IFootprintIndicator Indicator, IVisual Owner, int barIdx) : 
             base(Indicator, Owner,barIdx,null, false)
         {
-            _cs_component_pocs = new SortedDictionary<int, double>();
-            _vahs_sorted_dict_ = new SortedDictionary<int, double>();
-            _vals_sorted_dict_ = new SortedDictionary<int, double>();
-            _dict_deltas_ = new SortedDictionary<int, Int64>();
+            pocs = new SortedDictionary<int, double>();
+            vahs = new SortedDictionary<int, double>();
+            vals = new SortedDictionary<int, double>();
+            deltasCumulative = new SortedDictionary<int, Int64>();
         }
 
         public override object GetBoundsDx()
