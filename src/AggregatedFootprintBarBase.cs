@@ -76,9 +76,9 @@ namespace TelreVan
             {
                 tradeNumbers = TradesNumbers;
             }
-            int v;
-            tradeNumbers.TryGetValue(price, out v);
-            return v;
+            int tradesNumber;
+            tradeNumbers.TryGetValue(price, out tradesNumber);
+            return tradesNumber;
         }
 
         /// <summary>
@@ -221,9 +221,9 @@ namespace TelreVan
         /// </summary>
         public override double GetClusterLow(double price)
         {
-            double ts = Indicator.RoundToTickSize(Indicator.__TickSize * Indicator.TicksPerLevel);
+            double clusterRange = Indicator.RoundToTickSize(Indicator.__TickSize * Indicator.TicksPerLevel);
 
-            return Indicator.RoundToTickSize(Lo + (int)Math.Round((price - Lo) / Indicator.__TickSize) / Indicator.TicksPerLevel * ts);
+            return Indicator.RoundToTickSize(Lo + (int)Math.Round((price - Lo) / Indicator.__TickSize) / Indicator.TicksPerLevel * clusterRange);
         }
 
         /// <summary>
@@ -232,9 +232,9 @@ namespace TelreVan
         /// </summary>
         public override double GetClusterHigh(double price)
         {
-            double ts = Indicator.RoundToTickSize(Indicator.__TickSize * Indicator.TicksPerLevel);
+            double clusterRange = Indicator.RoundToTickSize(Indicator.__TickSize * Indicator.TicksPerLevel);
 
-            return Math.Min(Indicator.RoundToTickSize(Lo + ((int)Math.Round((price - Lo) / Indicator.__TickSize) / Indicator.TicksPerLevel + 1) * ts - Indicator.__TickSize), Hi);
+            return Math.Min(Indicator.RoundToTickSize(Lo + ((int)Math.Round((price - Lo) / Indicator.__TickSize) / Indicator.TicksPerLevel + 1) * clusterRange - Indicator.__TickSize), Hi);
         }
 
         public override double GetClusterRange()
@@ -266,7 +266,7 @@ namespace TelreVan
 
             if (clusters.Count > 0)
             {
-                long vsum = (long)Math.Round(clusters.Sum(kv => kv.Value) / 100.0 * va);
+                long targetVolume = (long)Math.Round(clusters.Sum(kv => kv.Value) / 100.0 * va);
 
                 POCLevels = clusters.OrderByDescending(x => x.Value).ToList();
 
@@ -276,44 +276,44 @@ namespace TelreVan
                 POCVolume = POCLevels[0].Value;
 
                 var keys = clusters.Keys.ToList();
-                long vcur = POCVolume;
+                long accumulatedVolume = POCVolume;
                 keys.Sort();
-                int ival;
-                int li = ival = keys.IndexOf(POC);
+                int lowerIndex;
+                int upperIndex = lowerIndex = keys.IndexOf(POC);
                 // Levels without volume are stepped over; the loop ends when no level is left on
                 // either side.
-                while (vcur < vsum)
+                while (accumulatedVolume < targetVolume)
                 {
-                    long ivol = 0;
-                    long uvol = ivol;
-                    if (li < keys.Count - 1)
+                    long lowerVolume = 0;
+                    long upperVolume = lowerVolume;
+                    if (upperIndex < keys.Count - 1)
                     {
-                        uvol = clusters[keys[li + 1]];
+                        upperVolume = clusters[keys[upperIndex + 1]];
                     }
                     else
                     {
-                        uvol = 0;
+                        upperVolume = 0;
                     }
-                    if (ival > 0)
+                    if (lowerIndex > 0)
                     {
-                        ivol = clusters[keys[ival - 1]];
+                        lowerVolume = clusters[keys[lowerIndex - 1]];
                     }
                     else
                     {
-                        ivol = 0;
+                        lowerVolume = 0;
                     }
                     // On a tie the lower cluster is taken.
-                    if (uvol > ivol || (ival == 0 && li < keys.Count - 1))
+                    if (upperVolume > lowerVolume || (lowerIndex == 0 && upperIndex < keys.Count - 1))
                     {
-                        li++;
-                        VAH = GetClusterHigh(keys[li]);
-                        vcur += uvol;
+                        upperIndex++;
+                        VAH = GetClusterHigh(keys[upperIndex]);
+                        accumulatedVolume += upperVolume;
                     }
-                    else if (ival > 0)
+                    else if (lowerIndex > 0)
                     {
-                        ival--;
-                        VAL = keys[ival];
-                        vcur += ivol;
+                        lowerIndex--;
+                        VAL = keys[lowerIndex];
+                        accumulatedVolume += lowerVolume;
                     }
                     else
                     {
