@@ -128,16 +128,16 @@ namespace TelreVan
 		/// </summary>
 		public long GetPOCVolume(TradeSide side)
 		{
-			long l;
+			long maxVolume;
 			if(__getRows()[(int)side].Count > 0)
 			{
 				lock(Indicator.Sync)
 				{
-					l = __getRows()[(int)side].Max((KeyValuePair<double, long> x) => { return x.Value; } );
+					maxVolume = __getRows()[(int)side].Max((KeyValuePair<double, long> x) => { return x.Value; } );
 				}
 			} else
 				return 0;
-			return l;
+			return maxVolume;
 		}
 		public int RangeTicks { get { return RowsBidAsk.Count; } }
 		public int RangeLevels { get { return __getRowsBidAsk().Count; } }
