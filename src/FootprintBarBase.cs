@@ -484,24 +484,24 @@ namespace TelreVan
 				// clusterLow1 equals kv.Key and the diagonal pair is skipped.
 				double clusterLow1 = GetClusterLow(Math.Min(Hi, Indicator.RoundToTickSize(kv.Key + GetClusterRange())));
 				long val = 0;
-				long bidVolume = 0;
-				long askVolume = val;
+				long askVolume = 0;
+				long bidVolume = val;
 				// Imbalance compares diagonally: side 1 at this level against side 0 one cluster
 				// higher. A zero on the opposite side counts as an imbalance when this side is
 				// positive.
 				if(Indicator.Compare(clusterLow1, kv.Key) > 0)
 				{
-					__getRows()[1].TryGetValue(kv.Key, out askVolume);
-					__getRows()[0].TryGetValue(clusterLow1, out bidVolume);
+					__getRows()[1].TryGetValue(kv.Key, out bidVolume);
+					__getRows()[0].TryGetValue(clusterLow1, out askVolume);
 					
 					// The ratio must be at least 1 + ImbalancePercentage/100. With a percentage of
 					// 300, 400 against 100 qualifies (ratio 4) and 399 does not. Volumes below
 					// ImbalanceFilter never qualify.
-					if((bidVolume == 0 && askVolume > 0 ||
-					              bidVolume > 0 && ((float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
-					   			  !(askVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter))
+					if((askVolume == 0 && bidVolume > 0 ||
+					              askVolume > 0 && ((float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
+					   			  !(bidVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter))
 					{
-						imbalance[(int)TradeSide.Bid][kv.Key] = askVolume;
+						imbalance[(int)TradeSide.Bid][kv.Key] = bidVolume;
 
 					}
 					// The notification is recomputed even when the condition is false, so that a
@@ -511,36 +511,36 @@ namespace TelreVan
 					{
 						UpdateImbalanceNotification(
 							(
-							(bidVolume == 0 && askVolume > 0 ||
-					              bidVolume > 0 && ((float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
-					   			  !(askVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter)
-							), kv.Key, askVolume, TradeSide.Bid);
-					}
-					if((askVolume == 0 && bidVolume > 0 || 
+							(askVolume == 0 && bidVolume > 0 ||
 					              askVolume > 0 && ((float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
-					   			  !(bidVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter))
+					   			  !(bidVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter)
+							), kv.Key, bidVolume, TradeSide.Bid);
+					}
+					if((bidVolume == 0 && askVolume > 0 || 
+					              bidVolume > 0 && ((float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
+					   			  !(askVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter))
 					{
-						imbalance[(int)TradeSide.Ask][clusterLow1] = bidVolume;
+						imbalance[(int)TradeSide.Ask][clusterLow1] = askVolume;
 					}
 					if(args.Action.HasFlag(RefreshModelAction.Notify) && Indicator.IsRealtime)
 					{
 						UpdateImbalanceNotification(
 							(
-						    (askVolume == 0 && bidVolume > 0 || 
-					              askVolume > 0 && ((float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
-					   			  !(bidVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter)
-							), clusterLow1, bidVolume, TradeSide.Ask);
+						    (bidVolume == 0 && askVolume > 0 || 
+					              bidVolume > 0 && ((float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).ImbalancePercentage / 100f)) &&
+					   			  !(askVolume < ((IFootprintIndicator)Indicator).ImbalanceFilter)
+							), clusterLow1, askVolume, TradeSide.Ask);
 					}
 				}
 				// The volumes are reset so that values from the imbalance pass do not carry into
 				// the absorption check.
 				val = 0;
-				bidVolume = 0;
-				askVolume = val;
+				askVolume = 0;
+				bidVolume = val;
 				if(Indicator.Compare(kv.Key, Hi) < 0)
 				{
-					__getRows()[1].TryGetValue(kv.Key, out askVolume);
-					__getRows()[0].TryGetValue(clusterLow1, out bidVolume);
+					__getRows()[1].TryGetValue(kv.Key, out bidVolume);
+					__getRows()[0].TryGetValue(clusterLow1, out askVolume);
 					
 					// Depth is counted in whole clusters between Close and the level: the quotient
 					// is rounded to 6 places so float error (0.01 / 0.01 as 0.999...) does not drop
@@ -548,34 +548,34 @@ namespace TelreVan
 					// depth of 4. A zero opposing volume gives float infinity or NaN in the
 					// ratio, and NaN never passes the test.
 					if((int)Math.Round(( Close - kv.Key ) / GetClusterRange(), 6) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth &&
-					   (float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f &&
-					   !(askVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter))
+					   (float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f &&
+					   !(bidVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter))
 					{
-						absorption[(int)TradeSide.Bid][kv.Key] = askVolume;
+						absorption[(int)TradeSide.Bid][kv.Key] = bidVolume;
 					}
 					if(args.Action.HasFlag(RefreshModelAction.Notify) && Indicator.IsRealtime)
 					{
 						UpdateAbsorptionNotification(
 							(
 					    	( (int)Math.Round( ( Close - kv.Key ) / GetClusterRange(), 6 ) ) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth )
-					    		&& ( (float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f )
-					    		&& !( askVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter )
-						    , kv.Key, askVolume, TradeSide.Bid);
+					    		&& ( (float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f )
+					    		&& !( bidVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter )
+						    , kv.Key, bidVolume, TradeSide.Bid);
 					}
 					
 					if((int)Math.Round((clusterLow1 - Close) / GetClusterRange(), 6) >= ((IFootprintIndicator)Indicator).AbsorptionDepth &&
-					   (float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f &&
-					   !(bidVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter))
+					   (float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f &&
+					   !(askVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter))
 					{
-						absorption[(int)TradeSide.Ask][clusterLow1] = bidVolume;
+						absorption[(int)TradeSide.Ask][clusterLow1] = askVolume;
 					}
 					if(args.Action.HasFlag(RefreshModelAction.Notify) && Indicator.IsRealtime)
 					{
 						UpdateAbsorptionNotification(
 						    ( ( (int)Math.Round( ( clusterLow1 - Close ) / GetClusterRange(), 6 ) >= ( (IFootprintIndicator)Indicator ).AbsorptionDepth ) )
-					    	    && ( (float)bidVolume / (float)askVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f )
-					      		&& !( bidVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter )
-							, clusterLow1, bidVolume, TradeSide.Ask);
+					    	    && ( (float)askVolume / (float)bidVolume >= 1 + ((IFootprintIndicator)Indicator).AbsorptionPercentage / 100f )
+					      		&& !( askVolume < ((IFootprintIndicator)Indicator).AbsorptionFilter )
+							, clusterLow1, askVolume, TradeSide.Ask);
 					}
 				}
 			}
