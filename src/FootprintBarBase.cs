@@ -483,9 +483,8 @@ namespace TelreVan
 				// The level one cluster above the current key is capped at Hi, so at the top level
 				// clusterLow1 equals kv.Key and the diagonal pair is skipped.
 				double clusterLow1 = GetClusterLow(Math.Min(Hi, Indicator.RoundToTickSize(kv.Key + GetClusterRange())));
-				long val = 0;
 				long askVolume = 0;
-				long bidVolume = val;
+				long bidVolume = 0;
 				// Imbalance compares diagonally: side 1 at this level against side 0 one cluster
 				// higher. A zero on the opposite side counts as an imbalance when this side is
 				// positive.
@@ -534,9 +533,8 @@ namespace TelreVan
 				}
 				// The volumes are reset so that values from the imbalance pass do not carry into
 				// the absorption check.
-				val = 0;
 				askVolume = 0;
-				bidVolume = val;
+				bidVolume = 0;
 				if(Indicator.Compare(kv.Key, Hi) < 0)
 				{
 					__getRows()[1].TryGetValue(kv.Key, out bidVolume);
