@@ -94,15 +94,15 @@ namespace TelreVan
                     // alert, so a zone that persists across refreshes alerts once.
                     foreach (ISRZone zone in current)
                     {
-                        bool bAlert = false;
+                        bool overlapsOldZone = false;
                         foreach (ISRZone oldzone in srzones)
                         {
                             if (oldzone.Intersects(zone))
                             {
-                                bAlert = true;
+                                overlapsOldZone = true;
                             }
                         }
-                        if (!bAlert)
+                        if (!overlapsOldZone)
                         {
                             ((SRZoneBase)zone).Alert(Type);
                         }
