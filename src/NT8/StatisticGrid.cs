@@ -153,7 +153,7 @@ namespace TelreVan.NT8
             float top = rect.Top;
             float bottom = top + ((mzFootprint)Indicator).StatisticGridCellHeight;
 
-            SharpDX.Direct2D1.Brush strokeDx = footprintRenderArgs.Presentation.ChartControl.Properties.ChartBackground.ToDxBrush(footprintRenderArgs.Presentation.RenderTarget);
+            SharpDX.Direct2D1.Brush backgroundDx = footprintRenderArgs.Presentation.ChartControl.Properties.ChartBackground.ToDxBrush(footprintRenderArgs.Presentation.RenderTarget);
 
             for (int i = 0; i < ((mzFootprint)Indicator).StatisticGridShowArr.Length; i++)
             {
@@ -163,7 +163,7 @@ namespace TelreVan.NT8
                     // over the grid cells beneath it with the chart background.
                     RectangleF legendBounds = new RectangleF(0, top, LEGEND_WIDTH, bottom - top);
 
-                    footprintRenderArgs.Presentation.RenderTarget.FillRectangle(legendBounds, strokeDx);
+                    footprintRenderArgs.Presentation.RenderTarget.FillRectangle(legendBounds, backgroundDx);
 
                     using (TextLayout ly = new TextLayout(Globals.DirectWriteFactory, ((mzFootprint)Indicator).StatisticGridLegendArr[i],
                         footprintRenderArgs.GridStatisticLegengTextFormat, MAX_TEXT_WIDTH, bottom - top))
@@ -193,7 +193,7 @@ namespace TelreVan.NT8
 
             // The brush is created on each call from the chart background and has to be released
             // here.
-            strokeDx?.Dispose();
+            backgroundDx?.Dispose();
         }
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace TelreVan.NT8
 
                         string text = "";
 
-                        SharpDX.Direct2D1.Brush strokeDx = null;
+                        SharpDX.Direct2D1.Brush cellBrushDx = null;
 
                         // The row index selects which bar figure is shown; indexes that match none
                         // of these branches leave the text empty and the cell unfilled.
@@ -232,7 +232,7 @@ namespace TelreVan.NT8
 
                             long maxValue = ((FootprintBars)Owner).StatMaxTradesNumber;
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].ClusterBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -245,7 +245,7 @@ namespace TelreVan.NT8
 
                             long maxValue = ((FootprintBars)Owner).StatMaxBarVolume;
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].ClusterBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -260,7 +260,7 @@ namespace TelreVan.NT8
                             // the sell side maximum.
                             long maxValue = ((FootprintBars)Owner).StatMaxSideVolume[0];
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].AskBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -273,7 +273,7 @@ namespace TelreVan.NT8
 
                             long maxValue = ((FootprintBars)Owner).StatMaxSideVolume[1];
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].BidBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -288,7 +288,7 @@ namespace TelreVan.NT8
 
                             // Signed figures take the bid brush when negative and the ask brush
                             // otherwise, and are shaded by their absolute size.
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 delta < 0 ? ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].BidBrush : ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].AskBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -303,7 +303,7 @@ namespace TelreVan.NT8
                             // numbers, so shading keeps two decimal places; 12.34 becomes 1234.
                             long maxValue = (long)(((FootprintBars)Owner).StatMaxAbsDeltaPercentage * 100);
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 deltaPercentage < 0 ? ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].BidBrush : ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].AskBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -318,7 +318,7 @@ namespace TelreVan.NT8
                             // maximum.
                             long maxValue = ((FootprintBars)Owner).StatMaxAbsDelta;
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].ClusterBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -331,7 +331,7 @@ namespace TelreVan.NT8
 
                             long maxValue = ((FootprintBars)Owner).StatMaxAbsDelta;
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 deltaCumulative < 0 ? ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].BidBrush : ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].AskBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -344,7 +344,7 @@ namespace TelreVan.NT8
 
                             long maxValue = ((FootprintBars)Owner).StatMaxAbsDelta;
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 minDelta < 0 ? ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].BidBrush : ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].AskBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -357,7 +357,7 @@ namespace TelreVan.NT8
 
                             long maxValue = ((FootprintBars)Owner).StatMaxAbsDelta;
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 maxDelta < 0 ? ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].BidBrush : ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].AskBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -370,7 +370,7 @@ namespace TelreVan.NT8
 
                             long maxValue = ((FootprintBars)Owner).StatMaxAbsDelta;
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 deltaChange < 0 ? ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].BidBrush : ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].AskBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -383,7 +383,7 @@ namespace TelreVan.NT8
 
                             long maxValue = ((FootprintBars)Owner).StatMaxAbsDelta;
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 cotLow < 0 ? ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].BidBrush : ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].AskBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
@@ -396,19 +396,19 @@ namespace TelreVan.NT8
 
                             long maxValue = ((FootprintBars)Owner).StatMaxAbsDelta;
 
-                            strokeDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
+                            cellBrushDx = Helper.BrushDxByValue(footprintRenderArgs.Presentation.RenderTarget,
                                 cotHigh < 0 ? ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].BidBrush : ((IFootprintIndicator)Indicator).FootprintPresentation[FootprintBaseMVC.LEFT_FOOTPRINT].AskBrush,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MinAlpha,
                                 footprintRenderArgs.ColorRender[FootprintBaseMVC.LEFT_FOOTPRINT].MaxAlpha,
                                 maxValue, Math.Abs(cotHigh));
                         }
 
-                        if (strokeDx != null)
+                        if (cellBrushDx != null)
                         {
-                            footprintRenderArgs.Presentation.RenderTarget.FillRectangle(rect, strokeDx);
+                            footprintRenderArgs.Presentation.RenderTarget.FillRectangle(rect, cellBrushDx);
                             // Each cell creates its own brush, so it is released right after the
                             // fill.
-                            strokeDx.Dispose();
+                            cellBrushDx.Dispose();
                         }
 
                         if (footprintRenderArgs.RenderGridStatisticValues)
