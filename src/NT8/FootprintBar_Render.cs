@@ -119,23 +119,23 @@ namespace TelreVan.NT8
 
             if (args.Flags.HasFlag(FootprintRenderFlags.SRZones) && HasTail())
             {
-                IFootprintBar session = this;
-                Boolean isCurrentSession = Owner.IsCurrentSession(this, out session);
+                IFootprintBar endOfSessionBar = this;
+                Boolean isCurrentSession = Owner.IsCurrentSession(this, out endOfSessionBar);
 
                 // The zone end is reset to the right edge of the canvas before each zone type, so
                 // the limit set by one type does not carry into the other.
                 args.SRZoneMaximalEnd = e.Presentation.ChartControl.CanvasRight;
 
-                if (Indicator.ShowImbalanceSRZones && session != null)
+                if (Indicator.ShowImbalanceSRZones && endOfSessionBar != null)
                 {
                     // When zones break on a session, they end at the right edge of the next
                     // session's bar if that bar is visible. If it lies before the visible range,
                     // the zone is not drawn.
                     if (!isCurrentSession && Indicator.ImbalanceSRZonesBreakOnSession)
                     {
-                       if (session.BarIdx >= e.FromIndex && session.BarIdx <= e.ToIndex)
-                            args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)session).Bounds).Right);
-                        else if (session.BarIdx < e.FromIndex)
+                       if (endOfSessionBar.BarIdx >= e.FromIndex && endOfSessionBar.BarIdx <= e.ToIndex)
+                            args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)endOfSessionBar).Bounds).Right);
+                        else if (endOfSessionBar.BarIdx < e.FromIndex)
                             args.SRZoneMaximalEnd = 0;
                     }
 
@@ -148,14 +148,14 @@ namespace TelreVan.NT8
 
                 args.SRZoneMaximalEnd = e.Presentation.ChartControl.CanvasRight;
 
-                if (Indicator.ShowAbsorptionSRZones && session != null)
+                if (Indicator.ShowAbsorptionSRZones && endOfSessionBar != null)
                 {
                     // As for imbalance zones: a session bar before the range hides the zones.
                     if (!isCurrentSession && Indicator.AbsorptionSRZonesBreakOnSession)
                     {
-                        if (session.BarIdx >= e.FromIndex && session.BarIdx <= e.ToIndex)
-                            args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)session).Bounds).Right);
-                        else if (session.BarIdx < e.FromIndex)
+                        if (endOfSessionBar.BarIdx >= e.FromIndex && endOfSessionBar.BarIdx <= e.ToIndex)
+                            args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)endOfSessionBar).Bounds).Right);
+                        else if (endOfSessionBar.BarIdx < e.FromIndex)
                             args.SRZoneMaximalEnd = 0;
                     }
 
