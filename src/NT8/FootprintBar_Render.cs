@@ -637,10 +637,10 @@ namespace TelreVan.NT8
                 // background.
                 if ((int)backRect.Height > 0.0)
                 {
-                    ((ColorRenderArgs)args.ColorRender[footprint]).NABrush = Owner.GetClusterBackBrush(footprint, volBid, volAsk, number);
-                    if (((ColorRenderArgs)args.ColorRender[footprint]).NABrush != null)
+                    args.ColorRender[footprint].NABrush = Owner.GetClusterBackBrush(footprint, volBid, volAsk, number);
+                    if (args.ColorRender[footprint].NABrush != null)
                     {
-                        Brush brushBack = ((ColorRenderArgs)args.ColorRender[footprint]).ColorFunctionDx(args, footprint, Owner.GetClusterTradeSide(presentation, volAsk - volBid), Owner.GetClusterGradientValue(presentation, volBid, volAsk, number));
+                        Brush brushBack = args.ColorRender[footprint].ColorFunctionDx(args, footprint, Owner.GetClusterTradeSide(presentation, volAsk - volBid), Owner.GetClusterGradientValue(presentation, volBid, volAsk, number));
 
                         if (brushBack != null)
                         {
@@ -809,10 +809,10 @@ namespace TelreVan.NT8
                 RectangleF backRect = new RectangleF(footprint == FootprintBaseMVC.LEFT_FOOTPRINT ? ((RectangleF)SideBounds[footprint]).Right - width : rect.Left, yHi, width, yLo - yHi);
                 if ((int)backRect.Height > 0 && (int)backRect.Width > 0)
                 {
-                    ((ColorRenderArgs)args.ColorRender[footprint]).NABrush = Owner.GetClusterBackBrush(footprint, volBid, volAsk, number);
-                    if (((ColorRenderArgs)args.ColorRender[footprint]).NABrush != null)
+                    args.ColorRender[footprint].NABrush = Owner.GetClusterBackBrush(footprint, volBid, volAsk, number);
+                    if (args.ColorRender[footprint].NABrush != null)
                     {
-                        Brush brushBack = ((ColorRenderArgs)args.ColorRender[footprint]).ColorFunctionDx(args, footprint, Owner.GetClusterTradeSide(presentation, volAsk - volBid), Owner.GetClusterGradientValue(presentation, volBid, volAsk, number));
+                        Brush brushBack = args.ColorRender[footprint].ColorFunctionDx(args, footprint, Owner.GetClusterTradeSide(presentation, volAsk - volBid), Owner.GetClusterGradientValue(presentation, volBid, volAsk, number));
                         if (brushBack != null)
                         {
                             args.Presentation.RenderTarget.FillRectangle(backRect, brushBack);
@@ -911,7 +911,7 @@ namespace TelreVan.NT8
             // not fit.
             if (Indicator.AutoscaleValues)
                 return tl;
-            else if (availableHeight * CLUSTER_V_SCALE > (float)tl.Metrics.Height && xPos - tl.Metrics.Width >= rect.Left)
+            else if (availableHeight * CLUSTER_V_SCALE > tl.Metrics.Height && xPos - tl.Metrics.Width >= rect.Left)
                 return tl;
 
             tl.Dispose();
@@ -920,7 +920,7 @@ namespace TelreVan.NT8
             // without going past the left edge.
             tl = new TextLayout(Globals.DirectWriteFactory, SHORT_VALUE, txtFormat, STAT_H_PLACEHOLDER, availableHeight);
 
-            if (availableHeight * CLUSTER_V_SCALE > (float)tl.Metrics.Height && xPos - tl.Metrics.Width >= rect.Left)
+            if (availableHeight * CLUSTER_V_SCALE > tl.Metrics.Height && xPos - tl.Metrics.Width >= rect.Left)
                 return tl;
 
             tl.Dispose();
@@ -934,7 +934,7 @@ namespace TelreVan.NT8
 
             if (Indicator.AutoscaleValues)
                 return tl;
-            else if (availableHeight * CLUSTER_V_SCALE > (float)tl.Metrics.Height && xPos + tl.Metrics.Width <= rect.Right)
+            else if (availableHeight * CLUSTER_V_SCALE > tl.Metrics.Height && xPos + tl.Metrics.Width <= rect.Right)
                 return tl;
 
             tl.Dispose();
@@ -943,7 +943,7 @@ namespace TelreVan.NT8
             // past the right edge.
             tl = new TextLayout(Globals.DirectWriteFactory, SHORT_VALUE, txtFormat, STAT_H_PLACEHOLDER, availableHeight);
 
-            if (availableHeight * CLUSTER_V_SCALE > (float)tl.Metrics.Height && xPos + tl.Metrics.Width <= rect.Right)
+            if (availableHeight * CLUSTER_V_SCALE > tl.Metrics.Height && xPos + tl.Metrics.Width <= rect.Right)
                 return tl;
 
             tl.Dispose();

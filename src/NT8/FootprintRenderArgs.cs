@@ -149,7 +149,7 @@ namespace TelreVan.NT8
 			SharpDX.RectangleF rect = new SharpDX.RectangleF( x, top, ( (FootprintRenderArgs)args ).SRZoneMaximalEnd - x, bottom - top );
 			SharpDX.RectangleF panelRect = Helper.FromSystemDrawingRetcangleF( args.ChartPanelBounds );
 			if ( rect.Intersects( panelRect ) )
-				((Presentation)args.Presentation).RenderTarget.FillRectangle( rect, ( ( Side == TradeSide.Ask ) ? ( (FootprintRenderArgs)args ).AskZoneBrushDx[( (FootprintRenderArgs)args ).ZoneBrushIdx] : ( (FootprintRenderArgs)args ).BidZoneBrushDx[( (FootprintRenderArgs)args ).ZoneBrushIdx] ) );
+				args.Presentation.RenderTarget.FillRectangle( rect, ( ( Side == TradeSide.Ask ) ? ( (FootprintRenderArgs)args ).AskZoneBrushDx[( (FootprintRenderArgs)args ).ZoneBrushIdx] : ( (FootprintRenderArgs)args ).BidZoneBrushDx[( (FootprintRenderArgs)args ).ZoneBrushIdx] ) );
 		}
 
 		/// <summary>

@@ -770,13 +770,13 @@ namespace TelreVan.NT8
             // 'less' colour. The thresholds are not checked to be ascending; if they are out of
             // order, the first test that passes decides the brush.
             if (value >= FootprintPresentation[shift].CustomValueFilter[FootprintBaseMVC.CUSTOM_FILTER3])
-                return ((ColorRenderArgs)args.ColorRender[shift]).CustomBrushDx[FootprintBaseMVC.CUSTOM_COLOR3];
+                return args.ColorRender[shift].CustomBrushDx[FootprintBaseMVC.CUSTOM_COLOR3];
             else if (value >= FootprintPresentation[shift].CustomValueFilter[FootprintBaseMVC.CUSTOM_FILTER2])
-                return ((ColorRenderArgs)args.ColorRender[shift]).CustomBrushDx[FootprintBaseMVC.CUSTOM_COLOR2];
+                return args.ColorRender[shift].CustomBrushDx[FootprintBaseMVC.CUSTOM_COLOR2];
             else if (value >= FootprintPresentation[shift].CustomValueFilter[FootprintBaseMVC.CUSTOM_FILTER1])
-                return ((ColorRenderArgs)args.ColorRender[shift]).CustomBrushDx[FootprintBaseMVC.CUSTOM_COLOR1];
+                return args.ColorRender[shift].CustomBrushDx[FootprintBaseMVC.CUSTOM_COLOR1];
             else if (value < FootprintPresentation[shift].CustomValueFilter[FootprintBaseMVC.CUSTOM_LESS_FILTER])
-                return ((ColorRenderArgs)args.ColorRender[shift]).CustomBrushDx[FootprintBaseMVC.CUSTOM_LESS_COLOR];
+                return args.ColorRender[shift].CustomBrushDx[FootprintBaseMVC.CUSTOM_LESS_COLOR];
             // A value at or above the 'less' filter but below filter #1 (for example 500 with the
             // defaults) gets no custom brush, and the caller receives null.
             return null;
