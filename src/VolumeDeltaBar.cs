@@ -91,9 +91,7 @@ namespace TelreVan
         {
             // With session cumulation on, the first bar of a session restarts from 0 rather than
             // carrying openDelta over.
-            int d = this.Indicator.CumulateSession && this.isFirstBarOfSession ? 0 : openDelta;
-
-            this.deltaCandle.OpenDelta = d;
+            this.deltaCandle.OpenDelta = this.Indicator.CumulateSession && this.isFirstBarOfSession ? 0 : openDelta;
         }
 
         /// <summary>
