@@ -31,10 +31,10 @@ namespace TelreVan {
             get {
                 // -1 means no bar exists yet; otherwise the highest stored index is returned, not
                 // the most recently added one.
-                if (Enumerable.Count<KeyValuePair<int, IVolumeDeltaBar>>((IEnumerable<KeyValuePair<int, IVolumeDeltaBar>>)this.Bars) <= 0) {
+                if (Enumerable.Count<KeyValuePair<int, IVolumeDeltaBar>>(this.Bars) <= 0) {
                     return -1;
                 }
-                return Enumerable.Max((IEnumerable<int>)this.Bars.Keys);
+                return Enumerable.Max(this.Bars.Keys);
             }
         }
 
@@ -213,42 +213,42 @@ namespace TelreVan {
         }
 
         private void CalculateMaxValues(RenderArgs args) {
-            Dictionary<int, IVolumeDeltaBar> dictionary = null;
+            Dictionary<int, IVolumeDeltaBar> scannedBars = null;
             // All scans every bar; in Delta mode every bar is scanned too, and only Chart (visible bars) in
             // Volume mode limits the scan to the adjusted visible range. Any other case leaves the
-            // dictionary null and all maxima 0.
+            // scannedBars null and all maxima 0.
             if (((IVolumeDeltaIndicator)this.Indicator).BarMaxValue != BarMaxValue.All) {
                 if (((IVolumeDeltaIndicator)this.Indicator).VolumeDeltaMode == VolumeDeltaMode.Delta) {
-                    dictionary = this.Bars;
+                    scannedBars = this.Bars;
                 }
                 else if (((IVolumeDeltaIndicator)this.Indicator).BarMaxValue == BarMaxValue.Chart) {
-                    dictionary = Enumerable.ToDictionary<KeyValuePair<int,IVolumeDeltaBar>,int,IVolumeDeltaBar>(Enumerable.Where<KeyValuePair<int, IVolumeDeltaBar>>(this.Bars, (Func<KeyValuePair<int, IVolumeDeltaBar>, bool>)(x => {
+                    scannedBars = Enumerable.ToDictionary<KeyValuePair<int,IVolumeDeltaBar>,int,IVolumeDeltaBar>(Enumerable.Where<KeyValuePair<int, IVolumeDeltaBar>>(this.Bars, x => {
                         if (x.Key >= args.FromIndexAdjusted)
                             return x.Key <= args.ToIndexAdjusted;
                         return false;
-                    })), (Func<KeyValuePair<int, IVolumeDeltaBar>, int>)(x => x.Key), (Func<KeyValuePair<int, IVolumeDeltaBar>, IVolumeDeltaBar>)(x => x.Value));
+                    }), x => x.Key, x => x.Value);
                 }
             }
             else {
-                dictionary = this.Bars;
+                scannedBars = this.Bars;
             }
             // Reset before the early return so an empty or null set yields zeros instead of stale
             // maxima.
             this.MaxAbsDelta = 0;
             this.MaxBidAskVolume = 0;
             this.MaxVolume = 0;
-            if (dictionary == null || dictionary.Count <= 0)
+            if (scannedBars == null || scannedBars.Count <= 0)
                 return;
-            List<IVolumeDeltaBar> list = Enumerable.ToList<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)dictionary.Values);
+            List<IVolumeDeltaBar> list = Enumerable.ToList<IVolumeDeltaBar>(scannedBars.Values);
             // Sorting ascending and taking the last item gives the largest value; each maximum
             // here sorts the list once.
-            this.MaxVolume = Enumerable.Last<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)Enumerable.OrderBy<IVolumeDeltaBar,int>((IEnumerable<IVolumeDeltaBar>)list, (Func<IVolumeDeltaBar, int>)(x => x.Volume))).Volume;
+            this.MaxVolume = Enumerable.Last<IVolumeDeltaBar>(Enumerable.OrderBy<IVolumeDeltaBar,int>(list, x => x.Volume)).Volume;
             // Ask and bid maxima are taken separately and the larger one kept, e.g. ask 300 and
             // bid 420 give 420.
-            this.MaxBidAskVolume = Math.Max(Enumerable.Last<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)Enumerable.OrderBy<IVolumeDeltaBar,int>((IEnumerable<IVolumeDeltaBar>)list, (Func<IVolumeDeltaBar, int>)(x => x.VolumeBySide(TradeSide.Ask)))).VolumeBySide(TradeSide.Ask), Enumerable.Last<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)Enumerable.OrderBy<IVolumeDeltaBar,int>((IEnumerable<IVolumeDeltaBar>)list, (Func<IVolumeDeltaBar, int>)(x => x.VolumeBySide(TradeSide.Bid)))).VolumeBySide(TradeSide.Bid));
+            this.MaxBidAskVolume = Math.Max(Enumerable.Last<IVolumeDeltaBar>(Enumerable.OrderBy<IVolumeDeltaBar,int>(list, x => x.VolumeBySide(TradeSide.Ask))).VolumeBySide(TradeSide.Ask), Enumerable.Last<IVolumeDeltaBar>(Enumerable.OrderBy<IVolumeDeltaBar,int>(list, x => x.VolumeBySide(TradeSide.Bid))).VolumeBySide(TradeSide.Bid));
             // Sorted by absolute delta, then made positive, so a bar with delta -500 beats one
             // with +400 and gives 500.
-            this.MaxAbsDelta = Math.Abs(Enumerable.Last<IVolumeDeltaBar>((IEnumerable<IVolumeDeltaBar>)Enumerable.OrderBy<IVolumeDeltaBar,int>((IEnumerable<IVolumeDeltaBar>)list, (Func<IVolumeDeltaBar, int>)(x => Math.Abs(x.Delta)))).Delta);
+            this.MaxAbsDelta = Math.Abs(Enumerable.Last<IVolumeDeltaBar>(Enumerable.OrderBy<IVolumeDeltaBar,int>(list, x => Math.Abs(x.Delta))).Delta);
         }
 
         /// <summary>
@@ -257,8 +257,8 @@ namespace TelreVan {
         /// double.MaxValue for min.
         /// </summary>
         public void OnCalculateMinMax(int fromIndex, int toIndex) {
-            double num1 = double.MinValue;
-            double num2 = double.MaxValue;
+            double max = double.MinValue;
+            double min = double.MaxValue;
             for (int index = fromIndex; index <= toIndex; ++index) {
                 IVolumeDeltaBar volumeDeltaBar;
                 if (this.Bars.TryGetValue(index, out volumeDeltaBar)) {
@@ -268,54 +268,50 @@ namespace TelreVan {
                         if (((IVolumeDeltaIndicator)this.Indicator).VolumeAlign != VolumeAlign.Total && ((IVolumeDeltaIndicator)this.Indicator).VolumeAlign != VolumeAlign.Stacked) {
                             if (((IVolumeDeltaIndicator)this.Indicator).VolumeAlign == VolumeAlign.Opposite) {
                                 if (((IVolumeDeltaIndicator)this.Indicator).VolumeMode == VolumeMode.Both || ((IVolumeDeltaIndicator)this.Indicator).VolumeMode == VolumeMode.Volume) {
-                                    num1 = Math.Max(num1, (double)volumeDeltaBar.VolumeBySide(TradeSide.Ask));
+                                    max = Math.Max(max, (double)volumeDeltaBar.VolumeBySide(TradeSide.Ask));
                                     // Bid volume is made negative so Opposite alignment draws ask
                                     // above zero and bid below it.
-                                    num2 = Math.Min(num2, (double)-volumeDeltaBar.VolumeBySide(TradeSide.Bid));
+                                    min = Math.Min(min, (double)-volumeDeltaBar.VolumeBySide(TradeSide.Bid));
                                 }
                                 else if (((IVolumeDeltaIndicator)this.Indicator).VolumeMode == VolumeMode.Icebergs) {
-                                    num1 = Math.Max(num1, (double)volumeDeltaBar.IcebergVolumeBySide(TradeSide.Ask));
-                                    num2 = Math.Min(num2, (double)-volumeDeltaBar.IcebergVolumeBySide(TradeSide.Bid));
+                                    max = Math.Max(max, (double)volumeDeltaBar.IcebergVolumeBySide(TradeSide.Ask));
+                                    min = Math.Min(min, (double)-volumeDeltaBar.IcebergVolumeBySide(TradeSide.Bid));
                                 }
                             }
                         }
                         else {
-                            double y = num1;
-                            int volume = volumeDeltaBar.Volume;
-                            num1 = Math.Max(y, (double)volume);
+                            max = Math.Max(max, (double)volumeDeltaBar.Volume);
                             // The floor is pinned to 0 because these modes draw only positive
                             // heights.
-                            num2 = 0.0;
+                            min = 0.0;
                         }
                     }
                     else if (((IVolumeDeltaIndicator)this.Indicator).VolumeDeltaMode == VolumeDeltaMode.Delta) {
                         if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode == DeltaMode.Histogram) {
-                            double y = num1;
                             // Histogram mode draws delta as a size, so the top is the larger magnitude
                             // of DeltaHi and DeltaLo, e.g. Hi 120 and Lo -300 give 300.
-                            int num3 = Math.Abs(volumeDeltaBar.DeltaHi);
-                            int num4 = Math.Abs(volumeDeltaBar.DeltaLo);
-                            if (num3 < num4)
-                                num3 = num4;
-                            int num5 = num3;
-                            num1 = Math.Max(y, (double)num5);
-                            num2 = 0.0;
+                            int absDelta = Math.Abs(volumeDeltaBar.DeltaHi);
+                            int absDeltaLo = Math.Abs(volumeDeltaBar.DeltaLo);
+                            if (absDelta < absDeltaLo)
+                                absDelta = absDeltaLo;
+                            max = Math.Max(max, (double)absDelta);
+                            min = 0.0;
                         }
                         else if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode == DeltaMode.Candles) {
-                            num1 = Math.Max(num1, (double)volumeDeltaBar.DeltaHi);
-                            num2 = Math.Min(num2, (double)volumeDeltaBar.DeltaLo);
+                            max = Math.Max(max, (double)volumeDeltaBar.DeltaHi);
+                            min = Math.Min(min, (double)volumeDeltaBar.DeltaLo);
                         }
                         else if (((IVolumeDeltaIndicator)this.Indicator).DeltaMode == DeltaMode.Cumulative) {
                             // Cumulative mode shifts the bar's high and low by its opening running
                             // delta, e.g. OpenDelta 1000 and DeltaLo -200 give a low of 800.
-                            num1 = Math.Max(num1, (double)(volumeDeltaBar.OpenDelta + volumeDeltaBar.DeltaHi));
-                            num2 = Math.Min(num2, (double)(volumeDeltaBar.OpenDelta + volumeDeltaBar.DeltaLo));
+                            max = Math.Max(max, (double)(volumeDeltaBar.OpenDelta + volumeDeltaBar.DeltaHi));
+                            min = Math.Min(min, (double)(volumeDeltaBar.OpenDelta + volumeDeltaBar.DeltaLo));
                         }
                     }
                 }
             }
-            this.Indicator.__MinValue = num2;
-            this.Indicator.__MaxValue = num1;
+            this.Indicator.__MinValue = min;
+            this.Indicator.__MaxValue = max;
         }
     }
 }

@@ -36,9 +36,9 @@ namespace TelreVan.NT8
 			// In cumulative mode Hi and Lo are shifted by OpenDelta so the candle sits on the
 			// running total rather than on zero.
 			var hOff = ((IVolumeDeltaIndicator)Indicator).DeltaMode == DeltaMode.Cumulative ? OpenDelta : 0;
-			var yH = (float)Indicator.GetYByPrice(Hi + hOff);
-			var yL = (float)Indicator.GetYByPrice(Lo + hOff);
-			Bounds = new SharpDX.RectangleF((float)(x - w / 2), yH, (float)w, (float)(yL - yH));
+			var yH = Indicator.GetYByPrice(Hi + hOff);
+			var yL = Indicator.GetYByPrice(Lo + hOff);
+			Bounds = new SharpDX.RectangleF(x - w / 2, yH, w, yL - yH);
 		}
 		
 		public override void RenderHistogram(RenderArgs e)
@@ -50,38 +50,38 @@ namespace TelreVan.NT8
 			// zero and only the colour shows the sign.
 			var height = Indicator.GetYByPrice(Math.Abs(Close));
 			var zero = Indicator.GetYByPrice(0);
-			Bounds = new SharpDX.RectangleF((float)(x - w / 2), height, (float)w, (float)(zero - height));
+			Bounds = new SharpDX.RectangleF(x - w / 2, height, w, zero - height);
 			
 			// A zero-height rectangle cannot be filled, so a bar whose Close is zero is drawn as a
 			// flat line at the zero level instead.
 			if (((SharpDX.RectangleF)Bounds).Height > 0)
 			{
-				SharpDX.Direct2D1.Brush b;
+				SharpDX.Direct2D1.Brush brush;
 				if (Math.Abs(Close) < ((IVolumeDeltaIndicator)Indicator).VolumeDeltaDisplayFilter)
-					b = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
+					brush = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
 				else
-					b = Close > Open ? ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx : ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
-				((Presentation)e.Presentation).RenderTarget.FillRectangle((SharpDX.RectangleF)(Bounds), b);
-				((Presentation)e.Presentation).RenderTarget.DrawRectangle((SharpDX.RectangleF)(Bounds), ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
+					brush = Close > Open ? ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx : ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
+				e.Presentation.RenderTarget.FillRectangle((SharpDX.RectangleF)(Bounds), brush);
+				e.Presentation.RenderTarget.DrawRectangle((SharpDX.RectangleF)(Bounds), ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
 			}
 			else
 			{
 				SharpDX.RectangleF r = (SharpDX.RectangleF)Bounds;
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(r.Left, r.Top), new SharpDX.Vector2(r.Right, r.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+				e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(r.Left, r.Top), new SharpDX.Vector2(r.Right, r.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
 			}
 		}
 		
 		public override void RenderCandle(RenderArgs e)
 		{
-			SharpDX.RectangleF o = (SharpDX.RectangleF)(Bounds);
-			SharpDX.Direct2D1.Brush b = null;
+			SharpDX.RectangleF bounds = (SharpDX.RectangleF)(Bounds);
+			SharpDX.Direct2D1.Brush brush = null;
 			
 			if (Math.Abs(Close) < ((IVolumeDeltaIndicator)Indicator).VolumeDeltaDisplayFilter)
-				b = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
+				brush = ((mzVolumeDelta)Indicator).BelowFilterVolumeDeltaBrushDx;
 			else if (Close > Open)
-				b = ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx;
+				brush = ((mzVolumeDelta)Indicator).PositiveDeltaBrushDx;
 			else if (Close < Open)
-				b = ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
+				brush = ((mzVolumeDelta)Indicator).NegativeDeltaBrushDx;
 
 			var hOff = ((IVolumeDeltaIndicator)Indicator).DeltaMode == DeltaMode.Cumulative ? OpenDelta : 0;
 			// The body always spans from the offset baseline to Close + offset, not from Open to
@@ -92,28 +92,28 @@ namespace TelreVan.NT8
 			// Screen Y grows downward, so ovBottom holds the smaller Y and ovTop the larger; the
 			// body's Height is therefore ovTop - ovBottom and is positive whenever Close differs
 			// from zero.
-			SharpDX.RectangleF b1 = new SharpDX.RectangleF(o.Left, ovBottom, o.Width, ovTop - ovBottom);
+			SharpDX.RectangleF body = new SharpDX.RectangleF(bounds.Left, ovBottom, bounds.Width, ovTop - ovBottom);
 			
 			// Render the Solid rectangle
-			if (b1.Height > 0)
+			if (body.Height > 0)
 			{
 				// When Close equals Open and the value passes the display filter, no brush is
 				// chosen, so the body gets an outline without a fill.
-				if (b != null)
+				if (brush != null)
 				{
-					((Presentation)e.Presentation).RenderTarget.FillRectangle(b1, b);
+					e.Presentation.RenderTarget.FillRectangle(body, brush);
 				}
-				((Presentation)e.Presentation).RenderTarget.DrawRectangle(b1, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
+				e.Presentation.RenderTarget.DrawRectangle(body, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleBorderStroke.StrokeStyle);
 			}
 			else
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2(b1.Left, b1.Top), new SharpDX.Vector2(b1.Right, b1.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+				e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(body.Left, body.Top), new SharpDX.Vector2(body.Right, body.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
 			
 			// Wicks are drawn only where the Hi/Lo bounds reach beyond the body, from the bounds
 			// edge to the body edge at the bar's centre X.
-			if (o.Top < b1.Top)
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)o.Top), new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)b1.Top), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
-			if (o.Bottom > b1.Bottom)
-				((Presentation)e.Presentation).RenderTarget.DrawLine(new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)o.Bottom), new SharpDX.Vector2((float)o.Left + o.Width / 2, (float)b1.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+			if (bounds.Top < body.Top)
+				e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2, bounds.Top), new SharpDX.Vector2(bounds.Left + bounds.Width / 2, body.Top), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
+			if (bounds.Bottom > body.Bottom)
+				e.Presentation.RenderTarget.DrawLine(new SharpDX.Vector2(bounds.Left + bounds.Width / 2, bounds.Bottom), new SharpDX.Vector2(bounds.Left + bounds.Width / 2, body.Bottom), ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.BrushDX, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.Width, ((mzVolumeDelta)Indicator).DeltaCandleWickStroke.StrokeStyle);
 		}
 
 		public override string ToPopupString()

@@ -119,23 +119,23 @@ namespace TelreVan.NT8
 
             if (args.Flags.HasFlag(FootprintRenderFlags.SRZones) && HasTail())
             {
-                IFootprintBar session = this;
-                Boolean isCurrentSession = Owner.IsCurrentSession(this, out session);
+                IFootprintBar endOfSessionBar = this;
+                Boolean isCurrentSession = Owner.IsCurrentSession(this, out endOfSessionBar);
 
                 // The zone end is reset to the right edge of the canvas before each zone type, so
                 // the limit set by one type does not carry into the other.
                 args.SRZoneMaximalEnd = e.Presentation.ChartControl.CanvasRight;
 
-                if (Indicator.ShowImbalanceSRZones && session != null)
+                if (Indicator.ShowImbalanceSRZones && endOfSessionBar != null)
                 {
                     // When zones break on a session, they end at the right edge of the next
                     // session's bar if that bar is visible. If it lies before the visible range,
                     // the zone is not drawn.
                     if (!isCurrentSession && Indicator.ImbalanceSRZonesBreakOnSession)
                     {
-                       if (session.BarIdx >= e.FromIndex && session.BarIdx <= e.ToIndex)
-                            args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)session).Bounds).Right);
-                        else if (session.BarIdx < e.FromIndex)
+                       if (endOfSessionBar.BarIdx >= e.FromIndex && endOfSessionBar.BarIdx <= e.ToIndex)
+                            args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)endOfSessionBar).Bounds).Right);
+                        else if (endOfSessionBar.BarIdx < e.FromIndex)
                             args.SRZoneMaximalEnd = 0;
                     }
 
@@ -148,14 +148,14 @@ namespace TelreVan.NT8
 
                 args.SRZoneMaximalEnd = e.Presentation.ChartControl.CanvasRight;
 
-                if (Indicator.ShowAbsorptionSRZones && session != null)
+                if (Indicator.ShowAbsorptionSRZones && endOfSessionBar != null)
                 {
                     // As for imbalance zones: a session bar before the range hides the zones.
                     if (!isCurrentSession && Indicator.AbsorptionSRZonesBreakOnSession)
                     {
-                        if (session.BarIdx >= e.FromIndex && session.BarIdx <= e.ToIndex)
-                            args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)session).Bounds).Right);
-                        else if (session.BarIdx < e.FromIndex)
+                        if (endOfSessionBar.BarIdx >= e.FromIndex && endOfSessionBar.BarIdx <= e.ToIndex)
+                            args.SRZoneMaximalEnd = Math.Min(args.SRZoneMaximalEnd, ((RectangleF)((FootprintBarBase)endOfSessionBar).Bounds).Right);
+                        else if (endOfSessionBar.BarIdx < e.FromIndex)
                             args.SRZoneMaximalEnd = 0;
                     }
 
@@ -637,10 +637,10 @@ namespace TelreVan.NT8
                 // background.
                 if ((int)backRect.Height > 0.0)
                 {
-                    ((ColorRenderArgs)args.ColorRender[footprint]).NABrush = Owner.GetClusterBackBrush(footprint, volBid, volAsk, number);
-                    if (((ColorRenderArgs)args.ColorRender[footprint]).NABrush != null)
+                    args.ColorRender[footprint].NABrush = Owner.GetClusterBackBrush(footprint, volBid, volAsk, number);
+                    if (args.ColorRender[footprint].NABrush != null)
                     {
-                        Brush brushBack = ((ColorRenderArgs)args.ColorRender[footprint]).ColorFunctionDx(args, footprint, Owner.GetClusterTradeSide(presentation, volAsk - volBid), Owner.GetClusterGradientValue(presentation, volBid, volAsk, number));
+                        Brush brushBack = args.ColorRender[footprint].ColorFunctionDx(args, footprint, Owner.GetClusterTradeSide(presentation, volAsk - volBid), Owner.GetClusterGradientValue(presentation, volBid, volAsk, number));
 
                         if (brushBack != null)
                         {
@@ -809,10 +809,10 @@ namespace TelreVan.NT8
                 RectangleF backRect = new RectangleF(footprint == FootprintBaseMVC.LEFT_FOOTPRINT ? ((RectangleF)SideBounds[footprint]).Right - width : rect.Left, yHi, width, yLo - yHi);
                 if ((int)backRect.Height > 0 && (int)backRect.Width > 0)
                 {
-                    ((ColorRenderArgs)args.ColorRender[footprint]).NABrush = Owner.GetClusterBackBrush(footprint, volBid, volAsk, number);
-                    if (((ColorRenderArgs)args.ColorRender[footprint]).NABrush != null)
+                    args.ColorRender[footprint].NABrush = Owner.GetClusterBackBrush(footprint, volBid, volAsk, number);
+                    if (args.ColorRender[footprint].NABrush != null)
                     {
-                        Brush brushBack = ((ColorRenderArgs)args.ColorRender[footprint]).ColorFunctionDx(args, footprint, Owner.GetClusterTradeSide(presentation, volAsk - volBid), Owner.GetClusterGradientValue(presentation, volBid, volAsk, number));
+                        Brush brushBack = args.ColorRender[footprint].ColorFunctionDx(args, footprint, Owner.GetClusterTradeSide(presentation, volAsk - volBid), Owner.GetClusterGradientValue(presentation, volBid, volAsk, number));
                         if (brushBack != null)
                         {
                             args.Presentation.RenderTarget.FillRectangle(backRect, brushBack);
@@ -911,7 +911,7 @@ namespace TelreVan.NT8
             // not fit.
             if (Indicator.AutoscaleValues)
                 return tl;
-            else if (availableHeight * CLUSTER_V_SCALE > (float)tl.Metrics.Height && xPos - tl.Metrics.Width >= rect.Left)
+            else if (availableHeight * CLUSTER_V_SCALE > tl.Metrics.Height && xPos - tl.Metrics.Width >= rect.Left)
                 return tl;
 
             tl.Dispose();
@@ -920,7 +920,7 @@ namespace TelreVan.NT8
             // without going past the left edge.
             tl = new TextLayout(Globals.DirectWriteFactory, SHORT_VALUE, txtFormat, STAT_H_PLACEHOLDER, availableHeight);
 
-            if (availableHeight * CLUSTER_V_SCALE > (float)tl.Metrics.Height && xPos - tl.Metrics.Width >= rect.Left)
+            if (availableHeight * CLUSTER_V_SCALE > tl.Metrics.Height && xPos - tl.Metrics.Width >= rect.Left)
                 return tl;
 
             tl.Dispose();
@@ -934,7 +934,7 @@ namespace TelreVan.NT8
 
             if (Indicator.AutoscaleValues)
                 return tl;
-            else if (availableHeight * CLUSTER_V_SCALE > (float)tl.Metrics.Height && xPos + tl.Metrics.Width <= rect.Right)
+            else if (availableHeight * CLUSTER_V_SCALE > tl.Metrics.Height && xPos + tl.Metrics.Width <= rect.Right)
                 return tl;
 
             tl.Dispose();
@@ -943,7 +943,7 @@ namespace TelreVan.NT8
             // past the right edge.
             tl = new TextLayout(Globals.DirectWriteFactory, SHORT_VALUE, txtFormat, STAT_H_PLACEHOLDER, availableHeight);
 
-            if (availableHeight * CLUSTER_V_SCALE > (float)tl.Metrics.Height && xPos + tl.Metrics.Width <= rect.Right)
+            if (availableHeight * CLUSTER_V_SCALE > tl.Metrics.Height && xPos + tl.Metrics.Width <= rect.Right)
                 return tl;
 
             tl.Dispose();

@@ -24,9 +24,9 @@ namespace TelreVan.NT8
         /// axis pen.
         /// </summary>
         public override void RenderZeroLine(RenderArgs e) { 
-			Presentation presentation = (Presentation)(object)((VolumeDeltaRenderArgs)(object)e).Presentation;
+			Presentation presentation = ((VolumeDeltaRenderArgs)e).Presentation;
 			float y = Indicator.GetYByPrice(0.0);
-			presentation.RenderTarget.DrawLine(new Vector2(e.Bounds.Left, y), new Vector2((float)presentation.ChartControl.CanvasRight, y), (SharpDX.Direct2D1.Brush)(object)presentation.ChartControl.Properties.AxisPen.BrushDX);
+			presentation.RenderTarget.DrawLine(new Vector2(e.Bounds.Left, y), new Vector2((float)presentation.ChartControl.CanvasRight, y), presentation.ChartControl.Properties.AxisPen.BrushDX);
 		}
 
         /// <summary>
@@ -47,13 +47,13 @@ namespace TelreVan.NT8
         /// </summary>
         protected override DateTime CalcLevelStopTime(LevelBase level, int x)
         {
-            int x2 = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
-            int num = Math.Max(x - x2, (int)Indicator.GetBarSpace());
-            if (x2 + num > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
+            int startX = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
+            int distance = Math.Max(x - startX, (int)Indicator.GetBarSpace());
+            if (startX + distance > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
             {
                 return DateTime.MaxValue;
             }
-            return Indicator.GetTimeByX(x2 + num);
+            return Indicator.GetTimeByX(startX + distance);
         }
 
         public override System.Drawing.Point GetPosition(object e)

@@ -120,7 +120,7 @@ namespace TelreVan.NT8
                 // Slot 0 holds the buy/sell volume colours, and slot 1 holds the positive/negative
                 // delta colours. The bid side maps to sell or negative, and the ask side to buy or
                 // positive.
-                ColorRenderArgs bidPrice = vdra.ColorRender[0] = new ColorRenderArgs
+                vdra.ColorRender[0] = new ColorRenderArgs
                 {
                     BidBrush = SellVolumeBrush,
                     AskBrush = BuyVolumeBrush,
@@ -131,12 +131,12 @@ namespace TelreVan.NT8
                     MinAlpha = VolumeDeltaMVC.MinVolumeAlpha,
                     MaxAlpha = VolumeDeltaMVC.MaxVolumeAlpha,
 
-                    brush_0 = BelowFilterVolumeDeltaBrushDx,
+                    BelowFilterBrushDx = BelowFilterVolumeDeltaBrushDx,
 
                     ColorFunctionDx = Helper.GetColorFunctionDx(VolumeColorMode, false)
                 };
 
-                ColorRenderArgs bidCum = vdra.ColorRender[1] = new ColorRenderArgs
+                vdra.ColorRender[1] = new ColorRenderArgs
                 {
                     BidBrush = NegativeDeltaBrush,
                     AskBrush = PositiveDeltaBrush,
@@ -147,7 +147,7 @@ namespace TelreVan.NT8
                     MinAlpha = VolumeDeltaMVC.MinVolumeAlpha,
                     MaxAlpha = VolumeDeltaMVC.MaxVolumeAlpha,
 
-                    brush_0 = BelowFilterVolumeDeltaBrushDx,
+                    BelowFilterBrushDx = BelowFilterVolumeDeltaBrushDx,
 
                     ColorFunctionDx = Helper.GetColorFunctionDx(VolumeColorMode, false)
                 };
