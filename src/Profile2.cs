@@ -50,7 +50,7 @@ namespace TelreVan
 
         private int endBarIdx;
 
-        private OnTPOLetter onTPOLetter_0;
+        private OnTPOLetter onTPOLetter;
 
         protected SortedDictionary<int, double> mean;
 
@@ -91,7 +91,7 @@ namespace TelreVan
             }
         }
 
-        public TPOPeriods TPOPeriods_0
+        public TPOPeriods TPOPeriods
         {
             get;
             private set;
@@ -493,10 +493,10 @@ namespace TelreVan
             Model = model;
             // Ids come from a static counter shared by all profiles and are not thread-safe.
             Id = ++lastId;
-            TPOPeriods_0 = new TPOPeriods(Indicator);
+            TPOPeriods = new TPOPeriods(Indicator);
             TPOSplits = new List<TPOPeriod>();
             TPOLadder = new SortedDictionary<double, List<TPOPeriod>>();
-            onTPOLetter_0 = new OnTPOLetter(OnTPOLetterAdded);
+            onTPOLetter = new OnTPOLetter(OnTPOLetterAdded);
             Deltas = new SortedDictionary<double, long>();
             VWAPs = new SortedDictionary<int, double>();
             Deviations = new SortedDictionary<int, double>();
@@ -550,7 +550,7 @@ namespace TelreVan
             POC = 0d;
             IBHigh = double.MinValue;
             IBLow = double.MaxValue;
-            TPOPeriods_0.Clear();
+            TPOPeriods.Clear();
             TPOSplits.Clear();
             TPOLadder.Clear();
             TPOLettersCount = 0;
@@ -683,7 +683,7 @@ namespace TelreVan
 
         public override void ProcessTPOEvent(IMarketDataEvent e)
         {
-            TPOPeriods_0.OnDataEvent(e, onTPOLetter_0);
+            TPOPeriods.OnDataEvent(e, onTPOLetter);
         }
 
         public override void OnDataEvent(IMarketDataEvent e)
@@ -884,8 +884,8 @@ namespace TelreVan
                 // The bar's mean price is the average of the open/close midpoint and the high/low
                 // midpoint.
                 mean[EndBarIdx] = ((profileBase.Open + profileBase.Close) * 0.5 + (profileBase.High + profileBase.Low) * 0.5) * 0.5;
-                TPOPeriods_0.Add(profileBase.TPOEvents_0);
-                foreach (KeyValuePair<DateTime, Dictionary<double, int>> item4 in profileBase.TPOEvents_0)
+                TPOPeriods.Add(profileBase.TPOEvents);
+                foreach (KeyValuePair<DateTime, Dictionary<double, int>> item4 in profileBase.TPOEvents)
                 {
                     // TPO events are taken to be in time order; the first one past the
                     // opening-range window ends the scan.
@@ -1141,7 +1141,7 @@ namespace TelreVan
             // rebuilds keep the count from the earlier pass and from OnTPOLetterAdded.
             bool flag = TPOLettersCount == 0;
             TPOSplits.Clear();
-            foreach (TPOPeriod item in TPOPeriods_0)
+            foreach (TPOPeriod item in TPOPeriods)
             {
                 TPOPeriod item2 = new TPOPeriod(item.Index, item.Open);
                 TPOSplits.Add(item2);
@@ -1166,7 +1166,7 @@ namespace TelreVan
         {
             bool flag = TPOLettersCount == 0;
             TPOLadder.Clear();
-            foreach (TPOPeriod period in TPOPeriods_0)
+            foreach (TPOPeriod period in TPOPeriods)
             {
                 foreach (KeyValuePair<double, DateTime> block in period.Blocks)
                 {

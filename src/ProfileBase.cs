@@ -24,7 +24,7 @@ namespace TelreVan
 
 		public SortedDictionary<double, long> Ladder { get { return _Ladder; } }
 		public SortedDictionary<double, long>[] LadderBidAsk { get { return _LadderBidAsk; } }
-		public TPOEvents TPOEvents_0 { get; protected set; }
+		public TPOEvents TPOEvents { get; protected set; }
 		public long BuyVolume { get; protected set; }
 		public long SellVolume { get; protected set; }
 		public override long Volume { get { return BuyVolume + SellVolume; } }
@@ -46,7 +46,7 @@ namespace TelreVan
 			// two-element array.
 			LadderBidAsk[(int)TradeSide.Bid] = new SortedDictionary<double, long>();
 			LadderBidAsk[(int)TradeSide.Ask] = new SortedDictionary<double, long>();
-			TPOEvents_0 = new TPOEvents();
+			TPOEvents = new TPOEvents();
 		}
 
 		public override IDataItem Clone()
@@ -77,7 +77,7 @@ namespace TelreVan
 			}
 
 			// Each minute's price set is copied for the clone.
-			foreach (var timePriceSet in TPOEvents_0) clone.TPOEvents_0.Add(timePriceSet.Key, new Dictionary<double, int>(timePriceSet.Value));
+			foreach (var timePriceSet in TPOEvents) clone.TPOEvents.Add(timePriceSet.Key, new Dictionary<double, int>(timePriceSet.Value));
 
 			clone.Open = Open;
 			clone.Close = Close;
@@ -99,7 +99,7 @@ namespace TelreVan
 			Ladder.Clear(); // clear twice, no mistake
 			LadderBidAsk[(int)TradeSide.Bid].Clear();
 			LadderBidAsk[(int)TradeSide.Ask].Clear();
-			TPOEvents_0.Clear();
+			TPOEvents.Clear();
 			SellVolume = 0;
 			BuyVolume = 0;
 			TradesNumber = 0;
@@ -132,11 +132,11 @@ namespace TelreVan
 			// Each minute records a price once; repeat trades at the same price and minute change
 			// nothing.
 			Dictionary<double, int> timePrice;
-			if (!TPOEvents_0.TryGetValue(timeRounded, out timePrice))
+			if (!TPOEvents.TryGetValue(timeRounded, out timePrice))
 			{
 				timePrice = new Dictionary<double, int>();
 				timePrice[e.Price] = 1;
-				TPOEvents_0[timeRounded] = timePrice;
+				TPOEvents[timeRounded] = timePrice;
 				return;
 			}
 			else
