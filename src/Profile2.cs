@@ -619,10 +619,10 @@ namespace TelreVan
             {
                 return price;
             }
-            double val = Indicator.RoundToTickSize(Indicator.__TickSize * ((ChartProfilesModel)Model).TicksPerLevel);
+            double clusterRange = Indicator.RoundToTickSize(Indicator.__TickSize * ((ChartProfilesModel)Model).TicksPerLevel);
             // Whole ticks above Low are counted (rounding absorbs floating-point noise), then
             // integer-divided into the band number.
-            return Indicator.RoundToTickSize(Low + (int)Math.Round((price - Low) / Indicator.__TickSize) / ((ChartProfilesModel)Model).TicksPerLevel * val);
+            return Indicator.RoundToTickSize(Low + (int)Math.Round((price - Low) / Indicator.__TickSize) / ((ChartProfilesModel)Model).TicksPerLevel * clusterRange);
         }
 
         /// <summary>
@@ -635,10 +635,10 @@ namespace TelreVan
             {
                 return price;
             }
-            double val = Indicator.RoundToTickSize(Indicator.__TickSize * ((ChartProfilesModel)Model).TicksPerLevel);
+            double clusterRange = Indicator.RoundToTickSize(Indicator.__TickSize * ((ChartProfilesModel)Model).TicksPerLevel);
             // Example: Low 100, 4 ticks of 0.25 make a band 1.00 wide, and a price of 101.50 gives
             // 100 + 2*1.00 - 0.25 = 101.75.
-            return Math.Min(Indicator.RoundToTickSize(Low + ((int)Math.Round((price - Low) / Indicator.__TickSize) / ((ChartProfilesModel)Model).TicksPerLevel + 1) * val - Indicator.__TickSize), High);
+            return Math.Min(Indicator.RoundToTickSize(Low + ((int)Math.Round((price - Low) / Indicator.__TickSize) / ((ChartProfilesModel)Model).TicksPerLevel + 1) * clusterRange - Indicator.__TickSize), High);
         }
 
         public double GetClusterRange()
@@ -657,15 +657,15 @@ namespace TelreVan
             // The base call has already credited this price and written its level key (the band
             // low when levels are aggregated) onto the event; after a new low the rebuilt bands
             // leave out a band holding only side-less volume, so the key may be missing.
-            EffectiveLadder().TryGetValue(e.Price, out long b);
-            if (b > POCVolume)
+            EffectiveLadder().TryGetValue(e.Price, out long levelVolume);
+            if (levelVolume > POCVolume)
             {
-                POCVolume = b;
+                POCVolume = levelVolume;
                 // A side-less trade may leave either side without an entry at this level.
-                EffectiveLadderBidAsk()[1].TryGetValue(e.Price, out long value);
-                SellPOCVolume = value;
-                EffectiveLadderBidAsk()[0].TryGetValue(e.Price, out long value2);
-                BuyPOCVolume = value2;
+                EffectiveLadderBidAsk()[1].TryGetValue(e.Price, out long sellVolume);
+                SellPOCVolume = sellVolume;
+                EffectiveLadderBidAsk()[0].TryGetValue(e.Price, out long buyVolume);
+                BuyPOCVolume = buyVolume;
             }
             // The band lookups are done: the event gets its trade price back for VWAP, mean, IB
             // and the next receivers.
@@ -690,7 +690,7 @@ namespace TelreVan
         {
             // The new-low test has to run before the base call, because the base call may lower
             // Low.
-            bool flag = e.Price < Low;
+            bool hasNewLow = e.Price < Low;
             base.OnDataEvent(e);
             // Derived values are recomputed only while data is being processed, or once
             // initialized in historical-plus-realtime refresh mode, and only when a view item
@@ -699,7 +699,7 @@ namespace TelreVan
             {
                 CalculatePerDataEventAttributes(e);
                 // A new low re-anchors the bands, so the TPO bands are rebuilt as well.
-                if (flag)
+                if (hasNewLow)
                 {
                     CalculateTPOAttributes();
                 }
@@ -855,29 +855,29 @@ namespace TelreVan
                 // An item with no bid/ask split is added to the ladders as side NA.
                 if (profileBase.LadderBidAsk[1].Count <= 0 && profileBase.LadderBidAsk[0].Count <= 0)
                 {
-                    foreach (KeyValuePair<double, long> item in profileBase.Ladder)
+                    foreach (KeyValuePair<double, long> priceVolume in profileBase.Ladder)
                     {
-                        AddVolumeToLadders(item.Key, item.Value, TradeSide.NA);
+                        AddVolumeToLadders(priceVolume.Key, priceVolume.Value, TradeSide.NA);
                     }
                 }
                 else
                 {
-                    foreach (KeyValuePair<double, long> item2 in profileBase.LadderBidAsk[1])
+                    foreach (KeyValuePair<double, long> priceVolume in profileBase.LadderBidAsk[1])
                     {
-                        AddVolumeToLadders(item2.Key, item2.Value, TradeSide.Bid);
+                        AddVolumeToLadders(priceVolume.Key, priceVolume.Value, TradeSide.Bid);
                     }
-                    foreach (KeyValuePair<double, long> item3 in profileBase.LadderBidAsk[0])
+                    foreach (KeyValuePair<double, long> priceVolume in profileBase.LadderBidAsk[0])
                     {
-                        AddVolumeToLadders(item3.Key, item3.Value, TradeSide.Ask);
+                        AddVolumeToLadders(priceVolume.Key, priceVolume.Value, TradeSide.Ask);
                     }
                     // Side-less volume at a price is what the net ladder holds beyond its bid and ask.
-                    foreach (KeyValuePair<double, long> item in profileBase.Ladder)
+                    foreach (KeyValuePair<double, long> priceVolume in profileBase.Ladder)
                     {
-                        profileBase.LadderBidAsk[1].TryGetValue(item.Key, out long bidVolume);
-                        profileBase.LadderBidAsk[0].TryGetValue(item.Key, out long askVolume);
-                        if (item.Value != bidVolume + askVolume)
+                        profileBase.LadderBidAsk[1].TryGetValue(priceVolume.Key, out long bidVolume);
+                        profileBase.LadderBidAsk[0].TryGetValue(priceVolume.Key, out long askVolume);
+                        if (priceVolume.Value != bidVolume + askVolume)
                         {
-                            AddVolumeToLadders(item.Key, item.Value - bidVolume - askVolume, TradeSide.NA);
+                            AddVolumeToLadders(priceVolume.Key, priceVolume.Value - bidVolume - askVolume, TradeSide.NA);
                         }
                     }
                 }
@@ -885,16 +885,16 @@ namespace TelreVan
                 // midpoint.
                 mean[EndBarIdx] = ((profileBase.Open + profileBase.Close) * 0.5 + (profileBase.High + profileBase.Low) * 0.5) * 0.5;
                 TPOPeriods.Add(profileBase.TPOEvents);
-                foreach (KeyValuePair<DateTime, Dictionary<double, int>> item4 in profileBase.TPOEvents)
+                foreach (KeyValuePair<DateTime, Dictionary<double, int>> timePriceSet in profileBase.TPOEvents)
                 {
                     // TPO events are taken to be in time order; the first one past the
                     // opening-range window ends the scan.
-                    if (Math.Round(item4.Key.Subtract(Begin).TotalMinutes) >= (double)((IVolumeProfileIndicator)Indicator).TPOInitialBalancePeriod)
+                    if (Math.Round(timePriceSet.Key.Subtract(Begin).TotalMinutes) >= (double)((IVolumeProfileIndicator)Indicator).TPOInitialBalancePeriod)
                     {
                         break;
                     }
-                    IBLow = Math.Min(IBLow, item4.Value.Min((KeyValuePair<double, int> x) => x.Key));
-                    IBHigh = Math.Max(IBHigh, item4.Value.Max((KeyValuePair<double, int> x) => x.Key));
+                    IBLow = Math.Min(IBLow, timePriceSet.Value.Min((KeyValuePair<double, int> x) => x.Key));
+                    IBHigh = Math.Max(IBHigh, timePriceSet.Value.Max((KeyValuePair<double, int> x) => x.Key));
                 }
                 TradesNumber += profileBase.TradesNumber;
                 CalculatePerDataItemAttributes(dataItem);
@@ -986,12 +986,12 @@ namespace TelreVan
             // detected afterwards.
             double low = Low;
             base.RemoveVolumeFromLadders(price, volume, side);
-            long num = (side != 0) ? (-volume) : volume;
+            long delta = (side != 0) ? (-volume) : volume;
             lock (Deltas)
             {
                 if (Deltas.ContainsKey(price))
                 {
-                    Deltas[price] -= num;
+                    Deltas[price] -= delta;
                     // Levels whose delta returns to zero are dropped, so an empty key never
                     // lingers in the delta map.
                     if (Deltas[price] == 0L)
@@ -1032,7 +1032,7 @@ namespace TelreVan
             {
                 if (AggregatedDeltas.ContainsKey(key))
                 {
-                    AggregatedDeltas[key] -= num;
+                    AggregatedDeltas[key] -= delta;
                     if (AggregatedDeltas[key] == 0L)
                     {
                         AggregatedDeltas.Remove(key);
@@ -1055,36 +1055,36 @@ namespace TelreVan
             // Starting at 0.0 assumes that prices and band keys are positive, so the first band
             // key is always greater than this seed.
             double key = 0.0;
-            long num = 0L;
-            long num2 = 0L;
-            long num3 = 0L;
-            long num4 = 0L;
-            foreach (KeyValuePair<double, long> item in Ladder)
+            long bidVolume = 0L;
+            long askVolume = 0L;
+            long bandBidVolume = 0L;
+            long bandAskVolume = 0L;
+            foreach (KeyValuePair<double, long> priceVolume in Ladder)
             {
-                LadderBidAsk[1].TryGetValue(item.Key, out num);
-                LadderBidAsk[0].TryGetValue(item.Key, out num2);
-                double clusterLow = GetClusterLow(item.Key);
+                LadderBidAsk[1].TryGetValue(priceVolume.Key, out bidVolume);
+                LadderBidAsk[0].TryGetValue(priceVolume.Key, out askVolume);
+                double clusterLow = GetClusterLow(priceVolume.Key);
                 if (clusterLow > key)
                 {
                     // Levels whose volume is recorded only in Ladder, with neither bid nor ask
                     // volume, add nothing here; a band made up only of such levels is skipped.
-                    if (num3 > 0 || num4 > 0)
+                    if (bandBidVolume > 0 || bandAskVolume > 0)
                     {
-                        AddToAggregatedLadders(key, num3, num4);
+                        AddToAggregatedLadders(key, bandBidVolume, bandAskVolume);
                     }
                     key = clusterLow;
-                    num3 = num;
-                    num4 = num2;
+                    bandBidVolume = bidVolume;
+                    bandAskVolume = askVolume;
                 }
                 else
                 {
-                    num3 += num;
-                    num4 += num2;
+                    bandBidVolume += bidVolume;
+                    bandAskVolume += askVolume;
                 }
             }
-            if (num3 > 0 || num4 > 0)
+            if (bandBidVolume > 0 || bandAskVolume > 0)
             {
-                AddToAggregatedLadders(key, num3, num4);
+                AddToAggregatedLadders(key, bandBidVolume, bandAskVolume);
             }
             // The busiest-level volumes are recomputed from the new bands, because keys may have
             // moved.
@@ -1139,21 +1139,21 @@ namespace TelreVan
         {
             // Letters are counted only on the first rebuild, while the count is still zero; later
             // rebuilds keep the count from the earlier pass and from OnTPOLetterAdded.
-            bool flag = TPOLettersCount == 0;
+            bool countLetters = TPOLettersCount == 0;
             TPOSplits.Clear();
-            foreach (TPOPeriod item in TPOPeriods)
+            foreach (TPOPeriod period in TPOPeriods)
             {
-                TPOPeriod item2 = new TPOPeriod(item.Index, item.Open);
-                TPOSplits.Add(item2);
-                foreach (KeyValuePair<double, DateTime> block in item.Blocks)
+                TPOPeriod split = new TPOPeriod(period.Index, period.Open);
+                TPOSplits.Add(split);
+                foreach (KeyValuePair<double, DateTime> block in period.Blocks)
                 {
                     // Every tick of a period falling in one band collapses to a single block,
                     // keeping the first time seen.
                     double key = (((ChartProfilesModel)Model).TicksPerLevel != 1) ? GetClusterLow(block.Key) : block.Key;
-                    if (!item2.Blocks.ContainsKey(key))
+                    if (!split.Blocks.ContainsKey(key))
                     {
-                        item2.Blocks[key] = block.Value;
-                        if (flag)
+                        split.Blocks[key] = block.Value;
+                        if (countLetters)
                         {
                             TPOLettersCount++;
                         }
@@ -1164,7 +1164,7 @@ namespace TelreVan
 
         protected void RebuildTPOLadder()
         {
-            bool flag = TPOLettersCount == 0;
+            bool countLetters = TPOLettersCount == 0;
             TPOLadder.Clear();
             foreach (TPOPeriod period in TPOPeriods)
             {
@@ -1182,7 +1182,7 @@ namespace TelreVan
                         continue;
                     }
                     TPOLadder[key].Add(period);
-                    if (flag)
+                    if (countLetters)
                     {
                         TPOLettersCount++;
                     }
@@ -1207,29 +1207,29 @@ namespace TelreVan
                 TPO_VAL = (TPO_POC = TPOLadder.First((KeyValuePair<double, List<TPOPeriod>> y) => y.Value.Count == lettersCount).Key);
                 TPO_VAH = TPO_VAL;
                 List<double> list = TPOLadder.Keys.ToList();
-                int index = list.IndexOf(TPO_POC);
-                int num = index;
+                int lower = list.IndexOf(TPO_POC);
+                int upper = lower;
                 while (lettersCount < vaLettersCount)
                 {
-                    int num2 = (num >= TPOLadder.Count - 1) ? 0 : TPOLadder[list[num + 1]].Count;
-                    int num3 = (index <= 0) ? 0 : TPOLadder[list[index - 1]].Count;
+                    int upperLettersCount = (upper >= TPOLadder.Count - 1) ? 0 : TPOLadder[list[upper + 1]].Count;
+                    int lowerLettersCount = (lower <= 0) ? 0 : TPOLadder[list[lower - 1]].Count;
                     // A tie goes to the lower side. The upper index and the lower index move
                     // independently.
-                    if (num2 > num3 && num2 > 0)
+                    if (upperLettersCount > lowerLettersCount && upperLettersCount > 0)
                     {
-                        num++;
-                        TPO_VAH = list[num];
-                        lettersCount += num2;
+                        upper++;
+                        TPO_VAH = list[upper];
+                        lettersCount += upperLettersCount;
                     }
                     else
                     {
-                        if (num3 <= 0)
+                        if (lowerLettersCount <= 0)
                         {
                             break;
                         }
-                        index--;
-                        TPO_VAL = list[index];
-                        lettersCount += num3;
+                        lower--;
+                        TPO_VAL = list[lower];
+                        lettersCount += lowerLettersCount;
                     }
                 }
             }
@@ -1289,25 +1289,25 @@ namespace TelreVan
             // Recovers the previous volume-weighted sum from the previous VWAP and the volume
             // before this trade. Volume must already include the trade. Example: VWAP 100 over
             // 900, plus 100 at 110, gives (90000 + 11000) / 1000 = 101.
-            double num = (VWAPs.Count <= 0) ? 0.0 : (VWAP * (Volume - e.EffectiveVolume));
-            VWAP = (VWAPs[EndBarIdx] = (num + e.EffectiveVolume * e.Price) / Volume);
+            double volumeWeightedSum = (VWAPs.Count <= 0) ? 0.0 : (VWAP * (Volume - e.EffectiveVolume));
+            VWAP = (VWAPs[EndBarIdx] = (volumeWeightedSum + e.EffectiveVolume * e.Price) / Volume);
         }
 
         protected void CalcVWAPIncrementally(IDataItem dataItem)
         {
-            double num = 0;
+            double volumeWeightedSum = 0;
             if (VWAPs.Count > 0)
             {
                 // The VWAP of the latest bar is used as the running average, and Volume already
                 // includes this item.
-                num = VWAPs[VWAPs.Max((KeyValuePair<int, double> x) => x.Key)] * (Volume - dataItem.Volume);
+                volumeWeightedSum = VWAPs[VWAPs.Max((KeyValuePair<int, double> x) => x.Key)] * (Volume - dataItem.Volume);
             }
 
-            foreach (KeyValuePair<double, long> item in ((ProfileBase)dataItem).Ladder)
+            foreach (KeyValuePair<double, long> priceVolume in ((ProfileBase)dataItem).Ladder)
             {
-                num += item.Key * item.Value;
+                volumeWeightedSum += priceVolume.Key * priceVolume.Value;
             }
-            VWAP = (VWAPs[EndBarIdx] = num / Volume);
+            VWAP = (VWAPs[EndBarIdx] = volumeWeightedSum / Volume);
         }
 
         /// <summary>
@@ -1320,17 +1320,17 @@ namespace TelreVan
             int count = VWAPs.Count;
             if (count > 0)
             {
-                double num = 0.0;
+                double stdDev = 0.0;
                 if (VWAPs.ContainsKey(EndBarIdx))
                 {
-                    double value;
-                    sqsums.TryGetValue(EndBarIdx - 1, out value);
+                    double sqsum;
+                    sqsums.TryGetValue(EndBarIdx - 1, out sqsum);
                     // The sum is stored per bar, so recalculating the same bar replaces its term
                     // instead of adding it twice.
-                    sqsums[EndBarIdx] = (value += Math.Pow(VWAPs[EndBarIdx] - mean[EndBarIdx], 2.0));
-                    num = Math.Sqrt(value / count);
+                    sqsums[EndBarIdx] = (sqsum += Math.Pow(VWAPs[EndBarIdx] - mean[EndBarIdx], 2.0));
+                    stdDev = Math.Sqrt(sqsum / count);
                 }
-                Deviation = (Deviations[EndBarIdx] = num);
+                Deviation = (Deviations[EndBarIdx] = stdDev);
             }
         }
     }
