@@ -986,7 +986,7 @@ namespace TelreVan
             // detected afterwards.
             double low = Low;
             base.RemoveVolumeFromLadders(price, volume, side);
-            long delta = (side != 0) ? (-volume) : volume;
+            long delta = (side != TradeSide.Ask) ? (-volume) : volume;
             lock (Deltas)
             {
                 if (Deltas.ContainsKey(price))
