@@ -151,33 +151,33 @@ namespace TelreVan
 		/// </summary>
 		private void ArrangeStackedProfiles()
 		{
-			int num = 0;
+			int activeCount = 0;
 			for (int i = 0; i < STACKED_COUNT; i++)
 			{
 				if (((IVolumeProfileIndicator)Indicator).StackedProfileCreation[i] != ProfileCreation.None && ((IVolumeProfileIndicator)Indicator).StackedShowProfileType[i] != ProfileType.None)
 				{
-					num++;
+					activeCount++;
 				}
 			}
-			if (num > 0)
+			if (activeCount > 0)
 			{
 				// Example: margin 200, left 10, right 10, three active panels: (200 - 10 - 10 -
 				// 5*2) / 3 = 56.67 px each.
-				float num2 = (float)(Indicator.ChartRightMargin - ((IVolumeProfileIndicator)Indicator).StackedLeftMargin - ((IVolumeProfileIndicator)Indicator).StackedRightMargin - stackedSpacing * (num - 1)) / num;
-				int num3 = 0;
-				float num4 = Indicator.GetChartRight() + ((IVolumeProfileIndicator)Indicator).StackedLeftMargin;
+				float panelWidth = (float)(Indicator.ChartRightMargin - ((IVolumeProfileIndicator)Indicator).StackedLeftMargin - ((IVolumeProfileIndicator)Indicator).StackedRightMargin - stackedSpacing * (activeCount - 1)) / activeCount;
+				int placedCount = 0;
+				float panelLeft = Indicator.GetChartRight() + ((IVolumeProfileIndicator)Indicator).StackedLeftMargin;
 				for (int i = 0; i < STACKED_COUNT; i++)
 				{
 					// Slots are given only to the panels counted in the width above.
 					if (((IVolumeProfileIndicator)Indicator).StackedProfileCreation[i] != ProfileCreation.None && ((IVolumeProfileIndicator)Indicator).StackedShowProfileType[i] != ProfileType.None)
 					{
-						if (num3 > 0)
+						if (placedCount > 0)
 						{
-							num4 += num2 + stackedSpacing;
+							panelLeft += panelWidth + stackedSpacing;
 						}
 						// Height is left at 0; only the horizontal placement is set here.
-						StackedProfileViewModels[i].View.Bounds = new RectangleF(num4, 0f, num2, 0f);
-						num3++;
+						StackedProfileViewModels[i].View.Bounds = new RectangleF(panelLeft, 0f, panelWidth, 0f);
+						placedCount++;
 					}
 				}
 			}
@@ -320,8 +320,8 @@ namespace TelreVan
 						}
 						if (list.Count > 0)
 						{
-							int num = list.IndexOf(Selected);
-							if (num < 0)
+							int selectedIndex = list.IndexOf(Selected);
+							if (selectedIndex < 0)
 							{
 								// With nothing under the cursor already selected, the topmost
 								// (last added) profile is selected.
@@ -329,19 +329,19 @@ namespace TelreVan
 							}
 							else
 							{
-								if (num == 0)
+								if (selectedIndex == 0)
 								{
 									Selected = ((list.Count > 1) ? list[list.Count - 1] : null);
 								}
 								else
 								{
-									if (num == ChartProfilesViewModel.View.Count<IViewItem>() - 1)
+									if (selectedIndex == ChartProfilesViewModel.View.Count<IViewItem>() - 1)
 									{
-										Selected = ((list.Count > 1) ? list[num - 1] : null);
+										Selected = ((list.Count > 1) ? list[selectedIndex - 1] : null);
 									}
 									else
 									{
-										Selected = list[num - 1];
+										Selected = list[selectedIndex - 1];
 									}
 								}
 							}
@@ -386,17 +386,17 @@ namespace TelreVan
 				if (Selected != null)
 				{
 					Point position = GetPosition(e);
-					float val = (float)position.X;
+					float mouseX = (float)position.X;
 
 					// Min/Max keeps the range ordered whichever side of the anchor the cursor
 					// goes.
-					float num = System.Math.Min(anchorX, val);
-					float num2 = System.Math.Max(anchorX, val);
+					float left = System.Math.Min(anchorX, mouseX);
+					float right = System.Math.Max(anchorX, mouseX);
 					// Range changes are made under the indicator's lock, the same lock that
 					// rendering of live or selected profiles takes.
 					lock (Indicator.Sync)
 					{
-						Selected.AssignRange(num, num2);
+						Selected.AssignRange(left, right);
 					}
 					Indicator.RefreshChart();
 				}
@@ -424,9 +424,9 @@ namespace TelreVan
 							Selected = null;
 							Indicator.ForceRefreshChart();
 						}
-						catch (Exception value)
+						catch (Exception ex)
 						{
-							Indicator.HandleThrowExceptionAndTerminate(value);
+							Indicator.HandleThrowExceptionAndTerminate(ex);
 						}
 					}
 					ControlState = ControlState.None;
