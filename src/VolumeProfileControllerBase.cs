@@ -84,9 +84,9 @@ namespace TelreVan
 				return;
 			}
 			base.OnExecution(e);
-			// ProfileAccuracy 0 feeds tick volume to the profiles; any other value feeds bar
+			// ProfileAccuracy Tick feeds tick volume to the profiles; any other value feeds bar
 			// volume.
-			e.EffectiveVolume = (int)((IVolumeProfileIndicator)Indicator).ProfileAccuracy == 0 ? e.TickVolume : e.BarVolume;
+			e.EffectiveVolume = ((IVolumeProfileIndicator)Indicator).ProfileAccuracy == ProfileAccuracy.Tick ? e.TickVolume : e.BarVolume;
 			// The chart profiles always receive the event, even when ShowProfileType is None; only
 			// stacked panels are filtered.
 			ChartProfilesViewModel.Model.OnDataEvent(e);
