@@ -138,14 +138,14 @@ namespace TelreVan
 			}
 			// Only the last ShowLastProfilesCount profiles are drawn unless creation is
 			// custom or composite, or the count is -1.
-			int num = (((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.Custom || ((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.Composite || ((IVolumeProfileIndicator)Indicator).ShowLastProfilesCount == -1) ? 0 : (Views.Count - Math.Min(((IVolumeProfileIndicator)Indicator).ShowLastProfilesCount, Views.Count));
+			int firstIndex = (((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.Custom || ((IVolumeProfileIndicator)Indicator).ProfileCreation == ProfileCreation.Composite || ((IVolumeProfileIndicator)Indicator).ShowLastProfilesCount == -1) ? 0 : (Views.Count - Math.Min(((IVolumeProfileIndicator)Indicator).ShowLastProfilesCount, Views.Count));
 			if (args.RenderViewsCount > -1)
 			{
 				// A non-negative RenderViewsCount can narrow the drawn set further, never widen
 				// it.
-				num = Math.Max(num, Views.Count - args.RenderViewsCount);
+				firstIndex = Math.Max(firstIndex, Views.Count - args.RenderViewsCount);
 			}
-			for (int i = num; i < Views.Count; i++)
+			for (int i = firstIndex; i < Views.Count; i++)
 			{
 				((VolumeProfileBaseRenderArgs)args).IsSelected = (Views[i] == Controller.Selected);
 				((VolumeProfileBaseRenderArgs)args).ControlState = Controller.ControlState;
