@@ -16,7 +16,7 @@ namespace TelreVan
         private ViewModel chartProfilesViewModel;
         private ViewModel[] stackedProfileViewModels;
         protected bool addKeyPressed;
-        private float lastRightX;
+        private float anchorX;
         private DateTime lastTime;
         private static readonly int STACKED_SEPARATOR_DISTANCE = 5;
 
@@ -284,7 +284,7 @@ namespace TelreVan
                                 // Dragging the left handle anchors the opposite edge: the
                                 // right-most of the profile's end bar and its drawn right bound.
                                 // OnMouseMove then spans from this anchor to the cursor.
-                                lastRightX = Math.Max(Indicator.GetXByBarIdx(((Profile2)profileView.ModelItem).EndBarIdx), profileView.Bounds.Right);
+                                anchorX = Math.Max(Indicator.GetXByBarIdx(((Profile2)profileView.ModelItem).EndBarIdx), profileView.Bounds.Right);
                                 this.ControlState = ControlState.Resizing;
                                 return;
                             }
@@ -292,7 +292,7 @@ namespace TelreVan
                             {
                                 // Dragging the right handle anchors the left edge: the left-most
                                 // of the begin bar and the drawn left bound.
-                                lastRightX = Math.Min(Indicator.GetXByBarIdx(((Profile2)profileView.ModelItem).BeginBarIdx), profileView.Bounds.Left);
+                                anchorX = Math.Min(Indicator.GetXByBarIdx(((Profile2)profileView.ModelItem).BeginBarIdx), profileView.Bounds.Left);
                                 this.ControlState = ControlState.Resizing;
                                 return;
                             }
@@ -409,7 +409,7 @@ namespace TelreVan
             }
             // The first click's X becomes the fixed anchor. Later mouse moves stretch the range
             // from it in either direction.
-            lastRightX = eventPoint.X;
+            anchorX = eventPoint.X;
             Selected = (IViewItem)ChartProfilesViewModel.AddViewModelItem();
             Selected.AssignRange(eventPoint.X, eventPoint.X);
             ControlState = ControlState.AddingClick1;
@@ -428,7 +428,7 @@ namespace TelreVan
                 Point eventPoint = GetPosition(e);
                 // Sorting the anchor and the cursor lets a drag to the left of the anchor still
                 // give left <= right.
-                float left = Math.Min(lastRightX, eventPoint.X), right = Math.Max(lastRightX, eventPoint.X);
+                float left = Math.Min(anchorX, eventPoint.X), right = Math.Max(anchorX, eventPoint.X);
                 // The range is changed under the indicator's lock, because other indicator code
                 // also uses this sync object.
                 lock (Indicator.Sync)
