@@ -80,7 +80,7 @@ namespace TelreVan
                 // working. The flag is reset before the stacked profiles get the same event, so
                 // they always process it as not idle.
                 e.Idle = !Indicator.IsWorking;
-                ((Model)chartProfilesViewModel.Model).OnDataEvent(e);
+                chartProfilesViewModel.Model.OnDataEvent(e);
                 e.Idle = false;
                 for (int i = 0; i < stackedProfileViewModels.Length; i++)
                 {
@@ -88,7 +88,7 @@ namespace TelreVan
                     {
                         continue;
                     }
-                    ((Model)stackedProfileViewModels[i].Model).OnDataEvent(e);
+                    stackedProfileViewModels[i].Model.OnDataEvent(e);
                 }
             }
         }
@@ -201,7 +201,7 @@ namespace TelreVan
                 {
                     left += stackedWidth + STACKED_SEPARATOR_DISTANCE;
                 }
-                ((View)stackedProfileViewModels[i].View).Bounds = new RectangleF(left, 0, stackedWidth, 0);
+                stackedProfileViewModels[i].View.Bounds = new RectangleF(left, 0, stackedWidth, 0);
                 added++;
             }
         }
@@ -410,7 +410,7 @@ namespace TelreVan
             // The first click's X becomes the fixed anchor. Later mouse moves stretch the range
             // from it in either direction.
             anchorX = eventPoint.X;
-            Selected = (IViewItem)ChartProfilesViewModel.AddViewModelItem();
+            Selected = ChartProfilesViewModel.AddViewModelItem();
             Selected.AssignRange(eventPoint.X, eventPoint.X);
             ControlState = ControlState.AddingClick1;
             Indicator.ForceRefreshChart();
