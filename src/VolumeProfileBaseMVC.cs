@@ -332,10 +332,9 @@ namespace TelreVan
                             else if (profileView.ShowVAHVALButtonBounds.Contains(eventPoint))
                             {
                                 IVolumeProfileIndicator indicator = (IVolumeProfileIndicator)Indicator;
-                                ProfileViewItemBase profileBounds = profileView;
                                 // VAH and VAL are always switched together, both taking the value
                                 // that follows the current VAH mode.
-                                indicator.VAHVALMode = profileBounds.VAHMode = profileView.VALMode = (LevelMode)EnumValueSelector<LevelMode>(profileView.VAHMode);
+                                indicator.VAHVALMode = profileView.VAHMode = profileView.VALMode = (LevelMode)EnumValueSelector<LevelMode>(profileView.VAHMode);
                                 return;
                             }
                             else if (profileView.DeleteButtonBounds.Contains(eventPoint))
