@@ -73,9 +73,9 @@ namespace TelreVan
             if (Indicator.CheckLicense(1))
             {
                 base.OnExecution(e);
-                // An accuracy of 0 feeds tick volume into the profiles; any other value uses bar
+                // An accuracy of Tick feeds tick volume into the profiles; any other value uses bar
                 // volume.
-                e.EffectiveVolume = (int)((IVolumeProfileIndicator)Indicator).ProfileAccuracy == 0 ? e.TickVolume : e.BarVolume;
+                e.EffectiveVolume = ((IVolumeProfileIndicator)Indicator).ProfileAccuracy == ProfileAccuracy.Tick ? e.TickVolume : e.BarVolume;
                 // Only the main profile sees Idle, which is true while the indicator is not
                 // working. The flag is reset before the stacked profiles get the same event, so
                 // they always process it as not idle.
