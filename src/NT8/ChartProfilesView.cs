@@ -128,7 +128,7 @@ namespace TelreVan.NT8
             if (vpArgs.tfTPOLetter != null)
             {
                 if (!ReferenceEquals(vpArgs.tfTPOLetter, tfTPOLetter)) tfTPOLetter?.Dispose();
-                tfTPOLetter = tfTPOLetter = vpArgs.tfTPOLetter;
+                tfTPOLetter = vpArgs.tfTPOLetter;
             }
         }
     }
