@@ -116,8 +116,8 @@ namespace TelreVan.NT8
         /// </summary>
         public override void Render(RenderArgs e)
         {
-            int num = (((IVolumeProfileIndicator)Indicator).TPORotateColors ? ((VolumeProfileRenderArgs)(object)e).TPOPeriodBrushes.Length : 1);
-            for (int i = 0; i < num; i++)
+            int brushCount = (((IVolumeProfileIndicator)Indicator).TPORotateColors ? ((VolumeProfileRenderArgs)(object)e).TPOPeriodBrushes.Length : 1);
+            for (int i = 0; i < brushCount; i++)
             {
                 ((SharpDX.DisposeBase)((VolumeProfileRenderArgs)(object)e).TPOPeriodBrushes[i])?.Dispose();
                 ((VolumeProfileRenderArgs)(object)e).TPOPeriodBrushes[i] = ((mzVolumeProfile)(object)Indicator).TPOBrush[i].ToDxBrush(((Presentation)(object)e.Presentation).RenderTarget);
@@ -146,13 +146,13 @@ namespace TelreVan.NT8
 
         protected override DateTime CalcLevelStopTime(LevelBase level, int x)
         {
-            int x2 = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
-            int num = Math.Max(x - x2, (int)Indicator.GetBarSpace());
-            if (x2 + num > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
+            int startX = Indicator.GetXByTime((level as ContinuousLevel).StartTime);
+            int width = Math.Max(x - startX, (int)Indicator.GetBarSpace());
+            if (startX + width > Indicator.GetCanvasRight() - Indicator.ChartRightMargin)
             {
                 return DateTime.MaxValue;
             }
-            return Indicator.GetTimeByX(x2 + num);
+            return Indicator.GetTimeByX(startX + width);
         }
 
 
