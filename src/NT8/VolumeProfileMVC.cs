@@ -116,11 +116,11 @@ namespace TelreVan.NT8
         /// </summary>
         public override void Render(RenderArgs e)
         {
-            int brushCount = (((IVolumeProfileIndicator)Indicator).TPORotateColors ? ((VolumeProfileRenderArgs)(object)e).TPOPeriodBrushes.Length : 1);
+            int brushCount = (((IVolumeProfileIndicator)Indicator).TPORotateColors ? ((VolumeProfileRenderArgs)e).TPOPeriodBrushes.Length : 1);
             for (int i = 0; i < brushCount; i++)
             {
-                ((SharpDX.DisposeBase)((VolumeProfileRenderArgs)(object)e).TPOPeriodBrushes[i])?.Dispose();
-                ((VolumeProfileRenderArgs)(object)e).TPOPeriodBrushes[i] = ((mzVolumeProfile)(object)Indicator).TPOBrush[i].ToDxBrush(((Presentation)(object)e.Presentation).RenderTarget);
+                ((SharpDX.DisposeBase)((VolumeProfileRenderArgs)e).TPOPeriodBrushes[i])?.Dispose();
+                ((VolumeProfileRenderArgs)e).TPOPeriodBrushes[i] = ((mzVolumeProfile)Indicator).TPOBrush[i].ToDxBrush(e.Presentation.RenderTarget);
             }
             // The brushes are refreshed before this early return, so they stay current even when
             // base.Render is skipped.
@@ -162,7 +162,7 @@ namespace TelreVan.NT8
         /// </summary>
         public override LevelBase CreateLevel(IVisual owner, int y)
         {
-            return ((LevelsIndicator)(object)Indicator).CreateLevel(owner, Indicator.RoundToTickSize(((IChartHost)Indicator).__ChartScale.GetValueByY((float)y)), zeroBased: false);
+            return ((LevelsIndicator)Indicator).CreateLevel(owner, Indicator.RoundToTickSize(((IChartHost)Indicator).__ChartScale.GetValueByY((float)y)), zeroBased: false);
         }
 
         /// <summary>
