@@ -24,8 +24,7 @@ namespace TelreVan.NT8
         {
             // Adding Length keeps the result non-negative for indexes down to -Length. For
             // example, index -1 with 6 brushes maps to 5, and index 7 maps to 1.
-            int num = (index + TPOPeriodBrushes.Length) % TPOPeriodBrushes.Length;
-            return TPOPeriodBrushes[num];
+            return TPOPeriodBrushes[(index + TPOPeriodBrushes.Length) % TPOPeriodBrushes.Length];
         }
         public VolumeProfileRenderArgs()
         {
