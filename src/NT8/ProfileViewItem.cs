@@ -884,7 +884,7 @@ namespace TelreVan.NT8
             {
                 using (TextLayout textLayout = new TextLayout(Globals.DirectWriteFactory, value, ((VolumeProfileRenderArgs)e).tfLadderValue, 200, bounds.Height))
                 {
-                    if (((System.Drawing.RectangleF)Bounds).Width >= textLayout.Metrics.Width)
+                    if (Bounds.Width >= textLayout.Metrics.Width)
                     {
                         float x = valuePosition == ProfilePosition.Left ? bounds.Left : bounds.Right - textLayout.Metrics.Width;
                         e.Presentation.RenderTarget.DrawTextLayout(new Vector2(x, bounds.Y), textLayout, ((mzVolumeProfile)Indicator).ValuesBrushDx, SharpDX.Direct2D1.DrawTextOptions.NoSnap);
@@ -899,7 +899,7 @@ namespace TelreVan.NT8
         /// </summary>
         protected override void RenderBuySellItem(RenderArgs e, TradeSide side, long value, RectangleF bounds)
         {
-            using (SharpDX.Direct2D1.Brush dx = Helper.BrushDxByValue(e.Presentation.RenderTarget, side == TradeSide.Ask ? ((mzVolumeProfile)Indicator).BuyLadderBrush : ((mzVolumeProfile)Indicator).SellLadderBrush, ProfileViewItemBase.MIN_ALPHA, (byte)GetLaddersAlpha(), side == TradeSide.Bid ? ((Profile2)ModelItem).SellPOCVolume : ((Profile2)ModelItem).BuyPOCVolume, value))
+            using (SharpDX.Direct2D1.Brush dx = Helper.BrushDxByValue(e.Presentation.RenderTarget, side == TradeSide.Ask ? ((mzVolumeProfile)Indicator).BuyLadderBrush : ((mzVolumeProfile)Indicator).SellLadderBrush, ProfileViewItemBase.MIN_ALPHA, GetLaddersAlpha(), side == TradeSide.Bid ? ((Profile2)ModelItem).SellPOCVolume : ((Profile2)ModelItem).BuyPOCVolume, value))
             {                
                 e.Presentation.RenderTarget.FillRectangle(bounds.FromSystemDrawingRetcangleF(), dx);
             }
