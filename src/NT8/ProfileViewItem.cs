@@ -143,7 +143,7 @@ namespace TelreVan.NT8
                         Indicator.GetYsAroundPrices(clusterHigh, currentPrice, out firstLineY, out lastLineY);
 
                         // Each vertex sits at the vertical centre of its level.
-                        var px = firstLineY + (lastLineY - firstLineY) / 2;
+                        var centerY = firstLineY + (lastLineY - firstLineY) / 2;
                         float volumePixels = 0;
                         if (ProfileMode == ProfileMode.Volume || ProfileMode == ProfileMode.VolumeDelta)
                         {
@@ -170,7 +170,7 @@ namespace TelreVan.NT8
                             geometrySink.AddLine(new Vector2(initialLinePosition,Indicator.GetYByPrice(prev + Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
                             geometrySink.AddLine(new Vector2(initialLinePosition, Indicator.GetYByPrice(currentPrice - Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
                         }
-                        geometrySink.AddLine(new Vector2(volumePixels, px));
+                        geometrySink.AddLine(new Vector2(volumePixels, centerY));
                         // prev holds the cluster high, not the cluster key, so the gap test
                         // measures from the top of the previous level.
                         prev = clusterHigh;
@@ -251,19 +251,19 @@ namespace TelreVan.NT8
                     float lastLineY = 0;
                     float initialLinePosition = align == ProfilePosition.Left ? VPLaddersBounds.Left : VPLaddersBounds.Right;
                     double prev = 0;
-                    double price = 0;
-                    double price2 = 0;                    
+                    double clusterHigh = 0;
+                    double currentPrice = 0;                    
                     // Neighbour points are only computed when the neighbour has volume. Their out
                     // values are overwritten by the loop, so only v1 and v2 matter here.
-                    Vector2 v1 = extLow.Value > 0 ? CalculateAreaPathPoint(extLow, pixelsPerContract, align, out price, out price2, out firstLineY, out lastLineY) : new Vector2();
-                    Vector2 v2 = extHigh.Value > 0 ? CalculateAreaPathPoint(extHigh, pixelsPerContract, align, out price, out price2, out firstLineY, out lastLineY) : new Vector2();
+                    Vector2 v1 = extLow.Value > 0 ? CalculateAreaPathPoint(extLow, pixelsPerContract, align, out clusterHigh, out currentPrice, out firstLineY, out lastLineY) : new Vector2();
+                    Vector2 v2 = extHigh.Value > 0 ? CalculateAreaPathPoint(extHigh, pixelsPerContract, align, out clusterHigh, out currentPrice, out firstLineY, out lastLineY) : new Vector2();
                     Vector2 v3 = new Vector2(); 
 
                     foreach (var ladder in ladders)
                     {
                         // v3 ends up as the last ladder point after the loop. The closing
                         // interpolation toward extHigh relies on that.
-                        v3 = CalculateAreaPathPoint(ladder, pixelsPerContract, align, out price, out price2, out firstLineY, out lastLineY);
+                        v3 = CalculateAreaPathPoint(ladder, pixelsPerContract, align, out clusterHigh, out currentPrice, out firstLineY, out lastLineY);
 
                         if (first)
                         {
@@ -281,15 +281,15 @@ namespace TelreVan.NT8
                             }
                             first = false;
                         }
-                        else if (prev > 0 && Math.Round((price2 - prev) / Indicator.__TickSize) > ((IVolumeProfileIndicator)Indicator).TicksPerLevel)
+                        else if (prev > 0 && Math.Round((currentPrice - prev) / Indicator.__TickSize) > ((IVolumeProfileIndicator)Indicator).TicksPerLevel)
                         {
                             geometrySink.AddLine(new Vector2(initialLinePosition, Indicator.GetYByPrice(prev + Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
-                            geometrySink.AddLine(new Vector2(initialLinePosition, Indicator.GetYByPrice(price2 - Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
+                            geometrySink.AddLine(new Vector2(initialLinePosition, Indicator.GetYByPrice(currentPrice - Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel)));
                         }
 
                         geometrySink.AddLine(new Vector2(v3.X, v3.Y));
 
-                        prev = price;
+                        prev = clusterHigh;
                     }
                     if (!first)//not empty
                     {
@@ -316,12 +316,12 @@ namespace TelreVan.NT8
             }            
         }
 
-        private Vector2 CalculateAreaPathPoint(KeyValuePair<double, long> keyValuePair, float pixelsPerContract, ProfilePosition align, out double price1, out double price2, out float firstLineY, out float lastLineY)
+        private Vector2 CalculateAreaPathPoint(KeyValuePair<double, long> keyValuePair, float pixelsPerContract, ProfilePosition align, out double clusterHigh, out double currentPrice, out float firstLineY, out float lastLineY)
         {
-            price2 = keyValuePair.Key;
-            price1 = ((Profile2)ModelItem).GetClusterHigh(price2);
-            Indicator.GetYsAroundPrices(price1, price2, out firstLineY, out lastLineY);
-            var px = firstLineY + (lastLineY - firstLineY) / 2;
+            currentPrice = keyValuePair.Key;
+            clusterHigh = ((Profile2)ModelItem).GetClusterHigh(currentPrice);
+            Indicator.GetYsAroundPrices(clusterHigh, currentPrice, out firstLineY, out lastLineY);
+            var centerY = firstLineY + (lastLineY - firstLineY) / 2;
             float volumePixels = 0;
             if (ProfileMode == ProfileMode.Volume || ProfileMode == ProfileMode.VolumeDelta)
             {
@@ -333,7 +333,7 @@ namespace TelreVan.NT8
             }
 
             volumePixels = align == ProfilePosition.Left ? VPLaddersBounds.Left + volumePixels : VPLaddersBounds.Right - volumePixels; //left and right!
-            return new Vector2(volumePixels, px);
+            return new Vector2(volumePixels, centerY);
         }       
 
         /// <summary>
@@ -364,13 +364,13 @@ namespace TelreVan.NT8
             var sellIdx = 0;
             foreach (var cluster in ladder)
             {
-                double price1 = cluster.Key;
-                double price2 = ((Profile2)ModelItem).GetClusterHigh(price1);
+                double currentPrice = cluster.Key;
+                double clusterHigh = ((Profile2)ModelItem).GetClusterHigh(currentPrice);
 
                 float prevFirstLineY = firstLineY;
                 // Argument order (high, low) matches the other callers, so firstLineY is the top
                 // row of the level and nextY the bottom row.
-                Indicator.GetYsAroundPrices(price2, price1, out firstLineY, out nextY);
+                Indicator.GetYsAroundPrices(clusterHigh, currentPrice, out firstLineY, out nextY);
                 float centerY = firstLineY + (nextY - firstLineY) / 2;
                 var buyVol = ((Profile2)ModelItem).GetVolume(TradeSide.Ask, cluster.Key);
                 var sellVol = ((Profile2)ModelItem).GetVolume(TradeSide.Bid, cluster.Key);
@@ -387,7 +387,7 @@ namespace TelreVan.NT8
                 {
                     // A gap since the last level with buy volume returns the buy outline to the
                     // baseline across the empty rows.
-                    if (prevPrice > 0 && Math.Round((price1 - prevPrice) / Indicator.__TickSize) > ((IVolumeProfileIndicator)Indicator).TicksPerLevel)
+                    if (prevPrice > 0 && Math.Round((currentPrice - prevPrice) / Indicator.__TickSize) > ((IVolumeProfileIndicator)Indicator).TicksPerLevel)
                     {
                         buyPoints[buyIdx] = new Vector2(lineBeginPositionCommon, prevFirstLineY);
                         buyIdx++;
@@ -399,7 +399,7 @@ namespace TelreVan.NT8
                     // sell-volume cluster high is higher. This keeps the sell outline from
                     // dropping to the edge when only one side was empty.
                     var prevClusterPrice = Math.Max(prevPrice, prevBuyPrice);
-                    if (prevClusterPrice > 0 && Math.Round((price1 - prevClusterPrice) / Indicator.__TickSize) > ((IVolumeProfileIndicator)Indicator).TicksPerLevel)
+                    if (prevClusterPrice > 0 && Math.Round((currentPrice - prevClusterPrice) / Indicator.__TickSize) > ((IVolumeProfileIndicator)Indicator).TicksPerLevel)
                     {
                         // lineBeginPositionBuy is zero while no buy X has been recorded yet, so
                         // the common baseline is used instead.
@@ -439,7 +439,7 @@ namespace TelreVan.NT8
                     // along the same direction.
                     var lineBeginPositionSellX = align == ProfilePosition.Left ? VPLaddersBounds.Left + volumePixelsBuy + volumePixelsSell : VPLaddersBounds.Right - volumePixelsBuy - volumePixelsSell; //left and right!
                     sellPoints[sellIdx] = new Vector2(lineBeginPositionSellX, centerY);
-                    prevBuyPrice = price2;
+                    prevBuyPrice = clusterHigh;
                 }
                 else
                 {
@@ -450,7 +450,7 @@ namespace TelreVan.NT8
                 sellIdx++;
 
                 if (buyVol > 0)
-                    prevPrice = price2;
+                    prevPrice = clusterHigh;
             }
             
             if (buyIdx > 0 || sellIdx > 0)
@@ -522,9 +522,9 @@ namespace TelreVan.NT8
             var empty = new KeyValuePair<double, long>();
             // The VAL cluster is the upper neighbour of the lower segment. Without it the lower
             // segment is skipped entirely.
-            var outsideClusters = clusters.Where(x => x.Key == ((Profile2)ModelItem).VAL).ToDictionary(x => x.Key, x => x.Value);
-            if (outsideClusters.Count > 0)
-                RenderAreaSegment(e, clusters.Where(x => x.Key < ((Profile2)ModelItem).VAL).ToDictionary(x => x.Key, x => x.Value), empty, outsideClusters.First(), pixelsPerContract, align, ladderBrush);
+            var valClusters = clusters.Where(x => x.Key == ((Profile2)ModelItem).VAL).ToDictionary(x => x.Key, x => x.Value);
+            if (valClusters.Count > 0)
+                RenderAreaSegment(e, clusters.Where(x => x.Key < ((Profile2)ModelItem).VAL).ToDictionary(x => x.Key, x => x.Value), empty, valClusters.First(), pixelsPerContract, align, ladderBrush);
             var step = Indicator.__TickSize * ((IVolumeProfileIndicator)Indicator).TicksPerLevel;                
             // Neighbours of the value area are one level step outside VAL and VAH, rounded to tick
             // size so the exact key comparison can match.
@@ -537,11 +537,11 @@ namespace TelreVan.NT8
                 pixelsPerContract, 
                 align, 
                 vaLadderBrush);
-            var outsideClusters2 = clusters.Where(x => x.Key == ((Profile2)ModelItem).VAH).ToDictionary(x => x.Key, x => x.Value);
-            if (outsideClusters2.Count > 0)
+            var vahClusters = clusters.Where(x => x.Key == ((Profile2)ModelItem).VAH).ToDictionary(x => x.Key, x => x.Value);
+            if (vahClusters.Count > 0)
             {
                 var clustersAfter = clusters.Where(x => x.Key > ((Profile2)ModelItem).VAH).ToDictionary(x => x.Key, x => x.Value);
-                RenderAreaSegment(e, clustersAfter, outsideClusters2.First(), empty, pixelsPerContract, align, ladderBrush);
+                RenderAreaSegment(e, clustersAfter, vahClusters.First(), empty, pixelsPerContract, align, ladderBrush);
             }
             // Disposed manually rather than with using. An exception in the segment rendering
             // would skip disposal.
@@ -765,13 +765,13 @@ namespace TelreVan.NT8
                     // ticks, capped at the profile high. Example: tick 0.25, 4 ticks per level,
                     // key 100.00 gives top 100.75.
                     var upperPrice = Math.Min(((Profile2)ModelItem).High, Indicator.RoundToTickSize(currentPrice + Indicator.__TickSize * (((IVolumeProfileIndicator)Indicator).TicksPerLevel - 1)));
-                    float y, yy;
-                    Indicator.GetYsAroundPrices(upperPrice, currentPrice, out y, out yy);
+                    float top, bottom;
+                    Indicator.GetYsAroundPrices(upperPrice, currentPrice, out top, out bottom);
 
                     if (((IVolumeProfileIndicator)Indicator).TPOShowPeriodOpen && first)
                     {
-                        var ellipseRadius = Math.Min(bounds.Width / 2, (yy - y) / 2) - 0.5f;
-                        Ellipse ellipse = new Ellipse(new Vector2(x + bounds.Width / 2, (y + (yy - y) / 2)), ellipseRadius, ellipseRadius);
+                        var ellipseRadius = Math.Min(bounds.Width / 2, (bottom - top) / 2) - 0.5f;
+                        Ellipse ellipse = new Ellipse(new Vector2(x + bounds.Width / 2, (top + (bottom - top) / 2)), ellipseRadius, ellipseRadius);
 
                         var antialiasMode = e.Presentation.RenderTarget.AntialiasMode;
                         e.Presentation.RenderTarget.AntialiasMode = SharpDX.Direct2D1.AntialiasMode.Aliased;
@@ -781,11 +781,11 @@ namespace TelreVan.NT8
                     }
                     else
                     {
-                        using (TextLayout textLayout = new TextLayout(Globals.DirectWriteFactory, split.Letter.ToString(), ((VolumeProfileRenderArgs)e).tfTPOLetter, bounds.Width, yy - y))
+                        using (TextLayout textLayout = new TextLayout(Globals.DirectWriteFactory, split.Letter.ToString(), ((VolumeProfileRenderArgs)e).tfTPOLetter, bounds.Width, bottom - top))
                         {
                             var brush = ((IVolumeProfileIndicator)Indicator).TPORotateColors ? ((VolumeProfileRenderArgs)e).TPOPeriodIndexToBrush(split.Index) : ((VolumeProfileRenderArgs)e).TPOPeriodIndexToBrush(0);
                             if (brush != null)
-                                e.Presentation.RenderTarget.DrawTextLayout(new Vector2(bounds.Left, y), textLayout, brush);
+                                e.Presentation.RenderTarget.DrawTextLayout(new Vector2(bounds.Left, top), textLayout, brush);
                         }
                     }
                 }
@@ -979,9 +979,9 @@ namespace TelreVan.NT8
                 return;
             // The value at the highest bar index is the current developing level. The naked line
             // uses it when no visible bar changed firstLineY.
-            var firstIdx = values.Max(x => x.Key);
-            var firstPrice = values[firstIdx];
-            float firstLineY = Indicator.GetYByPrice(firstPrice); 
+            var lastIdx = values.Max(x => x.Key);
+            var lastPrice = values[lastIdx];
+            float firstLineY = Indicator.GetYByPrice(lastPrice); 
             bool first = true;
             using (PathGeometry path = new PathGeometry(Globals.D2DFactory))
             {
