@@ -16,7 +16,7 @@ namespace TelreVan
         private ViewModel chartProfilesViewModel;
         private ViewModel[] stackedProfileViewModels;
         protected bool addKeyPressed;
-        private float lastRightX;
+        private float anchorX;
         private DateTime lastTime;
         private static readonly int STACKED_SEPARATOR_DISTANCE = 5;
 
@@ -73,14 +73,14 @@ namespace TelreVan
             if (Indicator.CheckLicense(1))
             {
                 base.OnExecution(e);
-                // An accuracy of 0 feeds tick volume into the profiles; any other value uses bar
+                // An accuracy of Tick feeds tick volume into the profiles; any other value uses bar
                 // volume.
-                e.EffectiveVolume = (int)((IVolumeProfileIndicator)Indicator).ProfileAccuracy == 0 ? e.TickVolume : e.BarVolume;
+                e.EffectiveVolume = ((IVolumeProfileIndicator)Indicator).ProfileAccuracy == ProfileAccuracy.Tick ? e.TickVolume : e.BarVolume;
                 // Only the main profile sees Idle, which is true while the indicator is not
                 // working. The flag is reset before the stacked profiles get the same event, so
                 // they always process it as not idle.
                 e.Idle = !Indicator.IsWorking;
-                ((Model)chartProfilesViewModel.Model).OnDataEvent(e);
+                chartProfilesViewModel.Model.OnDataEvent(e);
                 e.Idle = false;
                 for (int i = 0; i < stackedProfileViewModels.Length; i++)
                 {
@@ -88,7 +88,7 @@ namespace TelreVan
                     {
                         continue;
                     }
-                    ((Model)stackedProfileViewModels[i].Model).OnDataEvent(e);
+                    stackedProfileViewModels[i].Model.OnDataEvent(e);
                 }
             }
         }
@@ -201,7 +201,7 @@ namespace TelreVan
                 {
                     left += stackedWidth + STACKED_SEPARATOR_DISTANCE;
                 }
-                ((View)stackedProfileViewModels[i].View).Bounds = new RectangleF(left, 0, stackedWidth, 0);
+                stackedProfileViewModels[i].View.Bounds = new RectangleF(left, 0, stackedWidth, 0);
                 added++;
             }
         }
@@ -284,7 +284,7 @@ namespace TelreVan
                                 // Dragging the left handle anchors the opposite edge: the
                                 // right-most of the profile's end bar and its drawn right bound.
                                 // OnMouseMove then spans from this anchor to the cursor.
-                                lastRightX = Math.Max(Indicator.GetXByBarIdx(((Profile2)profileView.ModelItem).EndBarIdx), profileView.Bounds.Right);
+                                anchorX = Math.Max(Indicator.GetXByBarIdx(((Profile2)profileView.ModelItem).EndBarIdx), profileView.Bounds.Right);
                                 this.ControlState = ControlState.Resizing;
                                 return;
                             }
@@ -292,7 +292,7 @@ namespace TelreVan
                             {
                                 // Dragging the right handle anchors the left edge: the left-most
                                 // of the begin bar and the drawn left bound.
-                                lastRightX = Math.Min(Indicator.GetXByBarIdx(((Profile2)profileView.ModelItem).BeginBarIdx), profileView.Bounds.Left);
+                                anchorX = Math.Min(Indicator.GetXByBarIdx(((Profile2)profileView.ModelItem).BeginBarIdx), profileView.Bounds.Left);
                                 this.ControlState = ControlState.Resizing;
                                 return;
                             }
@@ -332,10 +332,9 @@ namespace TelreVan
                             else if (profileView.ShowVAHVALButtonBounds.Contains(eventPoint))
                             {
                                 IVolumeProfileIndicator indicator = (IVolumeProfileIndicator)Indicator;
-                                ProfileViewItemBase profileBounds = profileView;
                                 // VAH and VAL are always switched together, both taking the value
                                 // that follows the current VAH mode.
-                                indicator.VAHVALMode = profileBounds.VAHMode = profileView.VALMode = (LevelMode)EnumValueSelector<LevelMode>(profileView.VAHMode);
+                                indicator.VAHVALMode = profileView.VAHMode = profileView.VALMode = (LevelMode)EnumValueSelector<LevelMode>(profileView.VAHMode);
                                 return;
                             }
                             else if (profileView.DeleteButtonBounds.Contains(eventPoint))
@@ -409,8 +408,8 @@ namespace TelreVan
             }
             // The first click's X becomes the fixed anchor. Later mouse moves stretch the range
             // from it in either direction.
-            lastRightX = eventPoint.X;
-            Selected = (IViewItem)ChartProfilesViewModel.AddViewModelItem();
+            anchorX = eventPoint.X;
+            Selected = ChartProfilesViewModel.AddViewModelItem();
             Selected.AssignRange(eventPoint.X, eventPoint.X);
             ControlState = ControlState.AddingClick1;
             Indicator.ForceRefreshChart();
@@ -428,7 +427,7 @@ namespace TelreVan
                 Point eventPoint = GetPosition(e);
                 // Sorting the anchor and the cursor lets a drag to the left of the anchor still
                 // give left <= right.
-                float left = Math.Min(lastRightX, eventPoint.X), right = Math.Max(lastRightX, eventPoint.X);
+                float left = Math.Min(anchorX, eventPoint.X), right = Math.Max(anchorX, eventPoint.X);
                 // The range is changed under the indicator's lock, because other indicator code
                 // also uses this sync object.
                 lock (Indicator.Sync)
