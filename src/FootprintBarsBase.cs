@@ -455,7 +455,12 @@ namespace TelreVan
                 this.MaxVisibleValue[presentationIdx] = this.MaxPOCVolume[presentationIdx] = (this.MaxSideVolume[presentationIdx][1] = (this.MaxSideVolume[presentationIdx][0] = (this.MaxAbsDelta[presentationIdx] = (long) (this.MaxTradesNumber[presentationIdx] = 0))));
                 if (bars.Count > 0)
                 {
-                    List<IFootprintBar> list = bars.Values.ToList<IFootprintBar>();
+                    List<IFootprintBar> list;
+                    // The All scale passes Bars itself, which the data thread adds to under its lock.
+                    lock (bars)
+                    {
+                        list = bars.Values.ToList<IFootprintBar>();
+                    }
                     this.MaxBarVolume = list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
                         return x.Volume;
                     }).Last<IFootprintBar>().Volume;
@@ -532,7 +537,12 @@ namespace TelreVan
             this.StatMaxAbsCOTHigh = this.StatMaxAbsCOTLow = 0L;
             if (bars.Count > 0)
             {
-                List<IFootprintBar> list = bars.Values.ToList<IFootprintBar>();
+                List<IFootprintBar> list;
+                // The All scale passes Bars itself, which the data thread adds to under its lock.
+                lock (bars)
+                {
+                    list = bars.Values.ToList<IFootprintBar>();
+                }
                 this.StatMaxBarVolume = list.OrderBy<IFootprintBar, long>(delegate (IFootprintBar x) {
                     return x.Volume;
                 }).Last<IFootprintBar>().Volume;
