@@ -1003,7 +1003,7 @@ namespace TelreVan
 			}
 			else
 			{
-				return this.OrderBook.GetHi(((ITickIndicator)this.Indicator).BestBid);
+				return this.OrderBook.GetLo(((ITickIndicator)this.Indicator).BestBid);
 			}
 		}
 

@@ -461,7 +461,7 @@ namespace TelreVan
 
         protected double GetMinimalDepthPrice()
         {
-            return (Indicator as IMarketDepthIndicator).MaxMarketDepth != -1 ? GetPriceFromBestBid((Indicator as IMarketDepthIndicator).MaxMarketDepth - 1) : OrderBook.GetHi((Indicator as ITickIndicator).BestBid);
+            return (Indicator as IMarketDepthIndicator).MaxMarketDepth != -1 ? GetPriceFromBestBid((Indicator as IMarketDepthIndicator).MaxMarketDepth - 1) : OrderBook.GetLo((Indicator as ITickIndicator).BestBid);
         }
 
         public void AddBlock(IMarketDepthBlock block, int barIdx)
