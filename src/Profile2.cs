@@ -1057,6 +1057,7 @@ namespace TelreVan
             double key = 0.0;
             long bidVolume = 0L;
             long askVolume = 0L;
+            long bandVolume = 0L;
             long bandBidVolume = 0L;
             long bandAskVolume = 0L;
             foreach (KeyValuePair<double, long> priceVolume in Ladder)
@@ -1066,40 +1067,42 @@ namespace TelreVan
                 double clusterLow = GetClusterLow(priceVolume.Key);
                 if (clusterLow > key)
                 {
-                    // Levels whose volume is recorded only in Ladder, with neither bid nor ask
-                    // volume, add nothing here; a band made up only of such levels is skipped.
-                    if (bandBidVolume > 0 || bandAskVolume > 0)
+                    // The band's net volume is taken from Ladder, so side-less volume stays in it
+                    // as it does in the live update.
+                    if (bandVolume > 0)
                     {
-                        AddToAggregatedLadders(key, bandBidVolume, bandAskVolume);
+                        AddToAggregatedLadders(key, bandVolume, bandBidVolume, bandAskVolume);
                     }
                     key = clusterLow;
+                    bandVolume = priceVolume.Value;
                     bandBidVolume = bidVolume;
                     bandAskVolume = askVolume;
                 }
                 else
                 {
+                    bandVolume += priceVolume.Value;
                     bandBidVolume += bidVolume;
                     bandAskVolume += askVolume;
                 }
             }
-            if (bandBidVolume > 0 || bandAskVolume > 0)
+            if (bandVolume > 0)
             {
-                AddToAggregatedLadders(key, bandBidVolume, bandAskVolume);
+                AddToAggregatedLadders(key, bandVolume, bandBidVolume, bandAskVolume);
             }
             // The busiest-level volumes are recomputed from the new bands, because keys may have
             // moved.
             CalcPOCVolume();
         }
 
-        private void AddToAggregatedLadders(double price, long bidVolume, long askVolume)
+        private void AddToAggregatedLadders(double price, long volume, long bidVolume, long askVolume)
         {
             if (AggregatedLadder.ContainsKey(price))
             {
-                AggregatedLadder[price] += bidVolume + askVolume;
+                AggregatedLadder[price] += volume;
             }
             else
             {
-                AggregatedLadder[price] = bidVolume + askVolume;
+                AggregatedLadder[price] = volume;
             }
             if (bidVolume > 0)
             {
