@@ -94,6 +94,7 @@ namespace TelreVan
             AggregatedTradesNumbers.Clear();
 
             double sum_key = 0;
+            long sum_volume = 0;
             long volume_bid = 0;
             long volume_ask = 0;
             long sum_vbid = 0;
@@ -114,15 +115,17 @@ namespace TelreVan
                 {
                     if (sum_ftc > 0)
                     {
-                        InsertTrade(sum_key, sum_vbid, sum_vask, sum_ftc);
+                        InsertTrade(sum_key, sum_volume, sum_vbid, sum_vask, sum_ftc);
                     }
                     sum_key = price;
+                    sum_volume = item.Value;
                     sum_vbid = volume_bid;
                     sum_vask = volume_ask;
                     sum_ftc = ftc;
                 }
                 else
                 {
+                    sum_volume += item.Value;
                     sum_vbid += volume_bid;
                     sum_vask += volume_ask;
                     sum_ftc += ftc;
@@ -131,23 +134,23 @@ namespace TelreVan
             // Writes the last open cluster, which the loop never closes.
             if (sum_ftc > 0)
             {
-                InsertTrade(sum_key, sum_vbid, sum_vask, sum_ftc);
+                InsertTrade(sum_key, sum_volume, sum_vbid, sum_vask, sum_ftc);
             }
         }
 
         /// <summary>
-        /// Adds pre-summed bid and ask volume to one cluster; a side with zero volume gets no key
-        /// in its side table.
+        /// Adds pre-summed total, bid and ask volume to one cluster; the total also holds
+        /// side-less volume, and a side with zero volume gets no key in its side table.
         /// </summary>
-        private void InsertTrade(double price, long vbid, long vask, int trades)
+        private void InsertTrade(double price, long volume, long vbid, long vask, int trades)
         {
             if (AggregatedRowsBidAsk.ContainsKey(price))
             {
-                AggregatedRowsBidAsk[price] += vbid + vask;
+                AggregatedRowsBidAsk[price] += volume;
             }
             else
             {
-                AggregatedRowsBidAsk[price] = vbid + vask;
+                AggregatedRowsBidAsk[price] = volume;
             }
 
             if (vbid > 0)
@@ -195,13 +198,17 @@ namespace TelreVan
                 AggregatedRowsBidAsk[price] = volume;
             }
 
-            if (AggregatedRows[(int)tradeSide].ContainsKey(price))
+            // Side-less volume only reaches the total row, as in AddVolumeToRows.
+            if (tradeSide != TradeSide.NA)
             {
-                AggregatedRows[(int)tradeSide][price] += volume;
-            }
-            else
-            {
-                AggregatedRows[(int)tradeSide][price] = volume;
+                if (AggregatedRows[(int)tradeSide].ContainsKey(price))
+                {
+                    AggregatedRows[(int)tradeSide][price] += volume;
+                }
+                else
+                {
+                    AggregatedRows[(int)tradeSide][price] = volume;
+                }
             }
 
             if (AggregatedTradesNumbers.ContainsKey(price))

@@ -129,6 +129,21 @@ namespace TelreVan {
                         TickVolume = kvp.Value,
                         Side = TradeSide.Ask
                     });
+
+                // Side-less volume at a price is what the bar's total row holds beyond its bid and
+                // ask, and is added without a side, as AddVolume does live.
+                foreach (KeyValuePair<double, long> kvp in bar.Volumes)
+                {
+                    bar.SellVolumes.TryGetValue(kvp.Key, out long bidVolume);
+                    bar.BuyVolumes.TryGetValue(kvp.Key, out long askVolume);
+                    if (kvp.Value != bidVolume + askVolume)
+                        AddVolumeToRows(new ExecutionEventArgs
+                        {
+                            BarIdx = bar.BarIdx,
+                            Price = kvp.Key,
+                            TickVolume = kvp.Value - bidVolume - askVolume
+                        });
+                }
             }
 
             // Add throws if this bar index was already added; the previous cumulative value is
